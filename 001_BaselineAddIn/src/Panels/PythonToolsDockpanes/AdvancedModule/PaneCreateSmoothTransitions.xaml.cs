@@ -1,0 +1,43 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using ArcGIS.Desktop.Framework;
+using ArcGIS.Desktop.Framework.Contracts;
+using ArcGIS.Core.Data.PluginDatastore;
+using ArcGIS.Desktop.Core;
+using ArcGIS.Desktop.Catalog;
+using ArcGIS.Desktop.Catalog.Controls;
+using ArcGIS.Desktop.Editing;
+using ArcGIS.Desktop.Editing.Templates;
+using ArcGIS.Desktop.Extensions;
+using ArcGIS.Desktop.Layouts;
+using ArcGIS.Desktop.Mapping;
+using ArcGIS.Desktop.Mapping.Controls;
+using ArcGIS.Desktop.Internal.Mapping;
+using ArcGIS.Desktop.Internal.TimeSlider;
+using ArcGIS.Desktop.Metadata;
+using ArcGIS.Desktop.Metadata.Controls;
+using ArcGIS.Core.Data;
+using ArcGIS.Desktop.Mapping.LabelEngine;
+using Microsoft.Win32;
+
+
+
+namespace Baseline.AddIn.Panels.PythonToolsDockpanes.AdvancedModule
+{
+    /// <summary>
+    /// Interaction logic for PaneCreateSmoothTransitions.xaml
+    /// </summary>
+    public partial class PaneCreateSmoothTransitionsView : System.Windows.Controls.UserControl
+    {
+        /// <summary>
+        /// The class name and namespace must match x:Class in PaneCreateSmoothTransitions.xaml so
+        /// the generated partial half merges with this class.
+        /// </summary>
+        public PaneCreateSmoothTransitionsView()
+        {
+            // Must run before any named element from the markup is read or set.
+            InitializeComponent();
+        }
+    }
+}

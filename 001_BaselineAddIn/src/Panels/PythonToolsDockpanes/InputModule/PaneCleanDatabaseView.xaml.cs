@@ -1,0 +1,11 @@
+namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
+{
+    public partial class PaneCleanDatabaseView 
+    {
+        public PaneCleanDatabaseView()
+        {
+            // Builds the controls declared in the XAML; named elements exist only after this call.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
+{
+    public partial class PaneCreateMeasureContourView 
+    {
+        public PaneCreateMeasureContourView()
+        {
+            // Builds the controls declared in the XAML; named elements exist only after this call.
+            InitializeComponent();
+        }
+    }
+}

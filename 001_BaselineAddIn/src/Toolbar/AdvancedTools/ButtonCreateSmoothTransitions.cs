@@ -1,0 +1,25 @@
+using ArcGIS.Desktop.Framework.Contracts;
+
+using Baseline.Controls.Common.Items;
+using Baseline.Logic;
+using Baseline.Logic.Constants;
+using Baseline.Logic.PythonTools;
+
+namespace Baseline.AddIn.Toolbar.AdvancedTools
+{
+    internal class ButtonCreateSmoothTransitions : PythonPaneButton
+    {
+        /// <summary>
+        /// The pane comes from the calibrationsections tool in CoSMoHydro and is resolved once,
+        /// when the button is constructed.
+        /// </summary>
+        public ButtonCreateSmoothTransitions() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydro, "calibrationsections").Dockpane)
+        { }
+
+        protected override void OnClick()
+        {
+            if (AddIn.BaselineModule.CheckBeforeOpen(true, true))
+                ShowPane();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using ArcGIS.Desktop.Framework.Contracts;
+
+using Baseline.Controls.Common.Items;
+using Baseline.Logic;
+using Baseline.Logic.Constants;
+using Baseline.Logic.PythonTools;
+
+namespace Baseline.AddIn.Toolbar.AdvancedTools
+{
+    internal class ButtonCreateSpecialElevationModel : PythonPaneButton
+    {
+        /// <summary>
+        /// The pane comes from the specialelevmodel tool in CoSMoHydro and is resolved once, when
+        /// the button is constructed.
+        /// </summary>
+        public ButtonCreateSpecialElevationModel() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydro, "specialelevmodel").Dockpane)
+        { }
+
+        protected override void OnClick()
+        {
+            if (AddIn.BaselineModule.CheckBeforeOpen(true, true))
+                ShowPane();
+        }
+    }
+}

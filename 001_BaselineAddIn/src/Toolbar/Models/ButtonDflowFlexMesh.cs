@@ -1,0 +1,25 @@
+using ArcGIS.Desktop.Framework.Contracts;
+
+using Baseline.Controls.Common.Items;
+using Baseline.Logic;
+using Baseline.Logic.Constants;
+using Baseline.Logic.PythonTools;
+
+namespace Baseline.AddIn.Toolbar.Models
+{
+    internal class ButtonDflowFlexMesh : PythonPaneButton
+    {
+        /// <summary>
+        /// The pane comes from the bas2fm tool in InitialConditionsUsers, resolved when the button
+        /// is constructed.
+        /// </summary>
+        public ButtonDflowFlexMesh() : base(PythonTools.Instance.Get(Python.PythonModule.InitialConditionsUsers, "bas2fm").Dockpane)
+        { }
+
+        protected override void OnClick()
+        {
+            if (AddIn.BaselineModule.CheckBeforeOpen(true, true))
+                ShowPane();
+        }
+    }
+}

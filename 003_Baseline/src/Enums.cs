@@ -1,0 +1,41 @@
+namespace Baseline
+{
+    public enum CheckScriptType
+    {
+        ProtocolCheck,
+        ContentCheck
+    }
+
+    public enum ModelType
+    {
+        Swan,
+        None
+    }
+
+    public enum DataDirState
+    {
+        Empty,
+        Invalid,
+        Equal,
+        NotEqual
+    }
+
+    public enum VariantDirState
+    {
+        Empty,
+        ContainsWhiteSpaces,
+        Invalid,
+        NotExists,
+        Exists
+    }
+
+    /// <summary>
+    /// Any is used where either a variant or a measure is accepted.
+    /// </summary>
+    public enum VariantType
+    {
+        Measure,
+        Variant,
+        Any
+    }
+}
