@@ -21,6 +21,7 @@ namespace Baseline
         private ILog _systemLogger;
         private ILog _batchLogger;
         private ILog _compareLogger;
+        private ILog _contextLogger;
         private Settings _settings;
 
         /// <summary>
@@ -40,6 +41,7 @@ namespace Baseline
             _functionLogger = LogManager.GetLogger(type + "_Functions");
             _batchLogger = LogManager.GetLogger(type + "_Batch");
             _compareLogger = LogManager.GetLogger(type + "_Compare");
+            _contextLogger = _systemLogger;
         }
 
         /// <summary>
@@ -91,6 +93,7 @@ namespace Baseline
                 fileName = System.IO.Path.Combine(path, functionName + ".log");
                 ActivateAppender("FunctionLogFileAppender", fileName);
             }
+            _contextLogger = _functionLogger;
             return fileName;
         }
 
@@ -119,6 +122,7 @@ namespace Baseline
                 fileName = System.IO.Path.Combine(path, "FunctionBatch.log");
                 ActivateAppender("BatchLogFileAppender", fileName);
             }
+            _contextLogger = _batchLogger;
             return fileName;
         }
 
@@ -198,6 +202,7 @@ namespace Baseline
             {
                 CloseAppender("FunctionLogFileAppender");
             }
+            _contextLogger = _systemLogger;
         }
 
         /// <summary>
@@ -213,6 +218,7 @@ namespace Baseline
             {
                 CloseAppender("BatchLogFileAppender");
             }
+            _contextLogger = _systemLogger;
         }
 
         /// <summary>
@@ -296,12 +302,13 @@ namespace Baseline
         }
 
         /// <summary>
-        /// A logType outside the four handled values gives null, and the calling method then throws
-        /// NullReferenceException.
+        /// A logType outside the four handled values goes to the logger of the current context: the
+        /// function logger after ActivateFunctionLogger, the batch logger after ActivateBatchLogger,
+        /// else the system logger.
         /// </summary>
         private ILog GetLogger(EnumLogType logType)
         {
-            ILog logger = null;
+            ILog logger = _contextLogger;
             if (logType == EnumLogType.Function)
             {
                 logger = _functionLogger;
