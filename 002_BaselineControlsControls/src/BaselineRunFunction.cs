@@ -139,6 +139,10 @@ namespace Baseline.Controls.Controls
 
         public void OnEventHandler(MessageEventArgs e)
         {
+            // Messages are published from worker threads too, so the controls are read and
+            // changed on the UI thread.
+            Dispatcher.Invoke(() =>
+            {
             // Messages that arrive while no run is in progress are ignored.
             if (pbProgress.Visibility == Visibility.Visible)
             {
@@ -152,6 +156,7 @@ namespace Baseline.Controls.Controls
                     Messages.Clear();
                 }
             }
+            });
         }
 
         private void HelpClick(object sender, RoutedEventArgs e)

@@ -156,10 +156,9 @@ namespace Baseline.Controls.Controls.ParameterInput
         }
 
         /// <summary>
-        /// Restores from a positional list of up to 25 entries. Entry 4 is never read, the boundary
-        /// comes from 5, and the flags and cell elevation come from 6 to 24. Only the ModelBoundary
-        /// text is restored, not the selected combo item. Missing entries give empty strings or
-        /// false.
+        /// Restores from a positional list laid out as GetParameters writes it. Only the
+        /// ModelBoundary text is restored, not the selected combo item. Missing entries give empty
+        /// strings or false.
         /// </summary>
         public void SetDefaults(List<string> p)
         {
@@ -167,26 +166,26 @@ namespace Baseline.Controls.Controls.ParameterInput
             Model = GetString(1, p);
             NetCdf = GetString(2, p);
             GridNetCdf = GetString(3, p);
-            ModelBoundary = GetString(5, p);
-            Settings[3].Enabled = GetBool(6, p);
-            Settings[0].Enabled = GetBool(7, p);
-            Settings[1].Enabled = GetBool(8, p);
-            Settings[2].Enabled = GetBool(9, p);
-            CellElevation = GetString(10, p);
-            Convert[0].Enabled = GetBool(11, p);
-            Convert[1].Enabled = GetBool(12, p);
-            Convert[2].Enabled = GetBool(13, p);
-            Convert[3].Enabled = GetBool(14, p);
-            Convert[4].Enabled = GetBool(15, p);
-            Convert[5].Enabled = GetBool(16, p);
-            ConvertAdditional[0].Enabled = GetBool(17, p);
-            Convert[6].Enabled = GetBool(18, p);
-            ConvertAdditional[1].Enabled = GetBool(19, p);
-            ConvertAdditional[2].Enabled = GetBool(20, p);
-            ConvertAdditional[3].Enabled = GetBool(21, p);
-            ConvertAdditional[4].Enabled = GetBool(22, p);
-            ConvertAdditional[5].Enabled = GetBool(23, p);
-            ConvertAdditional[6].Enabled = GetBool(24, p);
+            ModelBoundary = GetString(4, p);
+            Settings[3].Enabled = GetBool(5, p);
+            Settings[0].Enabled = GetBool(6, p);
+            Settings[1].Enabled = GetBool(7, p);
+            Settings[2].Enabled = GetBool(8, p);
+            CellElevation = GetString(9, p);
+            Convert[0].Enabled = GetBool(10, p);
+            Convert[1].Enabled = GetBool(11, p);
+            Convert[2].Enabled = GetBool(12, p);
+            Convert[3].Enabled = GetBool(13, p);
+            Convert[4].Enabled = GetBool(14, p);
+            Convert[5].Enabled = GetBool(15, p);
+            ConvertAdditional[0].Enabled = GetBool(16, p);
+            Convert[6].Enabled = GetBool(17, p);
+            ConvertAdditional[1].Enabled = GetBool(18, p);
+            ConvertAdditional[2].Enabled = GetBool(19, p);
+            ConvertAdditional[3].Enabled = GetBool(20, p);
+            ConvertAdditional[4].Enabled = GetBool(21, p);
+            ConvertAdditional[5].Enabled = GetBool(22, p);
+            ConvertAdditional[6].Enabled = GetBool(23, p);
         }
 
         /// <summary>
