@@ -144,7 +144,7 @@ namespace Baseline
         /// <param name="source">directory being copied, e.g. "c:/input/blahblah/specificDirectory".</param>
         /// <param name="destination">final destination, e.g. "c:/output/location/specific Directory".</param>
         /// <param name="overwrite">overwrite if subfiles/folders already exist at the destination location</param>
-        public static bool CopyDirectory(ILog log, string source, string destination, bool overwrite,
+        public static bool CopyDirectory(ILog log, string source, string destination, bool overwrite = true,
             IDictionary<string, string> renameListDictionary = null, List<string> ignoreDirectories = null)
         {
             var dir = new DirectoryInfo(source);
@@ -239,7 +239,7 @@ namespace Baseline
             return true;
         }
 
-        public static void DeleteDirectoryContents(string path, bool deleteContainingDirectory)
+        public static void DeleteDirectoryContents(string path, bool deleteContainingDirectory = false)
         {
             DeleteDirectoryContents(new DirectoryInfo(path), deleteContainingDirectory);
         }

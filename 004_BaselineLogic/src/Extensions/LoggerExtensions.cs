@@ -41,7 +41,7 @@ public static class LoggerExtensions
     /// <param name="logger">Which logger it should use (error/warning is logged).</param>
     /// <param name="message">Message</param>
     /// <param name="type"><see cref="MessageType"/></param>
-    public static void Message(this ILog logger, string message, MessageType type)
+    public static void Message(this ILog logger, string message, MessageType type = MessageType.Info)
     {
         // Errors and warnings carry the log path so the user can open the log; info messages do
         // not.

@@ -2,6 +2,7 @@ using ArcGIS.Desktop.Core.Geoprocessing;
 using Baseline.Logic.Data;
 using Baseline.Logic.Logic;
 using log4net;
+using Baseline.Logic.Extensions;
 
 namespace Baseline.Logic.Functions;
 /// <summary>

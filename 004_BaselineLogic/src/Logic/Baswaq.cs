@@ -616,7 +616,7 @@ namespace Baseline.Logic.Logic
 
                         if (File.Exists(waquaSchotjesRekenroosterFileFullName))
                         {
-                            EsriGenerate.GenerateWaquaPolyline(_log, waquaSchotjesRekenroosterFileFullName, feaCls, clippingGeometry, attributes: null);
+                            EsriGenerate.GenerateWaquaPolyline(_log, waquaSchotjesRekenroosterFileFullName, feaCls, clippingGeometry, attributesFileFullname: null);
                             _log.Info($"GENERATE: {ModelType.Swan} feature class {WaquaSchotjesRekenroosterLijnenFeatclsName} generated from {WaquaSchotjesRekenroosterLijnenFileName} ({waquaSchotjesRekenroosterFileFullName})");
                         }
                         else
@@ -684,7 +684,7 @@ namespace Baseline.Logic.Logic
 
                         if (File.Exists(waquaSchotjesRekenroosterFileFullName))
                         {
-                            EsriGenerate.GenerateWaquaPolyline(_log, waquaSchotjesRekenroosterFileFullName, feaCls, clippingGeometry, attributes: null);
+                            EsriGenerate.GenerateWaquaPolyline(_log, waquaSchotjesRekenroosterFileFullName, feaCls, clippingGeometry, attributesFileFullname: null);
                             _log.Info($"GENERATE: {ModelType.Swan} feature class {WaquaSchotjesRekenroosterLijnenFeatclsName} generated from {WaquaSchotjesHoogwatervrijLijnenFileName} ({waquaSchotjesRekenroosterFileFullName})");
                         }
                         else

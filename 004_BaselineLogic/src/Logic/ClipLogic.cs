@@ -56,7 +56,7 @@ namespace Baseline.Logic.Logic
             }
 
             DebugInfo debug = new(log, $"Clipping variant {variant}");
-            log.Message("Clipping variant " + variant.Name, Enums.MessageType.Info);
+            log.Message("Clipping variant " + variant.Name, ArcGIS.Desktop.Internal.Framework.Controls.MessageType.Info);
             var featureCount = clipFeatureclass.GetCount();
 
             // Cannot clip if clip polygon is empty
@@ -123,7 +123,7 @@ namespace Baseline.Logic.Logic
                     // The temporary feature class name is built from the polygon name, so that
                     // name has to be a valid geodatabase name.
                     var tempClipFeaturePath = Path.Join(tempGdb.GetPath().AbsolutePath, "temp_clip_feature_" + name);
-                    log.Message("Multiple clip polygons, clipping polygon " + name, Enums.MessageType.Info);
+                    log.Message("Multiple clip polygons, clipping polygon " + name, ArcGIS.Desktop.Internal.Framework.Controls.MessageType.Info);
                     // If the split fails, only this name is skipped and the loop goes on. A failed
                     // clip, by contrast, ends the loop.
                     if (GeoProcessor.SplitFeatureOnName(log, clipFeatureclass, tempClipFeaturePath, "NAME", name))
@@ -154,7 +154,7 @@ namespace Baseline.Logic.Logic
                 // list rather than null.
                 if (!outputClips.IsNullOrEmpty())
                 {
-                    log.Message("Clipped: " + string.Join(", ", outputClips), Enums.MessageType.Info);
+                    log.Message("Clipped: " + string.Join(", ", outputClips), ArcGIS.Desktop.Internal.Framework.Controls.MessageType.Info);
                 }
                 debug.Stop();
 
@@ -192,7 +192,7 @@ namespace Baseline.Logic.Logic
 
                 // The template creates the empty target feature classes. ClipDataset appends into
                 // them, so this step must come before the dataset loop.
-                string? outputVariantPath = DirectoryLogic.CreateTemplate(log, outputPath, variant.Type, variant.Surface, splitContext: true, createTempFeatureClasses: false);
+                string? outputVariantPath = DirectoryLogic.CreateTemplate(log, outputPath, variant.Type, variant.Surface);
                 if (outputVariantPath == null)
                 {
                     log.Message("Failed to clip, could not create template");
@@ -317,7 +317,7 @@ namespace Baseline.Logic.Logic
                     if (featureClassDefinition.GetShapeType() == GeometryType.Polygon || featureClassDefinition.GetShapeType() == GeometryType.Polyline)
                     {
                         string singlepartOutputFeatureClass = Path.Join("memory", "single_" + featureClass.GetName() + "_temp");
-                        GeoProcessor.MultipartToSinglepartRepair(log, outputClipFeatureClassPath, singlepartOutputFeatureClass, explode: false);// 1 clipped multipart becomes 1 output singlepart
+                        GeoProcessor.MultipartToSinglepartRepair(log, outputClipFeatureClassPath, singlepartOutputFeatureClass);// 1 clipped multipart becomes 1 output singlepart
 
                         // NO_TEST appends without checking the schema. It relies on the template
                         // having the same fields as the source.

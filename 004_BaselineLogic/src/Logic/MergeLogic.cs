@@ -13,6 +13,7 @@ using Baseline.Logic.Processing;
 using Baseline.Logic.Properties;
 using Baseline.Logic.Util;
 using log4net;
+using ArcGIS.Desktop.Internal.Framework.Controls;
 
 namespace Baseline.Logic.Logic;
 

@@ -11,6 +11,7 @@ using Baseline.Logic.Processing;
 using Baseline.Logic.Protocol;
 using Baseline.Logic.Util;
 using log4net;
+using ArcGIS.Desktop.Internal.Framework.Controls;
 
 namespace Baseline.Logic.Logic;
 

@@ -33,7 +33,7 @@ namespace Baseline.Logic.Logic
         /// <param name="forceCheck">Whether the check is executed even if it is not required</param>
         /// <param name="isActiveLog">Whether this is the result of an active log</param>
         /// <returns>Result of the operation as <see cref="ValidationResult"/></returns>
-        public static async Task<ValidationResult> ExecuteProtocolIfRequired(ILog log, string inputDirectoryPath, bool forceCheck, bool isActiveLog)
+        public static async Task<ValidationResult> ExecuteProtocolIfRequired(ILog log, string inputDirectoryPath, bool forceCheck, bool isActiveLog = false)
         {
             // The metadata decides whether a check is due, unless forceCheck overrides it; a
             // skipped check returns Skip, not Passed.

@@ -20,7 +20,7 @@ namespace Baseline.Logic.Logic
     /// </summary>
     public static class VariantLogic
     {
-        public static async Task<Variant> SetActiveVariantAsync(string path, bool refresh, bool setIndexes)
+        public static async Task<Variant> SetActiveVariantAsync(string path, bool refresh = true, bool setIndexes = false)
         {
             var debug = new DebugInfo(LogLogic.Instance, "Setting active variant " + path);
             LogLogic.Instance.Info("Start setting the active variant.");

@@ -1,0 +1,3 @@
+// Namespaces imported by the code that hold nothing it uses.
+namespace Baseline.Logic.Constants.Logging { }
+namespace Baseline.Logic.Classes { }

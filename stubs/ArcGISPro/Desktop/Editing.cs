@@ -1,0 +1,45 @@
+// Stand-in for ArcGIS.Desktop.Editing (ArcGIS Pro SDK): an edit operation runs its queued callbacks
+// and deletes when executed.
+using ArcGIS.Core.Data;
+
+namespace ArcGIS.Desktop.Editing
+{
+    public interface IEditContext
+    {
+        void Invalidate(Row row);
+    }
+
+    public class EditOperation : IEditContext
+    {
+        private readonly List<Action> _actions = new();
+
+        public string Name { get; set; } = "";
+        public string ProgressMessage { get; set; } = "";
+        public string ErrorMessage { get; private set; } = "";
+        public bool IsEmpty => _actions.Count == 0;
+
+        public void Callback(Action<IEditContext> action, params Dataset[] datasets) => _actions.Add(() => action(this));
+        public void Callback(Action<IEditContext> action, IEnumerable<Dataset> datasets) => _actions.Add(() => action(this));
+        public void Delete(Row row) => _actions.Add(row.Delete);
+        public void Invalidate(Row row) { }
+
+        public bool Execute()
+        {
+            try
+            {
+                foreach (var action in _actions) action();
+                return true;
+            }
+            catch (Exception e)
+            {
+                ErrorMessage = e.Message;
+                return false;
+            }
+        }
+
+        public Task<bool> ExecuteAsync() => Task.FromResult(Execute());
+
+        /// <summary>The store keeps no undo history.</summary>
+        public Task<bool> UndoAsync() => Task.FromResult(false);
+    }
+}
