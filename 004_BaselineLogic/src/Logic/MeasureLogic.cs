@@ -222,7 +222,7 @@ public static class MeasureLogic
         else
         {
             appendList = null;
-            log.Error(string.Format(Properties.Messages.ErrorAppendListNotFound, appendListPath));
+            log.Error(string.Format(Properties.Messages.ErrorAppendListNotFound, appendListPath, variant.Path));
         }
 
         return appendList;
@@ -340,7 +340,7 @@ public static class MeasureLogic
         else
         {
             eraseList = null;
-            log.Error(string.Format(Properties.Messages.ErrorEraseListNotFound, eraseListPath));
+            log.Error(string.Format(Properties.Messages.ErrorEraseListNotFound, eraseListPath, variant.Path));
         }
 
         return eraseList;

@@ -336,7 +336,7 @@ public class LocalSettings
     /// </summary>
     public static T GetRegistryValue<T>(string key, T defaultValue)
     {
-        object? value = Microsoft.Win32.Registry.GetValue(RegistryPathComputer, key, null) ??
+        object? value = !OperatingSystem.IsWindows() ? null : Microsoft.Win32.Registry.GetValue(RegistryPathComputer, key, null) ??
           Microsoft.Win32.Registry.GetValue(RegistryPathUser, key, null);
 
         if (value is T t)

@@ -87,9 +87,13 @@ namespace ArcGIS.Core.Data.DDL
         public void Create(FeatureDatasetDescription description) =>
             _edits.Add(() => FileStore.WriteDatasetInfo(Path.Combine(_geodatabase.Folder, description.Name), description.SpatialReference.Wkid));
 
-        public void Create(FeatureClassDescription description) => _edits.Add(() =>
+        public void Create(FeatureClassDescription description) => Create(null, description);
+
+        /// <summary>Creates the feature class in the given feature dataset (at the root when null).</summary>
+        public void Create(FeatureDatasetDescription? featureDataset, FeatureClassDescription description) => _edits.Add(() =>
         {
-            var file = Path.Combine(_geodatabase.Folder, description.Name + FileStore.Extension);
+            var folder = featureDataset == null ? _geodatabase.Folder : Path.Combine(_geodatabase.Folder, featureDataset.Name);
+            var file = Path.Combine(folder, description.Name + FileStore.Extension);
             if (File.Exists(file)) throw new GeodatabaseException($"{description.Name} already exists.");
             var data = new StoredDataset
             {

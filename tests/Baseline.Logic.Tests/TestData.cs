@@ -1,0 +1,57 @@
+using System.Runtime.CompilerServices;
+using ArcGIS.Core.Data;
+using ArcGIS.Core.Data.DDL;
+using ArcGIS.Core.Geometry;
+using Baseline.Logic;
+using Baseline.Logic.Enums;
+using Baseline.Logic.Util;
+using log4net;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The user's data folder (settings, log, templates) is a fresh temporary folder for the test run;
+/// the variant and measure templates hold a few feature classes of the data protocol.
+/// </summary>
+internal static class TestData
+{
+    public static string Root { get; } = Path.Combine(Path.GetTempPath(), "baseline-logic-tests-" + Guid.NewGuid().ToString("N")[..8]);
+
+    [ModuleInitializer]
+    internal static void Init()
+    {
+        // The folder must exist: the special folder is empty otherwise.
+        var localAppData = Directory.CreateDirectory(Path.Combine(Root, "localappdata")).FullName;
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", localAppData);
+        CreateTemplate(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Variant, SurfaceType.Land),
+            ("models", "section_polygons"), ("metadata", "measure_contour_polygons"), ("elevation", "elevated_line_routes"));
+        CreateTemplate(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Measure, SurfaceType.Land),
+            ("models", "section_polygons"), ("metadata", "measure_contour_polygons"), ("elevation", "elevated_line_routes"),
+            ("erase_polygons", "erase_section_polygons"));
+    }
+
+    public static ILog Log => LogLogic.Instance;
+
+    /// <summary>A new, not yet existing folder path under the test root.</summary>
+    public static string NewPath(string name) => Path.Combine(Root, "work", Guid.NewGuid().ToString("N")[..8], name);
+
+    public static void CreateTemplate(string gdbPath, params (string Dataset, string FeatureClass)[] featureClasses)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(gdbPath)!);
+        using var gdb = SchemaBuilder.CreateGeodatabase(new FileGeodatabaseConnectionPath(new Uri(gdbPath)));
+        var sr = SpatialReferenceBuilder.CreateSpatialReference(28992);
+        var builder = new SchemaBuilder(gdb);
+        foreach (var group in featureClasses.GroupBy(f => f.Dataset))
+        {
+            var dataset = new FeatureDatasetDescription(group.Key, sr);
+            builder.Create(dataset);
+            foreach (var (_, name) in group)
+            {
+                var fields = new List<FieldDescription> { FieldDescription.CreateObjectIDField(), FieldDescription.CreateStringField("NAME", 50) };
+                builder.Create(dataset, new FeatureClassDescription(name, fields, new ShapeDescription(GeometryType.Polygon, sr)));
+            }
+        }
+        Assert.True(builder.Build(), string.Join("; ", builder.ErrorMessages));
+    }
+}
