@@ -8,6 +8,8 @@ namespace Baseline
     {
         protected bool ValidationResult;
 
+        protected BaselineLogger Log { get { return Baseline.Log; } }
+
         public BatchFunction(string name) : base(name, -1)
         {
         }

@@ -9,6 +9,7 @@ namespace Baseline
     public enum ModelType
     {
         Swan,
+        Waq,
         None
     }
 
@@ -26,7 +27,10 @@ namespace Baseline
         ContainsWhiteSpaces,
         Invalid,
         NotExists,
-        Exists
+        Exists,
+        None,
+        Version,
+        Grid
     }
 
     /// <summary>

@@ -7,6 +7,7 @@ using System.Data;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using GenericParsing;
+using GenericParsing.FieldTypes;
 
 namespace Baseline
 {

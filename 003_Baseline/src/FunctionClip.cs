@@ -117,7 +117,7 @@ namespace Baseline
         /// <param name="message2Update">Function to be notified whenever the secondary UI Text needs to be returned</param>
         /// <param name="specialLandToSeaClip">Specific variant to clip a land only variant to the sea part only</param>
         public static void PerformClipToNewMeasure(string variantPath, string outputDirName, IFeatureClass clippingFc, BaselineLogger baselineLogger, Settings settings, GeoProcessor geoProcessor, 
-            ProgressHandler progressUpdate, MessageHandler messageUpdate, MessageHandler message2Update, bool specialLandToSeaClip = false)
+            ProgressHandler progressUpdate, MessageHandler messageUpdate = null, MessageHandler message2Update = null, bool specialLandToSeaClip = false)
         {
             // first check the variant -> is presence, naming, even if not used maybe do something with it since it is known
             VariantDataHelper.CheckVariantDirAndInform(variantPath, baselineLogger);

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using ESRI.ArcGIS.Geodatabase;
-using Baseline.ArcGIS.Util;
-using Baseline.Utils.ArcGIS;
-using Baseline.Utils.IO;
 using ESRI.ArcGIS.Geometry;
 
 

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using Baseline.ArcGIS.Util;
-using Baseline.Utils.ArcGIS;
-using Baseline.Utils.IO;
 using ESRI.ArcGIS.Geodatabase;
 
 namespace Baseline

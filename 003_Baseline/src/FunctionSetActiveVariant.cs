@@ -50,9 +50,9 @@ namespace Baseline
 
             // open & optionally compact baseline.gdb
             var baselineWorkspace = GdbWorkspaceHelper.OpenBaselineGdb(
-                workspacepath: this.Settings.ActiveVariantPath,
-                compact: compactDb,
-                index: setIndices,
+                variantPath: this.Settings.ActiveVariantPath,
+                compactDatabase: compactDb,
+                setRouteIndices: setIndices,
                 out bool compacted,
                 out bool indexSet);
 
@@ -115,7 +115,7 @@ namespace Baseline
 
             int unloadedFeatures;
             // assign layerfile based on variant type
-            if (activeVariantType == VariantType.Baseline)
+            if (activeVariantType == VariantType.Measure)
             {
                 if (isSeaVariant)
                 {

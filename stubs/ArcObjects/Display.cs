@@ -69,6 +69,7 @@ namespace ESRI.ArcGIS.Display
     {
         tagRECT DeviceFrame { get; }
         IEnvelope VisibleBounds { get; }
+        IPoint ToMapPoint(int x, int y);
     }
 
     public partial interface IScreenDisplay
@@ -88,6 +89,10 @@ namespace ESRI.ArcGIS.Display
         public IDisplayTransformation DisplayTransformation { get { return this; } }
         public tagRECT DeviceFrame { get { return new tagRECT { left = 0, top = 0, right = 1000, bottom = 1000 }; } }
         public IEnvelope VisibleBounds { get; set; }
+        public IPoint ToMapPoint(int x, int y)
+        {
+            return new PointClass { X = VisibleBounds.XMin + x * VisibleBounds.Width / 1000.0, Y = VisibleBounds.YMax - y * VisibleBounds.Height / 1000.0 };
+        }
         public void StartDrawing(int hDC, short cacheID) { }
         public void SetSymbol(ISymbol symbol) { }
         public void DrawPoint(IGeometry geometry) { }

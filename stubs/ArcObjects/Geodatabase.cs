@@ -158,7 +158,7 @@ namespace ESRI.ArcGIS.Geodatabase
         void Reset();
     }
 
-    public partial interface IFeatureDataset
+    public partial interface IFeatureDataset : IDataset
     {
         IEnumDataset Subsets { get; }
         IFeatureClass CreateFeatureClass(string name, IFields fields, UID clsid, UID extClsid, esriFeatureType featureType, string shapeFieldName, string configKeyword);

@@ -98,6 +98,7 @@ namespace ESRI.ArcGIS.Geometry
         int GeometryCount { get; }
         IGeometry get_Geometry(int index);
         void AddGeometry(IGeometry inGeometry, ref object before, ref object after);
+        void AddGeometry(IGeometry inGeometry);
     }
 
     public partial interface ISegment : IGeometry
@@ -139,6 +140,7 @@ namespace ESRI.ArcGIS.Geometry
     public partial interface ITopologicalOperator
     {
         IGeometry Buffer(double distance);
+        IGeometry Difference(IGeometry other);
     }
 
     public partial interface ITopologicalOperator4 : ITopologicalOperator
@@ -149,6 +151,7 @@ namespace ESRI.ArcGIS.Geometry
     public partial interface IRelationalOperator
     {
         bool Disjoint(IGeometry other);
+        bool Contains(IGeometry other);
     }
 
     public partial interface IProximityOperator
@@ -162,7 +165,10 @@ namespace ESRI.ArcGIS.Geometry
         double MMax { get; }
     }
 
-    public partial interface IMSegmentation { }
+    public partial interface IMSegmentation
+    {
+        esriMMonotonicEnum MMonotonic { get; }
+    }
 
     // ---- implementation -----------------------------------------------------------------
 
@@ -187,9 +193,13 @@ namespace ESRI.ArcGIS.Geometry
 
         public IGeometry Buffer(double distance) { return FromNts(ToNts().Buffer(distance), SpatialReference); }
 
+        public IGeometry Difference(IGeometry other) { return FromNts(ToNts().Difference(((GeometryBase)other).ToNts()), SpatialReference); }
+
         public virtual void Simplify() { }
 
         public bool Disjoint(IGeometry other) { return ToNts().Disjoint(((GeometryBase)other).ToNts()); }
+
+        public bool Contains(IGeometry other) { return ToNts().Contains(((GeometryBase)other).ToNts()); }
 
         public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension)
         {
@@ -349,6 +359,7 @@ namespace ESRI.ArcGIS.Geometry
         public int GeometryCount { get { return Parts.Count; } }
         public IGeometry get_Geometry(int index) { return Parts[index]; }
         public void AddGeometry(IGeometry inGeometry, ref object before, ref object after) { Parts.Add((PathClass)inGeometry); }
+        public void AddGeometry(IGeometry inGeometry) { Parts.Add((PathClass)inGeometry); }
         private IEnumerable<IPoint> AllPoints { get { return Parts.SelectMany(p => p.Points); } }
         public int PointCount { get { return AllPoints.Count(); } }
         public IPoint get_Point(int i) { return AllPoints.ElementAt(i); }
@@ -378,6 +389,17 @@ namespace ESRI.ArcGIS.Geometry
             return lines.Length == 1 ? (Nts.Geometry)lines[0] : Factory.CreateMultiLineString(lines);
         }
         public double Length { get { return ToNts().Length; } }
+        public esriMMonotonicEnum MMonotonic
+        {
+            get
+            {
+                var m = Parts.SelectMany(p => p.Points).Select(p => p.M).ToList();
+                if (m.Count < 2) return esriMMonotonicEnum.esriValuesEmpty;
+                if (m.Zip(m.Skip(1), (a, b) => b > a).All(x => x)) return esriMMonotonicEnum.esriValueIncreases;
+                if (m.Zip(m.Skip(1), (a, b) => b < a).All(x => x)) return esriMMonotonicEnum.esriValueDecreases;
+                return esriMMonotonicEnum.esriValueLevel;
+            }
+        }
         public void QueryPoint(esriSegmentExtension extension, double distanceAlongCurve, bool asRatio, IPoint outPoint)
         {
             var g = ToNts();
@@ -461,6 +483,7 @@ namespace ESRI.ArcGIS.Geometry
         public int GeometryCount { get { return Items.Count; } }
         public IGeometry get_Geometry(int index) { return Items[index]; }
         public void AddGeometry(IGeometry inGeometry, ref object before, ref object after) { Items.Add(inGeometry); }
+        public void AddGeometry(IGeometry inGeometry) { Items.Add(inGeometry); }
         public override bool IsEmpty { get { return Items.Count == 0; } }
         public override esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryAny; } }
         public override Nts.Geometry ToNts() { return Factory.CreateGeometryCollection(Items.Select(i => ((GeometryBase)i).ToNts()).ToArray()); }

@@ -55,14 +55,14 @@ namespace ESRI.ArcGIS.Location
     {
         IName EventTableName { get; set; }
         IRouteEventProperties EventProperties { get; set; }
-        IName RouteLocatorName { get; set; }
+        IRouteLocatorName RouteLocatorName { get; set; }
     }
 
     public partial class RouteEventSourceNameClass : IRouteEventSourceName, IName
     {
         public IName EventTableName { get; set; }
         public IRouteEventProperties EventProperties { get; set; }
-        public IName RouteLocatorName { get; set; }
+        public IRouteLocatorName RouteLocatorName { get; set; }
 
         public object Open()
         {

@@ -48,6 +48,7 @@ namespace ESRI.ArcGIS.esriSystem
     {
         void SetProperty(string name, object value);
         object GetProperty(string name);
+        void GetAllProperties(out object names, out object values);
     }
 
     public partial class PropertySetClass : IPropertySet
@@ -55,6 +56,11 @@ namespace ESRI.ArcGIS.esriSystem
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         public void SetProperty(string name, object value) { _values[name] = value; }
         public object GetProperty(string name) { object v; return _values.TryGetValue(name, out v) ? v : null; }
+        public void GetAllProperties(out object names, out object values)
+        {
+            names = new List<string>(_values.Keys).ToArray();
+            values = new List<object>(_values.Values).ToArray();
+        }
     }
 
     public partial interface IName

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Baseline.Constants;
 using ESRI.ArcGIS.DataSourcesFile;
 using ESRI.ArcGIS.DataSourcesRaster;
 using ESRI.ArcGIS.Geodatabase;
