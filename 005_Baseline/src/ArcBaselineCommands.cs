@@ -395,9 +395,9 @@ namespace Baseline
                 object param = functionUI.Execute(false);
                 if (param != null)
                 {
-                    // The model type is fixed to Boundaries for this command. The UI parameters
+                    // The model type is fixed to Swan for this command. The UI parameters
                     // are passed through unchanged.
-                    var function = new FunctionConversionModel(ModelType.Boundaries, param);
+                    var function = new FunctionConversionModel(ModelType.Swan, param);
 
                     _progressor = new Progressor.Progressor(false)
                     {

@@ -85,7 +85,7 @@ namespace Baseline
         private IExtension GetExtension()
         {
             // Returns null before Startup or after Shutdown.
-            return _application == null ? null : _application.FindExtensionByName("Baseline.ArcMapExtension");
+            return _application == null ? null : _application.FindExtensionByName("BaselineArcMapExtension");
         }
 
         /// <summary>
@@ -150,6 +150,7 @@ namespace Baseline
         void IExtension.Startup(ref object initializationData)
         {
             _application = initializationData as IApplication;
+            _baseline = BaselineSystem.GetInstance();
         }
 
         #endregion IExtension interface
@@ -298,12 +299,12 @@ namespace Baseline
         private esriExtensionState StateCheck(bool requestEnable)
         {
             // determine if the extension can be enabled ... it can only be enabled with ArcGIS version
-            // 10.5 and the ArcEditor license level
+            // 10.8 and the ArcEditor license level
             if (requestEnable)
             {
-                // Enabling needs both ArcGIS 10.5 and the ArcEditor license level. Failing either
+                // Enabling needs both ArcGIS 10.8 and the ArcEditor license level. Failing either
                 // check gives Unavailable.
-                if (LicenseManager.CheckArcGisVersion("10.5") == false)
+                if (LicenseManager.CheckArcGisVersion("10.8") == false)
                 {
                     return esriExtensionState.esriESUnavailable;
                 }

@@ -111,8 +111,8 @@ namespace Baseline
 
 		private void OnAddClick(object source, EventArgs e)
 		{
-			// Only complete, active scenario folders can be added.
-			if (VariantDataHelper.CheckStateVariantDir((string)variantControl.ReturnValue) == VariantDirState.ActiveAndComplete)
+			// Only existing variant folders can be added.
+			if (VariantDataHelper.CheckStateVariantDir((string)variantControl.ReturnValue) == VariantDirState.Exists)
 			{
 				string variantPath = (string)variantControl.ReturnValue;
 				string name = VariantDataHelper.GetVariantName(variantPath);

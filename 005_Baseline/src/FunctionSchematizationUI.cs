@@ -27,7 +27,7 @@ namespace Baseline
       IGxObjectFilter polygonOrLineFilter = new GxFilterPolygonFeatureClassesClass();
       OpenFeatureClassDialogControl eraseLayerControl = new OpenFeatureClassDialogControl(Baseline_UI.LblSelectEraseLayer, "", polygonOrLineFilter);
       baseForm.AddCustomControl(eraseLayerControl);
-      StringControl outputDirNameControl = baseForm.AddStringControl(Baseline_UI.LblOutputDirName, "", true);
+      StringControl outputDirNameControl = baseForm.AddStringControl(Baseline_UI.LblOutputDirName, "", false);
       baseForm.ShowDialog();
 
       if (baseForm.DialogResult == DialogResult.OK)
@@ -66,7 +66,7 @@ namespace Baseline
       IGxObjectFilter polygonOrLineFilter = new GxFilterPolygonFeatureClassesClass();
       OpenFeatureClassDialogControl clipLayerControl = new OpenFeatureClassDialogControl(Baseline_UI.LblSelectClippingLayer, "", polygonOrLineFilter);
       baseForm.AddCustomControl(clipLayerControl);
-      StringControl outputDirNameControl = baseForm.AddStringControl(Baseline_UI.LblOutputDirName, "", true);
+      StringControl outputDirNameControl = baseForm.AddStringControl(Baseline_UI.LblOutputDirName, "", false);
       baseForm.ShowDialog();
 
       if (baseForm.DialogResult == DialogResult.OK)
@@ -157,11 +157,9 @@ namespace Baseline
 
       string iniDirVariant;
       VariantDirState status = VariantDataHelper.CheckStateVariantDir(settings.ActiveVariantPath);
-      // The folder starts at the parent of the active variant only when its state is none of
-      // NotValid, Area or BaselineSea; otherwise it starts empty.
-      if (status != VariantDirState.NotValid &&
-          status != VariantDirState.Area &&
-          status != VariantDirState.BaselineSea)
+      // The folder starts at the parent of the active variant only when that is an existing
+      // variant folder; otherwise it starts empty.
+      if (status == VariantDirState.Exists)
       {
         DirectoryInfo dir = new DirectoryInfo(settings.ActiveVariantPath);
         iniDirVariant = dir.Parent.FullName;

@@ -172,7 +172,7 @@ namespace Baseline.Commands
             try
             {
                 aBaselineSystem.Log.Info(EnumLogType.Logfile, "Command Erase activated");
-                Forms.FunctionEraseUI functionUI = new Forms.FunctionEraseUI();
+                FunctionEraseUI functionUI = new FunctionEraseUI();
                 // A null result means the settings dialog was cancelled; any other value goes
                 // unchanged to FunctionErase.Execute.
                 object argValue = functionUI.Execute();

@@ -33,6 +33,24 @@ namespace Baseline.Localization {
             }
         }
 
+        public static string ColX {
+            get {
+                return ResourceManager.GetString("ColX", resourceCulture);
+            }
+        }
+
+        public static string ColY {
+            get {
+                return ResourceManager.GetString("ColY", resourceCulture);
+            }
+        }
+
+        public static string ColZ {
+            get {
+                return ResourceManager.GetString("ColZ", resourceCulture);
+            }
+        }
+
         public static string CommandAddArea_Caption {
             get {
                 return ResourceManager.GetString("CommandAddArea_Caption", resourceCulture);
