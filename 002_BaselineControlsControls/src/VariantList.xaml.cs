@@ -1,6 +1,5 @@
 using Baseline.Controls.Controls.Items;
 using Baseline.Controls.Converters;
-using Baseline.Logic.Runs;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

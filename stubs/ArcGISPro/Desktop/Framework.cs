@@ -10,7 +10,7 @@ namespace ArcGIS.Desktop.Framework
         public bool Contains(string id) { lock (_active) return _active.Contains(id); }
     }
 
-    public static class FrameworkApplication
+    public static partial class FrameworkApplication
     {
         public static ApplicationState State { get; } = new();
     }

@@ -50,7 +50,7 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
         public IEnumerable<string> Values { get; init; } = new List<string>();
     }
 
-    public static class Geoprocessing
+    public static partial class Geoprocessing
     {
         /// <summary>Every tool run, in order: the tool name and the values it was given.</summary>
         public static List<(string Tool, IReadOnlyList<string> Values)> History { get; } = new();

@@ -40,7 +40,7 @@ namespace ArcGIS.Desktop.Mapping
             layers.SelectMany(l => new[] { l }.Concat(l is GroupLayer g ? Flatten(g.Children) : Enumerable.Empty<Layer>()));
     }
 
-    public class FeatureLayer : Layer
+    public partial class FeatureLayer : Layer
     {
         private CIMDataConnection? _connection;
 
