@@ -34,10 +34,18 @@ namespace Baseline
             label.Text = text;
             label.Left = Spacing;
             label.Top = Spacing;
-            label.AutoSize = true;
-            label.MaximumSize = new Size(Width - 2 * Spacing, 0);
+            FitWrapped(label, Width - 2 * Spacing);
             Controls.Add(label);
-            return label.Top + label.PreferredHeight;
+            return label.Bottom;
+        }
+
+        /// <summary>Gives a label the width and the height of its text wrapped at that width.</summary>
+        protected static void FitWrapped(Label label, int width)
+        {
+            label.AutoSize = false;
+            Size size = TextRenderer.MeasureText(string.IsNullOrEmpty(label.Text) ? " " : label.Text, label.Font,
+                new Size(width, 0), TextFormatFlags.WordBreak);
+            label.Size = new Size(width, size.Height + 2);
         }
 
         protected TextBox AddTextBox(string text, int top, int left, int width)
@@ -446,10 +454,18 @@ namespace Baseline
             label = new Label();
             label.Left = Spacing;
             label.Top = Spacing;
-            label.AutoSize = true;
-            label.MaximumSize = new Size(Width - 2 * Spacing, 0);
             label.Text = text;
+            FitWrapped(label, Width - 2 * Spacing);
             Controls.Add(label);
+            Height = PreferredSize.Height;
+        }
+
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            if (label == null)
+                return;
+            FitWrapped(label, Width - 2 * Spacing);
             Height = PreferredSize.Height;
         }
 
@@ -464,6 +480,7 @@ namespace Baseline
                     return;
                 }
                 label.Text = value;
+                FitWrapped(label, Width - 2 * Spacing);
                 Height = PreferredSize.Height;
             }
         }
