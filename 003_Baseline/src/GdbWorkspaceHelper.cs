@@ -33,7 +33,7 @@ namespace Baseline
                 // Create
                 IWorkspaceName workspaceName;
                 IWorkspaceFactory workspaceFactory =
-                    (IWorkspaceFactory)Activator.CreateInstance(Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory")); // Explicit Cast
+                    (IWorkspaceFactory)Activator.CreateInstance(typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass)); // Explicit Cast
 
                 // The parent folder must already exist. The last part of the path becomes the
                 // geodatabase name.
@@ -55,7 +55,7 @@ namespace Baseline
         /// </returns>
         public static IWorkspace OpenGdb(string gdbFileFullName)
         {
-            var factory = (IWorkspaceFactory)Activator.CreateInstance(Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory")); // Explicit Cast
+            var factory = (IWorkspaceFactory)Activator.CreateInstance(typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass)); // Explicit Cast
             // Returns null, not an exception, when no geodatabase exists at the path.
             // CreateAndOrOpenFileGdbWorkspace relies on this to decide whether to create one.
             return factory.IsWorkspace(gdbFileFullName) ? factory.OpenFromFile(gdbFileFullName, 0) : null;
@@ -96,7 +96,7 @@ namespace Baseline
             {
                 throw new BaselineException("FGDB doesn't exist in given variant path: " + dataBasePath);
             }
-            var factory = (IWorkspaceFactory)Activator.CreateInstance(Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory"));
+            var factory = (IWorkspaceFactory)Activator.CreateInstance(typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass));
             // Opens the path built again by ReturnFgdbPath, the same one the Directory.Exists
             // check above tested. A file geodatabase is a folder, so the existence test uses
             // Directory and not File.
@@ -622,7 +622,7 @@ namespace Baseline
         /// </returns>
         public static IWorkspace ReturnFileGdbDefaultScratchWorkspace()
         {
-            var factory = (IScratchWorkspaceFactory)Activator.CreateInstance(Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBScratchWorkspaceFactory")); // Explicit Cast
+            var factory = (IScratchWorkspaceFactory)Activator.CreateInstance(typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBScratchWorkspaceFactoryClass)); // Explicit Cast
             return factory.DefaultScratchWorkspace;
         }
 

@@ -182,8 +182,7 @@ namespace Baseline
         {
             string version = "Not able to retrieve ArcGIS version number";
             string hive = @"RealVersion";
-            // An empty machine name opens the local machine's hive.
-            RegistryKey remoteKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+            RegistryKey remoteKey = Registry.LocalMachine;
             RegistryKey arcGisKey = remoteKey.OpenSubKey(@"SOFTWARE\ESRI\Desktop10.8");
             if (arcGisKey == null)
                 return version;
@@ -217,7 +216,7 @@ namespace Baseline
         /// <returns>e.g. 10.0.1.2700</returns>
         public static string GetArcGisVersion()
         {
-            RegistryKey remoteKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+            RegistryKey remoteKey = Registry.LocalMachine;
             string path = @"SOFTWARE\ESRI\Desktop10.8";
             RegistryKey arcGisKey = remoteKey.OpenSubKey(path);
             if (arcGisKey != null)
@@ -236,7 +235,7 @@ namespace Baseline
         /// <returns>True or false is requested ArcGIS version matches ArcGIS version stored in registry</returns>
         public static bool CheckArcGisVersion(string requestedVersion)
         {
-            RegistryKey remoteKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+            RegistryKey remoteKey = Registry.LocalMachine;
             RegistryKey arcGisKey = remoteKey.OpenSubKey(@"SOFTWARE\ESRI\Desktop10.8");
             // This is a prefix match, so "10" matches any RealVersion that starts with "10". If
             // RealVersion is missing, this throws.
