@@ -6,7 +6,7 @@ namespace Baseline
     /// Base for runnable functions: holds the shared system and settings, a display name and
     /// progress callbacks that callers may leave null.
     /// </summary>
-    public class BaselineFunction
+    public partial class BaselineFunction
     {
         public delegate void MessageHandler(string message);
 

@@ -12,7 +12,7 @@ using log4net.Config;
 
 namespace Baseline
 {
-    public class BaselineSystem
+    public partial class BaselineSystem
     {
         #region fields
 

@@ -14,7 +14,7 @@ namespace Baseline
 	/// Drives the external baswaq tool. It writes an input file and a batch file, runs the tool,
 	/// archives its log, and loads the generated grid and model files into geodatabases.
 	/// </summary>
-	public class Baswaq
+	public partial class Baswaq
 	{
 		#region	Constants
 

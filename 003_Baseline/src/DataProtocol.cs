@@ -293,7 +293,7 @@ namespace Baseline
     /// As a struct, every read of a DataProtocol property returns a copy. Setting DatasetName or
     /// SortField on that copy leaves the shared value unchanged.
     /// </summary>
-    public struct DatasetProperties
+    public partial struct DatasetProperties
     {
         private readonly string _featureDatasetName;
         private string _datasetName;

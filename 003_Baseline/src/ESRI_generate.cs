@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Data;
 using Baseline.Localization;
 using GenericParsing;
+using GenericParsing.FieldTypes;
 
 namespace Baseline
 {

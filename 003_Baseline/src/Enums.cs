@@ -10,6 +10,10 @@ namespace Baseline
     {
         Swan,
         Waq,
+        Waqua,
+        Delft3D,
+        Sobek,
+        WaterLevel,
         None
     }
 

@@ -17,7 +17,7 @@ using ESRI.ArcGIS.esriSystem;
 
 namespace Baseline
     {
-    public class FeatureClassHelper
+    public partial class FeatureClassHelper
         {
 
         /// <summary>

@@ -1,6 +1,5 @@
 using Baseline.Localization;
 using ESRI.ArcGIS.Geodatabase;
-using Geoprocessing;
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;

@@ -1,5 +1,4 @@
 using ESRI.ArcGIS.Geodatabase;
-using Geoprocessing;
 using System;
 using System.IO;
 using System.Linq;

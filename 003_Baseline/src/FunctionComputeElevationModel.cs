@@ -8,8 +8,6 @@ namespace Baseline
 
     using ESRI.ArcGIS.Geodatabase;
 
-    using baseline = Baseline.Settings;
-    using settings = Baseline.Settings.Default;
 
     public class FunctionComputeElevationModel : BatchFunction
     {

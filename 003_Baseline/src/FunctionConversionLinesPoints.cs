@@ -540,7 +540,7 @@ namespace Baseline
             if (datasetProperties.RouteDatasetProperties.Name.Equals(GeoDatabaseHelper.DataProtocol.HoogteverschilLijnenRoutes.Name, StringComparison.OrdinalIgnoreCase) || datasetProperties.RouteDatasetProperties.Name.Equals(GeoDatabaseHelper.DataProtocol.KadesRoutes.Name, StringComparison.OrdinalIgnoreCase) || datasetProperties.RouteDatasetProperties.Name.Equals(GeoDatabaseHelper.DataProtocol.KribbenRoutes.Name, StringComparison.OrdinalIgnoreCase))
             {
                 IFieldEdit fieldEdit = (eventTableSelection.Fields.get_Field(eventTableSelection.FindField("measure")) as IClone).Clone() as IFieldEdit;
-                fieldEdit.Name = "oldmeas";
+                fieldEdit.Name_2 = "oldmeas";
                 eventTableSelection.AddField(fieldEdit);
                 baseline.GeoProcessor.CalculateField(string.Format(@"IN_MEMORY\{0}_in_memory", datasetProperties.EventDatasetProperties.Name), "oldmeas", "[measure]");
                 countDummyEvents = AddDummyEvents(eventTableSelection, monotonicityList);

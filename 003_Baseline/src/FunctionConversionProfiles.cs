@@ -104,11 +104,11 @@ namespace Baseline
 
                 // A non-zero exit code becomes an error message that points at the log file, not
                 // an exception; Execute turns it into a BaselineException.
-                if (currentProcess.ExitCode != 0) result = String.Format(Baseline.Localization.Baseline_Core.InternalErrorProcess, "waq2prof", waq2ProfLogFileFullName);
+                if (currentProcess.ExitCode != 0) result = String.Format(Localization.Baseline_Core.InternalErrorProcess, "waq2prof", waq2ProfLogFileFullName);
             }
             catch (Exception e)
             {
-                return string.Format(Baseline.Localization.Baseline_Core.ExternalErrorProcess, "waq2prof", e.Message);
+                return string.Format(Localization.Baseline_Core.ExternalErrorProcess, "waq2prof", e.Message);
             }
             finally
             {

@@ -113,14 +113,14 @@ namespace Baseline
                 // non-empty message into a BaselineException.
                 if (p.ExitCode != 0)
                 {
-                    mes = String.Format(Baseline.Localization.Baseline_Core.InternalErrorProcess, "waq2prof", waq2ProfLogFileFullName);
+                    mes = String.Format(Localization.Baseline_Core.InternalErrorProcess, "waq2prof", waq2ProfLogFileFullName);
                 }
             }
             catch (Exception e)
             {
                 // Start failures, such as a missing executable or a log file that cannot be
                 // written, are returned as a message rather than thrown.
-                return String.Format(Baseline.Localization.Baseline_Core.ExternalErrorProcess, "waq2prof", e.Message);
+                return String.Format(Localization.Baseline_Core.ExternalErrorProcess, "waq2prof", e.Message);
             }
             finally
             {

@@ -55,7 +55,7 @@ namespace Baseline
         public FunctionCreateWaterlevelModel(object uiResult)
             : base(Localization.Baseline_Core.FunctionCreateWaterlevelModel, 5)
         {
-            DataProtocol.DatasetProperties Secties2 = GeoDatabaseHelper.DataProtocol.Secties;
+            DatasetProperties Secties2 = GeoDatabaseHelper.DataProtocol.Secties;
             Secties = Secties2.Name;
             SectiesDissolved = "Secties_dissolved";
 

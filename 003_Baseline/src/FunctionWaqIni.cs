@@ -48,7 +48,7 @@ namespace Baseline
             // Exactly two flagged entries are required, so a form that reports only the lake or
             // only the summer-bed data stops before any grid work is done.
             if (onleesbareFiles.Count != 2)
-                throw new BaselineException(String.Format(Baseline.Localization.Baseline_Core.ErrorFilesNotPresent,
+                throw new BaselineException(String.Format(Localization.Baseline_Core.ErrorFilesNotPresent,
                     GeoDatabaseHelper.DataProtocol.Plassen.Name,
                     GeoDatabaseHelper.DataProtocol.ZomerBed.Name));
 
@@ -59,7 +59,7 @@ namespace Baseline
             string zomerbedPath = Path.Combine(Path.Combine(baselineGeoDatabase.PathName, GeoDatabaseHelper.DataProtocol.ZomerBed.FeatureDatasetName), GeoDatabaseHelper.DataProtocol.ZomerBed.Name);
             string roosterGdbBasis = Path.Combine(iniFilePath, settings.BaswaqRgfTemplateGeoDatabase);
 
-            if (!Directory.Exists(roosterGdbBasis)) throw new BaselineException(String.Format(Baseline.Localization.Baseline_Core.ErrorRoosterGdbNotPresent, roosterGdbBasis));
+            if (!Directory.Exists(roosterGdbBasis)) throw new BaselineException(String.Format(Localization.Baseline_Core.ErrorRoosterGdbNotPresent, roosterGdbBasis));
 
             IWorkspace roosterGdB = GeoDatabaseHelper.OpenGDB(roosterGdbBasis);
             string roosterFeatureClass = Path.Combine(roosterGdB.PathName, "rooster_ws_vlakken");

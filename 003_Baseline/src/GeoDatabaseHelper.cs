@@ -21,7 +21,7 @@ namespace Baseline
         /// Shared protocol with the directory and file names that every lookup in this class goes
         /// through.
         /// </summary>
-        private static DataProtocol dataProtocol = new DataProtocol();
+        private static LegacyDataProtocol dataProtocol = new LegacyDataProtocol();
         /// <summary>
         /// Folder layout of a variant. It stays empty until InitVariantDataStructure runs, and
         /// until then every path lookup below finds nothing.
@@ -40,7 +40,7 @@ namespace Baseline
 
         #region Properties
 
-        public static DataProtocol DataProtocol
+        public static LegacyDataProtocol DataProtocol
         {
             get { return dataProtocol; }
         }
@@ -1013,7 +1013,7 @@ namespace Baseline
         /// <param name="dataset"></param>
         /// <param name="tolerance"></param>
         /// <returns></returns>
-        public static string GetFeatureClassCompareToleranceString(IWorkspace workspace, DataProtocol.DatasetProperties dataset, double tolerance)
+        public static string GetFeatureClassCompareToleranceString(IWorkspace workspace, DatasetProperties dataset, double tolerance)
         {
             string toleranceString = string.Empty;
             IFeatureClass featureClass = (workspace as IFeatureWorkspace).OpenFeatureClass(dataset.Name);
@@ -1033,7 +1033,7 @@ namespace Baseline
         /// <summary>
         /// Same format as the feature class version, for a stand-alone table.
         /// </summary>
-        public static string GetTableCompareToleranceString(IWorkspace workspace, DataProtocol.DatasetProperties dataset, double tolerance)
+        public static string GetTableCompareToleranceString(IWorkspace workspace, DatasetProperties dataset, double tolerance)
         {
             string toleranceString = string.Empty;
             ITable table = (workspace as IFeatureWorkspace).OpenTable(dataset.Name);

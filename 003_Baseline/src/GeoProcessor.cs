@@ -128,9 +128,9 @@ namespace Baseline
             Run(new Generalize { in_features = featureClass }, "generalize");
         }
 
-        public void Dissolve(string inputFeatureClass, string dissolveField, string outputFeatureClass)
+        public IFeatureClass Dissolve(string inputFeatureClass, string dissolveField, string outputFeatureClass)
         {
-            Run(new Dissolve { in_features = inputFeatureClass, dissolve_field = dissolveField, out_feature_class = outputFeatureClass }, "dissolve");
+            return Output(Run(new Dissolve { in_features = inputFeatureClass, dissolve_field = dissolveField, out_feature_class = outputFeatureClass }, "dissolve"), outputFeatureClass) as IFeatureClass;
         }
 
         public void Delete(string dataset)

@@ -8,7 +8,7 @@ namespace Baseline
     /// <summary>
     /// License Manager to manage ESRI licenses
     /// </summary>
-    public class LicenseManager
+    public partial class LicenseManager
     {
         public static bool Check3DAnalystExtensionRegistry()
         {

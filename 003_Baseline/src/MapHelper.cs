@@ -19,7 +19,7 @@ using stdole;
 
 namespace Baseline
 {
-    public class MapHelper
+    public partial class MapHelper
     {
         private IApplication _application;
 

@@ -242,13 +242,13 @@ namespace Baseline
 
     public struct ConversionLinePointDatasetProperties
     {
-        private DataProtocol.DatasetProperties routeDatasetProperties;
-        private DataProtocol.DatasetProperties eventDatasetProperties;
+        private DatasetProperties routeDatasetProperties;
+        private DatasetProperties eventDatasetProperties;
         private System.Collections.Generic.Dictionary<string, bool> fields;
         private const int ruwheidscodeDefaultValue = 0;        
 
-        public ConversionLinePointDatasetProperties(DataProtocol.DatasetProperties routeDatasetProperties,
-            DataProtocol.DatasetProperties eventDatasetProperties, bool[] fields)
+        public ConversionLinePointDatasetProperties(DatasetProperties routeDatasetProperties,
+            DatasetProperties eventDatasetProperties, bool[] fields)
         {
             this.routeDatasetProperties = routeDatasetProperties;
             this.eventDatasetProperties = eventDatasetProperties;
@@ -268,12 +268,12 @@ namespace Baseline
             this.fields.Add("RUWHEIDSCODE", fields[7]);
         }             
 
-        public DataProtocol.DatasetProperties RouteDatasetProperties
+        public DatasetProperties RouteDatasetProperties
         {
             get { return routeDatasetProperties; }
         }
 
-        public DataProtocol.DatasetProperties EventDatasetProperties
+        public DatasetProperties EventDatasetProperties
         {
             get { return eventDatasetProperties; }
         }

@@ -9,7 +9,7 @@ namespace Baseline
     /// Refresh, and setters write straight to the file. Template paths always sit under
     /// %LocalAppData%\Baseline\Template, whatever config folder is passed in.
     /// </summary>
-    public class Settings
+    public partial class Settings
     {
         private readonly string _configPath;
         private readonly Configuration _config;

@@ -448,6 +448,18 @@ namespace Baseline.Localization {
             }
         }
         
+        public static string ErrorTerrainsArcGIS92 {
+            get {
+                return ResourceManager.GetString("ErrorTerrainsArcGIS92", resourceCulture);
+            }
+        }
+        
+        public static string FunctionCreateWaterlevelModel {
+            get {
+                return ResourceManager.GetString("FunctionCreateWaterlevelModel", resourceCulture);
+            }
+        }
+        
         public static string ErrorTranslationFileNotExist {
             get {
                 return ResourceManager.GetString("ErrorTranslationFileNotExist", resourceCulture);
