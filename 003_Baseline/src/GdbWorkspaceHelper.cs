@@ -581,7 +581,7 @@ namespace Baseline
 
             // The workspace is released in this method because it opened it. This line is skipped
             // if an exception is thrown above.
-            Marshal.ReleaseComObject(userTemplateVariantWorkspace);
+            if (Marshal.IsComObject(userTemplateVariantWorkspace)) Marshal.ReleaseComObject(userTemplateVariantWorkspace);
         }
 
         /// <summary>
@@ -601,7 +601,7 @@ namespace Baseline
                 }
                 // Each dataset is released as soon as it has been handled, so the caller must not
                 // hold any of these objects from the enumerator.
-                Marshal.ReleaseComObject(dataset);
+                if (Marshal.IsComObject(dataset)) Marshal.ReleaseComObject(dataset);
                 dataset = datasets.Next();
             }
         }

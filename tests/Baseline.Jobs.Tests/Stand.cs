@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ArcMap;
+using ESRI.ArcGIS.Framework;
+
+namespace Baseline.Jobs.Tests
+{
+    /// <summary>
+    /// The stand the jobs run on: a user folder of the run's own (LOCALAPPDATA under Mono is XDG_DATA_HOME, set before
+    /// BaselineSystem first starts), the core started as the extension's Initialize does it (map helper on the host's
+    /// application, geoprocessor on that map), and a data directory with an area.
+    /// </summary>
+    public static class Stand
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "baseline-jobs-tests-" + Guid.NewGuid().ToString("N"));
+        private static ArcMapHost _host;
+
+        static Stand()
+        {
+            Directory.CreateDirectory(Root);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
+        }
+
+        public static ArcMapApplication Application { get { return _host.Application; } }
+
+        public static BaselineSystem Start()
+        {
+            var system = BaselineSystem.GetInstance();
+            if (_host == null)
+            {
+                _host = new ArcMapHost(new MainWindow());
+                system.MapHelper = new MapHelper(_host.Application);
+                system.GeoProcessor = new GeoProcessor(system.MapHelper);
+            }
+            return system;
+        }
+
+        /// <summary>A new data directory (named "baseline", as the data-directory rule asks) holding one area.</summary>
+        public static string NewArea(string name = "rhine")
+        {
+            var dataDir = Path.Combine(Root, Guid.NewGuid().ToString("N").Substring(0, 8), "baseline");
+            var area = Path.Combine(dataDir, name);
+            Directory.CreateDirectory(area);
+            return area;
+        }
+
+        public static string NewFolder(string name)
+        {
+            var path = Path.Combine(Root, Guid.NewGuid().ToString("N").Substring(0, 8), name);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+
+    /// <summary>The tests share the BaselineSystem singleton and its settings, so they run one after the other.</summary>
+    [Xunit.CollectionDefinition("Jobs", DisableParallelization = true)]
+    public class JobsCollection { }
+
+    /// <summary>
+    /// Fills a dialog the way a user does: once its form is shown, the given action sets the values of its rows, then
+    /// OK is clicked; the dialog's own Execute returns what it returns to its command.
+    /// </summary>
+    public static class Dialog
+    {
+        public static object Run(Func<object> execute, Action<Rows> fill)
+        {
+            Exception failure = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var form = System.Windows.Forms.Application.OpenForms.OfType<BaseForm>().FirstOrDefault(f => f.Visible);
+                if (form == null) return;
+                timer.Stop();
+                try
+                {
+                    fill(new Rows(form));
+                    Buttons(form).First(b => b.Text == "OK").PerformClick();
+                    if (form.Visible && form.DialogResult != DialogResult.OK)
+                        throw new InvalidOperationException("The dialog refused its values.");
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                    form.DialogResult = DialogResult.Cancel;
+                }
+            };
+            timer.Start();
+            try
+            {
+                var result = execute();
+                if (failure != null) throw failure;
+                return result;
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        private static IEnumerable<Button> Buttons(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is Button) yield return (Button)c;
+                foreach (var b in Buttons(c)) yield return b;
+            }
+        }
+
+        /// <summary>The rows of a dialog, top to bottom.</summary>
+        public class Rows
+        {
+            private readonly List<BaseControl> _rows;
+            public Rows(Form form) { _rows = All<BaseControl>(form).ToList(); }
+
+            public BaseControl this[int index] { get { return _rows[index]; } }
+
+            public Rows Text(int row, string text) { All<TextBox>(_rows[row]).First().Text = text; return this; }
+            public Rows Check(int row, bool value) { All<CheckBox>(_rows[row]).First().Checked = value; return this; }
+            public Rows Choose(int row, int option) { All<RadioButton>(_rows[row]).ElementAt(option).Checked = true; return this; }
+            public Rows Click(int row) { All<Button>(_rows[row]).First().PerformClick(); return this; }
+
+            private static IEnumerable<T> All<T>(Control parent) where T : Control
+            {
+                foreach (Control c in parent.Controls)
+                {
+                    if (c is T) yield return (T)c;
+                    else foreach (var inner in All<T>(c)) yield return inner;
+                }
+            }
+        }
+    }
+}
