@@ -111,7 +111,7 @@ namespace Baseline.AddIn
       var isAdvanced = (int)ArcGIS.Core.Licensing.LicenseInformation.Level >= AdvancedLicenseLevel;
       SetState("BaselineBasicLicense", isBasic);
       SetState("BaselineStandardLicense", isStandard);
-      SetState("BasilineAdvancedLicense", isAdvanced);
+      SetState("BaselineAdvancedLicense", isAdvanced);
 
       // These test whether the extension is checked out, not merely available.
       var isThreeD = ArcGIS.Core.Licensing.LicenseInformation.IsCheckedOut(ArcGIS.Core.Licensing.LicenseCodes.ThreeDAnalyst);

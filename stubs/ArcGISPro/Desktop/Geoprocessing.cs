@@ -29,7 +29,7 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
         int ErrorCode { get; }
         string ReturnValue { get; }
         IEnumerable<IGPMessage> Messages { get; }
-        IEnumerable<string> Values { get; }
+        IReadOnlyList<string> Values { get; }
     }
 
     public class GPMessage : IGPMessage
@@ -47,7 +47,7 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
         public int ErrorCode { get; init; }
         public string ReturnValue { get; init; } = "";
         public IEnumerable<IGPMessage> Messages { get; init; } = new List<IGPMessage>();
-        public IEnumerable<string> Values { get; init; } = new List<string>();
+        public IReadOnlyList<string> Values { get; init; } = new List<string>();
     }
 
     public static partial class Geoprocessing

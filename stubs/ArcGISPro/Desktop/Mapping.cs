@@ -92,7 +92,7 @@ namespace ArcGIS.Desktop.Mapping
         public void RemoveStandaloneTable(StandaloneTable table) => TableList.Remove(table);
     }
 
-    public class MapView
+    public partial class MapView
     {
         /// <summary>The map view the add-in works on; the host opens one empty map.</summary>
         public static MapView? Active { get; set; } = new() { Map = new Map() };

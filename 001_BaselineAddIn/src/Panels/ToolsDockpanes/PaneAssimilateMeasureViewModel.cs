@@ -8,7 +8,6 @@ using Baseline.Controls.Common.ViewModels;
 using Baseline.Logic.Enums;
 using Baseline.Logic.Extensions;
 using Baseline.Logic.Functions;
-using Baseline.Logic.Interfaces;
 using Baseline.Logic.Logic;
 
 using log4net;

@@ -150,7 +150,7 @@ public class PaneConversionToSwanViewModel : BaselineToolViewModel, IRunFunction
             log.Message($"Executing Protocol check for input variant");
             // The protocol is never skipped for this conversion, whatever the user has set
             // elsewhere.
-            var resultProtocol = await ValidationLogic.ExecuteProtocolIfRequired(log, InputVariant, skipProtocol: false, recreate: true);
+            var resultProtocol = await ValidationLogic.ExecuteProtocolIfRequired(log, InputVariant, forceCheck: true, isActiveLog: true);
             if (resultProtocol.Success == false)
             {
                 log.Message("Protocol check for input variant failed, " + resultProtocol.Message, MessageType.Error);

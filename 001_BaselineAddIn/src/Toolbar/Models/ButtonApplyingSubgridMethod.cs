@@ -3,6 +3,7 @@ using ArcGIS.Desktop.Framework.Contracts;
 using Baseline.Controls.Common.Items;
 using Baseline.Logic;
 using Baseline.Logic.Constants;
+using Python = Baseline.Logic.Constants.Python;
 using Baseline.Logic.PythonTools;
 
 namespace Baseline.AddIn.Toolbar.Models

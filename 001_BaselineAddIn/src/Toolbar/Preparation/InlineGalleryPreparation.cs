@@ -4,8 +4,7 @@ using Baseline.Controls.Common.Items;
 using Baseline.Logic;
 using Baseline.Logic.Constants;
 using Baseline.Logic.Extensions;
-using static Baseline.Logic.Constants.Python;
-using Baseline.Logic.PythonTools.Model;
+using Baseline.Logic.Constants.Python;
 using Python = Baseline.Logic.Constants.Python;
 using Baseline.Logic.PythonTools;
 

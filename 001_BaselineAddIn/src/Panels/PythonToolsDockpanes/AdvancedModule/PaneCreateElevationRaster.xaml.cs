@@ -3,22 +3,13 @@ using System.Windows.Controls;
 
 using ArcGIS.Desktop.Framework;
 using ArcGIS.Desktop.Framework.Contracts;
-using ArcGIS.Core.Data.PluginDatastore;
 using ArcGIS.Desktop.Core;
 using ArcGIS.Desktop.Catalog;
-using ArcGIS.Desktop.Catalog.Controls;
 using ArcGIS.Desktop.Editing;
-using ArcGIS.Desktop.Editing.Templates;
-using ArcGIS.Desktop.Extensions;
-using ArcGIS.Desktop.Layouts;
 using ArcGIS.Desktop.Mapping;
 using ArcGIS.Desktop.Mapping.Controls;
 using ArcGIS.Desktop.Internal.Mapping;
-using ArcGIS.Desktop.Internal.TimeSlider;
-using ArcGIS.Desktop.Metadata;
-using ArcGIS.Desktop.Metadata.Controls;
 using ArcGIS.Core.Data;
-using ArcGIS.Desktop.Mapping.LabelEngine;
 using Microsoft.Win32;
 
 

@@ -18,7 +18,6 @@ using Baseline.Logic.Helpers;
 using Baseline.Logic.Logic;
 using Baseline.Logic.Logic.BatchLogic;
 using Baseline.Logic.PythonTools;
-using Baseline.Logic.Threading.Tasks;
 using log4net;
 using System;
 using System.Collections.Generic;
