@@ -13,6 +13,7 @@ namespace Baseline
         Waqua,
         Delft3D,
         Sobek,
+        Sobek_3,
         WaterLevel,
         None
     }

@@ -10,7 +10,7 @@ namespace Baseline
     /// <summary>
     /// Function to execute the Waq2Prof executable based on a String.dat file and general settings
     /// </summary>
-    public class FunctionConversionRoughnessElements : BaselineFunction
+    public partial class FunctionConversionRoughnessElements : BaselineFunction
     {
         /// <summary>
         /// Constructor (compatibelity check)

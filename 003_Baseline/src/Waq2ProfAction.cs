@@ -20,6 +20,11 @@ namespace Baseline
         /// <summary>
         /// Abord 
         /// </summary>
-        Abord
+        Abord,
+
+        /// <summary>The roughness dialog's answers: nothing to do, overwrite, keep SOBEK's.</summary>
+        None,
+        Overwrite,
+        Sobek
     }
 }

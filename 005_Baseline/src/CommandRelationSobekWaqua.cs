@@ -6,12 +6,12 @@ using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.ArcMapUI;
 using Baseline.Localization;
-using Progressor = global::Progressor.Progressor;
 using Baseline.Properties;
 using System.Windows.Forms;
 
 namespace Baseline
 {
+    using Progressor = global::Progressor.Progressor;
 	/// <summary>
 	/// Summary description for CommandRelationSobekWaqua.
 	/// </summary>

@@ -6,7 +6,7 @@ using Baseline.Localization;
 using Baseline.Util;
 using ESRI.ArcGIS.Geodatabase;
 using log4net;
-using FeatureClassHelper = Baseline.Util.FeatureClassHelper;
+using FeatureClassHelper = Baseline.FeatureClassHelper;
 
 namespace Baseline
 {

@@ -30,7 +30,7 @@ namespace Baseline
             StringBuilder errorMsg = new StringBuilder();
             errorMsg.Insert(0, string.Format("{0}{1}", Localization.Baseline_UI.MessageValidationTitle, "\n\n"));
 
-            if (!GeoDatabaseHelper.IsSchematization(sobekPath, variantPath, Core.ModelType.Sobek))
+            if (!GeoDatabaseHelper.IsSchematization(sobekPath, variantPath, ModelType.Sobek))
             {
                 errorMsg.AppendFormat(string.Format("{0}{1}", string.Format(Localization.Baseline_UI.MessageSobekPathInvalid, sobekPath), "\n\n"));
                 error = subError = true;

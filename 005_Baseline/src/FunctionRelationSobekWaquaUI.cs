@@ -61,7 +61,7 @@ namespace Baseline
                 }
                 // Results go to the SOBEK database subdirectory of the chosen schematization
                 // folder.
-                sobekFolder = String.Format("{0}\\{1}", sobekFolder, DataProtocol.DirectoryNamesType.DirectoryName.SOBEK_Database);
+                sobekFolder = String.Format("{0}\\{1}", sobekFolder, "SOBEK_Database");
                 // The as-casts yield null for a non-feature-class value. That null is then passed
                 // to GetPathName.
                 parameters.Add("section", FeatureClassHelper.GetPathName(sections.ReturnValue as IFeatureClass));

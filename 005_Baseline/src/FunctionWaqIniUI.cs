@@ -4,7 +4,7 @@ using Baseline.Core;
 using Baseline.Util;
 using ESRI.ArcGIS.Geodatabase;
 using log4net;
-using FeatureClassHelper = Baseline.Util.FeatureClassHelper;
+using FeatureClassHelper = Baseline.FeatureClassHelper;
 namespace Baseline
 {
     /// <summary>

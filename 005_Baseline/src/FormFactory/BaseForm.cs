@@ -26,7 +26,7 @@ namespace Baseline
     /// closes it only when every row validates, Help opens the help PDF at the dialog's named
     /// destination.
     /// </summary>
-    public class BaseForm : Form
+    public partial class BaseForm : Form
     {
         private readonly FlowLayoutPanel rows;
         private readonly FlowLayoutPanel buttonBar;

@@ -1,0 +1,87 @@
+namespace Baseline.Localization
+{
+    /// <summary>The strings of the older commands and dialogs (their .resx entries sit in Baseline.UI.resx).</summary>
+    public partial class Baseline_UI
+    {
+        public static string CommandClusterEcotopes_Caption => ResourceManager.GetString("CommandClusterEcotopes_Caption", resourceCulture);
+        public static string CommandClusterEcotopes_Message => ResourceManager.GetString("CommandClusterEcotopes_Message", resourceCulture);
+        public static string CommandClusterEcotopes_Tooltip => ResourceManager.GetString("CommandClusterEcotopes_Tooltip", resourceCulture);
+        public static string CommandComputeElevationmodel_Caption => ResourceManager.GetString("CommandComputeElevationmodel_Caption", resourceCulture);
+        public static string CommandComputeElevationmodel_Message => ResourceManager.GetString("CommandComputeElevationmodel_Message", resourceCulture);
+        public static string CommandComputeElevationmodel_Tooltip => ResourceManager.GetString("CommandComputeElevationmodel_Tooltip", resourceCulture);
+        public static string CommandConversionLinesPoints_Caption => ResourceManager.GetString("CommandConversionLinesPoints_Caption", resourceCulture);
+        public static string CommandConversionLinesPoints_Message => ResourceManager.GetString("CommandConversionLinesPoints_Message", resourceCulture);
+        public static string CommandConversionLinesPoints_Tooltip => ResourceManager.GetString("CommandConversionLinesPoints_Tooltip", resourceCulture);
+        public static string CommandConvertRGF_Caption => ResourceManager.GetString("CommandConvertRGF_Caption", resourceCulture);
+        public static string CommandConvertRGF_Message => ResourceManager.GetString("CommandConvertRGF_Message", resourceCulture);
+        public static string CommandConvertRGF_Tooltip => ResourceManager.GetString("CommandConvertRGF_Tooltip", resourceCulture);
+        public static string CommandCreateRoughnessElements_Caption => ResourceManager.GetString("CommandCreateRoughnessElements_Caption", resourceCulture);
+        public static string CommandCreateRoughnessElements_Message => ResourceManager.GetString("CommandCreateRoughnessElements_Message", resourceCulture);
+        public static string CommandCreateRoughnessElements_Tooltip => ResourceManager.GetString("CommandCreateRoughnessElements_Tooltip", resourceCulture);
+        public static string CommandCreateWaterlevelModel_Caption => ResourceManager.GetString("CommandCreateWaterlevelModel_Caption", resourceCulture);
+        public static string CommandCreateWaterlevelModel_Message => ResourceManager.GetString("CommandCreateWaterlevelModel_Message", resourceCulture);
+        public static string CommandCreateWaterlevelModel_Tooltip => ResourceManager.GetString("CommandCreateWaterlevelModel_Tooltip", resourceCulture);
+        public static string CommandCreateWeirs_Caption => ResourceManager.GetString("CommandCreateWeirs_Caption", resourceCulture);
+        public static string CommandCreateWeirs_Message => ResourceManager.GetString("CommandCreateWeirs_Message", resourceCulture);
+        public static string CommandCreateWeirs_Tooltip => ResourceManager.GetString("CommandCreateWeirs_Tooltip", resourceCulture);
+        public static string CommandExportToAscii_Caption => ResourceManager.GetString("CommandExportToAscii_Caption", resourceCulture);
+        public static string CommandExportToAscii_Message => ResourceManager.GetString("CommandExportToAscii_Message", resourceCulture);
+        public static string CommandExportToAscii_Tooltip => ResourceManager.GetString("CommandExportToAscii_Tooltip", resourceCulture);
+        public static string CommandLanguage_Caption => ResourceManager.GetString("CommandLanguage_Caption", resourceCulture);
+        public static string CommandLanguage_Message => ResourceManager.GetString("CommandLanguage_Message", resourceCulture);
+        public static string CommandLanguage_Tooltip => ResourceManager.GetString("CommandLanguage_Tooltip", resourceCulture);
+        public static string CommandWaqIni_Caption => ResourceManager.GetString("CommandWaqIni_Caption", resourceCulture);
+        public static string CommandWaqIni_Message => ResourceManager.GetString("CommandWaqIni_Message", resourceCulture);
+        public static string CommandWaqIni_Tooltip => ResourceManager.GetString("CommandWaqIni_Tooltip", resourceCulture);
+        public static string DlgAddWeirs_Description => ResourceManager.GetString("DlgAddWeirs_Description", resourceCulture);
+        public static string DlgAddWeirs_Title => ResourceManager.GetString("DlgAddWeirs_Title", resourceCulture);
+        public static string DlgBascon_Description => ResourceManager.GetString("DlgBascon_Description", resourceCulture);
+        public static string DlgBascon_Title => ResourceManager.GetString("DlgBascon_Title", resourceCulture);
+        public static string DlgClusterEcotopes_Description => ResourceManager.GetString("DlgClusterEcotopes_Description", resourceCulture);
+        public static string DlgClusterEcotopes_Title => ResourceManager.GetString("DlgClusterEcotopes_Title", resourceCulture);
+        public static string DlgComputeElevationModel_Description => ResourceManager.GetString("DlgComputeElevationModel_Description", resourceCulture);
+        public static string DlgComputeElevationModel_Title => ResourceManager.GetString("DlgComputeElevationModel_Title", resourceCulture);
+        public static string DlgConversionLinesPoints_Title => ResourceManager.GetString("DlgConversionLinesPoints_Title", resourceCulture);
+        public static string DlgConvertRgf_Title => ResourceManager.GetString("DlgConvertRgf_Title", resourceCulture);
+        public static string DlgCreateRoughnessElements_Description => ResourceManager.GetString("DlgCreateRoughnessElements_Description", resourceCulture);
+        public static string DlgCreateRoughnessElements_Title => ResourceManager.GetString("DlgCreateRoughnessElements_Title", resourceCulture);
+        public static string DlgExportToAscii_Title => ResourceManager.GetString("DlgExportToAscii_Title", resourceCulture);
+        public static string DlgSelectLanguage_Description => ResourceManager.GetString("DlgSelectLanguage_Description", resourceCulture);
+        public static string DlgWaqIni_Title => ResourceManager.GetString("DlgWaqIni_Title", resourceCulture);
+        public static string DlgWaterlevelModel_Description => ResourceManager.GetString("DlgWaterlevelModel_Description", resourceCulture);
+        public static string DlgWaterlevelModel_Title => ResourceManager.GetString("DlgWaterlevelModel_Title", resourceCulture);
+        public static string LblBandijken => ResourceManager.GetString("LblBandijken", resourceCulture);
+        public static string LblBreuklijnen => ResourceManager.GetString("LblBreuklijnen", resourceCulture);
+        public static string LblConversionLinesPointsSelectDataset => ResourceManager.GetString("LblConversionLinesPointsSelectDataset", resourceCulture);
+        public static string LblCrown => ResourceManager.GetString("LblCrown", resourceCulture);
+        public static string LblDutch => ResourceManager.GetString("LblDutch", resourceCulture);
+        public static string LblEnglish => ResourceManager.GetString("LblEnglish", resourceCulture);
+        public static string LblHoogteverschillijnen => ResourceManager.GetString("LblHoogteverschillijnen", resourceCulture);
+        public static string LblKades => ResourceManager.GetString("LblKades", resourceCulture);
+        public static string LblKribben => ResourceManager.GetString("LblKribben", resourceCulture);
+        public static string LblLimits => ResourceManager.GetString("LblLimits", resourceCulture);
+        public static string LblLines => ResourceManager.GetString("LblLines", resourceCulture);
+        public static string LblModelName => ResourceManager.GetString("LblModelName", resourceCulture);
+        public static string LblOnlyRoosmnl => ResourceManager.GetString("LblOnlyRoosmnl", resourceCulture);
+        public static string LblPoints => ResourceManager.GetString("LblPoints", resourceCulture);
+        public static string LblPolygons => ResourceManager.GetString("LblPolygons", resourceCulture);
+        public static string LblRenumber => ResourceManager.GetString("LblRenumber", resourceCulture);
+        public static string LblSelectActionsConversionLinePoints => ResourceManager.GetString("LblSelectActionsConversionLinePoints", resourceCulture);
+        public static string LblSelectSimbox => ResourceManager.GetString("LblSelectSimbox", resourceCulture);
+        public static string LblSelectWaquaGrid => ResourceManager.GetString("LblSelectWaquaGrid", resourceCulture);
+        public static string LblToe => ResourceManager.GetString("LblToe", resourceCulture);
+        public static string LblWaterFreeArea => ResourceManager.GetString("LblWaterFreeArea", resourceCulture);
+        public static string MessageBasconResultsExists => ResourceManager.GetString("MessageBasconResultsExists", resourceCulture);
+        public static string MessageEcotopenRuwheidExists => ResourceManager.GetString("MessageEcotopenRuwheidExists", resourceCulture);
+        public static string MessageOverlatenExists => ResourceManager.GetString("MessageOverlatenExists", resourceCulture);
+        public static string MessageRuwheidVlakkenLijnenPuntenExists => ResourceManager.GetString("MessageRuwheidVlakkenLijnenPuntenExists", resourceCulture);
+        public static string MessageTerrainExists => ResourceManager.GetString("MessageTerrainExists", resourceCulture);
+        public static string MessageTerrainNotSupported => ResourceManager.GetString("MessageTerrainNotSupported", resourceCulture);
+        public static string ProgressMessageClusterEcotopes => ResourceManager.GetString("ProgressMessageClusterEcotopes", resourceCulture);
+        public static string ProgressMessageComputeElevationModel => ResourceManager.GetString("ProgressMessageComputeElevationModel", resourceCulture);
+        public static string ProgressMessageConversionLinesPoints => ResourceManager.GetString("ProgressMessageConversionLinesPoints", resourceCulture);
+        public static string ProgressMessageCreateWaterlevelModel => ResourceManager.GetString("ProgressMessageCreateWaterlevelModel", resourceCulture);
+        public static string ProgressMessageCreateWeirs => ResourceManager.GetString("ProgressMessageCreateWeirs", resourceCulture);
+        public static string ProgressMessageWaqIni => ResourceManager.GetString("ProgressMessageWaqIni", resourceCulture);
+    }
+}
