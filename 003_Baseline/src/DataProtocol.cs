@@ -245,9 +245,9 @@ namespace Baseline
                     return TerrainJumpsRoutes;
                 case "waterbody_bedlevel_points":
                     return WaterbodyPoints;
-                case "bridge_lines":
+                case "bridge_routes":
                     return BridgeRoutes;
-                case "bridge_points":
+                case "bridge_events":
                     return BridgeEvents;
                 case "cross_section_lines":
                     return CrossSections;

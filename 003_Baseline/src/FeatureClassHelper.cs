@@ -934,7 +934,7 @@ namespace Baseline
                 int numberOfCopiedRows = InsertRowsFromCursor(cursor, outputTable);
                 // The search cursor is released explicitly so its read lock on the input table
                 // ends now and not at garbage collection.
-                Marshal.ReleaseComObject(cursor);
+                if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
                 
                 inputTable = null;
                 outputTable = null;
@@ -983,7 +983,7 @@ namespace Baseline
                 {
 	                numberOfCopiedFeatures = InsertFeaturesFromCursor(cursor, outputFeatureClass);
                 }
-                Marshal.ReleaseComObject(cursor);
+                if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
                 
                 inputFeatureClass = null;
                 outputFeatureClass = null;
@@ -1027,7 +1027,7 @@ namespace Baseline
                 var cursor = inputFeatureClass.Search(null, true);
             
                 int numberOfCopiedFeatures = InsertFeaturesFromCursor(cursor, outputFeatureClass);
-                Marshal.ReleaseComObject(cursor);
+                if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
 
                 workspaceEdit.StopEditing(true);
                 
@@ -1093,8 +1093,8 @@ namespace Baseline
                     // The buffer and cursor are released before StopEditOperation so the operation
                     // can close with no open insert cursor on the class; the replacements are
                     // created only after StartEditOperation.
-                    Marshal.ReleaseComObject(pFeatureBuffer);
-                    Marshal.ReleaseComObject(insertCursor);
+                    if (Marshal.IsComObject(pFeatureBuffer)) Marshal.ReleaseComObject(pFeatureBuffer);
+                    if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
                     workspaceEdit.StopEditOperation();
                     workspaceEdit.StartEditOperation();
                     insertCursor = outFeatureClass.Insert(true);
@@ -1113,8 +1113,8 @@ namespace Baseline
             // Flush here writes the last partial batch; without it up to 10000 buffered features
             // could be lost when the cursor is released.
             insertCursor.Flush();
-            Marshal.ReleaseComObject(pFeatureBuffer);
-            Marshal.ReleaseComObject(insertCursor);
+            if (Marshal.IsComObject(pFeatureBuffer)) Marshal.ReleaseComObject(pFeatureBuffer);
+            if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
             // LoadOnlyMode is switched back off before the edit operation closes; if any insert
             // throws, the class stays in load-only mode because there is no finally block.
             featureClassLoad.LoadOnlyMode = false;
@@ -1166,8 +1166,8 @@ namespace Baseline
                 numOfInsertedRecords++;
             }
             insertCursor.Flush();
-            Marshal.ReleaseComObject(insertCursor);
-            Marshal.ReleaseComObject(pFeatureBuffer);
+            if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
+            if (Marshal.IsComObject(pFeatureBuffer)) Marshal.ReleaseComObject(pFeatureBuffer);
             featureClassLoad.LoadOnlyMode = false;
             return numOfInsertedRecords;
         }
@@ -1220,8 +1220,8 @@ namespace Baseline
             // This variant never enables load-only mode, because the per-feature spatial query
             // above reads the target while inserting.
             insertCursor.Flush();
-            Marshal.ReleaseComObject(insertCursor);
-            Marshal.ReleaseComObject(pFeatureBuffer);
+            if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
+            if (Marshal.IsComObject(pFeatureBuffer)) Marshal.ReleaseComObject(pFeatureBuffer);
             return numOfInsertedRecords;
         }
 
@@ -1254,8 +1254,8 @@ namespace Baseline
                 numOfInsertedRecords++;
             }
             insertCursor.Flush();
-            Marshal.ReleaseComObject(pRowBuffer);
-            Marshal.ReleaseComObject(insertCursor);
+            if (Marshal.IsComObject(pRowBuffer)) Marshal.ReleaseComObject(pRowBuffer);
+            if (Marshal.IsComObject(insertCursor)) Marshal.ReleaseComObject(insertCursor);
             return numOfInsertedRecords;
         }
 
@@ -1412,7 +1412,7 @@ namespace Baseline
                 numOfDeletedRecords++;
                 feature = delCursor.NextFeature();
             }
-            Marshal.ReleaseComObject(delCursor);
+            if (Marshal.IsComObject(delCursor)) Marshal.ReleaseComObject(delCursor);
 
             workspaceEdit.StopEditOperation();
             // Edits are saved only if the loop completes; an exception leaves the session open
@@ -1488,7 +1488,7 @@ namespace Baseline
                 feature = cursor.NextFeature();
             }
 
-            Marshal.ReleaseComObject(cursor);
+            if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
 
             //foreach name
             //copy the featureclass
@@ -1528,7 +1528,7 @@ namespace Baseline
             // The cursor is released before the shape is read; with a recycling cursor the feature
             // is still referenced. An empty class gives a null feature and a
             // NullReferenceException.
-            Marshal.ReleaseComObject(cursor);
+            if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
             return feature.Shape;
         }
 

@@ -510,10 +510,10 @@ namespace Baseline
             var startMem = SystemHelper.GetMemoryProcessMb();
             baselineLogger.Info(EnumLogType.Function, $"Start {operation} with inFeatureClass: {inputFeatureClassName}");
 
-            // Temporary results sit next to the target dataset, e.g. "out.gdb\\roads_Clip" and
+            // Temporary results sit next to the target class, e.g. "out.gdb\\roads_Clip" and
             // "out.gdb\\roads_single"; names repeat per call, so each is deleted before the next
             // class is processed.
-            interMediateOutputFCClipName = $@"{origFeatClsPath}_{operation}";
+            interMediateOutputFCClipName = $@"{origFeatClsPath}\{origFeatClsName}_{operation}";
 
             switch (operation)
             {
@@ -534,7 +534,7 @@ namespace Baseline
             {
                 // in order to avoid multipart outputfeatureclasses there is action needed here
                 string mutlipartToSinglepartFCName = "single";
-                singlepartOutFC = origFeatClsPath + @"_" + mutlipartToSinglepartFCName;
+                singlepartOutFC = origFeatClsPath + @"\" + origFeatClsName + @"_" + mutlipartToSinglepartFCName;
 
                 baselineLogger.Debug(EnumLogType.Function, "Start MultipartToSinglepart");
                 var multiToSingleMem = SystemHelper.GetMemoryProcessMb();
@@ -557,7 +557,7 @@ namespace Baseline
             baselineLogger.Debug(EnumLogType.Function, "Start copying records from single part fc " + Path.GetFileName(singlepartOutFC) + " to output featureclass: " + origFeatClsPath + "\\" + origFeatClsName);
 
             // featureclass is part of Terrain and thus has to be edited within an edit session
-            if(DataProtocol.GetDatasetPropertiesByDatasetName(inputFeatureClassName).FeatureDatasetName.Equals("elevation", StringComparison.OrdinalIgnoreCase))
+            if(partOfTerrain)
             {
                 baselineLogger.Debug(EnumLogType.Function, "Featureclass is PART OF TERRAIN, will copy records within edit session");
                 copiedRecords = FeatureClassHelper.CopyRecordsToFeatureClassArcObjectsWithEditSession(singlepartOutFC, origFeatClsPath + "\\" + origFeatClsName);

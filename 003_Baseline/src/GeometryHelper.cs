@@ -75,7 +75,7 @@ namespace Baseline
             IFeature pFeat = cursor.NextFeature();
             // Only the first match is read, so the cursor is released right away. The returned
             // shape still comes from that feature.
-            Marshal.ReleaseComObject(cursor);
+            if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
 
             if (pFeat == null)
             {
@@ -108,7 +108,7 @@ namespace Baseline
                 pFeat = cursor.NextFeature();
             }
 
-            Marshal.ReleaseComObject(cursor);
+            if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
         }
 
         public static IPolygon Buffer(double distance, IGeometry inputGeometry)

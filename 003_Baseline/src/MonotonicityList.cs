@@ -59,7 +59,7 @@ namespace Baseline
 			finally
 			{
 				if (featureCursor != null)
-					Marshal.FinalReleaseComObject(featureCursor);
+					if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
 			}
 		}
 

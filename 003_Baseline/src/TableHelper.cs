@@ -181,7 +181,7 @@ namespace Baseline
             // once to free the COM handle.
             var cursor = table.Search(queryFilter, true);
             exist = cursor.NextRow() != null;
-            Marshal.ReleaseComObject(cursor);
+            if (Marshal.IsComObject(cursor)) Marshal.ReleaseComObject(cursor);
             return exist;
         }
 

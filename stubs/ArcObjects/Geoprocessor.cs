@@ -1,7 +1,8 @@
 // Stand-in for ArcObjects namespace ESRI.ArcGIS.Geoprocessor: the host's geoprocessor. The system tools the project's
 // code has needed so far work on the file-backed store (copy, append, delete, fields, index, clip, erase, multipart to
-// singlepart, repair); any other tool, and every tool of a toolbox the machine does not have, answers as a host
-// without that tool: Execute returns null and the messages name the tool and the parameters it was given.
+// singlepart, repair; more in Geoprocessor.Jobs.cs); any other tool, and every tool of a toolbox the machine does not
+// have, answers as a host without that tool: Execute returns null and the messages name the tool and the parameters it
+// was given.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -96,7 +97,7 @@ namespace ESRI.ArcGIS.Geoprocessor
     }
 
     /// <summary>The system tools that work on the file-backed store.</summary>
-    internal static class SystemTools
+    internal static partial class SystemTools
     {
         internal static bool Run(IGPProcess p, bool overwrite, GeoProcessorResultImpl result)
         {
@@ -141,13 +142,14 @@ namespace ESRI.ArcGIS.Geoprocessor
             if (single != null) { MultipartToSinglepart(single, overwrite); return true; }
             var repair = p as DataManagementTools.RepairGeometry;
             if (repair != null) { Repair(Table(repair.in_features)); return true; }
-            return false;
+            return RunMore(p, overwrite, result);
         }
 
         private static TableImpl Table(object value)
         {
             var d = Target.Of(value).Existing as TableImpl;
             if (d == null) throw new ArgumentException("Dataset " + Geoprocessor.Name(value) + " does not exist or is not supported.");
+            d.EnsureLoaded();
             return d;
         }
 
@@ -320,6 +322,9 @@ namespace ESRI.ArcGIS.Geodatabase
 {
     public partial class TableImpl
     {
+        /// <summary>Reads the file once, so that a tool sees the rows of a class nobody has opened yet.</summary>
+        internal void EnsureLoaded() { Load(); }
+
         /// <summary>A new table or feature class with the fields of source and the given rows.</summary>
         internal static TableImpl CreateLike(TableImpl source, ESRI.ArcGIS.Geoprocessor.Target target, List<object[]> rows)
         {

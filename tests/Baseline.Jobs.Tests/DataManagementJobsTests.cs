@@ -177,25 +177,7 @@ namespace Baseline.Jobs.Tests
         /// <summary>The projection dialog with its button clicked and the code picked in the host's coordinate-system dialog.</summary>
         private static object ChooseProjection(int code)
         {
-            var before = DesktopDialogs.Host;
-            DesktopDialogs.Host = new Picker(code);
-            try
-            {
-                return Dialog.Run(() => new FunctionSetProjectionUI().Execute(), rows => rows.Click(0));
-            }
-            finally
-            {
-                DesktopDialogs.Host = before;
-            }
-        }
-
-        private sealed class Picker : IDesktopDialogs
-        {
-            private readonly int _code;
-            public Picker(int code) { _code = code; }
-            public string BrowseDataset(int hWnd, string title, string startingLocation, string filterDescription) { return null; }
-            public int? ChooseCoordinateSystem(int hWnd, int initialCode) { return _code; }
-            public bool ShowToolDialog(int hWnd, string toolboxPath, string toolName, IList<object> parameters) { return false; }
+            return new Picker { Code = code }.Run(() => new FunctionSetProjectionUI().Execute(), rows => rows.Click(0));
         }
 
         internal static IEnumerable<ILayer> Layers(IMap map)

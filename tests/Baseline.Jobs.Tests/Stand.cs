@@ -55,6 +55,62 @@ namespace Baseline.Jobs.Tests
         }
     }
 
+    /// <summary>Rows written straight into the store's text files (tab-separated values, geometry as WKT).</summary>
+    public static class Data
+    {
+        /// <summary>Appends rows to a feature class or table of a variant's geodatabase, e.g. "locations/bridge_routes.fc".</summary>
+        public static void Add(string variant, string dataset, params string[] rows)
+        {
+            var path = Path.Combine(variant, "baseline.gdb", dataset);
+            Assert(File.Exists(path), path);
+            File.AppendAllText(path, string.Concat(rows.Select(r => r.Replace("|", "\t") + "\n")));
+        }
+
+        /// <summary>The rows of a variant's feature class or table, without its two header lines.</summary>
+        public static string[] Rows(string variant, string dataset)
+        {
+            var path = Path.Combine(variant, "baseline.gdb", dataset);
+            return File.Exists(path) ? File.ReadAllLines(path).Skip(2).Where(l => l.Length > 0).ToArray() : null;
+        }
+
+        /// <summary>A polygon feature class with a Name field in a geodatabase of its own, opened as the catalog dialog opens it.</summary>
+        public static string PolygonClass(int srid, params string[] namedPolygons)
+        {
+            var gdb = Path.Combine(Stand.NewFolder("clipping"), "clipping.gdb");
+            Directory.CreateDirectory(gdb);
+            var path = Path.Combine(gdb, "clip_polygons.fc");
+            var lines = new List<string> { "#FEATURECLASS\tgeometry=Polygon\tsrid=" + srid + "\thasZ=0\tshape=Shape", "OBJECTID:OID\tShape:Geometry\tName:String:50" };
+            for (int i = 0; i < namedPolygons.Length; i++)
+                lines.Add((i + 1) + "\t" + namedPolygons[i].Replace("|", "\t"));
+            File.WriteAllLines(path, lines);
+            return path;
+        }
+
+        private static void Assert(bool condition, string what)
+        {
+            if (!condition) throw new InvalidOperationException("Missing: " + what);
+        }
+    }
+
+    /// <summary>The host's own windows as the tests answer them: the catalog picks a dataset, the coordinate-system picker a code.</summary>
+    public sealed class Picker : IDesktopDialogs
+    {
+        public string Dataset;
+        public int? Code;
+        public string BrowseDataset(int hWnd, string title, string startingLocation, string filterDescription) { return Dataset; }
+        public int? ChooseCoordinateSystem(int hWnd, int initialCode) { return Code; }
+        public bool ShowToolDialog(int hWnd, string toolboxPath, string toolName, IList<object> parameters) { return false; }
+
+        /// <summary>Runs a dialog while the host answers with this picker.</summary>
+        public object Run(Func<object> execute, Action<Dialog.Rows> fill)
+        {
+            var before = DesktopDialogs.Host;
+            DesktopDialogs.Host = this;
+            try { return Dialog.Run(execute, fill); }
+            finally { DesktopDialogs.Host = before; }
+        }
+    }
+
     /// <summary>The tests share the BaselineSystem singleton and its settings, so they run one after the other.</summary>
     [Xunit.CollectionDefinition("Jobs", DisableParallelization = true)]
     public class JobsCollection { }

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Baseline.Jobs.Tests
+{
+    /// <summary>
+    /// The Tools menu's jobs, each from the values its dialog returns through its function on the stand-in, as the
+    /// command does once the extension's and its own licence checks have let it through.
+    /// </summary>
+    [Collection("Jobs")]
+    public class ToolsJobsTests
+    {
+        private const string West = "POLYGON((-10 -100, 150 -100, 150 100, -10 100, -10 -100))";
+        private const string East = "POLYGON((150 -100, 310 -100, 310 100, 150 100, 150 -100))";
+
+        /// <summary>A land variant with two bridge routes and their events, a polygon across both and a bed-level point near each.</summary>
+        internal static string LandVariant(string area, string name)
+        {
+            var variant = DataManagementJobsTests.AddVariant(area, name);
+            Data.Add(variant, "locations/bridge_routes.fc", "1|LINESTRING (0 0, 100 0)|1", "2|LINESTRING (200 0, 300 0)|2");
+            Data.Add(variant, "bridge_events.tab", "1|1|10|1.5|1.5", "2|2|20|2.5|2.5");
+            Data.Add(variant, "roughness/land_use_polygons.fc", "1|POLYGON ((0 -50, 300 -50, 300 50, 0 50, 0 -50))|grass");
+            Data.Add(variant, "elevation/bedlevel_points.fc", "1|POINT (50 0)|a", "2|POINT (250 0)|b");
+            return variant;
+        }
+
+        private static object ClipDialog(Func<object> execute, string variant, string clipClass, string output)
+        {
+            return new Picker { Dataset = clipClass }.Run(execute, rows => rows.Text(0, variant).Click(1).Text(2, output));
+        }
+
+        [Fact]
+        public void ClipCutsANewVariantToThePolygonWithRouteEventsFollowingTheirRoutes()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = LandVariant(area, "v1");
+
+            var input = ClipDialog(() => new FunctionClipUI().Execute(), variant, Data.PolygonClass(28992, West + "|west"), "v1west");
+            new FunctionClip().Execute(input);
+
+            var clipped = Path.Combine(area, "v1west");
+            Assert.Single(Data.Rows(clipped, "locations/bridge_routes.fc"));
+            Assert.Equal(new[] { "1" }, Data.Rows(clipped, "bridge_events.tab").Select(r => r.Split('\t')[1]));
+            Assert.Contains("150 50", Assert.Single(Data.Rows(clipped, "roughness/land_use_polygons.fc")));
+            Assert.Contains("POINT (50 0)", Assert.Single(Data.Rows(clipped, "elevation/bedlevel_points.fc")));
+            Assert.Equal(2, Data.Rows(variant, "locations/bridge_routes.fc").Length);
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(clipped, "baseline.gdb"), "*_Clip*", SearchOption.AllDirectories));
+        }
+    
+        [Fact]
+        public void ClipMakesOneVariantPerNameWhenTheClipClassHoldsSeveral()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = LandVariant(area, "v1");
+            var clipClass = Data.PolygonClass(28992, West + "|west", East + "|east");
+
+            new FunctionClip().Execute(ClipDialog(() => new FunctionClipUI().Execute(), variant, clipClass, "ignored"));
+
+            Assert.False(Directory.Exists(Path.Combine(area, "ignored")));
+            Assert.Contains("LINESTRING (0 0, 100 0)", Assert.Single(Data.Rows(Path.Combine(area, "west"), "locations/bridge_routes.fc")));
+            Assert.Contains("LINESTRING (200 0, 300 0)", Assert.Single(Data.Rows(Path.Combine(area, "east"), "locations/bridge_routes.fc")));
+            Assert.Equal(new[] { "2" }, Data.Rows(Path.Combine(area, "east"), "bridge_events.tab").Select(r => r.Split('\t')[1]));
+            Assert.Equal(new[] { "clip_polygons.fc" }, Directory.GetFiles(Path.GetDirectoryName(clipClass)).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void ClipRefusesAPolygonInAnotherProjectionThanTheVariants()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var land = LandVariant(area, "land");
+            var sea = DataManagementJobsTests.AddVariant(area, "sea", sea: true);
+
+            var wgs = ClipDialog(() => new FunctionClipUI().Execute(), land, Data.PolygonClass(4326, West + "|w"), "out1");
+            Assert.Throws<BaselineException>(() => new FunctionClip().Execute(wgs));
+            var rd = ClipDialog(() => new FunctionClipUI().Execute(), sea, Data.PolygonClass(28992, West + "|w"), "out2");
+            Assert.Throws<BaselineException>(() => new FunctionClip().Execute(rd));
+        }
+
+        [Fact]
+        public void EraseMakesANewMeasureWithThePolygonsAreaRemoved()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = LandVariant(area, "v1");
+
+            var input = ClipDialog(() => new FunctionEraseUI().Execute(), variant, Data.PolygonClass(28992, West + "|west"), "m1");
+            new FunctionErase().Execute(input);
+
+            var erased = Path.Combine(area, "m1");
+            Assert.Contains("LINESTRING (200 0, 300 0)", Assert.Single(Data.Rows(erased, "locations/bridge_routes.fc")));
+            Assert.Equal(new[] { "2" }, Data.Rows(erased, "bridge_events.tab").Select(r => r.Split('\t')[1]));
+            Assert.Contains("POINT (250 0)", Assert.Single(Data.Rows(erased, "elevation/bedlevel_points.fc")));
+            var polygon = Assert.Single(Data.Rows(erased, "roughness/land_use_polygons.fc"));
+            Assert.Contains("150 -50", polygon);
+            Assert.DoesNotContain("(0 -50", polygon);
+            Assert.DoesNotContain(", 0 -50", polygon);
+        }
+    }
+}
