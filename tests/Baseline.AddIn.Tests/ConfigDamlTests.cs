@@ -106,6 +106,35 @@ public class ConfigDamlTests : IDisposable
     }
 
     [Fact]
+    public void EveryToolTheAddInLooksUpIsInTheCatalogue()
+    {
+        // PythonTools.Get(module, tool) finds a tool only in the catalogue list named like the module; any
+        // other module or tool gives "Invalid Tool" with an empty pane id, and the button opens nothing.
+        var modules = _logic.MainModule.GetType("Baseline.Logic.Constants.Python.PythonModule").Fields
+            .Where(f => f.HasConstant).ToDictionary(f => (int)f.Constant, f => f.Name);
+        using var catalogue = JsonDocument.Parse(File.ReadAllText(Path.Combine(_dir, "PythonTools", "PythonTools.json")));
+        var listed = catalogue.RootElement.EnumerateObject()
+            .SelectMany(module => module.Value.EnumerateArray().Select(tool => (module.Name, tool.GetProperty("Tool").GetString())))
+            .ToHashSet();
+
+        var lookups = Methods(_addIn).SelectMany(m => m.Body.Instructions)
+            .Where(i => i.Operand is MethodReference { Name: "Get" } get && get.DeclaringType.FullName == "Baseline.Logic.PythonTools.PythonTools")
+            .Select(i => (modules[ConstantInt(i.Previous.Previous)], (string?)i.Previous.Operand))
+            .ToList();
+
+        Assert.Contains(("Advanced", "initialwaterlevel"), lookups);
+        Assert.Empty(lookups.Where(l => !listed.Contains(l)).Distinct());
+    }
+
+    private static int ConstantInt(Instruction instruction) => instruction.OpCode.Code switch
+    {
+        Code.Ldc_I4_0 => 0, Code.Ldc_I4_1 => 1, Code.Ldc_I4_2 => 2, Code.Ldc_I4_3 => 3, Code.Ldc_I4_4 => 4,
+        Code.Ldc_I4_5 => 5, Code.Ldc_I4_6 => 6, Code.Ldc_I4_7 => 7, Code.Ldc_I4_8 => 8,
+        Code.Ldc_I4_S => (sbyte)instruction.Operand,
+        _ => (int)instruction.Operand,
+    };
+
+    [Fact]
     public void EveryConditionNamesAStateTheCodeSets()
     {
         var set = StatesSet(_addIn).Concat(StatesSet(_logic)).ToHashSet();
