@@ -111,7 +111,7 @@ public class ConfigDamlTests : IDisposable
         // PythonTools.Get(module, tool) finds a tool only in the catalogue list named like the module; any
         // other module or tool gives "Invalid Tool" with an empty pane id, and the button opens nothing.
         var modules = _logic.MainModule.GetType("Baseline.Logic.Constants.Python.PythonModule").Fields
-            .Where(f => f.HasConstant).ToDictionary(f => (int)f.Constant, f => f.Name);
+            .Where(f => f.HasConstant).GroupBy(f => (int)f.Constant).ToDictionary(g => g.Key, g => g.First().Name);
         using var catalogue = JsonDocument.Parse(File.ReadAllText(Path.Combine(_dir, "PythonTools", "PythonTools.json")));
         var listed = catalogue.RootElement.EnumerateObject()
             .SelectMany(module => module.Value.EnumerateArray().Select(tool => (module.Name, tool.GetProperty("Tool").GetString())))

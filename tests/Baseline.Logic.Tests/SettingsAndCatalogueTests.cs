@@ -42,6 +42,6 @@ public class SettingsAndCatalogueTests
         var unknown = tools.Get(PythonModule.Validation, "nosuchtool");
         Assert.Equal("", unknown.Tool);
         Assert.Equal("Invalid Tool", unknown.Name);
-        Assert.Equal("", tools.Get(PythonModule.Nhi, "bas2fm2").Tool);
+        Assert.Equal("bas2fm2", tools.Get(PythonModule.Nhi, "bas2fm2").Tool);
     }
 }

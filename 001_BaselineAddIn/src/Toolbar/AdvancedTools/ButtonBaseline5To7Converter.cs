@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.AdvancedTools
     internal class ButtonBaseline5To7Converter : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the Baseline5To7 tool in Converter and is resolved
+        /// The pane comes from the Baseline5To7 tool in CoSMoHydroCoefficients and is resolved
         /// once, when the button is constructed.
         /// </summary>
-        public ButtonBaseline5To7Converter() : base(PythonTools.Instance.Get(Python.PythonModule.Converter, "Baseline5To7").Dockpane)
+        public ButtonBaseline5To7Converter() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydroCoefficients, "Baseline5To7").Dockpane)
         { }
 
         protected override void OnClick()

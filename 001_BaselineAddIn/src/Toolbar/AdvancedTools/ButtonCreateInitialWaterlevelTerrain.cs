@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.AdvancedTools
     internal class ButtonCreateInitialWaterlevelTerrain : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the initialwaterlevel tool in Advanced and is resolved once, when
+        /// The pane comes from the initialwaterlevel tool in CoSMoHydro and is resolved once, when
         /// the button is constructed.
         /// </summary>
-        public ButtonCreateInitialWaterlevelTerrain() : base(PythonTools.Instance.Get(Python.PythonModule.Advanced, "initialwaterlevel").Dockpane)
+        public ButtonCreateInitialWaterlevelTerrain() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydro, "initialwaterlevel").Dockpane)
         { }
 
         protected override void OnClick()

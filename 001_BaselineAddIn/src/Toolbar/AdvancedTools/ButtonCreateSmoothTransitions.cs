@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.AdvancedTools
     internal class ButtonCreateSmoothTransitions : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the calibrationsections tool in Advanced and is resolved once,
+        /// The pane comes from the calibrationsections tool in CoSMoHydro and is resolved once,
         /// when the button is constructed.
         /// </summary>
-        public ButtonCreateSmoothTransitions() : base(PythonTools.Instance.Get(Python.PythonModule.Advanced, "calibrationsections").Dockpane)
+        public ButtonCreateSmoothTransitions() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydro, "calibrationsections").Dockpane)
         { }
 
         protected override void OnClick()

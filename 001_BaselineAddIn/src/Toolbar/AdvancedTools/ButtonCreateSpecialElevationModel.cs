@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.AdvancedTools
     internal class ButtonCreateSpecialElevationModel : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the specialelevmodel tool in Advanced and is resolved once, when
+        /// The pane comes from the specialelevmodel tool in CoSMoHydro and is resolved once, when
         /// the button is constructed.
         /// </summary>
-        public ButtonCreateSpecialElevationModel() : base(PythonTools.Instance.Get(Python.PythonModule.Advanced, "specialelevmodel").Dockpane)
+        public ButtonCreateSpecialElevationModel() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydro, "specialelevmodel").Dockpane)
         { }
 
         protected override void OnClick()

@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.AdvancedTools
     internal class ButtonFetch : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the Strijklengtetool tool in Advanced, resolved once when the
+        /// The pane comes from the Strijklengtetool tool in CoSMoHydro, resolved once when the
         /// button is constructed.
         /// </summary>
-        public ButtonFetch() : base(PythonTools.Instance.Get(Python.PythonModule.Advanced, "Strijklengtetool").Dockpane)
+        public ButtonFetch() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydro, "Strijklengtetool").Dockpane)
         { }
 
         protected override void OnClick()

@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.AdvancedTools
     internal class ButtonRaster1ToPoints5 : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the raster1x1points5x5 tool in Advanced, resolved once when the
+        /// The pane comes from the raster1x1points5x5 tool in CoSMoHydro, resolved once when the
         /// button is constructed.
         /// </summary>
-        public ButtonRaster1ToPoints5() : base(PythonTools.Instance.Get(Python.PythonModule.Advanced, "raster1x1points5x5").Dockpane)
+        public ButtonRaster1ToPoints5() : base(PythonTools.Instance.Get(Python.PythonModule.CoSMoHydro, "raster1x1points5x5").Dockpane)
         { }
 
         protected override void OnClick()

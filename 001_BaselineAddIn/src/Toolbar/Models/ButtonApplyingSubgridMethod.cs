@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.Models
     internal class ButtonApplyingSubgridMethod : PythonPaneButton
     {
         /// <summary>
-        /// The dock pane comes from the ApplyingSubgridMethod tool in Bas2FM and is
+        /// The dock pane comes from the ApplyingSubgridMethod tool in InitialConditionsUsers and is
         /// resolved once, when the button is constructed.
         /// </summary>
-        public ButtonApplyingSubgridMethod() : base(PythonTools.Instance.Get(Python.PythonModule.Bas2FM, "ApplyingSubgridMethod").Dockpane)
+        public ButtonApplyingSubgridMethod() : base(PythonTools.Instance.Get(Python.PythonModule.InitialConditionsUsers, "ApplyingSubgridMethod").Dockpane)
         { }
 
         protected override void OnClick()

@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.Models
     internal class ButtonDflowFlexMesh : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the bas2fm tool in Bas2FM, resolved when the button
+        /// The pane comes from the bas2fm tool in InitialConditionsUsers, resolved when the button
         /// is constructed.
         /// </summary>
-        public ButtonDflowFlexMesh() : base(PythonTools.Instance.Get(Python.PythonModule.Bas2FM, "bas2fm").Dockpane)
+        public ButtonDflowFlexMesh() : base(PythonTools.Instance.Get(Python.PythonModule.InitialConditionsUsers, "bas2fm").Dockpane)
         { }
 
         protected override void OnClick()

@@ -11,10 +11,10 @@ namespace Baseline.AddIn.Toolbar.Models
     internal class ButtonNetCdfToBas2Fm : PythonPaneButton
     {
         /// <summary>
-        /// The pane comes from the bas2fm2 tool in Bas2FM, resolved when the button
+        /// The pane comes from the bas2fm2 tool in InitialConditionsUsers, resolved when the button
         /// is constructed.
         /// </summary>
-        public ButtonNetCdfToBas2Fm() : base(PythonTools.Instance.Get(Python.PythonModule.Bas2FM, "bas2fm2").Dockpane)
+        public ButtonNetCdfToBas2Fm() : base(PythonTools.Instance.Get(Python.PythonModule.InitialConditionsUsers, "bas2fm2").Dockpane)
         { }
 
         protected override void OnClick()

@@ -39,20 +39,20 @@ namespace Baseline.AddIn.Toolbar.Preparation
 
             // Each script item takes its tool from PythonTools, looked up by module and script
             // name. The lookup happens once, during construction.
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "routes2lines"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ProcessRoutes32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "pointsonline"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/GPLocateFeatureAlongRoutes32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "pointsonbridge"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/RasterOrthoAddPoint32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "getcrest"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ElevationAbsoluteHeight32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "gettoe"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ElevationGround32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "breaklineInsidePolygon"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/WaterbodyMask32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "lines2routes"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/NewProcessRoutesPreference32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "numberroutes"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/NumberFeatures32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "restructurepoints"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ModelBuilderGridSize32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "createbounds"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/LasContour32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "updatekenmerk"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/DataReviewerUpdateResults32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "cleandatabase"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/GeodatabaseNew32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "createlists"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/SavedVariableListAdd32.png", "", ""));
-            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.Input, "createlanduse"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/CreateThiessenPolygons32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "routes2lines"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ProcessRoutes32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "pointsonline"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/GPLocateFeatureAlongRoutes32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "pointsonbridge"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/RasterOrthoAddPoint32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "getcrest"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ElevationAbsoluteHeight32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "gettoe"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ElevationGround32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "breaklineInsidePolygon"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/WaterbodyMask32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "lines2routes"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/NewProcessRoutesPreference32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "numberroutes"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/NumberFeatures32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "restructurepoints"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/ModelBuilderGridSize32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "createbounds"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/LasContour32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "updatekenmerk"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/DataReviewerUpdateResults32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "cleandatabase"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/GeodatabaseNew32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "createlists"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/SavedVariableListAdd32.png", "", ""));
+            Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "createlanduse"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/CreateThiessenPolygons32.png", "", ""));
 
             Add(new DockPaneGalleryItem("13. Check variant/measure", "Baseline_AddIn_Panels_PaneCheckVariantMeasure", "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/DataReviewerExecuteBatchChecksActivMap32.png", "Add variant/measure from a folder", ""));
         }

@@ -9,13 +9,14 @@ namespace Baseline.Logic.Constants.Python
         Validation,
         Converter,
         Swan,
-        Baseline,
-        Nhi,
-        BaselineAddin,
-        BaselineTools,
-        CoSMoHydro,
-        CoSMoHydroCoefficients,
-        InitialConditionsUsers,
-        PreprationScripts
+        // The add-in's other names for the same groups: each finds its tools in the group it stands for.
+        Baseline = Advanced,
+        Nhi = Bas2FM,
+        BaselineAddin = Advanced,
+        BaselineTools = Input,
+        CoSMoHydro = Advanced,
+        CoSMoHydroCoefficients = Converter,
+        InitialConditionsUsers = Bas2FM,
+        PreprationScripts = Input
     }
 }

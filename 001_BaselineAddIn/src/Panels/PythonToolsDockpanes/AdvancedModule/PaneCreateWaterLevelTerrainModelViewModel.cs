@@ -16,7 +16,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.AdvancedModule
         public PaneCreateWaterLevelTerrainModelViewModel()
         {
             // The tool is looked up by module and the name "initialwaterlevel".
-            PythonTool = PythonTools.Instance.Get(PythonModule.Advanced, "initialwaterlevel");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineAddin, "initialwaterlevel");
         }
 
         public override void Preprocess(ILog log)

@@ -17,7 +17,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.AdvancedModule
 
         public PaneFetchToolViewModel()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Advanced, "Strijklengtetool");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineAddin, "Strijklengtetool");
         }
 
         public double? WindFrom { get => windFrom; set => SetProperty(ref windFrom, value, nameof(WindFrom)); }

@@ -30,7 +30,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.AdvancedModule
 
         public PaneRaster1ToPoints5ViewModel()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Advanced, "raster1x1points5x5");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineAddin, "raster1x1points5x5");
         }
 
 

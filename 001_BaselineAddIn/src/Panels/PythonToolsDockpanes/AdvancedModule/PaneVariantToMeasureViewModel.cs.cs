@@ -15,7 +15,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.AdvancedModule
 
         public PaneVariantToMeasureViewModel()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Advanced, "Variant2Measure");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineAddin, "Variant2Measure");
         }
 
         public string OutputPath { get => outputPath; set => SetProperty(ref outputPath, value, nameof(OutputPath)); }

@@ -22,7 +22,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
         private bool inPolygon = true;
         public PaneAddTerrainWithinOpenWaterViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "breaklineInsidePolygon");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "breaklineInsidePolygon");
             RefreshActiveVariant = true;
         }
 

@@ -10,7 +10,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
     {
         public PaneCleanDatabaseViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "cleandatabase");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "cleandatabase");
         }
 
         /// <summary>

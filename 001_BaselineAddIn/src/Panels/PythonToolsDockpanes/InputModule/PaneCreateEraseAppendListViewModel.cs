@@ -10,7 +10,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
     {
         public PaneCreateEraseAppendListViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "createlists");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "createlists");
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
 
         public PaneCreateLandusePolygonsViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "createlanduse");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "createlanduse");
         }
 
         public string? MeasurePath

@@ -16,7 +16,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
         private double? bufferDistance = 5;
         public PaneCreateMeasureContourViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "createbounds");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "createbounds");
         }
 
         public string CharValue

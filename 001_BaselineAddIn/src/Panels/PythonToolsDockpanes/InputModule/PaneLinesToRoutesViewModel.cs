@@ -22,7 +22,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
         public PaneLinesToRoutesViewModel() : base("Line features:",
             "esri_browseDialogFilters_featureClasses_layerProperties_line", "Measure directory:")
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "lines2routes");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "lines2routes");
             RefreshActiveVariant = true;
         }
 

@@ -18,7 +18,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
         private double? defaultCP = 1;
         public PanePointsOnBridgeViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "pointsonbridge");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "pointsonbridge");
             RefreshActiveVariant = true;
         }
 

@@ -17,7 +17,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
         private double? interval;
         public PanePointsOnLineViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "pointsonline");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "pointsonline");
             RefreshActiveVariant = true;
         }
 

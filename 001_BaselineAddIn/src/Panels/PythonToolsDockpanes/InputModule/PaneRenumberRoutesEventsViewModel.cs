@@ -12,7 +12,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
         public PaneRenumberRoutesEventsViewModel() : base("Route feature:",
             "esri_browseDialogFilters_featureClasses_layerProperties_line", "Measure directory:")
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "numberroutes");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "numberroutes");
             RefreshActiveVariant = true;
         }
 

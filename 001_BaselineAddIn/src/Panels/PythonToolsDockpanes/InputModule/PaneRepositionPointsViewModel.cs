@@ -10,7 +10,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
     {
         public PaneRepositionPointsViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "restructurepoints");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "restructurepoints");
         }
 
         /// <summary>

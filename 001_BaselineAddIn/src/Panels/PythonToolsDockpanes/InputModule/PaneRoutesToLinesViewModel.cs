@@ -11,7 +11,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
         public PaneRoutesToLinesViewModel() : base("Route features:",
             "esri_browseDialogFilters_featureClasses_layerProperties_line", "Measure directory:")
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "routes2lines");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "routes2lines");
             RefreshActiveVariant = true;
         }
 

@@ -21,7 +21,7 @@ namespace Baseline.AddIn.Panels.PythonToolsDockpanes.InputModule
 
         public PaneSetCrestElevationViewModel() : base()
         {
-            PythonTool = PythonTools.Instance.Get(PythonModule.Input, "getcrest");
+            PythonTool = PythonTools.Instance.Get(PythonModule.BaselineTools, "getcrest");
             RefreshActiveVariant = true;
         }
 

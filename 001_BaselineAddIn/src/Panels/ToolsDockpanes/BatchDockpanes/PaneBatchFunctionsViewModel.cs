@@ -196,9 +196,9 @@ namespace Baseline.AddIn.Panels.ToolsDockpanes.BatchDockpanes
                         // PaneFunctionSelectionViewModel.OnSaveBatch writes, or a saved tool will
                         // show as unchecked.
                         var assimulate = batchList.Batch.Find(x => x.Tool == "assimilate_measures");
-                        var water = batchList.Batch.Find(x => x.Tool == PythonTools.Instance.Get(PythonModule.Advanced, "initialwaterlevel").Tool);
-                        var netCdf = batchList.Batch.Find(x => x.Tool == PythonTools.Instance.Get(PythonModule.Bas2FM, "bas2fm2").Tool);
-                        var dflow = batchList.Batch.Find(x => x.Tool == PythonTools.Instance.Get(PythonModule.Bas2FM, "bas2fm").Tool);
+                        var water = batchList.Batch.Find(x => x.Tool == PythonTools.Instance.Get(PythonModule.Baseline, "initialwaterlevel").Tool);
+                        var netCdf = batchList.Batch.Find(x => x.Tool == PythonTools.Instance.Get(PythonModule.Nhi, "bas2fm2").Tool);
+                        var dflow = batchList.Batch.Find(x => x.Tool == PythonTools.Instance.Get(PythonModule.Nhi, "bas2fm").Tool);
 
                         pane.AssimulateChecked = assimulate != null;
                         pane.WaterLevelChecked = water != null;

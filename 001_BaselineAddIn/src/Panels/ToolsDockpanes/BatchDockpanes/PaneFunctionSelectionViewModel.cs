@@ -38,9 +38,9 @@ namespace Baseline.AddIn.Panels.ToolsDockpanes.BatchDockpanes
         /// Tool names are resolved once per instance. PaneBatchFunctionsViewModel looks up the same
         /// names when reading a saved list back.
         /// </summary>
-        private readonly string netCdfToolName = PythonTools.Instance.Get(PythonModule.Bas2FM, "bas2fm2").Tool;
-        private readonly string dflowFMToolName = PythonTools.Instance.Get(PythonModule.Bas2FM, "bas2fm").Tool;
-        private readonly string initialWaterLevelName = PythonTools.Instance.Get(PythonModule.Advanced, "initialwaterlevel").Tool;
+        private readonly string netCdfToolName = PythonTools.Instance.Get(PythonModule.Nhi, "bas2fm2").Tool;
+        private readonly string dflowFMToolName = PythonTools.Instance.Get(PythonModule.Nhi, "bas2fm").Tool;
+        private readonly string initialWaterLevelName = PythonTools.Instance.Get(PythonModule.Baseline, "initialwaterlevel").Tool;
 
         #region Fields
         private const string _dockPaneID = "Baseline_AddIn_Panels_BatchDockpanes_PaneFunctionSelection";
