@@ -54,9 +54,6 @@ namespace Baseline
             // order or type fails the casts here.
             _variantPath = (string) objectList[0];
             _skipProtocolCheck = (bool) objectList[1];
-            // Spaces are trimmed here but not in the batch-file constructor, so measure lines with
-            // leading or trailing spaces resolve to different paths depending on how the function
-            // was started.
             _trimChars = new[] {'\t', '\r', ' '};
             _measureList = null;
             _canVariantProtocolCheckBeSkipped = false;
@@ -89,10 +86,11 @@ namespace Baseline
             // "False", case-insensitive.
             _variantPath = parameters[0];
             _skipProtocolCheck = bool.Parse(parameters[1]);
-            _trimChars = new[] {'\t', '\r'};
+            _trimChars = new[] {'\t', '\r', ' '};
             _measureList = null;
             _canVariantProtocolCheckBeSkipped = false;
             _canProtocolCheckBeSkipped = null;
+            _seaVariant = GdbWorkspaceHelper.VariantContainsElevationRaster(_variantPath);
 
             //Activate function logger
             var functionLogPath = Baseline.Log.ActivateFunctionLogger(MethodBase.GetCurrentMethod().DeclaringType?.Name, VariantDataHelper.LogPath(_variantPath));

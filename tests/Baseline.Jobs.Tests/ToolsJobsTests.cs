@@ -105,5 +105,96 @@ namespace Baseline.Jobs.Tests
             Assert.DoesNotContain("(0 -50", polygon);
             Assert.DoesNotContain(", 0 -50", polygon);
         }
+    
+        /// <summary>A measure of the area with its lists, its classes' rows and a successful protocol check behind it.</summary>
+        internal static string Measure(string area, string name, string[] eraseList, string[] appendList, params string[] classRows)
+        {
+            var measure = DataManagementJobsTests.AddVariant(area, name, measure: true);
+            var lists = VariantDataHelper.VariantSubDirectory(measure, DataProtocol.Directories.Lijsten).FullName;
+            File.WriteAllLines(Path.Combine(lists, DataProtocol.Files.EraseList), eraseList);
+            File.WriteAllLines(Path.Combine(lists, DataProtocol.Files.AddList), appendList);
+            foreach (var entry in classRows)
+            {
+                var parts = entry.Split(new[] { '=' }, 2);
+                var file = Path.Combine(measure, "baseline.gdb", parts[0]);
+                if (!File.Exists(file))
+                    File.WriteAllLines(file, new[] { "#FEATURECLASS\tgeometry=Polygon\tsrid=28992\thasZ=0\tshape=Shape", "OBJECTID:OID\tShape:Geometry\tTYPE:Integer" });
+                Data.Add(measure, parts[0], parts[1]);
+            }
+            ProtocolChecked(measure);
+            return measure;
+        }
+
+        internal static void ProtocolChecked(string variant)
+        {
+            File.WriteAllText(Path.Combine(VariantDataHelper.LogPath(variant), DataProtocol.Files.ProtocolCheckLogFile), "checked\nProtocolCheck succeeded\n");
+        }
+
+        internal static void MeasureList(string variant, params string[] lines)
+        {
+            var lists = VariantDataHelper.VariantSubDirectory(variant, DataProtocol.Directories.Lijsten).FullName;
+            File.WriteAllLines(Path.Combine(lists, DataProtocol.Files.MeasureList), lines);
+        }
+
+        /// <summary>The command's steps after its dialog: validate the measures, skip or run the protocol check, execute.</summary>
+        internal static FunctionAssimilateMeasures Assimilate(object input)
+        {
+            var function = new FunctionAssimilateMeasures(input, false);
+            Assert.True(function.MeasuresValid);
+            function.CanProtocolCheckBeSkipped();
+            Assert.True(function.ProtocolCheck());
+            function.Execute();
+            function.WriteFinishedToLog(string.Empty);
+            return function;
+        }
+
+        [Fact]
+        public void AssimilateMeasuresAppliesTheEraseAndAppendListsOfTheMeasuresMergedFirst()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = LandVariant(area, "v1");
+            Data.Add(variant, "models/section_polygons.fc", "1|" + West + "|main", "2|" + East + "|main");
+            ProtocolChecked(variant);
+            Measure(area, "m1", new[] { "# erase", "erase_polygons\\erase_land_use_polygons" }, new[] { "land_use_polygons" },
+                "erase_polygons/erase_land_use_polygons.fc=1|" + West + "|1",
+                "roughness/land_use_polygons.fc=1|POLYGON ((0 -50, 150 -50, 150 50, 0 50, 0 -50))|forest");
+            Measure(area, "m2", new string[0], new[] { "bridge_routes", "bridge_events" },
+                "locations/bridge_routes.fc=1|LINESTRING (400 0, 500 0)|3", "bridge_events.tab=1|3|30|3.5|3.5");
+            MeasureList(variant, "..\\m1  # roughness", "..\\m2");
+            DataManagementJobsTests.SetActiveVariant(variant);
+
+            var input = Dialog.Run(() => new FunctionAssimilateMeasuresUI().Execute(false), rows => rows.Check(3, true));
+            Assimilate(input);
+
+            var polygons = Data.Rows(variant, "roughness/land_use_polygons.fc");
+            Assert.Equal(new[] { "forest", "grass" }, polygons.Select(r => r.Split('\t')[2]).OrderBy(n => n));
+            Assert.Contains("150 -50", polygons.Single(r => r.EndsWith("grass")));
+            Assert.Equal(new[] { "1", "2", "3" }, Data.Rows(variant, "locations/bridge_routes.fc").Select(r => r.Split('\t')[2]));
+            Assert.Equal(new[] { "1", "2", "3" }, Data.Rows(variant, "bridge_events.tab").Select(r => r.Split('\t')[1]));
+            Assert.Single(Data.Rows(variant, "elevation/model_area_polygon.fc"));
+            Assert.True(Directory.Exists(Path.Combine(area, DataProtocol.Directories.MergedMeasure)));
+        }
+
+        [Fact]
+        public void AssimilateMeasuresRefusesListsNamingWhatIsNotThere()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = LandVariant(area, "v1");
+            ProtocolChecked(variant);
+            Measure(area, "m1", new[] { "land_use_polygons" }, new string[0]);
+            Measure(area, "m2", new[] { "erase_land_use_polygons" }, new[] { "structure_lines" });
+            Measure(area, "m3", new string[0], new[] { "no_such_lines" });
+            foreach (var measure in new[] { "m1", "m2", "m3" })
+            {
+                MeasureList(variant, "..\\" + measure);
+                Assert.False(new FunctionAssimilateMeasures(new object[] { variant, true }, false).MeasuresValid, measure);
+            }
+            MeasureList(variant, "..\\gone");
+            Assert.False(new FunctionAssimilateMeasures(new object[] { variant, true }, false).MeasuresValid);
+        }
     }
 }
