@@ -24,6 +24,9 @@ internal static class TestData
         // The folder must exist: the special folder is empty otherwise.
         var localAppData = Directory.CreateDirectory(Path.Combine(Root, "localappdata")).FullName;
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", localAppData);
+        // The installed toolbox (not in the repository): the Pro stand-in answers its tools with the parameters given.
+        Directory.CreateDirectory(Path.GetDirectoryName(LocalSettings.Instance.ToolboxPath)!);
+        File.WriteAllText(LocalSettings.Instance.ToolboxPath, "");
         CreateTemplate(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Variant, SurfaceType.Land),
             ("models", "section_polygons"), ("metadata", "measure_contour_polygons"), ("elevation", "elevated_line_routes"));
         CreateTemplate(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Measure, SurfaceType.Land),
@@ -54,4 +57,29 @@ internal static class TestData
         }
         Assert.True(builder.Build(), string.Join("; ", builder.ErrorMessages));
     }
+
+    /// <summary>Adds rows with the given shapes (WKT) to a feature class of the store; text fields get "n" + object id.</summary>
+    public static void AddRows(string gdbPath, string featureClass, params string[] shapes)
+    {
+        var file = FileStore.FindInWorkspace(FileStore.Normalize(gdbPath), featureClass)!;
+        var data = FileStore.Read(file);
+        foreach (var shape in shapes)
+        {
+            var id = data.NextObjectId++;
+            data.Rows.Add(data.Fields.Select(f => f.Type == FieldType.OID ? id.ToString() : f.Type == FieldType.Geometry ? shape : "n" + id).ToList());
+        }
+        FileStore.Write(file, data);
+    }
+
+    /// <summary>The shapes of a feature class, as NetTopologySuite geometries.</summary>
+    public static List<NetTopologySuite.Geometries.Geometry> Shapes(string gdbPath, string featureClass)
+    {
+        var data = FileStore.Read(FileStore.FindInWorkspace(FileStore.Normalize(gdbPath), featureClass)!);
+        int shape = data.Fields.FindIndex(f => f.Type == FieldType.Geometry);
+        return data.Rows.Select(r => new NetTopologySuite.IO.WKTReader().Read(r[shape])).ToList();
+    }
+
+    /// <summary>The text of the log files in a variant's logs folder.</summary>
+    public static string Logs(string variantPath) =>
+        string.Join("\n", Directory.GetFiles(Path.Combine(variantPath, "metainfo", "logs")).Select(File.ReadAllText));
 }

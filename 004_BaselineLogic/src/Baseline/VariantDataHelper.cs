@@ -165,11 +165,12 @@ namespace Baseline
             if (Directory.Exists(currentPath)) return false;
 
             var gridDirectory = modelDirectory.CreateSubdirectory(gridName);
-            // Only WAQUA has a template; for other types the empty grid folder is still created
-            // but the call returns false.
+            // WAQUA and SWAN share the template; for other types the empty grid folder is still
+            // created but the call returns false.
             switch (modelType)
             {
                 case ModelType.WAQUA:
+                case ModelType.SWAN:
                     CreateSchematization(_waquaSwanSchematization.Children, gridDirectory);
                     break;
                 default:

@@ -53,10 +53,6 @@ public class CheckFunction : BaselineFunction
 
         var executedChecks = new List<string>();
 
-        // Read before the protocol check runs, so the content check gets the protocol result from
-        // before this run, not the one just produced.
-        var lastProtocolResult = MetainfoHelper.GetVariantStatus(DirectoryPath).LastProtocolResult;
-
         if (ProtocolCheck)
         {
             Log.Message($"Executing Protocol check for {DirectoryPath}");
@@ -70,6 +66,9 @@ public class CheckFunction : BaselineFunction
             else
                 return new FunctionResult(false, protocolCheck.Message);
         }
+
+        // Read after the protocol check runs, so the content check gets the result just produced.
+        var lastProtocolResult = MetainfoHelper.GetVariantStatus(DirectoryPath).LastProtocolResult;
 
         if (ContentCheck)
         {

@@ -339,7 +339,7 @@ namespace Baseline.Logic.Logic
             }
             catch (Exception exception)
             {
-                return string.Format(Messages.ExternalErrorProcess, "baswaq", exception.Message);
+                return string.Format(Messages.ExternalErrorProcess, "baswaq", _batchFileFullName, exception.Message);
             }
         }
 

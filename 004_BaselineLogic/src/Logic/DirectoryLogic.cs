@@ -37,9 +37,9 @@ namespace Baseline.Logic.Logic
                 return null;
             }
 
-            log.Info("Running pythontool VariantToMeasure");
+            log.Info("Running pythontool Variant2Measure");
             // .Result blocks the calling thread until the Python tool finishes.
-            var result = PythonManager.PythonManager.RunAsync(log, "VariantToMeasure", new List<string>() { variant.Path, measure.Path }, PythonManager.PythonManager.OverrideOutput).Result;
+            var result = PythonManager.PythonManager.RunAsync(log, "Variant2Measure", new List<string>() { variant.Path, measure.Path }, PythonManager.PythonManager.OverrideOutput).Result;
             if (result == null || result.IsFailed)
             {
                 return null;

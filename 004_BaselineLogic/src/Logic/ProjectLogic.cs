@@ -33,7 +33,7 @@ public static class ProjectLogic
         // systems are applied to the land templates.
         if (spatialReference.IsProjected == false)
         {
-            log.Message("Chosen spatialreference is projected, there is no need to reproject since only WGS 1984 is allowed for sea variants/measures");
+            log.Message("Chosen spatialreference is not projected, there is no need to reproject since only WGS 1984 is allowed for sea variants/measures");
 
             debug.Stop();
             return false;
@@ -64,6 +64,7 @@ public static class ProjectLogic
             {
                 log.Message("Failed to copy the default templates, check the installation folder");
 
+                debug.Stop();
                 return false;
             }
 

@@ -5,7 +5,7 @@ using ArcGIS.Core.Data;
 
 namespace ArcGIS.Desktop.Core.Geoprocessing
 {
-    internal static class SystemTools
+    internal static partial class SystemTools
     {
         private delegate void Tool(IReadOnlyList<string> values, bool overwrite, List<IGPMessage> messages);
 
@@ -15,6 +15,28 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
             ["management.Delete"] = Delete,
             ["management.DeleteRows"] = DeleteRows,
             ["management.Append"] = Append,
+            ["management.CopyFeatures"] = CopyFeatures,
+            ["management.MultipartToSinglepart"] = MultipartToSinglepart,
+            ["management.RepairGeometry"] = RepairGeometry,
+            ["management.Merge"] = Merge,
+            ["management.Dissolve"] = Dissolve,
+            ["management.PolygonToLine"] = PolygonToLine,
+            ["management.AddField"] = AddField,
+            ["management.DeleteField"] = DeleteField,
+            ["management.AlterField"] = AlterField,
+            ["management.CalculateField"] = CalculateField,
+            ["management.CreateFeatureclass"] = CreateFeatureclass,
+            ["management.DefineProjection"] = DefineProjection,
+            ["management.Compact"] = (v, o, m) => { },
+            ["analysis.Clip"] = Clip,
+            ["analysis.Erase"] = Erase,
+            ["analysis.Update"] = Update,
+            ["analysis.Buffer"] = Buffer,
+            ["analysis.Select"] = Export,
+            ["conversion.ExportFeatures"] = Export,
+            ["conversion.ExportTable"] = Export,
+            ["edit.Generalize"] = Generalize,
+            ["lr.MakeRouteEventLayer"] = MakeRouteEventLayer,
         };
 
         public static IGPResult Run(string tool, IReadOnlyList<string> values, IDictionary<string, string> env)

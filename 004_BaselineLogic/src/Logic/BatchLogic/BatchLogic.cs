@@ -137,7 +137,7 @@ namespace Baseline.Logic.Logic.BatchLogic
             if (dflowTool != null)
             {
                 // Mesh transfer needs initial water level
-                if (dflowTool.Parameters[23].ToLower() == "true" && initialWaterTool == null) // Is TemplateGdbIni
+                if (dflowTool.Parameters.ElementAtOrDefault(23)?.ToLower() == "true" && initialWaterTool == null) // Is TemplateGdbIni
                 {
                     using (var gdb = variant.GetGdb())
                     {

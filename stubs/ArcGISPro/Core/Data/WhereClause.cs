@@ -16,7 +16,7 @@ namespace ArcGIS.Core.Data
 
         private static bool Term(string term, Func<string, object?> value)
         {
-            term = term.Trim('(', ')', ' ');
+            term = term.Trim('(', ')', ' ').Replace("\"", "");
             Match m;
             if ((m = Regex.Match(term, @"^(\w+)\s+IS\s+(NOT\s+)?NULL$", RegexOptions.IgnoreCase)).Success)
                 return (value(m.Groups[1].Value) == null) == !m.Groups[2].Success;
