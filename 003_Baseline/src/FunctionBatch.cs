@@ -176,7 +176,7 @@ namespace Baseline
                 {
                     returnValue += string.Format("{0}{1} has {2} validation error(s), see {3}\\FunctionBatch.log for details",
                                                  variantSeparator, functionBatchVariant.VariantName,
-                                                 functionBatchVariant.NofValidationErrors, functionBatchVariant.Variant);
+                                                 functionBatchVariant.NofValidationErrors, VariantDataHelper.LogPath(functionBatchVariant.Variant));
                     if (!returnValue.Equals(string.Empty))
                     {
                         variantSeparator = "; ";

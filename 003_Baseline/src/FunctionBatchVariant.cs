@@ -184,9 +184,7 @@ namespace Baseline
 
                             var protocolCheck = function.ProtocolCheck();
                             logMessage = (protocolCheck) ? string.Empty : "Errors found during protocolcheck";
-                            // Logged at error level even when the check passes, in which case the
-                            // message is empty.
-                            Baseline.Log.Error(EnumLogType.NoDateTime, logMessage);
+                            if (!protocolCheck) Baseline.Log.Error(EnumLogType.NoDateTime, logMessage);
                             _nofValidationErrors += (protocolCheck) ? 0 : 1;
                         }
                         function.WriteFinishedToLog(logMessage);
@@ -211,9 +209,9 @@ namespace Baseline
                         // Without the initial water level step, that terrain must already exist
                         // and must not be outdated by assimilated measures.
                         if (param[param.Count-1] == "True"  //bas2fm option aanmaken
-                            && !_listNames.Contains(DataProtocol.InitialWaterLevelListName))
+                            && !_listNames.Contains(DataProtocol.InitialWaterLevelListName, StringComparer.OrdinalIgnoreCase))
                         {
-                            if (_listNames.Contains(DataProtocol.AssimilateMeasuresParameterListName))
+                            if (_listNames.Contains(DataProtocol.AssimilateMeasuresParameterListName, StringComparer.OrdinalIgnoreCase))
                             {
                                 _nofValidationErrors++;
                                 var errMessage = "option 'Create initial waterlevel' required in batch because 'Assimilate measure' was chosen and the option 'Convert initial water level' = true. initial_waterlevel_model_terrain needs to be updated";
@@ -230,7 +228,7 @@ namespace Baseline
                         // When the NetCDF conversion runs in the same batch, its future output GDB
                         // has to equal param[2]. For example, input "C:\m\grid.nc" expects
                         // "C:\m\grid.gdb".
-                        if (_listNames.Contains(DataProtocol.Bas2FmInputParametersListName))
+                        if (_listNames.Contains(DataProtocol.Bas2FmInputParametersListName, StringComparer.OrdinalIgnoreCase))
                         {
                             List<string> param2;
                             VariantDataHelper.ReadBas2FmInputParametersFile(_variant, out param2);

@@ -363,12 +363,12 @@ namespace Baseline
             return result != null;
         }
 
-        /// <summary>Runs the protocol or content check of the toolbox; success is read from the check's log.</summary>
+        /// <summary>Runs the protocol or content check of the toolbox; success is read from the log the run wrote.</summary>
         public static bool CheckVariantOrMeasure(CheckScriptType checkScriptType, VariantType variantType, string variantPath)
         {
-            RunToolboxTool(checkScriptType.ToString(), variantPath, variantType.ToString());
+            var ran = RunToolboxTool(checkScriptType.ToString(), variantPath, variantType.ToString());
             var check = new CheckScript(checkScriptType, variantType, variantPath);
-            return File.Exists(Path.Combine(VariantDataHelper.LogPath(variantPath), checkScriptType == CheckScriptType.ProtocolCheck ? DataProtocol.Files.ProtocolCheckLogFile : DataProtocol.Files.ContentCheckLogFile))
+            return ran && File.Exists(Path.Combine(VariantDataHelper.LogPath(variantPath), checkScriptType == CheckScriptType.ProtocolCheck ? DataProtocol.Files.ProtocolCheckLogFile : DataProtocol.Files.ContentCheckLogFile))
                 && check.IsExecutionSuccessfull();
         }
 

@@ -196,5 +196,94 @@ namespace Baseline.Jobs.Tests
             MeasureList(variant, "..\\gone");
             Assert.False(new FunctionAssimilateMeasures(new object[] { variant, true }, false).MeasuresValid);
         }
+    
+        [Fact]
+        public void CheckVariantStartsTheChecksAndReadsTheirVerdictWhichAnEarlierLogDoesNotGive()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var variant = LandVariant(Stand.NewArea(), "v1");
+            ProtocolChecked(variant);
+            DataManagementJobsTests.SetActiveVariant(variant);
+
+            var input = Dialog.Run(() => new FunctionCheckVariantUI().Execute(), rows => { });
+            Assert.Equal(new List<string> { variant, "True", "True" }, input);
+            var check = new FunctionCheckVariant();
+            check.Execute(input);
+            Assert.True(check.ScriptProducedErrors);
+
+            var none = new FunctionCheckVariant();
+            none.Execute(new List<string> { variant, "False", "False" });
+            Assert.False(none.ScriptProducedErrors);
+        }
+    
+        /// <summary>
+        /// The per-variant batch dialog with only "assimilate measures" chosen, its parameters saved as its parameter
+        /// button saves them, and the batch list written as the batch dialog does for each configured variant.
+        /// </summary>
+        private static void ConfigureAssimilationBatch(string variant)
+        {
+            DataManagementJobsTests.SetActiveVariant(variant);
+            new FunctionAssimilateMeasures(new object[] { variant, true }, false).WriteToListFile();
+            var input = Dialog.Run(() => new FunctionBatchVariantUi().Execute(),
+                rows => rows.Check(1, true).Check(2, false).Check(3, false).Check(4, false).Check(5, false));
+            new FunctionBatchVariant(input).WriteToBatchFile();
+        }
+
+        private static FunctionBatch RunBatch(string area, params string[] variants)
+        {
+            var batch = new FunctionBatch(new List<object> { area, Path.GetFileName(area), variants.ToList(), false });
+            batch.WriteToBatchFile();
+            if (batch.Validate() == 0) batch.Execute();
+            batch.WriteFinishedToLog();
+            return batch;
+        }
+
+        [Fact]
+        public void BatchRunsTheStoredStepsOfEachVariantAndMosaicsASeaVariantsMeasureRasters()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var land = LandVariant(area, "land");
+            ProtocolChecked(land);
+            Measure(area, "m1", new string[0], new[] { "land_use_polygons" }, "roughness/land_use_polygons.fc=1|" + West + "|forest");
+            MeasureList(land, "..\\m1");
+            var sea = DataManagementJobsTests.AddVariant(area, "sea", sea: true);
+            ProtocolChecked(sea);
+            var seaMeasure = DataManagementJobsTests.AddVariant(area, "ms", measure: true, sea: true);
+            File.WriteAllLines(Path.Combine(VariantDataHelper.VariantSubDirectory(seaMeasure, DataProtocol.Directories.Lijsten).FullName, DataProtocol.Files.AddList), new[] { "elevation_raster" });
+            ProtocolChecked(seaMeasure);
+            MeasureList(sea, "..\\ms");
+            ConfigureAssimilationBatch(land);
+            ConfigureAssimilationBatch(sea);
+
+            var batch = RunBatch(area, "land", "sea");
+
+            Assert.Equal("", batch.GetValidationErrorResultForLogfile());
+            Assert.Contains(Data.Rows(land, "roughness/land_use_polygons.fc"), r => r.EndsWith("forest"));
+            Assert.Contains("sources=" + Path.Combine(seaMeasure, "baseline.gdb") + "\\elevation_raster",
+                File.ReadAllText(Path.Combine(sea, "baseline.gdb", "elevation_raster.raster")));
+            Assert.Equal(new[] { "land", "sea" }, File.ReadAllLines(Path.Combine(area, DataProtocol.Files.VariantBatchFile)).Where(l => !l.StartsWith("#")));
+        }
+
+        [Fact]
+        public void BatchStopsAtAStepThatFailsValidationAndPointsToTheBatchLog()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = LandVariant(area, "v1");
+            ProtocolChecked(variant);
+            MeasureList(variant, "..\\gone");
+            ConfigureAssimilationBatch(variant);
+
+            var batch = RunBatch(area, "v1");
+
+            var message = batch.GetValidationErrorResultForLogfile();
+            Assert.Contains(Path.Combine(VariantDataHelper.LogPath(variant), "FunctionBatch.log").Replace('/', '\\'), message.Replace('/', '\\'));
+            Assert.True(File.Exists(Path.Combine(VariantDataHelper.LogPath(variant), "FunctionBatch.log")));
+            Assert.DoesNotContain(Data.Rows(variant, "roughness/land_use_polygons.fc"), r => r.EndsWith("forest"));
+        }
     }
 }
