@@ -205,7 +205,8 @@ namespace Baseline
             do
             {
                 string gdbPath = Path.Combine(dirPath, DataProtocol.Files.BaselineGdb);
-                if (Directory.Exists(dirPath))
+                // The chosen variant itself is never cleared, even when it is a merged_measures folder.
+                if (Directory.Exists(dirPath) && !string.Equals(Path.GetFullPath(dirPath).TrimEnd('\\', '/'), Path.GetFullPath(chosenVariantPath).TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase))
                 {
                     if (Directory.Exists(gdbPath))
                     {

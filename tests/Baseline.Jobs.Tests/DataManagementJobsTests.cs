@@ -136,6 +136,21 @@ namespace Baseline.Jobs.Tests
         }
 
         [Fact]
+        public void SetActiveVariantClearsTheTemporaryMergedMeasuresUnlessItIsTheOneChosen()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = AddVariant(area, "v1");
+            var merged = AddVariant(area, DataProtocol.Directories.MergedMeasure);
+
+            SetActiveVariant(merged);
+            Assert.True(VariantDataHelper.ExistsBaselineGdb(merged));
+            SetActiveVariant(variant);
+            Assert.False(VariantDataHelper.ExistsBaselineGdb(merged));
+        }
+
+        [Fact]
         public void SetActiveVariantRefusesAFolderWithSpacesOrWithoutGeodatabase()
         {
             Stand.Start();

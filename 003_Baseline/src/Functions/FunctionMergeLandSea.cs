@@ -66,7 +66,7 @@ namespace Baseline.Functions
             // here.
             if (!GdbWorkspaceHelper.VariantContainsElevationRaster(seaVariantPath))
             {
-                throw new BaselineException("Selected Sea variant " + Path.GetDirectoryName(seaVariantPath) + " doesn't seem to be a sea variant. It doesn't contain elevation_raster");
+                throw new BaselineException("Selected Sea variant " + seaVariantPath + " doesn't seem to be a sea variant. It doesn't contain elevation_raster");
             }
 
             // The flag decides the direction. When the sea variant is geographic, land is the
@@ -96,7 +96,7 @@ namespace Baseline.Functions
             var netCdfProjFeatureClassName = netCdfFeatureClassName + "_PROJ";
             var geoDataset = (IGeoDataset)clippingFc;
             var netCdfProjPath = clippingWS.PathName + "\\" + netCdfProjFeatureClassName;
-            ProgressUpdate?.Invoke(Progress);
+            ProgressUpdate?.Invoke(Progress++);
             MessageUpdate?.Invoke("STEP 1. Projection netcdf polygon " + netCdfProjFeatureClassName);
 
             //project the clipping polygon
