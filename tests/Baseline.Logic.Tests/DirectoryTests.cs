@@ -23,7 +23,7 @@ public class DirectoryTests
         Assert.Equal(VariantType.Variant, VariantDataHelper.DetermineVariantType(path));
         using var gdb = variant.GetGdb();
         Assert.True(gdb.ContainsFeatureClass("section_polygons"));
-        Assert.Equal(new[] { "elevation", "metadata", "models" }, gdb.GetFeatureDatasetNames().OrderBy(n => n));
+        Assert.Equal(new[] { "elevation", "erase_polygons", "locations", "metadata", "models", "morphology", "roughness" }, gdb.GetFeatureDatasetNames().OrderBy(n => n));
     }
 
     [Fact]

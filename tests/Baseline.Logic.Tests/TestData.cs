@@ -4,6 +4,7 @@ using ArcGIS.Core.Data.DDL;
 using ArcGIS.Core.Geometry;
 using Baseline.Logic;
 using Baseline.Logic.Enums;
+using Baseline.Logic.Helpers;
 using Baseline.Logic.Util;
 using log4net;
 using Xunit;
@@ -27,11 +28,17 @@ internal static class TestData
         // The installed toolbox (not in the repository): the Pro stand-in answers its tools with the parameters given.
         Directory.CreateDirectory(Path.GetDirectoryName(LocalSettings.Instance.ToolboxPath)!);
         File.WriteAllText(LocalSettings.Instance.ToolboxPath, "");
-        CreateTemplate(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Variant, SurfaceType.Land),
-            ("models", "section_polygons"), ("metadata", "measure_contour_polygons"), ("elevation", "elevated_line_routes"));
-        CreateTemplate(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Measure, SurfaceType.Land),
-            ("models", "section_polygons"), ("metadata", "measure_contour_polygons"), ("elevation", "elevated_line_routes"),
-            ("erase_polygons", "erase_section_polygons"));
+        // The installer puts templates.zip in the installation folder; the module start installs the user data from it.
+        Directory.CreateDirectory(LocalSettings.Instance.InstallationPath);
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "templates.zip"), LocalSettings.Instance.InstalledTemplatesPath, true);
+        UserDataHelper.InstallUserData();
+        // Measures get their erase classes from the lists tool; the tests' measures have one.
+        using var gdb = new Geodatabase(new FileGeodatabaseConnectionPath(new Uri(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Measure, SurfaceType.Land))));
+        var sr = SpatialReferenceBuilder.CreateSpatialReference(28992);
+        var builder = new SchemaBuilder(gdb);
+        var fields = new List<FieldDescription> { FieldDescription.CreateObjectIDField(), FieldDescription.CreateStringField("NAME", 50) };
+        builder.Create(new FeatureDatasetDescription("erase_polygons", sr), new FeatureClassDescription("erase_section_polygons", fields, new ShapeDescription(GeometryType.Polygon, sr)));
+        Assert.True(builder.Build(), string.Join("; ", builder.ErrorMessages));
     }
 
     public static ILog Log => LogLogic.Instance;
