@@ -287,6 +287,13 @@ namespace Baseline
 				// set so that relative paths written in the input file resolve against it.
 				using (Process proc = new Process { EnableRaisingEvents = true, StartInfo = { CreateNoWindow = true, WindowStyle = ProcessWindowStyle.Hidden, UseShellExecute = true, FileName = _batchFileFullName, WorkingDirectory = _workingPath } })
 				{
+					// Where no shell opens a .bat file (Mono on Unix), sh reads the batch file.
+					if (Environment.OSVersion.Platform == PlatformID.Unix)
+					{
+						proc.StartInfo.UseShellExecute = false;
+						proc.StartInfo.FileName = "sh";
+						proc.StartInfo.Arguments = "\"" + _batchFileFullName + "\"";
+					}
 					proc.Start();
 					proc.WaitForExit();
 					if (proc.ExitCode != 0)
@@ -702,7 +709,7 @@ namespace Baseline
 			// that one object.
 			if (null != featureClass)
 			{
-				Marshal.FinalReleaseComObject(featureClass);
+				if (Marshal.IsComObject(featureClass)) Marshal.FinalReleaseComObject(featureClass);
 			}
 			return invoerGeodatabaseWorkspace;
 		}
@@ -841,7 +848,7 @@ namespace Baseline
 			string featureClass = RoosterGeodatabaseFileFullName + @"\" + FeatureClassHelper.FeatClsName(featureClassRoos);
 			// Only the path is needed from here on. The COM object is released so that the
 			// geoprocessing tool can open the class itself.
-			Marshal.FinalReleaseComObject(featureClassRoos);
+			if (Marshal.IsComObject(featureClassRoos)) Marshal.FinalReleaseComObject(featureClassRoos);
 			// The input geodatabase is recopied from its template each time, which replaces any
 			// bodemhoogte_punten left from an earlier run.
 			IWorkspace baswaqInputGeodatabaseWorkspace = CreateInvoerGdb(seaVariant);
@@ -1023,7 +1030,7 @@ namespace Baseline
 			}
 			// The update cursor is a COM object. It is released explicitly so the geodatabase lock
 			// is dropped before the caller uses the feature class.
-			Marshal.ReleaseComObject(waquaFeatureCursor);
+			if (Marshal.IsComObject(waquaFeatureCursor)) Marshal.ReleaseComObject(waquaFeatureCursor);
 		}
 		#endregion
 	}

@@ -164,7 +164,7 @@ namespace Baseline
                 {
                     // This method releases the cursor it was given, so the caller must not use
                     // that cursor afterwards.
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 }
 
                 if (swGen != null)
@@ -311,7 +311,7 @@ namespace Baseline
             {
                 if (featureCursor != null)
                 {
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 }
             }
 
@@ -464,7 +464,7 @@ namespace Baseline
             {
                 if (featureCursor != null)
                 {
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 }
             }
 
@@ -912,7 +912,7 @@ namespace Baseline
             {
                 if (tableCursor != null)
                 {
-                    Marshal.FinalReleaseComObject(tableCursor);
+                    if (Marshal.IsComObject(tableCursor)) Marshal.FinalReleaseComObject(tableCursor);
                 }
             }
         }
@@ -975,7 +975,7 @@ namespace Baseline
             {
                 if (featureCursor != null)
                 {
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 }
             }
 
@@ -1208,11 +1208,11 @@ namespace Baseline
                 {
                     if (featureCursor != null)
                     {
-                        Marshal.FinalReleaseComObject(featureCursor);
+                        if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                     }
                     if (featureBufferInsert != null)
                     {
-                        Marshal.FinalReleaseComObject(featureBufferInsert);
+                        if (Marshal.IsComObject(featureBufferInsert)) Marshal.FinalReleaseComObject(featureBufferInsert);
                     }
                 }
             }
@@ -1622,11 +1622,11 @@ namespace Baseline
                 {
                     if (featureCursor != null)
                     {
-                        Marshal.FinalReleaseComObject(featureCursor);
+                        if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                     }
                     if (featureBufferInsert != null)
                     {
-                        Marshal.FinalReleaseComObject(featureBufferInsert);
+                        if (Marshal.IsComObject(featureBufferInsert)) Marshal.FinalReleaseComObject(featureBufferInsert);
                     }
                 }
             }
@@ -1988,11 +1988,11 @@ namespace Baseline
                 {
                     if (featureCursor != null)
                     {
-                        Marshal.FinalReleaseComObject(featureCursor);
+                        if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                     }
                     if (featureBufferInsert != null)
                     {
-                        Marshal.FinalReleaseComObject(featureBufferInsert);
+                        if (Marshal.IsComObject(featureBufferInsert)) Marshal.FinalReleaseComObject(featureBufferInsert);
                     }
                 }
             }

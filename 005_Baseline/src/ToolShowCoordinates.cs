@@ -296,7 +296,7 @@ namespace Baseline
 
                 // Releases the COM cursor at once instead of waiting for garbage collection,
                 // before the view is redrawn.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(insertCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(insertCursor)) System.Runtime.InteropServices.Marshal.ReleaseComObject(insertCursor);
                 baselineSystem.MapHelper.RefreshGeographyActiveView();
             }
         }
