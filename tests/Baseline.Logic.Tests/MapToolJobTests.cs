@@ -28,8 +28,13 @@ public class MapToolJobTests
         {
             await Task.Delay(20);
             labels.Clear();
-            using var rows = layer.Search();
-            while (rows.MoveNext()) labels.Add((string)rows.Current["label"]!);
+            try
+            {
+                // The labels are written on the queued task, which the tool does not wait for.
+                using var rows = layer.Search();
+                while (rows.MoveNext()) labels.Add((string)rows.Current["label"]!);
+            }
+            catch (Exception e) when (e is System.Text.Json.JsonException or IOException) { labels.Clear(); }
         }
         Assert.Equal(new[] { "1.50", "2.25" }, labels.OrderBy(l => l));
     }

@@ -75,6 +75,8 @@ public class VariantJobTests
     [Fact]
     public void Project_ToTheDefaultReferenceCopiesTheDefaultTemplatesAndRefusesGeographicOnes()
     {
+        // No active variant: the projection is not compared with one.
+        VariantLogic.SetActiveVariantSettings(null!);
         var template = GeodatabaseHelper.GetPathToBaselineDatabase(LocalSettings.Instance.GetTemplate(VariantType.Variant, SurfaceType.Sea));
         Directory.Delete(template, true);
 

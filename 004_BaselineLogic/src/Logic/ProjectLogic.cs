@@ -39,7 +39,7 @@ public static class ProjectLogic
             return false;
         }
 
-        if (ProjectItems.ActiveItem != null)
+        if (!string.IsNullOrEmpty(ProjectItems.ActiveItem))
         {
             using var gdb = GeodatabaseHelper.OpenBaselineGdb(ProjectItems.ActiveItem);
             if (gdb != null)
