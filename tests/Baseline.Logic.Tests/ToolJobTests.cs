@@ -191,3 +191,37 @@ public class ToolJobTests
         Assert.Single(batches);
     }
 }
+
+/// <summary>Merge land and sea (PaneMergeLandSeaViewModel → MergeFunction), with its log in the output folder.</summary>
+public class MergeJobTests
+{
+    [Fact]
+    public async Task Merge_LandToSeaClipsTheSeaVariantAndStopsAtTheLandTerrainFor3DAnalystIsUnlicensed()
+    {
+        var land = DirectoryLogic.CreateVariantFromTemplate(TestData.Log, TestData.NewPath("land"), SurfaceType.Land);
+        var sea = DirectoryLogic.CreateVariantFromTemplate(TestData.Log, TestData.NewPath("sea"), SurfaceType.Sea);
+        var gdbPath = TestData.NewPath("clip.gdb");
+        TestData.CreateTemplate(gdbPath, ("clip", "clip_polygons"));
+        TestData.AddRows(gdbPath, "clip_polygons", "POLYGON((0 0,10 0,10 10,0 10,0 0))");
+        using var gdb = new Geodatabase(new FileGeodatabaseConnectionPath(new Uri(gdbPath)));
+        var output = TestData.NewPath("out");
+        Directory.CreateDirectory(output);
+        var log = LogLogic.Create(output, "FunctionMerge");
+
+        var result = await new MergeFunction(log, land.Path, sea.Path, true, gdb.OpenDataset<FeatureClass>("clip_polygons"), output, "merged", true).Run();
+
+        // The sea variant is clipped into the output first; the land clip then needs a terrain.
+        Assert.True(Directory.Exists(GeodatabaseHelper.GetPathToBaselineDatabase(Path.Combine(output, "merged"))));
+        Assert.False(result.Succesful);
+        Assert.Contains("3D Analyst extension license is not available", File.ReadAllText(Path.Combine(output, "FunctionMerge.log")));
+    }
+
+    [Fact]
+    public async Task Merge_RefusesMissingVariantsAndOutput()
+    {
+        var land = DirectoryLogic.CreateVariantFromTemplate(TestData.Log, TestData.NewPath("land"), SurfaceType.Land);
+
+        Assert.False((await new MergeFunction(TestData.Log, land.Path, null, true, null, TestData.NewPath("out"), "merged", true).Run()).Succesful);
+        Assert.False((await new MergeFunction(TestData.Log, land.Path, TestData.NewPath("missing"), true, null, null, "merged", true).Run()).Succesful);
+    }
+}

@@ -102,6 +102,13 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
 
         private static void Clip(IReadOnlyList<string> v, bool overwrite, List<IGPMessage> messages) => Overlay(v, overwrite, (a, b) => a.Intersection(b));
 
+        /// <summary>
+        /// input raster, rectangle, output, template features, no data, "ClippingGeometry": the cells
+        /// (stored as points with their VALUE) inside the template features.
+        /// </summary>
+        private static void ClipRaster(IReadOnlyList<string> v, bool overwrite, List<IGPMessage> messages) =>
+            Overlay(new[] { v[0], v[3], v[2] }, overwrite, (a, b) => a.Intersection(b));
+
         private static void Erase(IReadOnlyList<string> v, bool overwrite, List<IGPMessage> messages) => Overlay(v, overwrite, (a, b) => a.Difference(b));
 
         /// <summary>The input features outside the update features, then the update features, in the input's fields.</summary>

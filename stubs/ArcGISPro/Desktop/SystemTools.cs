@@ -29,6 +29,7 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
             ["management.DefineProjection"] = DefineProjection,
             ["management.Compact"] = (v, o, m) => { },
             ["analysis.Clip"] = Clip,
+            ["management.Clip"] = ClipRaster,
             ["analysis.Erase"] = Erase,
             ["analysis.Update"] = Update,
             ["analysis.Buffer"] = Buffer,
