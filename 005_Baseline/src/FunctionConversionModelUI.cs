@@ -13,7 +13,7 @@ namespace Baseline
     /// Collects the input for converting the active variant into a SWAN wave model. Execute returns
     /// null when the dialog is not confirmed with OK.
     /// </summary>
-    public class FunctionConversionModelUI
+    public partial class FunctionConversionModelUI
     {
         /// <summary>
         /// Each option string is both the checkbox caption and the key read back after the dialog

@@ -83,5 +83,22 @@ namespace Baseline.Localization
         public static string ProgressMessageCreateWaterlevelModel => ResourceManager.GetString("ProgressMessageCreateWaterlevelModel", resourceCulture);
         public static string ProgressMessageCreateWeirs => ResourceManager.GetString("ProgressMessageCreateWeirs", resourceCulture);
         public static string ProgressMessageWaqIni => ResourceManager.GetString("ProgressMessageWaqIni", resourceCulture);
+        public static string CommandConversionWaqua_Caption => ResourceManager.GetString("CommandConversionWaqua_Caption", resourceCulture);
+        public static string CommandConversionWaqua_Message => ResourceManager.GetString("CommandConversionWaqua_Message", resourceCulture);
+        public static string CommandConversionWaqua_Tooltip => ResourceManager.GetString("CommandConversionWaqua_Tooltip", resourceCulture);
+        public static string CommandConversionDelft3D_Caption => ResourceManager.GetString("CommandConversionDelft3D_Caption", resourceCulture);
+        public static string CommandConversionDelft3D_Message => ResourceManager.GetString("CommandConversionDelft3D_Message", resourceCulture);
+        public static string CommandConversionDelft3D_Tooltip => ResourceManager.GetString("CommandConversionDelft3D_Tooltip", resourceCulture);
+        public static string DlgConversionWaqua_Title => ResourceManager.GetString("DlgConversionWaqua_Title", resourceCulture);
+        public static string DlgConversionWaqua_Description => ResourceManager.GetString("DlgConversionWaqua_Description", resourceCulture);
+        public static string DlgConversionDelft3D_Title => ResourceManager.GetString("DlgConversionDelft3D_Title", resourceCulture);
+        public static string DlgConversionDelft3D_Description => ResourceManager.GetString("DlgConversionDelft3D_Description", resourceCulture);
+        public static string LblSelectDelft3DGrid => ResourceManager.GetString("LblSelectDelft3DGrid", resourceCulture);
+        public static string LblElevationmodelTypeTerrain => ResourceManager.GetString("LblElevationmodelTypeTerrain", resourceCulture);
+        public static string LblElevationGround => ResourceManager.GetString("LblElevationGround", resourceCulture);
+        public static string LblElevationWater => ResourceManager.GetString("LblElevationWater", resourceCulture);
+        public static string LblWaterlevels => ResourceManager.GetString("LblWaterlevels", resourceCulture);
+        public static string ProgressMessageConversionWaqua => ResourceManager.GetString("ProgressMessageConversionWaqua", resourceCulture);
+        public static string ProgressMessageConversionDelft3D => ResourceManager.GetString("ProgressMessageConversionDelft3D", resourceCulture);
     }
 }
