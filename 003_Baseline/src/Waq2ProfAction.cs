@@ -22,9 +22,9 @@ namespace Baseline
         /// </summary>
         Abord,
 
-        /// <summary>The roughness dialog's answers: nothing to do, overwrite, keep SOBEK's.</summary>
-        None,
-        Overwrite,
-        Sobek
+        /// <summary>The roughness dialog's names for these: nothing to do; a matrix present and confirmed; none yet, made from SOBEK.</summary>
+        None = Abord,
+        Overwrite = UseVmatrix,
+        Sobek = GenerateVmatrix
     }
 }

@@ -19,8 +19,9 @@ namespace Baseline
             set { ActiveVariantPath = value; }
         }
 
-        public string TemplateVariantPath => UserTemplateVariantPath;
-        public string TemplateVariantGeoDatabasePath => UserTemplateVariantGdbPath;
+        /// <summary>The older template variant: its baseline.gdb holds the older protocol's datasets that the older functions copy (shipped in the program's Template folder).</summary>
+        public string TemplateVariantPath => Path.Combine(SystemHelper.AssemblyDir, "Template", "legacy", "variant");
+        public string TemplateVariantGeoDatabasePath => Path.Combine(TemplateVariantPath, TemplateGdb);
         public string MeasureGeoDatabasePath => UserTemplateMeasureGdbPath;
         public string BaswaqWaquaTemplateGeoDatabasePath => UserTemplateBaswaqWaquaGdbPath;
         public string BaswaqRgfTemplateGeoDatabasePath => UserTemplateBaswaqRgfGdbPath;
