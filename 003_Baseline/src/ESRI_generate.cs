@@ -218,7 +218,7 @@ namespace Baseline
             finally
             {
                 if (featureCursor != null)
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 if (swGen != null)
                     swGen.Close();
                 if (includeAttributes)
@@ -368,7 +368,7 @@ namespace Baseline
             {
                 if (featureCursor != null)
                 {
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 }
             }
             unGenFileFullName = unGenFileName;
@@ -499,7 +499,7 @@ namespace Baseline
             {
                 if (featureCursor != null)
                 {
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 }
             }
             unGenFileFullName = unGenFileName;
@@ -1014,7 +1014,7 @@ namespace Baseline
             finally
             {
                 if (insertCursor != null)
-                    Marshal.FinalReleaseComObject(insertCursor);
+                    if (Marshal.IsComObject(insertCursor)) Marshal.FinalReleaseComObject(insertCursor);
             }
         }
 
@@ -1062,7 +1062,7 @@ namespace Baseline
             {
                 if (featureCursor != null)
                 {
-                    Marshal.FinalReleaseComObject(featureCursor);
+                    if (Marshal.IsComObject(featureCursor)) Marshal.FinalReleaseComObject(featureCursor);
                 }
             }
             ascFileFullName = assFileName;
@@ -1263,9 +1263,9 @@ namespace Baseline
                 finally
                 {
                     if (insertCursor != null)
-                        Marshal.FinalReleaseComObject(insertCursor);
+                        if (Marshal.IsComObject(insertCursor)) Marshal.FinalReleaseComObject(insertCursor);
                     if (featureBufferInsert != null)
-                        Marshal.FinalReleaseComObject(featureBufferInsert);
+                        if (Marshal.IsComObject(featureBufferInsert)) Marshal.FinalReleaseComObject(featureBufferInsert);
                 }
             }
             finally
@@ -1622,11 +1622,11 @@ namespace Baseline
                 {
                     if (insertCursor != null)
                     {
-                        Marshal.FinalReleaseComObject(insertCursor);
+                        if (Marshal.IsComObject(insertCursor)) Marshal.FinalReleaseComObject(insertCursor);
                     }
                     if (featureBufferInsert != null)
                     {
-                        Marshal.FinalReleaseComObject(featureBufferInsert);
+                        if (Marshal.IsComObject(featureBufferInsert)) Marshal.FinalReleaseComObject(featureBufferInsert);
                     }
                 }
             }
@@ -1928,9 +1928,9 @@ namespace Baseline
                 finally
                 {
                     if (insertCursor != null)
-                        Marshal.FinalReleaseComObject(insertCursor);
+                        if (Marshal.IsComObject(insertCursor)) Marshal.FinalReleaseComObject(insertCursor);
                     if (featureBufferInsert != null)
-                        Marshal.FinalReleaseComObject(featureBufferInsert);
+                        if (Marshal.IsComObject(featureBufferInsert)) Marshal.FinalReleaseComObject(featureBufferInsert);
                 }
             }
             finally

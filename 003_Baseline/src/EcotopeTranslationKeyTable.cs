@@ -145,7 +145,7 @@ namespace Baseline
             finally
             {
                 if (cursor != null)
-                    Marshal.FinalReleaseComObject(cursor);
+                    if (Marshal.IsComObject(cursor)) Marshal.FinalReleaseComObject(cursor);
             }
         }
 
@@ -183,7 +183,7 @@ namespace Baseline
             finally
             {
                 if (cursor != null)
-                    Marshal.FinalReleaseComObject(cursor);
+                    if (Marshal.IsComObject(cursor)) Marshal.FinalReleaseComObject(cursor);
             }
         }
         #endregion
@@ -204,10 +204,10 @@ namespace Baseline
             IRow row = cursor.NextRow();
             if (row == null)
             {
-                Marshal.FinalReleaseComObject(cursor);
+                if (Marshal.IsComObject(cursor)) Marshal.FinalReleaseComObject(cursor);
                 return -1;
             }
-            Marshal.FinalReleaseComObject(cursor);
+            if (Marshal.IsComObject(cursor)) Marshal.FinalReleaseComObject(cursor);
 
             // The row is read after its cursor is released; the value must be stored as an integer
             // or the cast throws.

@@ -203,8 +203,7 @@ namespace Baseline
             }
             w.WriteLine("vmatrixaanwezig, " + vMatrixaanwezig);
             w.WriteLine("vervangruwheden, " + (vervangRuwheden ? "1" : "0"));
-            // This line reuses values[6], the same option that is written for schrijfw1w2.
-            w.WriteLine("aantakplasnat, " + values[6]);
+            w.WriteLine("aantakplasnat, " + values[7]);
             w.WriteLine("SDS-file, " + sdsFile);
             w.Close();
         }

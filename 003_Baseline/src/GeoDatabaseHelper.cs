@@ -13,7 +13,7 @@ namespace Baseline
     /// Beschrijving:
     /// Klasse die alle DataHelper functies bevat
     /// </summary>
-    public class GeoDatabaseHelper
+    public partial class GeoDatabaseHelper
     {
         #region Fields
 
