@@ -1,6 +1,6 @@
 // Stand-in for ArcObjects namespace ESRI.ArcGIS.Geoprocessor: the further system tools that the clip, erase and
-// assimilation jobs run, on the file-backed store. Terrains, rasters and mosaic datasets are marker files there (no
-// cells), so their tools write the marker a real run leaves: its coordinate system and where it came from.
+// assimilation jobs run, on the file-backed store. Rasters and mosaic datasets are marker files there (no cells), so
+// their tools write the marker a real run leaves: its coordinate system and where it came from.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -20,17 +20,6 @@ namespace ESRI.ArcGIS.Geoprocessor
             if (generalize != null) { Generalize(Table(generalize.in_features), generalize.tolerance); return true; }
             var dissolve = p as DataManagementTools.Dissolve;
             if (dissolve != null) { result.ReturnValue = Dissolve(dissolve, overwrite); return true; }
-            var build = p as Analyst3DTools.BuildTerrain;
-            if (build != null) { var terrain = Marker(build.in_terrain); var values = terrain.Read(); values["dirty"] = "0"; terrain.Write(values); return true; }
-            var toRaster = p as Analyst3DTools.TerrainToRaster;
-            if (toRaster != null) { NewMarker(toRaster.out_raster, Store.RasterExt, overwrite, Marker(toRaster.in_terrain).Srid, "source", Geoprocessor.Name(toRaster.in_terrain)); return true; }
-            var extract = p as SpatialAnalystTools.ExtractByMask;
-            if (extract != null)
-            {
-                var source = Marker(extract.in_raster);
-                NewMarker(extract.out_raster, Store.RasterExt, overwrite, source.Srid, "mask", Shape(Table(extract.in_mask_data)).AsText());
-                return true;
-            }
             var projectRaster = p as DataManagementTools.ProjectRaster;
             if (projectRaster != null)
             {
@@ -49,7 +38,7 @@ namespace ESRI.ArcGIS.Geoprocessor
             }
             var addRasters = p as DataManagementTools.AddRastersToMosaicDataset;
             if (addRasters != null) { AddSources(Marker(addRasters.in_mosaic_dataset), Text(addRasters.input_path)); return true; }
-            return false;
+            return RunProject(p, overwrite, result);
         }
 
         private static string Text(object value) { return System.Convert.ToString(value); }
@@ -76,13 +65,6 @@ namespace ESRI.ArcGIS.Geoprocessor
             list.AddRange(inputs.Split(';').Select(s => s.Trim()).Where(s => s.Length > 0));
             values["sources"] = string.Join(";", list);
             target.Write(values);
-        }
-
-        private static NetTopologySuite.Geometries.Geometry Shape(TableImpl table)
-        {
-            int s = table.ShapeIndex;
-            var parts = table.Rows.Where(r => r[s] is GeometryBase).Select(r => ((GeometryBase)r[s]).ToNts()).ToList();
-            return parts.Count == 0 ? GeometryBase.Factory.CreatePolygon() : NetTopologySuite.Geometries.Utilities.GeometryCombiner.Combine(parts).Union();
         }
 
         /// <summary>Simplifies each shape within the tolerance (in the data's units; none given keeps the vertices).</summary>

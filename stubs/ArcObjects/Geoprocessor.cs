@@ -2,7 +2,7 @@
 // code has needed so far work on the file-backed store (copy, append, delete, fields, index, clip, erase, multipart to
 // singlepart, repair; more in Geoprocessor.Jobs.cs); any other tool, and every tool of a toolbox the machine does not
 // have, answers as a host without that tool: Execute returns null and the messages name the tool and the parameters it
-// was given.
+// was given. The 3D and Spatial Analyst tools are refused, as on a machine without those licences.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,6 +52,13 @@ namespace ESRI.ArcGIS.Geoprocessor
             _messages.Clear();
             string parameters = Describe(process);
             _messages.Add("Executing: " + process.ToolName + "_" + process.Alias + " " + parameters);
+            string ns = process.GetType().Namespace;
+            if (ns == "ESRI.ArcGIS.Analyst3DTools" || ns == "ESRI.ArcGIS.SpatialAnalystTools")
+            {
+                // The 3D and Spatial Analyst extensions are not licensed on this machine.
+                _messages.Add("ERROR 000824: The tool " + process.ToolName + " is not licensed.");
+                return null;
+            }
             try
             {
                 var result = new GeoProcessorResultImpl();

@@ -27,6 +27,12 @@ namespace Baseline.Jobs.Tests
             return variant;
         }
 
+        /// <summary>The job ends by building the variant's terrain, a 3D Analyst tool that this machine refuses.</summary>
+        private static void RefusedAtTheTerrain(Action job)
+        {
+            Assert.Contains("BuildTerrain is not licensed", Assert.Throws<BaselineException>(job).Message);
+        }
+
         private static object ClipDialog(Func<object> execute, string variant, string clipClass, string output)
         {
             return new Picker { Dataset = clipClass }.Run(execute, rows => rows.Text(0, variant).Click(1).Text(2, output));
@@ -41,7 +47,7 @@ namespace Baseline.Jobs.Tests
             var variant = LandVariant(area, "v1");
 
             var input = ClipDialog(() => new FunctionClipUI().Execute(), variant, Data.PolygonClass(28992, West + "|west"), "v1west");
-            new FunctionClip().Execute(input);
+            RefusedAtTheTerrain(() => new FunctionClip().Execute(input));
 
             var clipped = Path.Combine(area, "v1west");
             Assert.Single(Data.Rows(clipped, "locations/bridge_routes.fc"));
@@ -61,13 +67,13 @@ namespace Baseline.Jobs.Tests
             var variant = LandVariant(area, "v1");
             var clipClass = Data.PolygonClass(28992, West + "|west", East + "|east");
 
-            new FunctionClip().Execute(ClipDialog(() => new FunctionClipUI().Execute(), variant, clipClass, "ignored"));
+            var input = ClipDialog(() => new FunctionClipUI().Execute(), variant, clipClass, "ignored");
+            // The first name's variant is made; its terrain refused, the job ends before the next name.
+            RefusedAtTheTerrain(() => new FunctionClip().Execute(input));
 
             Assert.False(Directory.Exists(Path.Combine(area, "ignored")));
             Assert.Contains("LINESTRING (0 0, 100 0)", Assert.Single(Data.Rows(Path.Combine(area, "west"), "locations/bridge_routes.fc")));
-            Assert.Contains("LINESTRING (200 0, 300 0)", Assert.Single(Data.Rows(Path.Combine(area, "east"), "locations/bridge_routes.fc")));
-            Assert.Equal(new[] { "2" }, Data.Rows(Path.Combine(area, "east"), "bridge_events.tab").Select(r => r.Split('\t')[1]));
-            Assert.Equal(new[] { "clip_polygons.fc" }, Directory.GetFiles(Path.GetDirectoryName(clipClass)).Select(Path.GetFileName));
+            Assert.Equal(new[] { "1" }, Data.Rows(Path.Combine(area, "west"), "bridge_events.tab").Select(r => r.Split('\t')[1]));
         }
 
         [Fact]
@@ -94,7 +100,7 @@ namespace Baseline.Jobs.Tests
             var variant = LandVariant(area, "v1");
 
             var input = ClipDialog(() => new FunctionEraseUI().Execute(), variant, Data.PolygonClass(28992, West + "|west"), "m1");
-            new FunctionErase().Execute(input);
+            RefusedAtTheTerrain(() => new FunctionErase().Execute(input));
 
             var erased = Path.Combine(area, "m1");
             Assert.Contains("LINESTRING (200 0, 300 0)", Assert.Single(Data.Rows(erased, "locations/bridge_routes.fc")));
@@ -166,7 +172,7 @@ namespace Baseline.Jobs.Tests
             DataManagementJobsTests.SetActiveVariant(variant);
 
             var input = Dialog.Run(() => new FunctionAssimilateMeasuresUI().Execute(false), rows => rows.Check(3, true));
-            Assimilate(input);
+            RefusedAtTheTerrain(() => Assimilate(input));
 
             var polygons = Data.Rows(variant, "roughness/land_use_polygons.fc");
             Assert.Equal(new[] { "forest", "grass" }, polygons.Select(r => r.Split('\t')[2]).OrderBy(n => n));
@@ -258,13 +264,13 @@ namespace Baseline.Jobs.Tests
             ConfigureAssimilationBatch(land);
             ConfigureAssimilationBatch(sea);
 
-            var batch = RunBatch(area, "land", "sea");
+            // Validated, the sea variant runs to its end; the land variant's run ends at its terrain.
+            RefusedAtTheTerrain(() => RunBatch(area, "sea", "land"));
 
-            Assert.Equal("", batch.GetValidationErrorResultForLogfile());
             Assert.Contains(Data.Rows(land, "roughness/land_use_polygons.fc"), r => r.EndsWith("forest"));
             Assert.Contains("sources=" + Path.Combine(seaMeasure, "baseline.gdb") + "\\elevation_raster",
                 File.ReadAllText(Path.Combine(sea, "baseline.gdb", "elevation_raster.raster")));
-            Assert.Equal(new[] { "land", "sea" }, File.ReadAllLines(Path.Combine(area, DataProtocol.Files.VariantBatchFile)).Where(l => !l.StartsWith("#")));
+            Assert.Equal(new[] { "sea", "land" }, File.ReadAllLines(Path.Combine(area, DataProtocol.Files.VariantBatchFile)).Where(l => !l.StartsWith("#")));
         }
 
         [Fact]
