@@ -74,6 +74,13 @@ namespace Baseline
 				process.StartInfo.UseShellExecute = true;
 				process.StartInfo.FileName = batchFileFullName;
 				process.StartInfo.WorkingDirectory = workingPath;
+				// Where no shell opens a .bat file (Mono on Unix), sh reads the batch file.
+				if (Environment.OSVersion.Platform == PlatformID.Unix)
+				{
+					process.StartInfo.UseShellExecute = false;
+					process.StartInfo.FileName = "sh";
+					process.StartInfo.Arguments = "\"" + batchFileFullName + "\"";
+				}
 				process.Start();
 				process.WaitForExit();
 				// A non-zero exit code reports an internal error that points to the log; a failure
