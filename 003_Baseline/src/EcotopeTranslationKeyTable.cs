@@ -165,9 +165,8 @@ namespace Baseline
                 IFeature feature = cursor.NextFeature();
                 while (feature != null)
                 {
-                    // The ecotope field must hold strings; a null value is passed on and looked up
-                    // as an empty code.
-                    string ecotoopCode = (string)feature.get_Value(featureClass.FindField(EcotoopCodeFieldName));
+                    // The ecotope field must hold strings; a null value is looked up as an empty code.
+                    string ecotoopCode = Convert.ToString(feature.get_Value(featureClass.FindField(EcotoopCodeFieldName)));
                     int ruwheidsCode = GetRuwheidsCode(ecotoopCode);
 
                     // Features with no matching ecotope keep their current roughness value.

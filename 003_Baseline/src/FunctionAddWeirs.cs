@@ -155,10 +155,8 @@ namespace Baseline
                 if (t.RowCount(null) > 0)
                 {
                     IRow statsRow = t.GetRow(1);
-                    // The max is taken after renumbering, so it already includes the offset;
-                    // adding it to the old offset again makes later ranges grow faster than
-                    // needed.
-                    startNummer = startNummer + Convert.ToInt32(statsRow.Value[2]);
+                    // The max is taken after renumbering, so it already includes the offset.
+                    startNummer = Convert.ToInt32(statsRow.Value[2]);
                 }
                 else
                     startNummer = 0;

@@ -845,12 +845,9 @@ namespace Baseline
         private void ConversionLinesPoints(IWorkspace workspace)
         {
 
-            // Declared outside the loop, so OIDs gathered for one dataset are deleted again from
-            // each later event table, by OID only.
-            List<int> deleteOIDs = new List<int>();
-
             foreach (ConversionLinePointDatasetProperties datasetProperties in datasetPropertiesList)
             {
+                List<int> deleteOIDs = new List<int>();
                 if (ProgressUpdate != null)
                     ProgressUpdate(Progress++);
                 baseline.Log.Info(EnumLogType.Function, "Conversion of " + datasetProperties.RouteDatasetProperties.Name + "...");

@@ -467,7 +467,7 @@ namespace Baseline
             {
                 // Each line class is added to ruwheid_lijnen, which has already been emptied or
                 // created from the template.
-                FeatureClassHelper.CopyFeatureClass(workspace, featureClass, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name);
+                FeatureClassHelper.CopyFeatures(workspace, featureClass, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name, false);
 
                 IFeatureClass ruwheidLijnenFc = FeatureClassHelper.OpenFeatureClass(workspace, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name);
                 baseline.MapHelper.AssignDatasourceToLayer(activeVariant, ruwheidLijnenFc);
