@@ -59,7 +59,11 @@ namespace ArcGIS.Desktop.Framework.Contracts
 
 namespace ArcGIS.Desktop.Framework
 {
-    /// <summary>Finds the dock pane made for a DAML id; null for an id that names no pane.</summary>
+    /// <summary>
+    /// Finds the dock pane made for a DAML id; null for an id that names no pane. As the framework does, the pane's
+    /// view model is made on first use from the dockPane element of the add-in's Config.daml (beside the program),
+    /// its className taken in the DAML's defaultNamespace and defaultAssembly, and kept for later look-ups.
+    /// </summary>
     public partial class DockPaneManager
     {
         private readonly Dictionary<string, DockPane> _panes = new();
@@ -67,7 +71,25 @@ namespace ArcGIS.Desktop.Framework
         public DockPane? Find(string id)
         {
             lock (_panes)
-                return _panes.TryGetValue(id, out var pane) ? pane : null;
+            {
+                if (!_panes.TryGetValue(id ?? "", out var pane) && (pane = Create(id ?? "")) != null)
+                    _panes[id!] = pane;
+                return pane;
+            }
+        }
+
+        private static DockPane? Create(string id)
+        {
+            var daml = Path.Combine(AppContext.BaseDirectory, "Config.daml");
+            if (id.Length == 0 || !File.Exists(daml))
+                return null;
+            var root = System.Xml.Linq.XDocument.Load(daml).Root!;
+            var element = root.Descendants(root.Name.Namespace + "dockPane").FirstOrDefault(e => (string?)e.Attribute("id") == id);
+            if (element == null)
+                return null;
+            var assembly = System.Reflection.Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, (string)root.Attribute("defaultAssembly")!));
+            var type = assembly.GetType((string)root.Attribute("defaultNamespace")! + "." + (string)element.Attribute("className")!, true)!;
+            return (DockPane)Activator.CreateInstance(type, true)!;
         }
     }
 

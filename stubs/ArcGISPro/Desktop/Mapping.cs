@@ -15,7 +15,7 @@ namespace ArcGIS.Desktop.Mapping
 
     public interface ILayerContainerEdit : ILayerContainer { }
 
-    public class MapMember
+    public partial class MapMember
     {
         public string Name { get; set; } = "";
         internal string? DataPath { get; set; }
