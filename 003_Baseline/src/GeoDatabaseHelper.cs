@@ -164,7 +164,7 @@ namespace Baseline
             IWorkspace wsp = OpenGDB(path);
             if (wsp == null)
             {
-                Type factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+                Type factoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
                 IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(factoryType);
                 wsp = (IWorkspace)((IName)workspaceFactory.Create(Path.GetDirectoryName(path), Path.GetFileName(path), null, 0)).Open();
             }
@@ -631,7 +631,7 @@ namespace Baseline
         /// </summary>
         public static IWorkspace ReturnFileGdbDefaultScratchWorkspace()
         {
-            Type outputType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBScratchWorkspaceFactory");
+            Type outputType = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBScratchWorkspaceFactoryClass);
             IScratchWorkspaceFactory scratchWorkspaceFact = (IScratchWorkspaceFactory)Activator.CreateInstance(outputType);
             return scratchWorkspaceFact.DefaultScratchWorkspace;
         }
@@ -833,7 +833,7 @@ namespace Baseline
         {
             // Returns null, rather than throwing, when the path is not a file geodatabase.
             // CreateAndOrOpenFileGdbWorkspace depends on this to decide whether to create one.
-            Type factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+            Type factoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
             IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(factoryType);
             if (!workspaceFactory.IsWorkspace(gdbFileFullName))
                 return null;
@@ -945,7 +945,7 @@ namespace Baseline
         {
             // Opens <variantPath>\<baseline gdb name> without checking it first. Use
             // ExistsBaselineGDB beforehand when the geodatabase may be missing.
-            Type factoryType = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
+            Type factoryType = typeof(ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass);
             IWorkspaceFactory workspaceFactory = (IWorkspaceFactory)Activator.CreateInstance(factoryType);
             return workspaceFactory.OpenFromFile(Path.Combine(variantPath, DataProtocol.FileNames.BaselineGDB), 0);
         }
