@@ -601,6 +601,7 @@ namespace Baseline
                         parameters.Add(this.activeVariant);
                         parameters.Add("True");
                         parameters.Add("False");
+                        parameters.Add("False");
                         setActiveVariant.Execute((object)parameters);
                     }
                 }
