@@ -15,8 +15,11 @@ namespace Baseline.Logic.PythonTools
     public static class PythonEnvironment
     {
         private static string EnvName => "arcgispro-py3-baseline";
-        private static string Conda => System.IO.Path.Join(SystemLogic.GetArcGISPythonPath(), "conda.exe");
-        private static string Python => SystemLogic.GetArcGISPythonPath() ?? "";
+        // Pro's install folder is read from the registry, which only Windows has; elsewhere the programs are
+        // found on the PATH.
+        private static string? ScriptsPath => OperatingSystem.IsWindows() ? SystemLogic.GetArcGISPythonPath() : null;
+        private static string Conda => System.IO.Path.Join(ScriptsPath, "conda.exe");
+        private static string Python => ScriptsPath ?? "";
         private const string CMD = "cmd.exe";
 
         /// <summary>
@@ -30,8 +33,8 @@ namespace Baseline.Logic.PythonTools
 
             var files = System.IO.Directory.GetFiles(dir, "baseline_tools-*-py3-none-any.whl").ToList();   
             // Longest name first, so "1.10" ranks above "1.9". Names of equal length keep no
-            // defined order, and the comparer never returns 0.
-            files.Sort((a,b) => a.Length < b.Length ? 1 : -1);  // sort from longest to shortest.  This will be the more recent file.
+            // defined order.
+            files.Sort((a,b) => b.Length.CompareTo(a.Length));  // sort from longest to shortest.  This will be the more recent file.
             if (files.Count > 0) {
                 return files[0];
             }
