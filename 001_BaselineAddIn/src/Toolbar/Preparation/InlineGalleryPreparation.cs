@@ -35,7 +35,7 @@ namespace Baseline.AddIn.Toolbar.Preparation
 
             // Items appear in the order they are added. Images are pack URIs into
             // ArcGIS.Desktop.Resources.
-            Add(new DockPaneGalleryItem("00. Create variant/measure", "Baseline_AddIn_Panels_PaneAddVariantMeasure", "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/MapAdd32", "Create a new variant/measure", ""));
+            Add(new DockPaneGalleryItem("00. Create variant/measure", "Baseline_AddIn_Panels_PaneAddVariantMeasure", "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/MapAdd32.png", "Create a new variant/measure", ""));
 
             // Each script item takes its tool from PythonTools, looked up by module and script
             // name. The lookup happens once, during construction.
@@ -54,7 +54,7 @@ namespace Baseline.AddIn.Toolbar.Preparation
             Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "createlists"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/SavedVariableListAdd32.png", "", ""));
             Add(new PythonGalleryItem(PythonTools.Instance.Get(PythonModule.PreprationScripts, "createlanduse"), "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/CreateThiessenPolygons32.png", "", ""));
 
-            Add(new DockPaneGalleryItem("13. Check variant/measure", "Baseline_AddIn_Panels_PaneCheckVariantMeasure", "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/DataReviewerExecuteBatchChecksActivMap32.png", "Add variant/measure from a folder", ""));
+            Add(new DockPaneGalleryItem("13. Check variant/measure", "Baseline_AddIn_Panels_PaneCheckVariantMeasure", "pack://application:,,,/ArcGIS.Desktop.Resources;component/Images/DataReviewerExecuteBatchChecksActivMap32.png", "Check a variant/measure", ""));
         }
 
         protected override void OnClick(GalleryItem item)
