@@ -495,20 +495,22 @@ namespace Baseline
                 return null;
             }
             IName routeName = ((IDataset)routeFeatureClass).FullName;
+            // The older route classes are keyed on NUMMER (the older protocol's route id), the newer on NUMBER.
+            string routeIdFieldName = routeFeatureClass.FindField(DataProtocol.RouteFeatClsProps.RouteIdFieldName) >= 0 ? DataProtocol.RouteFeatClsProps.RouteIdFieldName : GeoDatabaseHelper.DataProtocol.HoogtelijnenRouteProps.RouteIdFieldName;
 
             // The route locator reads route ids and measures from the route class using the field
             // names and units in DataProtocol.RouteFeatClsProps; an empty where clause uses all
             // routes.
             IRouteLocatorName routeLocatorName = new RouteMeasureLocatorNameClass();
             routeLocatorName.RouteFeatureClassName = routeName;
-            routeLocatorName.RouteIDFieldName = DataProtocol.RouteFeatClsProps.RouteIdFieldName;
+            routeLocatorName.RouteIDFieldName = routeIdFieldName;
             routeLocatorName.RouteIDIsUnique = DataProtocol.RouteFeatClsProps.IdIsUnique;
             routeLocatorName.RouteMeasureUnit = DataProtocol.RouteFeatClsProps.MeasureUnit;
             routeLocatorName.RouteWhereClause = "";
             
             IRouteEventProperties2 routeEventProperties = new RouteMeasurePointPropertiesClass();
             routeEventProperties.EventMeasureUnit = DataProtocol.RouteFeatClsProps.MeasureUnit;
-            routeEventProperties.EventRouteIDFieldName = DataProtocol.RouteFeatClsProps.RouteIdFieldName;
+            routeEventProperties.EventRouteIDFieldName = routeIdFieldName;
 
             // An error field is added to the event class, so events that cannot be located on a
             // route still appear with the reason in that field.

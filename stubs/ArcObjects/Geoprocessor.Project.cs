@@ -30,7 +30,7 @@ namespace ESRI.ArcGIS.Geoprocessor
         private static bool RunProject(IGPProcess p, bool overwrite, GeoProcessorResultImpl result)
         {
             var project = p as DataManagementTools.Project;
-            if (project == null) return false;
+            if (project == null) return RunLegacy(p, overwrite, result);
             var source = Target.Of(project.in_dataset).Existing;
             if (source == null) throw new System.ArgumentException("Dataset " + Geoprocessor.Name(project.in_dataset) + " does not exist or is not supported.");
             var sr = (ISpatialReference)project.out_coor_system;
