@@ -28,9 +28,10 @@ internal static class TestData
         // The installed toolbox (not in the repository): the Pro stand-in answers its tools with the parameters given.
         Directory.CreateDirectory(Path.GetDirectoryName(LocalSettings.Instance.ToolboxPath)!);
         File.WriteAllText(LocalSettings.Instance.ToolboxPath, "");
-        // The installer puts templates.zip in the installation folder; the module start installs the user data from it.
+        // The installer puts templates.zip and executables.zip in the installation folder; the module start installs the user data from it.
         Directory.CreateDirectory(LocalSettings.Instance.InstallationPath);
         File.Copy(Path.Combine(AppContext.BaseDirectory, "templates.zip"), LocalSettings.Instance.InstalledTemplatesPath, true);
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "executables.zip"), LocalSettings.Instance.InstalledExecutablesPath, true);
         UserDataHelper.InstallUserData();
         // Measures get their erase classes from the lists tool; the tests' measures have one.
         using var gdb = new Geodatabase(new FileGeodatabaseConnectionPath(new Uri(LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Measure, SurfaceType.Land))));

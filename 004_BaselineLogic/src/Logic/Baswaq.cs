@@ -317,6 +317,13 @@ namespace Baseline.Logic.Logic
                         WorkingDirectory = _workingPath
                     }
                 };
+                // Where no shell opens a .bat file (Unix), sh reads the batch file.
+                if (!OperatingSystem.IsWindows())
+                {
+                    process.StartInfo.UseShellExecute = false;
+                    process.StartInfo.FileName = "sh";
+                    process.StartInfo.Arguments = "\"" + _batchFileFullName + "\"";
+                }
 
                 try
                 {

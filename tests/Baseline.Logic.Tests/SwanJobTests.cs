@@ -1,0 +1,80 @@
+using Baseline;
+using Baseline.Logic;
+using Baseline.Logic.Data;
+using Baseline.Logic.Enums;
+using Baseline.Logic.Logic;
+using Baseline.Logic.Util;
+using Xunit;
+
+/// <summary>
+/// The SWAN conversion as its pane runs it (ConversionLogic.Convert): the rooster grid built by baswaq (the stand-in
+/// installed from executables.zip, run through its batch file), the variant's data written as baswaq input, up to the
+/// bed-level interpolation that Spatial Analyst refuses on a machine without its licence.
+/// </summary>
+public class SwanJobTests
+{
+    private const string Rectilinear = "PROJECT 'rhine' '01'\n\nCGRID REGULAR xpc=1000 ypc=2000 alpc=0. &\n 300 200 3 2 CIRCLE 36 0.05 1.0\nINPGRID BOTTOM REG 1000 2000 0 3 2 100 100\n";
+
+    /// <summary>A variant with a section polygon over the grid and the SWAN schematization grid1 holding the input file.</summary>
+    private static (Variant Variant, string Swn) SwanVariant()
+    {
+        var variant = DirectoryLogic.CreateVariantFromTemplate(TestData.Log, TestData.NewPath("variant"), SurfaceType.Land);
+        TestData.AddRows(variant.GdbPath, "section_polygons", "POLYGON((900 1900,1400 1900,1400 2300,900 2300,900 1900))");
+        Assert.True(VariantDataHelper.CreateSchematization(new DirectoryInfo(variant.Path), "grid1", ModelType.SWAN));
+        var swn = Path.Combine(variant.Path, "models", "swan", "grid1", "grid.swn");
+        File.WriteAllText(swn, Rectilinear);
+        return (variant, swn);
+    }
+
+    [Fact]
+    public async Task Convert_BuildsTheRoosterThroughBaswaqExportsTheSectionsAndStopsAtTheBedLevelsForSpatialAnalystIsUnlicensed()
+    {
+        var (variant, swn) = SwanVariant();
+        var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
+
+        var result = await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid1", swn, true, false, true, false, null, false, true);
+
+        var folder = Path.GetDirectoryName(swn)!;
+        var rooster = Path.Combine(folder, LocalSettings.Instance.BaswaqRgfTemplateGdb);
+        Assert.Equal(12, TestData.Shapes(rooster, "rooster_bp_punten").Count);
+        Assert.Equal(6, TestData.Shapes(rooster, "rooster_ws_vlakken").Count);
+        Assert.Equal(4 + 3, TestData.Shapes(rooster, "rooster_mn_lijnen").Count);
+        Assert.Empty(Directory.GetFiles(folder, "roos*"));
+        Assert.True(File.Exists(Path.Combine(folder, "geometry", "in_sectie_v.gen")));
+        var logs = TestData.Logs(variant.Path);
+        Assert.Contains("Baswaq process successfully finished", logs);
+        Assert.Contains("Observations2", logs);
+        Assert.Contains("Spatial Analyst extension license is not available", logs);
+        Assert.Empty(TestData.Shapes(Path.Combine(folder, "geometry", "invoer.gdb"), "bodemhoogte_punten"));
+        Assert.False(result);
+    }
+
+    [Fact]
+    public async Task Convert_RefusesASwanFileOutsideItsSchematizationAndAMissingSchematization()
+    {
+        var (variant, swn) = SwanVariant();
+        var outside = Path.Combine(variant.Path, "models", "swan", "grid.swn");
+        File.Copy(swn, outside);
+        var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
+
+        Assert.False(await ConversionLogic.Convert(log, variant, new SwanData(outside), "grid1", outside, true, false, true, false, null, false, true));
+        Assert.False(await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid2", swn, true, false, true, false, null, false, true));
+
+        var logs = TestData.Logs(variant.Path);
+        Assert.Contains("SWAN file is not located in the model directory", logs);
+        Assert.Contains("SWAN model grid2 directory structure does not exists", logs);
+        Assert.False(Directory.Exists(Path.Combine(Path.GetDirectoryName(swn)!, LocalSettings.Instance.BaswaqRgfTemplateGdb)));
+    }
+
+    [Fact]
+    public void SwanInputInformation_SummarizesARectilinearGridAndTellsWhatIsInvalid()
+    {
+        var (_, swn) = SwanVariant();
+        var bad = Path.Combine(Path.GetDirectoryName(swn)!, "bad.swn");
+        File.WriteAllText(bad, "CGRID CURV 3\n");
+
+        Assert.Contains("Gridsize (m, n): 3, 2", ConversionLogic.GetSwanInputInformation(new SwanData(swn)));
+        Assert.Equal("No valid SWAN file selected", ConversionLogic.GetSwanInputInformation(null!));
+        Assert.StartsWith("Invalid definition for curvilinear grid", ConversionLogic.GetSwanInputInformation(new SwanData(bad)));
+    }
+}
