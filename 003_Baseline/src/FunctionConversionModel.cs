@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using ESRI.ArcGIS.Geodatabase;
@@ -9,8 +10,8 @@ namespace Baseline
     /// Conversion of the active variant to SWAN model input, with the parameters of the SWAN dialog
     /// (FunctionConversionModelUI): [0] variant folder, [1] model name, [2] folder of the SWAN input
     /// file, [3] SWAN input file, [4] datasets to convert, [5] elevation model name, [6] elevation
-    /// interpolation, [7] clip feature class or null. The datasets go through baswaq, as in the
-    /// other grid conversions.
+    /// interpolation, [7] clip feature class or null. The chosen datasets are exported for baswaq, which
+    /// turns them into model files on the grid of the SWAN file; these are read back into invoer.gdb.
     /// </summary>
     public class FunctionConversionModel : BaselineFunction
     {
@@ -23,10 +24,11 @@ namespace Baseline
         private readonly string _swanFile;
         private readonly Dictionary<string, bool> _datasets;
         private readonly string _elevationModel;
+        private readonly bool _zonalInterpolation;
         private readonly IFeatureClass _clipFeatureClass;
 
         public FunctionConversionModel(ModelType modelType, object parameters)
-            : base(modelType, 4)
+            : base(modelType, 5)
         {
             var list = (List<object>)parameters;
             _variant = (string)list[0];
@@ -35,6 +37,7 @@ namespace Baseline
             _swanFile = (string)list[3];
             _datasets = (Dictionary<string, bool>)list[4];
             _elevationModel = (string)list[5];
+            _zonalInterpolation = (bool)list[6];
             _clipFeatureClass = (IFeatureClass)list[7];
         }
 
@@ -48,24 +51,175 @@ namespace Baseline
         public override void Execute()
         {
             ReportProgress();
+            string functionLoggerName = Baseline.Log.ActivateFunctionLogger(GetType().Name, VariantDataHelper.LogPath(_variant));
+            Baseline.Log.Info(EnumLogType.Function, "Function logging now continues at this path: " + functionLoggerName);
+            Baseline.Log.Info(EnumLogType.Function, string.Format("Function activated at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
             var swanData = new SwanData(_swanFile);
-            string workingPath = string.IsNullOrEmpty(_modelName) ? _swanFolder : Path.Combine(_swanFolder, _modelName);
-            Directory.CreateDirectory(workingPath);
+            bool seaVariant = VariantDataHelper.IsSeaVariant(_variant);
 
             // As in the RGF conversion, only the first geometry of the clipping feature class is used.
             IGeometry clippingGeometry = null;
             if (_clipFeatureClass != null)
                 clippingGeometry = FeatureClassHelper.ReadFirstGeoemtryFromFeatureClass(_clipFeatureClass);
 
-            var baswaq = new Baswaq(Baseline, _variant, _swanFolder, workingPath, workingPath, swanData.GridFilenameRgf, _swanFile);
-            baswaq.GenerateInputFeatureClasses(VariantDataHelper.IsSeaVariant(_variant), clippingGeometry);
+            // The rooster geodatabase, the baswaq input and its log stay in the folder of the SWAN file; the exported
+            // datasets and the model files baswaq makes of them are in its geometry folder, read back into invoer.gdb.
+            string invoerPath = Path.Combine(_swanFolder, DataProtocol.Directories.Invoer);
+            Directory.CreateDirectory(invoerPath);
+            var baswaq = new Baswaq(Baseline, _variant, _swanFolder, _swanFolder, invoerPath, swanData.GridFilenameRgf, _swanFile);
+            IWorkspace workspace = GdbWorkspaceHelper.OpenBaselineGdb(_variant);
+            ExportDatasets(baswaq, workspace, invoerPath, clippingGeometry);
             ReportProgress();
-            baswaq.CreateModelInputFile(_modelName, _elevationModel);
+
+            // Bed levels are interpolated on the points of the rooster geodatabase only when the depth option chose the terrain.
+            if (_elevationModel == DataProtocol.Elevationmodel.TerrainElevationmodelName + DataProtocol.Elevationmodel.Terrain)
+            {
+                IFeatureClass bodemhoogte = _zonalInterpolation
+                    ? baswaq.InterpolateShapeBodemhoogteTerrainZonal(workspace.PathName, DataProtocol.BodemhoogteTypes[0], seaVariant, clippingGeometry)
+                    : baswaq.InterpolateShapeBodemhoogteTerrain(workspace.PathName, DataProtocol.BodemhoogteTypes[0], seaVariant, clippingGeometry);
+                string ascFileFullName;
+                if (EsriGenerate.UnGenerateWaquaAttributes(bodemhoogte, invoerPath, "in_bodemh", new List<string> { Baswaq.WaquaBodemhoogteFieldName }, out ascFileFullName, clippingGeometry) > 0)
+                    baswaq.CodeTable.AddBodemhoogte(ascFileFullName);
+                else
+                    Baseline.Log.Error(EnumLogType.Function, "in_bodemh has 0 records. Invalid for baswaq!");
+            }
             ReportProgress();
+
+            baswaq.CreateModelInputFile(_modelName, DataProtocol.BodemhoogteTypes[0]);
             string error = baswaq.Execute();
+            baswaq.DeleteGeneratedFiles();
             if (!string.IsNullOrEmpty(error))
                 throw new BaselineException(error);
             ReportProgress();
+
+            baswaq.GenerateInputFeatureClasses(seaVariant, clippingGeometry);
+            ReportProgress();
+            Baseline.Log.Info(EnumLogType.Function, string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+        }
+
+        /// <summary>
+        /// Writes the chosen datasets as ungenerate (and attribute) files into the geometry folder and enters each file in
+        /// baswaq's code table: river-bed zones as sections (dissolved into one polygon, ACTIEF = 1), the weirs' routes
+        /// and events, the river centre lines, output locations, and the flow-blocking lines and 'hwatvrij' polygon
+        /// outlines together as one high-water-free line file.
+        /// </summary>
+        private void ExportDatasets(Baswaq baswaq, IWorkspace workspace, string invoerPath, IGeometry clip)
+        {
+            string unGen, asc;
+            int count;
+            if (Chosen(DataProtocol.RiverBedZones.DatasetName))
+            {
+                string dissolved = @"IN_MEMORY\secties_dissolved";
+                IFeatureClass secties = Baseline.GeoProcessor.Dissolve(FeatureClassHelper.GetPathName(FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.RiverBedZones.DatasetName)), null, dissolved);
+                Baseline.GeoProcessor.AddFieldToFeatureClassVoid(secties, "ACTIEF", "LONG", 0);
+                IFeatureCursor update = secties.Update(null, false);
+                for (IFeature feature = update.NextFeature(); feature != null; feature = update.NextFeature())
+                {
+                    feature.set_Value(secties.FindField("ACTIEF"), 1);
+                    update.UpdateFeature(feature);
+                }
+                int rings;
+                count = EsriGenerate.UnGeneratePolygon(secties, invoerPath, "in_sectie", true, new List<string> { "ACTIEF" }, out unGen, out asc, out rings, clip);
+                if (rings > 1)
+                    throw new BaselineException("Featureclass " + DataProtocol.RiverBedZones.DatasetName + " has more than 1 exterior ring, invalid for baswaq!");
+                if (count == 0)
+                    throw new BaselineException("in_sectie_v has 0 records. Invalid for baswaq!");
+                baswaq.CodeTable.AddSecties(unGen, asc);
+            }
+            if (Chosen(Overlaten))
+            {
+                IFeatureClass routes = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.WeirsRoutes.DatasetName);
+                if (EsriGenerate.UnGeneratePolyline(routes, DataProtocol.RouteFeatClsProps.RouteIdFieldName, invoerPath, "in_overlaat", true, new List<string> { DataProtocol.RouteFeatClsProps.RouteIdFieldName }, out unGen, out asc, clip) > 0)
+                    baswaq.CodeTable.AddOverlatenRoutes(unGen, asc);
+                else
+                    Baseline.Log.Warn(EnumLogType.Function, "in_overlaat_l has 0 records. Invalid for baswaq. Skipping this step");
+                IFeatureClass events = FeatureClassHelper.OpenRoutePointEventFeatureClass(workspace, DataProtocol.WeirsRoutes.DatasetName, workspace, DataProtocol.WeirsEvents.DatasetName);
+                if (EsriGenerate.UnGeneratePoint(events.Search(null, true), DataProtocol.WeirsEvents.DatasetName, null, invoerPath, "in_overlaat", true, OverlatenEventsAttributes, out unGen, out asc, clip) == 0)
+                    throw new BaselineException("in_overlaat_p has 0 records. Invalid for baswaq!");
+                baswaq.CodeTable.AddOverlatenEvents(unGen, asc);
+            }
+            if (Chosen(DataProtocol.RiverCenterLines.DatasetName))
+            {
+                IFeatureClass rivierassen = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.RiverCenterLines.DatasetName);
+                if (EsriGenerate.UnGeneratePolyline(rivierassen, null, invoerPath, "in_rivieras", false, null, out unGen, out asc, clip) == 0)
+                    throw new BaselineException("in_rivieras_l has 0 records. Invalid for baswaq!");
+                baswaq.CodeTable.AddRivierAssen(unGen);
+            }
+            if (Chosen(DataProtocol.OutputLocationsPoints.DatasetName))
+            {
+                IFeatureClass locations = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.OutputLocationsPoints.DatasetName);
+                if (EsriGenerate.UnGeneratePoint(locations.Search(null, true), DataProtocol.OutputLocationsPoints.DatasetName, null, invoerPath, "in_uitvoer", true, null, out unGen, out asc, clip) > 0)
+                    baswaq.CodeTable.AddUitvoerlocaties(unGen, asc);
+            }
+            IFeatureClass hoogwatervrij = HoogwatervrijLijnen(workspace, Chosen(DataProtocol.FlowblockingLines.DatasetName), Chosen(DataProtocol.FlowblockingPolygons.DatasetName));
+            if (hoogwatervrij != null)
+            {
+                if (EsriGenerate.UnGeneratePolyline(hoogwatervrij, null, invoerPath, "in_schot", false, null, out unGen, out asc, clip) == 0)
+                    throw new BaselineException("in_schot_l has 0 records. Invalid for baswaq!");
+                baswaq.CodeTable.AddHoogwatervrij(unGen);
+            }
+        }
+
+        /// <summary>The crest, left, right, type, slopes, width and roughness of the weir events, in baswaq's order.</summary>
+        private static readonly List<string> OverlatenEventsAttributes = new List<string>
+        {
+            "ELEVATION_CREST", "ELEVATION_LEFT", "ELEVATION_RIGHT", "TYPE", "SLOPE_LEFT", "SLOPE_RIGHT", "CREST_WIDTH", "ROUGHNESS_CODE"
+        };
+
+        private bool Chosen(string dataset)
+        {
+            bool chosen;
+            return _datasets.TryGetValue(dataset, out chosen) && chosen;
+        }
+
+        /// <summary>
+        /// The chosen flow-blocking lines and the outlines of the flow-blocking polygons marked 'hwatvrij' in one line
+        /// class of the scratch geodatabase, or null when neither is chosen.
+        /// </summary>
+        private static IFeatureClass HoogwatervrijLijnen(IWorkspace workspace, bool lines, bool polygons)
+        {
+            if (!lines && !polygons)
+                return null;
+            IWorkspace scratch = GdbWorkspaceHelper.ReturnFileGdbDefaultScratchWorkspace();
+            const string name = "hoogwatervrij_lijnen";
+            if (FeatureClassHelper.ExistsFeatureClass(scratch, name))
+                FeatureClassHelper.DeleteFeatureClass(Path.Combine(scratch.PathName, name));
+            IFeatureClass source = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.FlowblockingLines.DatasetName);
+            IFeatureClass result = FeatureClassHelper.CreateFeatureClass(scratch, ((IGeoDataset)source).SpatialReference, name, esriGeometryType.esriGeometryPolyline);
+            IFeatureCursor insert = result.Insert(true);
+            if (lines)
+            {
+                IFeatureCursor cursor = source.Search(null, false);
+                for (IFeature feature = cursor.NextFeature(); feature != null; feature = cursor.NextFeature())
+                    Insert(result, insert, feature.ShapeCopy);
+            }
+            if (polygons)
+            {
+                IFeatureClass vlakken = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.FlowblockingPolygons.DatasetName);
+                IFeatureCursor cursor = vlakken.Search(new QueryFilterClass { WhereClause = "CHARACTERISTICS = 'hwatvrij'" }, false);
+                for (IFeature feature = cursor.NextFeature(); feature != null; feature = cursor.NextFeature())
+                {
+                    var rings = (IGeometryCollection)feature.ShapeCopy;
+                    var outline = new PolylineClass();
+                    object missing = Type.Missing;
+                    for (int i = 0; i < rings.GeometryCount; i++)
+                    {
+                        var path = new PathClass();
+                        path.AddPointCollection((IPointCollection)rings.get_Geometry(i));
+                        ((IGeometryCollection)outline).AddGeometry(path, ref missing, ref missing);
+                    }
+                    Insert(result, insert, outline);
+                }
+            }
+            insert.Flush();
+            return result;
+        }
+
+        private static void Insert(IFeatureClass featureClass, IFeatureCursor cursor, IGeometry shape)
+        {
+            IFeatureBuffer buffer = featureClass.CreateFeatureBuffer();
+            buffer.Shape = shape;
+            cursor.InsertFeature(buffer);
         }
 
         private void ReportProgress()

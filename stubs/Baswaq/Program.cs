@@ -4,7 +4,11 @@
 // into the working folder: roos-id.asc ("id,m,n" per grid point, id = (n-1)*mmax+m), the points roos-bp_p.gen (grid
 // points) and roos-ws_p.gen (cell centres), the cell polygons roos-ws_v.gen, roos-bp_v.gen, roos-u_v.gen and
 // roos-v_v.gen, and the grid lines roos-m_l.gen and roos-n_l.gen. With 21 (a GRD file), 23 and 24 it writes the grid
-// as an RGF file. The model input (codes 41 and up) it only lists. The log's last line says it finished.
+// as an RGF file. With the model input (codes 41 and up) it writes, beside the exported files, the model files the
+// core reads back: rrbbw_v.gen (the grid cells whose centre lies in the sections of 41) and srrbbw_l.gen (their outer
+// cell edges); ovlbw_l.gen/.asc (the weir lines of 101, each with the values of its nearest weir point of 102/104,
+// padded to baswaq's ten attributes) and shwvlbw_l.gen (the high-water-free lines of 151), these two as given, not
+// laid onto the grid lines. Other codes it only lists. The log's last line says it finished.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,6 +51,7 @@ namespace Baswaq
                     if (codes.Any(c => c.Key == "31")) WriteRooster(Directory.GetCurrentDirectory(), x, y);
                     foreach (var c in codes.Where(c => int.TryParse(c.Key, out int n) && n >= 41 && n != 132))
                         Console.WriteLine("Model input " + c.Key + ": " + c.Value);
+                    WriteModelFiles(codes, x, y);
                 }
                 Console.WriteLine("Schrijven bestanden klaar");
                 return 0;
@@ -191,6 +196,117 @@ namespace Baswaq
             File.WriteAllText(Path.Combine(folder, "roos-m_l.gen"), mLines.ToString());
             File.WriteAllText(Path.Combine(folder, "roos-n_l.gen"), nLines.ToString());
             Console.WriteLine("Rooster files written in " + folder);
+        }
+
+        private static void WriteModelFiles(List<KeyValuePair<string, string>> codes, double[,] x, double[,] y)
+        {
+            Func<string, string> file = code => codes.Where(c => c.Key == code).Select(c => Local(c.Value)).FirstOrDefault();
+            var input = codes.FirstOrDefault(c => int.TryParse(c.Key, out int n) && n >= 41 && n != 132);
+            if (input.Key == null) return;
+            string folder = Path.GetDirectoryName(Local(input.Value));
+            Func<double, double, string> xy = (a, b) => a.ToString("R", En) + "," + b.ToString("R", En);
+            if (file("41") != null)
+            {
+                var sections = ReadBlocks(file("41"));
+                int mm = x.GetLength(0) - 1, nn = x.GetLength(1) - 1;
+                var active = new bool[mm, nn];
+                var cells = new Shapes();
+                for (int n = 0; n < nn; n++)
+                    for (int m = 0; m < mm; m++)
+                    {
+                        active[m, n] = Inside(sections, (x[m, n] + x[m + 1, n] + x[m, n + 1] + x[m + 1, n + 1]) / 4, (y[m, n] + y[m + 1, n] + y[m, n + 1] + y[m + 1, n + 1]) / 4);
+                        if (active[m, n])
+                            cells.Add(n * mm + m + 1, xy(x[m, n], y[m, n]), xy(x[m + 1, n], y[m + 1, n]), xy(x[m + 1, n + 1], y[m + 1, n + 1]), xy(x[m, n + 1], y[m, n + 1]), xy(x[m, n], y[m, n]));
+                    }
+                var edges = new Shapes();
+                int edge = 0;
+                Func<int, int, bool> on = (m, n) => m >= 0 && n >= 0 && m < mm && n < nn && active[m, n];
+                for (int n = 0; n < nn; n++)
+                    for (int m = 0; m < mm; m++)
+                    {
+                        if (!active[m, n]) continue;
+                        if (!on(m, n - 1)) edges.Add(++edge, xy(x[m, n], y[m, n]), xy(x[m + 1, n], y[m + 1, n]));
+                        if (!on(m + 1, n)) edges.Add(++edge, xy(x[m + 1, n], y[m + 1, n]), xy(x[m + 1, n + 1], y[m + 1, n + 1]));
+                        if (!on(m, n + 1)) edges.Add(++edge, xy(x[m + 1, n + 1], y[m + 1, n + 1]), xy(x[m, n + 1], y[m, n + 1]));
+                        if (!on(m - 1, n)) edges.Add(++edge, xy(x[m, n + 1], y[m, n + 1]), xy(x[m, n], y[m, n]));
+                    }
+                File.WriteAllText(Path.Combine(folder, "rrbbw_v.gen"), cells.ToString());
+                File.WriteAllText(Path.Combine(folder, "srrbbw_l.gen"), edges.ToString());
+            }
+            if (file("101") != null)
+            {
+                var points = file("102") == null ? new List<double[]>() : File.ReadAllLines(file("102")).Where(l => l.Trim() != "END" && l.Trim().Length > 0)
+                    .Select(l => Numbers(new[] { l })).ToList();
+                var values = file("104") == null ? new Dictionary<int, string[]>() : File.ReadAllLines(file("104")).Where(l => l.Trim().Length > 0)
+                    .Select(l => l.Split(',')).ToDictionary(a => int.Parse(a[0].Split('.')[0], En), a => a.Skip(1).ToArray());
+                var lines = new Shapes();
+                var attributes = new StringBuilder();
+                int id = 0;
+                foreach (var line in ReadBlocks(file("101")))
+                {
+                    lines.Add(++id, line.Item2.Select(p => xy(p[0], p[1])).ToArray());
+                    var nearest = points.OrderBy(p => Distance(line.Item2, p[1], p[2])).FirstOrDefault();
+                    string[] own;
+                    if (nearest == null || !values.TryGetValue((int)nearest[0], out own)) own = new string[0];
+                    attributes.AppendLine(string.Join(",", new[] { id.ToString(En) }.Concat(own.Select(v => v.Trim())).Concat(Enumerable.Repeat("0", 10)).Take(11)));
+                }
+                File.WriteAllText(Path.Combine(folder, "ovlbw_l.gen"), lines.ToString());
+                File.WriteAllText(Path.Combine(folder, "ovlbw_l.asc"), attributes.ToString());
+            }
+            if (file("151") != null)
+            {
+                var lines = new Shapes();
+                int id = 0;
+                foreach (var line in ReadBlocks(file("151"))) lines.Add(++id, line.Item2.Select(p => xy(p[0], p[1])).ToArray());
+                File.WriteAllText(Path.Combine(folder, "shwvlbw_l.gen"), lines.ToString());
+            }
+            Console.WriteLine("Model files written in " + folder);
+        }
+
+        /// <summary>The blocks of an ungenerate file: an id line, vertex lines, END; an END in place of an id ends it.</summary>
+        private static List<Tuple<int, List<double[]>>> ReadBlocks(string file)
+        {
+            var blocks = new List<Tuple<int, List<double[]>>>();
+            List<double[]> vertices = null;
+            foreach (var raw in File.ReadAllLines(file))
+            {
+                var line = raw.Trim();
+                if (line.Length == 0) continue;
+                if (vertices == null)
+                {
+                    if (line == "END") break;
+                    vertices = new List<double[]>();
+                    blocks.Add(Tuple.Create((int)Numbers(new[] { line })[0], vertices));
+                }
+                else if (line == "END") vertices = null;
+                else vertices.Add(Numbers(new[] { line }));
+            }
+            return blocks;
+        }
+
+        /// <summary>Even-odd rule over every ring, so the holes (id -99999) of a polygon lie outside it.</summary>
+        private static bool Inside(List<Tuple<int, List<double[]>>> rings, double px, double py)
+        {
+            bool inside = false;
+            foreach (var ring in rings)
+                for (int i = 0, j = ring.Item2.Count - 1; i < ring.Item2.Count; j = i++)
+                {
+                    double[] a = ring.Item2[i], b = ring.Item2[j];
+                    if ((a[1] > py) != (b[1] > py) && px < (b[0] - a[0]) * (py - a[1]) / (b[1] - a[1]) + a[0]) inside = !inside;
+                }
+            return inside;
+        }
+
+        private static double Distance(List<double[]> line, double px, double py)
+        {
+            double best = double.MaxValue;
+            for (int i = 1; i < line.Count; i++)
+            {
+                double ax = line[i - 1][0], ay = line[i - 1][1], dx = line[i][0] - ax, dy = line[i][1] - ay;
+                double t = dx == 0 && dy == 0 ? 0 : Math.Max(0, Math.Min(1, ((px - ax) * dx + (py - ay) * dy) / (dx * dx + dy * dy)));
+                best = Math.Min(best, Math.Sqrt(Math.Pow(ax + t * dx - px, 2) + Math.Pow(ay + t * dy - py, 2)));
+            }
+            return best;
         }
 
         /// <summary>Ungenerate blocks: the id, its vertices "x,y", END; a last END closes the file.</summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Baseline.Tools.Tests
@@ -30,20 +31,41 @@ namespace Baseline.Tools.Tests
             return File.ReadAllLines(Path.Combine(gdb, featureClass + ".fc")).Skip(2).Count(l => l.Length > 0);
         }
 
+        /// <summary>Appends rows ("oid|wkt|fields") to a feature class or table of the variant's geodatabase.</summary>
+        private static void Add(string variant, string dataset, params string[] rows)
+        {
+            var path = Path.Combine(variant, "baseline.gdb", dataset);
+            Assert.True(File.Exists(path), path);
+            File.AppendAllText(path, string.Concat(rows.Select(r => r.Replace("|", "\t") + "\n")));
+        }
+
+        /// <summary>The dialog filled with a model name and the SWAN file, the given options checked, the others not.</summary>
+        private static List<object> DialogValues(string swn, params string[] options)
+        {
+            var offered = new[] { "Depth from terr/raster", "Obstacles", "Output locs", "elevation interpolation" };
+            return (List<object>)Dialog.Run(() => new FunctionConversionModelUI().Execute(false), rows =>
+            {
+                Dialog.Type(rows[2], "run1");
+                Dialog.Type(rows[3], swn);
+                foreach (var box in rows.SelectMany(r => Dialog.All<CheckBox>(r)).Where(c => offered.Contains(c.Text)))
+                    box.Checked = options.Contains(box.Text);
+            });
+        }
+
         [Fact]
-        public void SwanConversionWritesTheBaswaqModelInputAndRunsBaswaqOnIt()
+        public void SwanConversionExportsTheChosenDatasetsAndReadsBaswaqsModelFilesIntoTheInputGeodatabase()
         {
             var system = Stand.Start();
             var variant = Stand.NewVariant();
             system.Settings.ActiveVariantPath = variant;
             var swn = SwanFile(variant, Rectilinear);
+            Add(variant, "models/section_polygons.fc", "1|POLYGON ((1000 2000, 1200 2000, 1200 2200, 1000 2200, 1000 2000))|main");
+            Add(variant, "locations/output_location_points.fc", "1|POINT (1150 2150)|buoy");
 
-            var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI().Execute(false), rows =>
-            {
-                Dialog.Type(rows[2], "run1");
-                Dialog.Type(rows[3], swn);
-            });
+            var input = DialogValues(swn, "Output locs");
             Assert.Equal(new object[] { variant, "run1", Path.GetDirectoryName(swn), swn }, input.Take(4));
+            Assert.Equal(new[] { DataProtocol.RiverBedZones.DatasetName, DataProtocol.OutputLocationsPoints.DatasetName },
+                ((Dictionary<string, bool>)input[4]).Keys);
             Assert.Null(input[7]);
 
             var function = new FunctionConversionModel(ModelType.Swan, input);
@@ -53,12 +75,55 @@ namespace Baseline.Tools.Tests
             function.Execute();
 
             Assert.Equal(function.ProgressSteps, reported.Count);
-            var working = Path.Combine(Path.GetDirectoryName(swn), "run1");
-            Assert.Equal(new[] { "1", "run1", "2", "4", "11", working, "26", "CGRID XPC=1000 YPC=2000 ALPC=0. XLENC=300 YLENC=200 MXC=3 MYC=2", "132", "2" },
-                File.ReadAllLines(Path.Combine(working, system.Settings.BaswaqWaquaInputFile)));
-            Assert.True(Directory.Exists(Path.Combine(working, system.Settings.BaswaqWaquaTemplateGdb)));
-            var log = Assert.Single(Directory.GetFiles(VariantDataHelper.LogPath(variant), "baswaq_*.log"));
-            Assert.EndsWith("klaar", File.ReadAllLines(log).Last());
+            var folder = Path.GetDirectoryName(swn);
+            var geometry = Path.Combine(folder, "geometry");
+            // baswaq read the exported datasets under their codes; its input and batch files are gone, its log stays.
+            var log = File.ReadAllLines(Path.Combine(folder, system.Settings.BaswaqLogFile));
+            Assert.Equal(new[] { "41", "42", "61", "62" }, log.Where(l => l.StartsWith("Model input ")).Select(l => l.Split(' ', ':')[2]));
+            Assert.Contains("Model input 41: " + Path.Combine(geometry, "in_sectie_v.gen"), log);
+            Assert.EndsWith("klaar", log.Last());
+            Assert.Empty(Directory.GetFiles(folder, "*.inv").Concat(Directory.GetFiles(folder, "*.bat")));
+            Assert.Single(Directory.GetFiles(VariantDataHelper.LogPath(variant), "baswaq_*.log"));
+
+            // The model files on the grid, read back: the four cells of the sections and their eight outer edges.
+            var invoer = Path.Combine(geometry, system.Settings.BaswaqWaquaTemplateGdb);
+            Assert.Equal(4, Rows(invoer, "rekenroosterbegrenzing_vlakken"));
+            Assert.Contains(File.ReadAllLines(Path.Combine(invoer, "rekenroosterbegrenzing_vlakken.fc")), l => l.EndsWith("\tPOLYGON ((1100 2100, 1100 2200, 1200 2200, 1200 2100, 1100 2100))\t5"));
+            Assert.Equal(8, Rows(invoer, "schotjes_rekenrooster_lijnen"));
+            Assert.Equal(0, Rows(invoer, "overlaten_lijnen"));
+        }
+
+        [Fact]
+        public void SwanConversionWithDepthExportsItsDatasetsAndStopsAtTheBedLevelsWithoutTheAnalystLicences()
+        {
+            var system = Stand.Start();
+            var variant = Stand.NewVariant("sea1", true);
+            system.Settings.ActiveVariantPath = variant;
+            var swn = SwanFile(variant, Rectilinear);
+            Add(variant, "models/section_polygons.fc", "1|POLYGON ((1000 2000, 1300 2000, 1300 2200, 1000 2200, 1000 2000))|main");
+            Add(variant, "models/flow_blocking_lines.fc", "1|LINESTRING (1200 2000, 1200 2200)|dam");
+            Add(variant, "models/flow_blocking_polygons.fc", "1|POLYGON ((1010 2010, 1090 2010, 1090 2090, 1010 2090, 1010 2010))|hwatvrij",
+                "2|POLYGON ((1110 2010, 1190 2010, 1190 2090, 1110 2090, 1110 2010))|other");
+
+            var input = DialogValues(swn, "Depth from terr/raster");
+            Assert.Equal(DataProtocol.Elevationmodel.TerrainElevationmodelName + DataProtocol.Elevationmodel.Terrain, input[5]);
+            // The command makes the rooster geodatabase of the grid first when the depth comes from the terrain.
+            var rgf = new FunctionConvertRgf(new List<object> { variant, swn, new Dictionary<string, bool> { { "onlyroosmnl", false } }, null });
+            rgf.Validate();
+            rgf.Execute();
+
+            var function = new FunctionConversionModel(ModelType.Swan, input);
+            function.Validate();
+            var refusal = Assert.Throws<BaselineException>(() => function.Execute());
+            Assert.Contains("InterpolateShape is not licensed", refusal.Message);
+
+            // Before the bed levels: the sections and one high-water-free line file of the flow-blocking line and the
+            // outline of the 'hwatvrij' polygon; baswaq has not run.
+            var geometry = Path.Combine(Path.GetDirectoryName(swn), "geometry");
+            Assert.True(File.Exists(Path.Combine(geometry, "in_sectie_v.gen")));
+            Assert.Equal(2, File.ReadAllLines(Path.Combine(geometry, "in_schot_l.gen")).Count(l => l.Length == 10));
+            Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(swn), system.Settings.BaswaqLogFile)));
+            Assert.Empty(Directory.GetFiles(geometry, "rrbbw_v.gen"));
         }
 
         [Fact]
