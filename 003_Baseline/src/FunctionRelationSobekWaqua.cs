@@ -198,7 +198,7 @@ namespace Baseline
             }
             finally
             {
-                if (featurecursor != null)
+                if (featurecursor != null && System.Runtime.InteropServices.Marshal.IsComObject(featurecursor))
                 {
                     // The COM cursor holds a geodatabase lock until it is released. It is released
                     // even when writing fails.
