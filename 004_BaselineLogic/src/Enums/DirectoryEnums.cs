@@ -26,13 +26,14 @@ namespace Baseline.Logic
     }
 
     /// <summary>
-    /// Any is used where either a variant or a measure is accepted.
+    /// Any is used where either a variant or a measure is accepted. Input is the variant a model is made from (the
+    /// panes validate and create it under that name): the same value as Variant.
     /// </summary>
     public enum VariantType
     {
         Measure,
         Variant,
         Any,
-        Input
+        Input = Variant
     }
 }
