@@ -288,24 +288,24 @@ namespace Baseline
             // An existing target is emptied so that its schema is kept. Otherwise the template
             // structure is copied in. In both cases, selected lines are then appended to an empty
             // class.
+            if (!FeatureClassHelper.ExistsFeatureClass(templateWorkspace, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name))
+                throw new BaselineException(string.Format(Baseline_Core.ErrorTemplateFeatureClassNotFound, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name, GeoDatabaseHelper.DataProtocol.FileNames.BaselineGDB, templateWorkspace.PathName));
+
             if (FeatureClassHelper.ExistsFeatureClass(workspace, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name))
                 FeatureClassHelper.DeleteAllRecords(FeatureClassHelper.OpenFeatureClass(workspace, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name));
             else
                 FeatureClassHelper.CopyFeatureClass(templateWorkspace, GeoDatabaseHelper.DataProtocol.RuwheidLijnen, workspace, GeoDatabaseHelper.DataProtocol.RuwheidLijnen);
-
-            if (!FeatureClassHelper.ExistsFeatureClass(templateWorkspace, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name))
-                throw new BaselineException(string.Format(Baseline_Core.ErrorTemplateFeatureClassNotFound, GeoDatabaseHelper.DataProtocol.RuwheidLijnen.Name, GeoDatabaseHelper.DataProtocol.FileNames.BaselineGDB, templateWorkspace.PathName));
         }
 
         private void CopyRuwheidPunten(IWorkspace templateWorkspace)
         {
+            if (!FeatureClassHelper.ExistsFeatureClass(templateWorkspace, GeoDatabaseHelper.DataProtocol.RuwheidPunten.Name))
+                throw new BaselineException(string.Format(Baseline_Core.ErrorTemplateFeatureClassNotFound, GeoDatabaseHelper.DataProtocol.RuwheidPunten.Name, GeoDatabaseHelper.DataProtocol.FileNames.BaselineGDB, templateWorkspace.PathName));
+
             if (FeatureClassHelper.ExistsFeatureClass(workspace, GeoDatabaseHelper.DataProtocol.RuwheidPunten.Name))
                 FeatureClassHelper.DeleteAllRecords(FeatureClassHelper.OpenFeatureClass(workspace, GeoDatabaseHelper.DataProtocol.RuwheidPunten.Name));
             else
                 FeatureClassHelper.CopyFeatureClass(templateWorkspace, GeoDatabaseHelper.DataProtocol.RuwheidPunten, workspace, GeoDatabaseHelper.DataProtocol.RuwheidPunten);
-
-            if (!FeatureClassHelper.ExistsFeatureClass(templateWorkspace, GeoDatabaseHelper.DataProtocol.RuwheidPunten.Name))
-                throw new BaselineException(string.Format(Baseline_Core.ErrorTemplateFeatureClassNotFound, GeoDatabaseHelper.DataProtocol.RuwheidPunten.Name, GeoDatabaseHelper.DataProtocol.FileNames.BaselineGDB, templateWorkspace.PathName));
         }
 
         /// <summary>

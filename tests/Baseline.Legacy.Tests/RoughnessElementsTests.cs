@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Baseline.Jobs.Tests;
+using Xunit;
+
+namespace Baseline.Legacy.Tests
+{
+    /// <summary>
+    /// Create roughness elements from the values of a batch's roughness list (the dialog always selects the ecotope
+    /// roughness polygons, whose dissolve keeps the first KENMERK through a statistics field).
+    /// </summary>
+    [Collection("Jobs")]
+    public class RoughnessElementsTests
+    {
+        [Fact]
+        public void LinesAndPointsOnlyFillTheirRoughnessClassesAndLeaveThePolygons()
+        {
+            var system = Stand.Start();
+            var variant = ConversionWaquaTests.OlderVariant("v1");
+            system.Settings.ActiveVariant = variant;
+            var ruwheid = Path.Combine(variant, "baseline.gdb", "ruwheid");
+            File.WriteAllText(Path.Combine(ruwheid, "heggen.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
+                + "OBJECTID:OID\tShape:Geometry\tRUWHEIDSCODE:Integer\tKENMERK:String:100\n1\tLINESTRING (0 0, 50 0)\t1201\thaag\n");
+            File.WriteAllText(Path.Combine(ruwheid, "bomen.fc"), "#FEATURECLASS\tgeometry=Point\tsrid=28992\thasZ=0\tshape=Shape\n"
+                + "OBJECTID:OID\tShape:Geometry\tKENMERK:String:100\tDIAMETER:Double\tHOOGTE:Double\n1\tPOINT (3 4)\teik\t0.5\t12\n2\tPOINT (8 4)\tbeuk\t0.4\t10\n");
+            Data.Add(variant, "ruwheid/ruwheid_vlakken.fc", "1|POLYGON ((0 0, 10 0, 10 10, 0 0))|102|gras");
+            Data.Add(variant, "ruwheid/ruwheid_lijnen.fc", "1|LINESTRING (0 9, 9 9)|1|old");
+
+            var function = new FunctionCreateRoughnessElements(new List<string> { variant, "heggen", "bomen" });
+            function.Validate();
+            function.Execute();
+
+            // no polygon class was chosen: the roughness polygons stay as they were
+            Assert.Equal(new[] { "1\tPOLYGON ((0 0, 10 0, 10 10, 0 0))\t102\tgras" }, Data.Rows(variant, "ruwheid/ruwheid_vlakken.fc"));
+            Assert.Equal(new[] { "1201|haag" }, Data.Rows(variant, "ruwheid/ruwheid_lijnen.fc").Select(r => string.Join("|", r.Split('\t').Skip(2))));
+            Assert.Equal(new[] { "eik", "beuk" }, Data.Rows(variant, "ruwheid/ruwheid_punten.fc").Select(r => r.Split('\t')[2]));
+        }
+
+        [Fact]
+        public void LinesRefusedForAMissingTemplateKeepTheVariantsLines()
+        {
+            var system = Stand.Start();
+            var variant = ConversionWaquaTests.OlderVariant("v1");
+            system.Settings.ActiveVariant = variant;
+            File.WriteAllText(Path.Combine(variant, "baseline.gdb", "ruwheid", "heggen.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
+                + "OBJECTID:OID\tShape:Geometry\tRUWHEIDSCODE:Integer\tKENMERK:String:100\n");
+            Data.Add(variant, "ruwheid/ruwheid_lijnen.fc", "1|LINESTRING (0 9, 9 9)|1|old");
+            var template = Path.Combine(system.Settings.TemplateVariantGeoDatabasePath, "ruwheid", "ruwheid_lijnen.fc");
+            File.Move(template, template + ".away");
+            try
+            {
+                var function = new FunctionCreateRoughnessElements(new List<string> { variant, "heggen" });
+                var e = Assert.Throws<BaselineException>(() => function.Execute());
+                Assert.Contains("ruwheid_lijnen", e.Message);
+                Assert.Single(Data.Rows(variant, "ruwheid/ruwheid_lijnen.fc"));
+            }
+            finally
+            {
+                File.Move(template + ".away", template);
+            }
+        }
+    }
+}
