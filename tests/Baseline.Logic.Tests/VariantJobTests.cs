@@ -17,7 +17,7 @@ using Xunit;
 public class VariantJobTests
 {
     [Fact]
-    public void InstallUserData_UnpacksTheShippedTemplatesAndRestoresMissingFiles()
+    public void InstallUserData_UnpacksTheShippedTemplatesAndExecutablesAndRestoresMissingFiles()
     {
         // TestData's module initializer ran the install from the shipped templates.zip.
         var layer = LocalSettings.Instance.GetTemplateLayerPath(VariantType.Variant, SurfaceType.Land);
@@ -26,6 +26,8 @@ public class VariantJobTests
         Assert.True(Directory.Exists(LocalSettings.Instance.GetBaswaqGeodatabasePath(SurfaceType.Land, BaswaqType.Waqua)));
         Assert.True(Directory.Exists(GeodatabaseHelper.GetPathToBaselineDatabase(LocalSettings.Instance.GetDefaultTemplate(VariantType.Measure, SurfaceType.Sea))));
         Assert.True(File.Exists(Path.Combine(LocalSettings.UserDataPath, LocalSettings.SettingsFile)));
+        // executables.zip: the baswaq launcher keeps its execute bit, so the batch file's shell can start it.
+        Assert.True(File.GetUnixFileMode(LocalSettings.Instance.BaswaqExecutablePath).HasFlag(UnixFileMode.UserExecute));
 
         File.Delete(layer);
         UserDataHelper.InstallUserData();
