@@ -1,12 +1,15 @@
 namespace Baseline.Logic.Enums
 {
-    /// <summary>Land variants carry a terrain, sea variants an elevation raster.</summary>
+    /// <summary>
+    /// Land variants carry a terrain, sea variants an elevation raster. Default is the surface of the default
+    /// templates, whose projection the settings hold: the same value as Land.
+    /// </summary>
     public enum SurfaceType
     {
         Unknown,
         Land,
         Sea,
-        Default
+        Default = Land
     }
 
     public enum ValidationResultType
