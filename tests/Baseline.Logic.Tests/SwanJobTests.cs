@@ -50,6 +50,22 @@ public class SwanJobTests
     }
 
     [Fact]
+    public async Task Convert_OfACurvilinearGridTurnsItsGrdFileIntoAnRgfFileBeforeTheRooster()
+    {
+        var (variant, swn) = SwanVariant();
+        var folder = Path.GetDirectoryName(swn)!;
+        File.WriteAllText(Path.Combine(folder, "grid.grd"), "1000 1100 1200\n1000 1100 1200\n2000 2000 2000\n2100 2100 2100\n");
+        File.WriteAllText(swn, "CGRID CURVILINEAR 2 1 CIRCLE 36\nREAD COOR 1. 'grid.grd' 4 0 1 FREE\n");
+        var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
+
+        await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid1", swn, true, false, true, false, null, false, true);
+
+        Assert.True(File.Exists(Path.Combine(folder, "grid.rgf")));
+        Assert.Equal(6, TestData.Shapes(Path.Combine(folder, LocalSettings.Instance.BaswaqRgfTemplateGdb), "rooster_bp_punten").Count);
+        Assert.Contains("Spatial Analyst extension license is not available", TestData.Logs(variant.Path));
+    }
+
+    [Fact]
     public async Task Convert_RefusesASwanFileOutsideItsSchematizationAndAMissingSchematization()
     {
         var (variant, swn) = SwanVariant();
