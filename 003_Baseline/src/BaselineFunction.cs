@@ -48,7 +48,7 @@ namespace Baseline
         }
 
         /// <summary>
-        /// Only the Swan model type has a function name; every other model type throws.
+        /// The Swan, Waqua and Delft3D model types have a function name; every other model type throws.
         /// </summary>
         public BaselineFunction(ModelType modelType, int progressSteps)
         {
@@ -58,6 +58,12 @@ namespace Baseline
             {
                 case ModelType.Swan:
                     Name = "Conversion Swan";
+                    break;
+                case ModelType.Waqua:
+                    Name = "Conversion Waqua";
+                    break;
+                case ModelType.Delft3D:
+                    Name = "Conversion Delft3D";
                     break;
                 default:
                     throw new BaselineException(Baseline_Core.ErrorCannotCreateFunction);

@@ -12,6 +12,9 @@ namespace Baseline
     /// file, [3] SWAN input file, [4] datasets to convert, [5] elevation model name, [6] elevation
     /// interpolation, [7] clip feature class or null. The chosen datasets are exported for baswaq, which
     /// turns them into model files on the grid of the SWAN file; these are read back into invoer.gdb.
+    /// WAQUA and Delft3D take the older dialog's list (FunctionConversionModelUI.Legacy.cs) on a variant of the older
+    /// protocol: [2] the model's grid folder, [3] its RGF file, which is baswaq's grid, and [6] the bed-level type; they
+    /// export the older datasets, with the measuring points, wells, river kilometres and structures beside them.
     /// </summary>
     public class FunctionConversionModel : BaselineFunction
     {
@@ -26,6 +29,9 @@ namespace Baseline
         private readonly string _elevationModel;
         private readonly bool _zonalInterpolation;
         private readonly IFeatureClass _clipFeatureClass;
+        private readonly bool _older;
+        private readonly string _gridFile;
+        private readonly string _bodemhoogteType = DataProtocol.BodemhoogteTypes[0];
 
         public FunctionConversionModel(ModelType modelType, object parameters)
             : base(modelType, 5)
@@ -34,15 +40,29 @@ namespace Baseline
             _variant = (string)list[0];
             _modelName = (string)list[1];
             _swanFolder = (string)list[2];
-            _swanFile = (string)list[3];
             _datasets = (Dictionary<string, bool>)list[4];
             _elevationModel = (string)list[5];
+            _older = modelType != ModelType.Swan;
+            if (_older)
+            {
+                _gridFile = (string)list[3];
+                _bodemhoogteType = (string)list[6];
+                return;
+            }
+            _swanFile = (string)list[3];
             _zonalInterpolation = (bool)list[6];
             _clipFeatureClass = (IFeatureClass)list[7];
         }
 
         public void Validate()
         {
+            if (_older)
+            {
+                GeoDatabaseHelper.CheckActiveVariant(_variant);
+                if (!File.Exists(_gridFile))
+                    throw new BaselineException("The grid file " + _gridFile + " does not exist.");
+                return;
+            }
             VariantDataHelper.CheckActiveVariant(_variant);
             if (!File.Exists(_swanFile) || !new SwanData(_swanFile).IsValid())
                 throw new BaselineException("The SWAN input file " + _swanFile + " is not valid.");
@@ -51,10 +71,9 @@ namespace Baseline
         public override void Execute()
         {
             ReportProgress();
-            string functionLoggerName = Baseline.Log.ActivateFunctionLogger(GetType().Name, VariantDataHelper.LogPath(_variant));
+            string functionLoggerName = Baseline.Log.ActivateFunctionLogger(GetType().Name, _older ? GeoDatabaseHelper.LogPath(_variant) : VariantDataHelper.LogPath(_variant));
             Baseline.Log.Info(EnumLogType.Function, "Function logging now continues at this path: " + functionLoggerName);
             Baseline.Log.Info(EnumLogType.Function, string.Format("Function activated at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
-            var swanData = new SwanData(_swanFile);
             bool seaVariant = VariantDataHelper.IsSeaVariant(_variant);
 
             // As in the RGF conversion, only the first geometry of the clipping feature class is used.
@@ -64,19 +83,20 @@ namespace Baseline
 
             // The rooster geodatabase, the baswaq input and its log stay in the folder of the SWAN file; the exported
             // datasets and the model files baswaq makes of them are in its geometry folder, read back into invoer.gdb.
-            string invoerPath = Path.Combine(_swanFolder, DataProtocol.Directories.Invoer);
+            string invoerPath = Path.Combine(_swanFolder, _older ? GeoDatabaseHelper.DataProtocol.DirectoryNames.Invoer : DataProtocol.Directories.Invoer);
             Directory.CreateDirectory(invoerPath);
-            var baswaq = new Baswaq(Baseline, _variant, _swanFolder, _swanFolder, invoerPath, swanData.GridFilenameRgf, _swanFile);
-            IWorkspace workspace = GdbWorkspaceHelper.OpenBaselineGdb(_variant);
+            var baswaq = new Baswaq(Baseline, _variant, _swanFolder, _swanFolder, invoerPath, _older ? _gridFile : new SwanData(_swanFile).GridFilenameRgf, _swanFile);
+            IWorkspace workspace = _older ? GeoDatabaseHelper.OpenBaselineGDB(_variant) : GdbWorkspaceHelper.OpenBaselineGdb(_variant);
             ExportDatasets(baswaq, workspace, invoerPath, clippingGeometry);
             ReportProgress();
 
             // Bed levels are interpolated on the points of the rooster geodatabase only when the depth option chose the terrain.
-            if (_elevationModel == DataProtocol.Elevationmodel.TerrainElevationmodelName + DataProtocol.Elevationmodel.Terrain)
+            if (_elevationModel == (_older ? GeoDatabaseHelper.DataProtocol.Elevationmodels.BodemHoogteElevationmodelName + GeoDatabaseHelper.DataProtocol.Elevationmodels.Terrain
+                : DataProtocol.Elevationmodel.TerrainElevationmodelName + DataProtocol.Elevationmodel.Terrain))
             {
                 IFeatureClass bodemhoogte = _zonalInterpolation
-                    ? baswaq.InterpolateShapeBodemhoogteTerrainZonal(workspace.PathName, DataProtocol.BodemhoogteTypes[0], seaVariant, clippingGeometry)
-                    : baswaq.InterpolateShapeBodemhoogteTerrain(workspace.PathName, DataProtocol.BodemhoogteTypes[0], seaVariant, clippingGeometry);
+                    ? baswaq.InterpolateShapeBodemhoogteTerrainZonal(workspace.PathName, _bodemhoogteType, seaVariant, clippingGeometry)
+                    : baswaq.InterpolateShapeBodemhoogteTerrain(workspace.PathName, _bodemhoogteType, seaVariant, clippingGeometry);
                 string ascFileFullName;
                 if (EsriGenerate.UnGenerateWaquaAttributes(bodemhoogte, invoerPath, "in_bodemh", new List<string> { Baswaq.WaquaBodemhoogteFieldName }, out ascFileFullName, clippingGeometry) > 0)
                     baswaq.CodeTable.AddBodemhoogte(ascFileFullName);
@@ -85,7 +105,7 @@ namespace Baseline
             }
             ReportProgress();
 
-            baswaq.CreateModelInputFile(_modelName, DataProtocol.BodemhoogteTypes[0]);
+            baswaq.CreateModelInputFile(_modelName, _bodemhoogteType);
             string error = baswaq.Execute();
             baswaq.DeleteGeneratedFiles();
             if (!string.IsNullOrEmpty(error))
@@ -107,10 +127,17 @@ namespace Baseline
         {
             string unGen, asc;
             int count;
-            if (Chosen(DataProtocol.RiverBedZones.DatasetName))
+            LegacyDataProtocol dp = GeoDatabaseHelper.DataProtocol;
+            string sectiesName = _older ? dp.Secties.Name : DataProtocol.RiverBedZones.DatasetName;
+            string routesName = _older ? dp.OverlatenRoutes.Name : DataProtocol.WeirsRoutes.DatasetName;
+            string eventsName = _older ? dp.OverlatenEvents.Name : DataProtocol.WeirsEvents.DatasetName;
+            string routeIdName = _older ? dp.HoogtelijnenRouteProps.RouteIdFieldName : DataProtocol.RouteFeatClsProps.RouteIdFieldName;
+            string assenName = _older ? dp.RivierAssen.Name : DataProtocol.RiverCenterLines.DatasetName;
+            string uitvoerName = _older ? dp.Uitvoerlocaties.Name : DataProtocol.OutputLocationsPoints.DatasetName;
+            if (Chosen(sectiesName))
             {
                 string dissolved = @"IN_MEMORY\secties_dissolved";
-                IFeatureClass secties = Baseline.GeoProcessor.Dissolve(FeatureClassHelper.GetPathName(FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.RiverBedZones.DatasetName)), null, dissolved);
+                IFeatureClass secties = Baseline.GeoProcessor.Dissolve(FeatureClassHelper.GetPathName(FeatureClassHelper.OpenFeatureClass(workspace, sectiesName)), null, dissolved);
                 Baseline.GeoProcessor.AddFieldToFeatureClassVoid(secties, "ACTIEF", "LONG", 0);
                 IFeatureCursor update = secties.Update(null, false);
                 for (IFeature feature = update.NextFeature(); feature != null; feature = update.NextFeature())
@@ -121,37 +148,41 @@ namespace Baseline
                 int rings;
                 count = EsriGenerate.UnGeneratePolygon(secties, invoerPath, "in_sectie", true, new List<string> { "ACTIEF" }, out unGen, out asc, out rings, clip);
                 if (rings > 1)
-                    throw new BaselineException("Featureclass " + DataProtocol.RiverBedZones.DatasetName + " has more than 1 exterior ring, invalid for baswaq!");
+                    throw new BaselineException("Featureclass " + sectiesName + " has more than 1 exterior ring, invalid for baswaq!");
                 if (count == 0)
                     throw new BaselineException("in_sectie_v has 0 records. Invalid for baswaq!");
                 baswaq.CodeTable.AddSecties(unGen, asc);
             }
             if (Chosen(Overlaten))
             {
-                IFeatureClass routes = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.WeirsRoutes.DatasetName);
-                if (EsriGenerate.UnGeneratePolyline(routes, DataProtocol.RouteFeatClsProps.RouteIdFieldName, invoerPath, "in_overlaat", true, new List<string> { DataProtocol.RouteFeatClsProps.RouteIdFieldName }, out unGen, out asc, clip) > 0)
+                IFeatureClass routes = FeatureClassHelper.OpenFeatureClass(workspace, routesName);
+                if (EsriGenerate.UnGeneratePolyline(routes, routeIdName, invoerPath, "in_overlaat", true, new List<string> { routeIdName }, out unGen, out asc, clip) > 0)
                     baswaq.CodeTable.AddOverlatenRoutes(unGen, asc);
                 else
                     Baseline.Log.Warn(EnumLogType.Function, "in_overlaat_l has 0 records. Invalid for baswaq. Skipping this step");
-                IFeatureClass events = FeatureClassHelper.OpenRoutePointEventFeatureClass(workspace, DataProtocol.WeirsRoutes.DatasetName, workspace, DataProtocol.WeirsEvents.DatasetName);
-                if (EsriGenerate.UnGeneratePoint(events.Search(null, true), DataProtocol.WeirsEvents.DatasetName, null, invoerPath, "in_overlaat", true, OverlatenEventsAttributes, out unGen, out asc, clip) == 0)
+                IFeatureClass events = FeatureClassHelper.OpenRoutePointEventFeatureClass(workspace, routesName, workspace, eventsName);
+                if (EsriGenerate.UnGeneratePoint(events.Search(null, true), eventsName, null, invoerPath, "in_overlaat", true, _older ? OlderOverlatenEventsAttributes : OverlatenEventsAttributes, out unGen, out asc, clip) == 0)
                     throw new BaselineException("in_overlaat_p has 0 records. Invalid for baswaq!");
                 baswaq.CodeTable.AddOverlatenEvents(unGen, asc);
             }
-            if (Chosen(DataProtocol.RiverCenterLines.DatasetName))
+            if (Chosen(assenName))
             {
-                IFeatureClass rivierassen = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.RiverCenterLines.DatasetName);
+                IFeatureClass rivierassen = FeatureClassHelper.OpenFeatureClass(workspace, assenName);
                 if (EsriGenerate.UnGeneratePolyline(rivierassen, null, invoerPath, "in_rivieras", false, null, out unGen, out asc, clip) == 0)
                     throw new BaselineException("in_rivieras_l has 0 records. Invalid for baswaq!");
                 baswaq.CodeTable.AddRivierAssen(unGen);
             }
-            if (Chosen(DataProtocol.OutputLocationsPoints.DatasetName))
-            {
-                IFeatureClass locations = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.OutputLocationsPoints.DatasetName);
-                if (EsriGenerate.UnGeneratePoint(locations.Search(null, true), DataProtocol.OutputLocationsPoints.DatasetName, null, invoerPath, "in_uitvoer", true, null, out unGen, out asc, clip) > 0)
-                    baswaq.CodeTable.AddUitvoerlocaties(unGen, asc);
-            }
-            IFeatureClass hoogwatervrij = HoogwatervrijLijnen(workspace, Chosen(DataProtocol.FlowblockingLines.DatasetName), Chosen(DataProtocol.FlowblockingPolygons.DatasetName));
+            ExportPoints(workspace, uitvoerName, invoerPath, "in_uitvoer", baswaq.CodeTable.AddUitvoerlocaties, clip);
+            // The datasets only the older dialog offers (WAQUA and Delft3D).
+            ExportPoints(workspace, dp.Meetpunten.Name, invoerPath, "in_meetpunt", baswaq.CodeTable.AddMeetpunten, clip);
+            ExportPoints(workspace, dp.BronnenPutten.Name, invoerPath, "in_bronput", baswaq.CodeTable.AddBronnenPutten, clip);
+            ExportPoints(workspace, dp.RivierKilometerPunten.Name, invoerPath, "in_rivierkm", baswaq.CodeTable.AddRivierKilometerPunten, clip);
+            ExportPoints(workspace, dp.Kunstwerken.Name, invoerPath, "in_kunstwerk", baswaq.CodeTable.AddKunstwerken, clip);
+            if (Chosen(dp.RivierKilometerLijnen.Name) && EsriGenerate.UnGeneratePolyline(FeatureClassHelper.OpenFeatureClass(workspace, dp.RivierKilometerLijnen.Name), null, invoerPath, "in_rivierkm", true, null, out unGen, out asc, clip) > 0)
+                baswaq.CodeTable.AddRivierKilometerLijnen(unGen, asc);
+            IFeatureClass hoogwatervrij = _older
+                ? HoogwatervrijLijnen(workspace, dp.HoogwatervrijLijnen.Name, dp.HoogwatervrijVlakken.Name, "KENMERK", Chosen(dp.HoogwatervrijLijnen.Name), Chosen(dp.HoogwatervrijVlakken.Name))
+                : HoogwatervrijLijnen(workspace, DataProtocol.FlowblockingLines.DatasetName, DataProtocol.FlowblockingPolygons.DatasetName, "CHARACTERISTICS", Chosen(DataProtocol.FlowblockingLines.DatasetName), Chosen(DataProtocol.FlowblockingPolygons.DatasetName));
             if (hoogwatervrij != null)
             {
                 if (EsriGenerate.UnGeneratePolyline(hoogwatervrij, null, invoerPath, "in_schot", false, null, out unGen, out asc, clip) == 0)
@@ -166,6 +197,20 @@ namespace Baseline
             "ELEVATION_CREST", "ELEVATION_LEFT", "ELEVATION_RIGHT", "TYPE", "SLOPE_LEFT", "SLOPE_RIGHT", "CREST_WIDTH", "ROUGHNESS_CODE"
         };
 
+        /// <summary>The older weir events' fields, in the same order.</summary>
+        private static readonly List<string> OlderOverlatenEventsAttributes = new List<string>
+        {
+            "kruinhoogte", "linkerhoogte", "rechterhoogte", "type", "taludhellinglinks", "taludhellingrechts", "kruinbreedte", "ruwheidscode"
+        };
+
+        /// <summary>A chosen point dataset as ungenerate and attribute files, entered in the code table when it has points.</summary>
+        private void ExportPoints(IWorkspace workspace, string dataset, string invoerPath, string fileName, Action<string, string> add, IGeometry clip)
+        {
+            string unGen, asc;
+            if (Chosen(dataset) && EsriGenerate.UnGeneratePoint(FeatureClassHelper.OpenFeatureClass(workspace, dataset).Search(null, true), dataset, null, invoerPath, fileName, true, null, out unGen, out asc, clip) > 0)
+                add(unGen, asc);
+        }
+
         private bool Chosen(string dataset)
         {
             bool chosen;
@@ -176,7 +221,7 @@ namespace Baseline
         /// The chosen flow-blocking lines and the outlines of the flow-blocking polygons marked 'hwatvrij' in one line
         /// class of the scratch geodatabase, or null when neither is chosen.
         /// </summary>
-        private static IFeatureClass HoogwatervrijLijnen(IWorkspace workspace, bool lines, bool polygons)
+        private static IFeatureClass HoogwatervrijLijnen(IWorkspace workspace, string linesName, string polygonsName, string kenmerkField, bool lines, bool polygons)
         {
             if (!lines && !polygons)
                 return null;
@@ -184,7 +229,7 @@ namespace Baseline
             const string name = "hoogwatervrij_lijnen";
             if (FeatureClassHelper.ExistsFeatureClass(scratch, name))
                 FeatureClassHelper.DeleteFeatureClass(Path.Combine(scratch.PathName, name));
-            IFeatureClass source = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.FlowblockingLines.DatasetName);
+            IFeatureClass source = FeatureClassHelper.OpenFeatureClass(workspace, linesName);
             IFeatureClass result = FeatureClassHelper.CreateFeatureClass(scratch, ((IGeoDataset)source).SpatialReference, name, esriGeometryType.esriGeometryPolyline);
             IFeatureCursor insert = result.Insert(true);
             if (lines)
@@ -195,8 +240,8 @@ namespace Baseline
             }
             if (polygons)
             {
-                IFeatureClass vlakken = FeatureClassHelper.OpenFeatureClass(workspace, DataProtocol.FlowblockingPolygons.DatasetName);
-                IFeatureCursor cursor = vlakken.Search(new QueryFilterClass { WhereClause = "CHARACTERISTICS = 'hwatvrij'" }, false);
+                IFeatureClass vlakken = FeatureClassHelper.OpenFeatureClass(workspace, polygonsName);
+                IFeatureCursor cursor = vlakken.Search(new QueryFilterClass { WhereClause = kenmerkField + " = 'hwatvrij'" }, false);
                 for (IFeature feature = cursor.NextFeature(); feature != null; feature = cursor.NextFeature())
                 {
                     var rings = (IGeometryCollection)feature.ShapeCopy;

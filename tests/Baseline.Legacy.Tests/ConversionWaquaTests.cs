@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Baseline.Legacy.Tests
 {
-    /// <summary>The WAQUA conversion command's dialog on a variant of the older protocol, and the core's answer to it.</summary>
+    /// <summary>The WAQUA conversion from its dialog on a variant of the older protocol through FunctionConversionModel.</summary>
     [Collection("Jobs")]
     public class ConversionWaquaTests
     {
@@ -25,26 +25,36 @@ namespace Baseline.Legacy.Tests
         }
 
         [Fact]
-        public void WaquaDialogReturnsItsValuesAndTheCoreNamesOnlySwanAConversion()
+        public void WaquaConversionExportsTheDialogsChosenSectionsAndStopsAtBaswaqsSwanFileCheck()
         {
             var system = Stand.Start();
             var variant = OlderVariant("v1");
             system.Settings.ActiveVariant = variant;
-            File.AppendAllText(Path.Combine(variant, "baseline.gdb", "ruwheid", "ruwheid_vlakken.fc"), "1\tPOLYGON ((0 0, 10 0, 10 10, 0 0))\t102\tgras\n");
+            var topografie = Path.Combine(variant, "baseline.gdb", "topografie");
+            Directory.CreateDirectory(topografie);
+            File.Copy(Path.Combine(variant, "baseline.gdb", "hoogte", "_dataset.sr"), Path.Combine(topografie, "_dataset.sr"));
+            File.WriteAllText(Path.Combine(topografie, "secties.fc"), "#FEATURECLASS\tgeometry=Polygon\tsrid=28992\thasZ=0\tshape=Shape\nOBJECTID:OID\tShape:Geometry\n"
+                + "1\tPOLYGON ((1000 2000, 1200 2000, 1200 2200, 1000 2200, 1000 2000))\n");
             var rgf = Path.Combine(variant, "grid.rgf");
             File.WriteAllText(rgf, "");
 
+            // Sections are offered unchecked: the user ticks them (the first box).
             var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI(ModelType.Waqua).Execute(false, false, false, false, false),
-                rows => rows.Text(2, "run1").Text(4, rgf));
-
-            Assert.Equal(new object[] { variant, "run1" }, input.GetRange(0, 2));
-            Assert.Equal(rgf, input[3]);
-            var elements = (Dictionary<string, bool>)input[4];
-            Assert.False(elements["secties"]);
-            Assert.True(elements["ruwheid_vlakken"]);
-            Assert.False(elements["overlaten"]);
+                rows => rows.Text(2, "run1").Text(4, rgf).Check(5, true));
+            Assert.Equal(new object[] { variant, "run1", GeoDatabaseHelper.WaquaPath(variant), rgf }, input.GetRange(0, 4));
+            Assert.True(((Dictionary<string, bool>)input[4])["secties"]);
             Assert.Equal("none", input[5]);
-            Assert.Throws<BaselineException>(() => new FunctionConversionModel(ModelType.Waqua, input));
+
+            var function = new FunctionConversionModel(ModelType.Waqua, input);
+            Assert.Equal("Conversion Waqua", function.Name);
+            function.Validate();
+            var stop = Assert.Throws<BaselineException>(() => function.Execute());
+
+            // The sections are exported for baswaq into the model's invoer folder; baswaq's input file is refused by
+            // Baswaq.CreateModelInputFile, which asks for a SWAN input file that a WAQUA conversion does not have.
+            var invoer = Path.Combine(GeoDatabaseHelper.WaquaPath(variant), "invoer");
+            Assert.Equal(8, File.ReadAllLines(Path.Combine(invoer, "in_sectie_v.gen")).Length);
+            Assert.Contains("SWAN input data file is invalid", stop.Message);
         }
     }
 }
