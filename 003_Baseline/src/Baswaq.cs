@@ -218,12 +218,16 @@ namespace Baseline
 		public void CreateModelInputFile(string runId, string bodemhoogteType)
 		{
 			SwanData grid = null;
-			grid = new SwanData(_swanFile);
-			// The SWAN data must be valid before any file is written, so an invalid source leaves
-			// no half-written input file.
-			if (!grid.IsValid())
+			// A WAQUA or Delft3D conversion has no SWAN file: its grid is the RGF file (code 21 below).
+			if (null != _swanFile)
 			{
-				throw new BaselineException("Unexpected error, the SWAN input data file is invalid: " + _swanFile);
+				grid = new SwanData(_swanFile);
+				// The SWAN data must be valid before any file is written, so an invalid source leaves
+				// no half-written input file.
+				if (!grid.IsValid())
+				{
+					throw new BaselineException("Unexpected error, the SWAN input data file is invalid: " + _swanFile);
+				}
 			}
 
 			_inputFileFullName = Path.Combine(_workingPath, _settings.BaswaqWaquaInputFile);

@@ -25,7 +25,7 @@ namespace Baseline.Legacy.Tests
         }
 
         [Fact]
-        public void WaquaConversionExportsTheDialogsChosenSectionsAndStopsAtBaswaqsSwanFileCheck()
+        public void WaquaConversionHandsTheDialogsChosenSectionsToBaswaqAndReadsItsModelFilesBack()
         {
             var system = Stand.Start();
             var variant = OlderVariant("v1");
@@ -35,8 +35,11 @@ namespace Baseline.Legacy.Tests
             File.Copy(Path.Combine(variant, "baseline.gdb", "hoogte", "_dataset.sr"), Path.Combine(topografie, "_dataset.sr"));
             File.WriteAllText(Path.Combine(topografie, "secties.fc"), "#FEATURECLASS\tgeometry=Polygon\tsrid=28992\thasZ=0\tshape=Shape\nOBJECTID:OID\tShape:Geometry\n"
                 + "1\tPOLYGON ((1000 2000, 1200 2000, 1200 2200, 1000 2200, 1000 2000))\n");
+            // A grid of 2 x 2 cells over the section.
             var rgf = Path.Combine(variant, "grid.rgf");
-            File.WriteAllText(rgf, "");
+            File.WriteAllText(rgf, "Coordinate System = Cartesian\n3 3\n0 0 0\n"
+                + " ETA= 1 1000 1100 1200\n ETA= 2 1000 1100 1200\n ETA= 3 1000 1100 1200\n"
+                + " ETA= 1 2000 2000 2000\n ETA= 2 2100 2100 2100\n ETA= 3 2200 2200 2200\n");
 
             // Sections are offered unchecked: the user ticks them (the first box).
             var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI(ModelType.Waqua).Execute(false, false, false, false, false),
@@ -48,13 +51,12 @@ namespace Baseline.Legacy.Tests
             var function = new FunctionConversionModel(ModelType.Waqua, input);
             Assert.Equal("Conversion Waqua", function.Name);
             function.Validate();
-            var stop = Assert.Throws<BaselineException>(() => function.Execute());
+            function.Execute();
 
-            // The sections are exported for baswaq into the model's invoer folder; baswaq's input file is refused by
-            // Baswaq.CreateModelInputFile, which asks for a SWAN input file that a WAQUA conversion does not have.
+            // The sections went to baswaq from the model's invoer folder, on the RGF grid; its model files came back.
             var invoer = Path.Combine(GeoDatabaseHelper.WaquaPath(variant), "invoer");
             Assert.Equal(8, File.ReadAllLines(Path.Combine(invoer, "in_sectie_v.gen")).Length);
-            Assert.Contains("SWAN input data file is invalid", stop.Message);
+            Assert.Equal(2 + 4, File.ReadAllLines(Path.Combine(invoer, "invoer.gdb", "rekenroosterbegrenzing_vlakken.fc")).Length);
         }
     }
 }
