@@ -34,7 +34,11 @@ public class EnvironmentTests
         var log = LogLogic.Instance;
         Assert.False(await PythonEnvironment.HasBaselineTools(log));
 
-        Assert.True(await PythonEnvironment.InstallEnvironment(log));
+        // The install pane's run: with the Baseline tools missing it asks for an update, which installs.
+        var pane = new Baseline.AddIn.Panels.GeneralDockpanes.PaneInstallEnvironmentViewModel();
+        await pane.CheckPythonEnvrionment(new Version(3, 0, 0));
+        Assert.Equal("Update", pane.InstallAction);
+        Assert.True(await pane.RunAsync(log));
 
         Assert.True(await PythonEnvironment.HasBaselineTools(log));
         Assert.Equal(new Version(3, 0, 0), await PythonEnvironment.GetVersion(log));
