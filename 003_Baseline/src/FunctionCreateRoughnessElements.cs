@@ -385,12 +385,13 @@ namespace Baseline
                 var dissolveFeature = Path.Combine(workspace.PathName, GeoDatabaseHelper.DataProtocol.RuwheidVlakken.FeatureDatasetName, GeoDatabaseHelper.DataProtocol.RuwheidVlakken.Name);
                 var dissolveFeatureOutput = $"{dissolveFeature}_dissolved";
                 // Dissolve merges all parts per RUWHEIDSCODE and keeps the first KENMERK as
-                // first_KENMERK. The next two calls restore the KENMERK name by adding that field
-                // again under the original name and dropping the temporary one.
+                // first_KENMERK. The next calls restore the KENMERK name by adding that field
+                // again under the original name, copying its values and dropping the temporary one.
                 var dissolvedFc = baseline.GeoProcessor.Dissolve(polygonFeatureClassOutput, RuwheidsCodeFieldName, $"{KenmerkFieldName} FIRST", dissolveFeatureOutput);
 
                 var newField = dissolvedFc.Fields.Field[dissolvedFc.FindField($"first_{KenmerkFieldName}")];
                 baseline.GeoProcessor.AddFieldToFeatureClass(dissolveFeatureOutput, KenmerkFieldName, newField);
+                baseline.GeoProcessor.CalculateField(dissolveFeatureOutput, KenmerkFieldName, $"[first_{KenmerkFieldName}]");
                 baseline.GeoProcessor.DeleteField(dissolveFeatureOutput, $"first_{KenmerkFieldName}");
 
                 baseline.Log.Info(EnumLogType.NonArcGIS, $"Dissolved result on {RuwheidsCodeFieldName}");

@@ -178,6 +178,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         internal void Save()
         {
+            if (_readOnly) return;
             var sb = new StringBuilder();
             sb.Append(_isFeatureClass
                 ? "#FEATURECLASS\tgeometry=" + _shapeType.ToString().Substring(12) + "\tsrid=" + _srid + "\thasZ=" + (_hasZ ? 1 : 0) + "\tshape=" + _shapeField
@@ -351,6 +352,23 @@ namespace ESRI.ArcGIS.Geodatabase
             for (int i = 0; i < list.Count; i++) if (selected.Contains(dt.Rows[i])) yield return list[i];
         }
 
+        /// <summary>A value as its field keeps it (text "102" in an integer field is the number 102).</summary>
+        internal static object ToFieldType(esriFieldType t, object value)
+        {
+            if (value == null || value is DBNull) return DBNull.Value;
+            switch (t)
+            {
+                case esriFieldType.esriFieldTypeInteger:
+                case esriFieldType.esriFieldTypeSmallInteger:
+                case esriFieldType.esriFieldTypeSingle:
+                case esriFieldType.esriFieldTypeDouble:
+                case esriFieldType.esriFieldTypeDate:
+                case esriFieldType.esriFieldTypeString:
+                    return Convert.ChangeType(value, ColumnType(t), CultureInfo.InvariantCulture);
+                default: return value;
+            }
+        }
+
         private static Type ColumnType(esriFieldType t)
         {
             switch (t)
@@ -383,7 +401,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public IFields Fields { get { return _table.Fields; } }
         public object get_Value(int index) { return Values[index]; }
-        public void set_Value(int index, object value) { Values[index] = value ?? DBNull.Value; }
+        public void set_Value(int index, object value) { Values[index] = WhereClause.ToFieldType(_table.Fields.get_Field(index).Type, value); }
         public int OID { get { int o = _table.OidIndex; return o >= 0 && Values[o] is int ? (int)Values[o] : -1; } }
         public bool HasOID { get { return _table.OidIndex >= 0; } }
         public ITable Table { get { return _table; } }

@@ -81,24 +81,62 @@ namespace ESRI.ArcGIS.Geoprocessor
             table.Save();
         }
 
-        /// <summary>One feature per value of the dissolve field (or one feature in all when none is given), the shapes unioned.</summary>
+        /// <summary>
+        /// One feature per value of the dissolve fields (or one feature in all when none is given), the shapes unioned
+        /// (lines merged where they join end to end; SINGLE_PART gives each part its own feature), with the dissolve
+        /// fields and a "&lt;STAT&gt;_&lt;field&gt;" field per "field stat" pair of the statistics fields.
+        /// </summary>
         private static TableImpl Dissolve(DataManagementTools.Dissolve dissolve, bool overwrite)
         {
             var source = Table(dissolve.in_features);
-            string field = Text(dissolve.dissolve_field);
-            int f = string.IsNullOrEmpty(field) ? -1 : source.FindField(field);
-            int s = source.ShapeIndex;
-            var rows = new List<object[]>();
-            foreach (var group in source.Rows.Where(r => r[s] is GeometryBase).GroupBy(r => f < 0 ? null : r[f]))
+            var keys = Text(dissolve.dissolve_field).Split(';').Select(n => n.Trim()).Where(n => n.Length > 0).Select(n => source.FindField(n)).ToList();
+            if (keys.Contains(-1)) throw new System.ArgumentException("ERROR 000728: Field " + dissolve.dissolve_field + " does not exist within table.");
+            var stats = Text(dissolve.statistics_fields).Split(';').Select(x => x.Trim().Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries))
+                .Where(x => x.Length == 2).Select(x => new { Field = source.FindField(x[0]), Stat = x[1].ToUpperInvariant(), Name = x[0] }).ToList();
+            if (stats.Any(x => x.Field < 0)) throw new System.ArgumentException("ERROR 000728: Field " + dissolve.statistics_fields + " does not exist within table.");
+            var fields = keys.Select(k => source.Fields.get_Field(k)).ToList();
+            foreach (var x in stats)
             {
-                var values = new object[source.Fields.FieldCount];
-                for (int i = 0; i < values.Length; i++) values[i] = System.DBNull.Value;
-                if (f >= 0) values[f] = group.Key;
-                var union = NetTopologySuite.Geometries.Utilities.GeometryCombiner.Combine(group.Select(r => ((GeometryBase)r[s]).ToNts()).ToList()).Union();
-                values[s] = GeometryBase.FromNts(union, source.SpatialReference);
-                rows.Add(values);
+                var f = source.Fields.get_Field(x.Field);
+                var type = x.Stat == "COUNT" ? esriFieldType.esriFieldTypeInteger : x.Stat == "SUM" || x.Stat == "MEAN" ? esriFieldType.esriFieldTypeDouble : f.Type;
+                fields.Add(TableImpl.NewField(x.Stat + "_" + f.Name, type, f.Length));
             }
-            return TableImpl.CreateLike(source, Target.Of(dissolve.out_feature_class).Prepare(overwrite), rows);
+            bool singlePart = Text(dissolve.multi_part).Equals("SINGLE_PART", System.StringComparison.OrdinalIgnoreCase);
+            int s = source.ShapeIndex;
+            var table = NewTable(Target.Of(dissolve.out_feature_class).Prepare(overwrite), fields, source.ShapeFieldName, source.Srid, source.ShapeType);
+            foreach (var group in source.Rows.Where(r => r[s] is GeometryBase).GroupBy(r => string.Join("\u0001", keys.Select(k => Text(r[k])))))
+            {
+                var values = keys.Select(k => group.First()[k]).ToList();
+                foreach (var x in stats)
+                {
+                    var all = group.Select(r => r[x.Field]).Where(v => !(v is System.DBNull)).ToList();
+                    var numbers = x.Stat == "FIRST" || x.Stat == "LAST" || x.Stat == "COUNT" ? null : all.Select(v => System.Convert.ToDouble(v, CultureInfo.InvariantCulture)).ToList();
+                    switch (x.Stat)
+                    {
+                        case "FIRST": values.Add(group.First()[x.Field]); break;
+                        case "LAST": values.Add(group.Last()[x.Field]); break;
+                        case "COUNT": values.Add(all.Count); break;
+                        case "SUM": values.Add(numbers.Sum()); break;
+                        case "MEAN": values.Add(numbers.Count > 0 ? (object)numbers.Average() : System.DBNull.Value); break;
+                        case "MIN": values.Add(numbers.Count > 0 ? (object)numbers.Min() : System.DBNull.Value); break;
+                        case "MAX": values.Add(numbers.Count > 0 ? (object)numbers.Max() : System.DBNull.Value); break;
+                        default: throw new System.ArgumentException("ERROR 000800: Statistic " + x.Stat + " is not supported by the stand-in.");
+                    }
+                }
+                var union = NetTopologySuite.Geometries.Utilities.GeometryCombiner.Combine(group.Select(r => ((GeometryBase)r[s]).ToNts()).ToList()).Union();
+                if (source.ShapeType == esriGeometryType.esriGeometryPolyline)
+                {
+                    var merger = new NetTopologySuite.Operation.Linemerge.LineMerger();
+                    merger.Add(union);
+                    union = GeometryBase.Factory.BuildGeometry(merger.GetMergedLineStrings());
+                }
+                var parts = singlePart ? Enumerable.Range(0, union.NumGeometries).Select(union.GetGeometryN).ToList() : new List<NetTopologySuite.Geometries.Geometry> { union };
+                foreach (var part in parts)
+                    table.InsertValues(new object[] { System.DBNull.Value, GeometryBase.FromNts(part, source.SpatialReference) }
+                        .Concat(values.Select((v, i) => As(fields[i].Type, v))).ToArray());
+            }
+            table.Save();
+            return table;
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -43,9 +42,7 @@ namespace Baseline.Legacy.Tests
 
             var function = new FunctionAddWeirs(input);
             function.Validate();
-            var e = Record.Exception(() => function.Execute());
-            // the last step, the event layer of the merged routes, needs dynamic segmentation, which the host lacks
-            Assert.Contains("dynamic segmentation", e.Message);
+            function.Execute();
 
             // quays first (as the dialog lists them) keep 1, 2; the groynes follow from 3
             var routes = Data.Rows(variant, "hoogte/overlaten_routes.fc").Select(r => r.Split('\t')).ToList();
@@ -53,6 +50,17 @@ namespace Baseline.Legacy.Tests
             Assert.Equal("LINESTRING (20 9, 30 9)", routes[4][1]);
             var events = Data.Rows(variant, "overlaten_events.tab").Select(r => r.Split('\t')).ToList();
             Assert.Equal(new[] { "1|3.5", "2|3.6", "3|4", "5|4.5" }, events.Select(r => r[1] + "|" + r[3]));
+            // the event layer places each event on its merged route at its measure
+            var workspace = GeoDatabaseHelper.OpenBaselineGDB(variant);
+            var located = FeatureClassHelper.OpenRoutePointEventFeatureClass(workspace, "overlaten_routes", workspace, "overlaten_events");
+            var placed = new List<string>();
+            var cursor = located.Search(null, true);
+            for (var f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
+            {
+                var p = (ESRI.ArcGIS.Geometry.IPoint)f.Shape;
+                placed.Add(p.X + " " + p.Y + " " + f.get_Value(f.Fields.FindField("LOC_ERROR")));
+            }
+            Assert.Equal(new[] { "5 0 NO ERROR", "5 5 NO ERROR", "22 0 NO ERROR", "22 9 NO ERROR" }, placed);
         }
 
         [Fact]

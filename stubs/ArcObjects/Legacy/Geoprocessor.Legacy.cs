@@ -3,8 +3,9 @@
 // Field with the expression forms those functions write (a field "[NAME]", a number, or "number + [NAME]"; a missing
 // Shape_Area/Shape_Length is the shape's own), Statistics, Merge, Select, Table Select, Rename, Create Table, and the
 // polygon overlays Union and Intersect (output fields "FID_<input>" and each input's fields, a clashing name taking
-// "_1"; a polygon output gets Shape_Length and Shape_Area as a file geodatabase keeps them). Other tools stay
-// unavailable.
+// "_1"; a polygon output gets Shape_Length and Shape_Area as a file geodatabase keeps them), and Select Layer By
+// Attribute: a feature layer keeps the selection, and Calculate Field given that layer (or its name in the host's map)
+// works on the selected rows only. Other tools stay unavailable.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,7 +23,25 @@ namespace ESRI.ArcGIS.Geoprocessor
         private static bool RunLegacy(IGPProcess p, bool overwrite, GeoProcessorResultImpl result)
         {
             var calculate = p as DataManagementTools.CalculateField;
-            if (calculate != null) { CalculateField(Table(calculate.in_table), Text(calculate.field), Text(calculate.expression)); return true; }
+            if (calculate != null)
+            {
+                var layer = Layer(calculate.in_table);
+                var table = layer == null ? Table(calculate.in_table) : Table(layer.FeatureClass);
+                int o = table.OidIndex;
+                var rows = layer == null || layer.SelectedOids == null ? table.Rows : table.Rows.Where(r => layer.SelectedOids.Contains(Convert.ToInt32(r[o]))).ToList();
+                CalculateField(table, rows, Text(calculate.field), Text(calculate.expression));
+                return true;
+            }
+            var selectLayer = p as DataManagementTools.SelectLayerByAttribute;
+            if (selectLayer != null)
+            {
+                var layer = Layer(selectLayer.in_layer_or_view);
+                if (layer == null) throw new ArgumentException("ERROR 000732: Layer " + Geoprocessor.Name(selectLayer.in_layer_or_view) + " does not exist.");
+                var table = Table(layer.FeatureClass);
+                int o = table.OidIndex;
+                layer.SelectedOids = table.Select(new QueryFilterClass { WhereClause = Text(selectLayer.where_clause) }).Select(r => Convert.ToInt32(r[o])).ToList();
+                return true;
+            }
             var statistics = p as AnalysisTools.Statistics;
             if (statistics != null) { result.ReturnValue = Statistics(statistics, overwrite); return true; }
             var merge = p as DataManagementTools.Merge;
@@ -64,8 +83,16 @@ namespace ESRI.ArcGIS.Geoprocessor
         private static readonly Regex SumForm = new Regex(@"^\s*(-?[0-9]+(?:\.[0-9]+)?)\s*\+\s*\[(\w+)\]\s*$");
         private static readonly Regex NumberForm = new Regex(@"^\s*(-?[0-9]+(?:\.[0-9]+)?)\s*$");
 
-        /// <summary>Sets the field of every row to the expression's value.</summary>
-        private static void CalculateField(TableImpl table, string field, string expression)
+        /// <summary>A feature layer given to a tool, or named as a layer of the host's map (a name, not a path).</summary>
+        private static Carto.FeatureLayerClass Layer(object value)
+        {
+            var name = value as string;
+            if (name != null && name.IndexOfAny(new[] { '\\', '/' }) < 0) return Carto.MapClass.FindFeatureLayer(name);
+            return value as Carto.FeatureLayerClass;
+        }
+
+        /// <summary>Sets the field of the rows (all, or a layer's selected ones) to the expression's value.</summary>
+        private static void CalculateField(TableImpl table, List<object[]> rows, string field, string expression)
         {
             int target = table.FindField(field);
             if (target < 0) throw new ArgumentException("ERROR 000728: Field " + field + " does not exist within table.");
@@ -89,7 +116,7 @@ namespace ESRI.ArcGIS.Geoprocessor
             }
             else throw new ArgumentException("ERROR 000539: The stand-in calculates field copies, numbers and number + field only, not " + expression + ".");
             var type = table.Fields.get_Field(target).Type;
-            foreach (var row in table.Rows) row[target] = As(type, value(row));
+            foreach (var row in rows) row[target] = As(type, value(row));
             table.Save();
         }
 
