@@ -381,7 +381,7 @@ namespace Baseline
             finally
             {
                 if (cursor != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
             }
 
             return unsplitFeatureClass;
@@ -423,7 +423,7 @@ namespace Baseline
             finally
             {
                 if (featureCursor != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(featureCursor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(featureCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(featureCursor);
             }
 
             return candidateList;
@@ -469,7 +469,7 @@ namespace Baseline
 			finally
 			{
 				if (featureCursor != null)
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject (featureCursor);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(featureCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(featureCursor);
 			}
 		}
 
@@ -504,7 +504,7 @@ namespace Baseline
             }
             // Without a try/finally, an exception here leaves the update cursor unreleased.
             cursor.Flush();
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
         }
 
         /// <summary>
@@ -593,9 +593,9 @@ namespace Baseline
                 finally
                 {
                     if (eventCursor != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventCursor);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(eventCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventCursor);
                     if (eventRow != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(eventRow)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
                 }
             }
             if (addDummyEventOids.Count > 0)
@@ -620,9 +620,9 @@ namespace Baseline
                 finally
                 {
                     if (cursorInsert != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursorInsert);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(cursorInsert)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursorInsert);
                     if (rowBufferInsert != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(rowBufferInsert);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(rowBufferInsert)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(rowBufferInsert);
                 }
             }
 
@@ -692,9 +692,9 @@ namespace Baseline
                 finally
                 {
                     if (cursor != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
                     if (row != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(row);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(row)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(row);
                 }
             }
 
@@ -734,9 +734,9 @@ namespace Baseline
                 finally
                 {
                     if (cursor != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
                     if (row != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(row);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(row)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(row);
                 }
             }
         }
@@ -797,7 +797,7 @@ namespace Baseline
                     cursor.UpdateFeature(feature);
                     feature = cursor.NextFeature();
                 }
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
                 ITable table = TableHelper.OpenTable(workspace, datasetProperties.EventDatasetProperties.Name);
                 ICursor eventCursor = table.Update(null, false);
                 IRow eventRow = eventCursor.NextRow();
@@ -827,9 +827,9 @@ namespace Baseline
                     eventCursor.UpdateRow(eventRow);
                     eventRow = eventCursor.NextRow();
                 }
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(eventCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventCursor);
                 if (eventRow != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(eventRow)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
             }
         }
 
@@ -933,7 +933,7 @@ namespace Baseline
 					}
 					eventFeature = eventCursor.NextFeature();
 				}
-				System.Runtime.InteropServices.Marshal.FinalReleaseComObject (eventCursor);
+				if (System.Runtime.InteropServices.Marshal.IsComObject(eventCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventCursor);
 				
 				IFeatureCursor routeCursor = routeFeatureClass.Search (null, true);
 				IFeature routeFeature = routeCursor.NextFeature();
@@ -1016,7 +1016,7 @@ namespace Baseline
 
 					routeFeature = routeCursor.NextFeature();
 				}
-				System.Runtime.InteropServices.Marshal.FinalReleaseComObject(routeCursor);
+				if (System.Runtime.InteropServices.Marshal.IsComObject(routeCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(routeCursor);
 
 				baseline.Log.Debug(EnumLogType.Function, "Start AddVertices");
 				AddVertices(routeList, routeFeatureClass);
@@ -1137,9 +1137,9 @@ namespace Baseline
                 eventRow = eventCursor.NextRow();
             }
             if (eventCursor != null)
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventCursor);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(eventCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventCursor);
             if (eventRow != null)
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(eventRow)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
 
             if (errorList.Count > 0)
             {
@@ -1299,9 +1299,9 @@ namespace Baseline
                         cursor.UpdateRow(eventRow);
                         eventRow = cursor.NextRow();
                     }
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
                     if (eventRow != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(eventRow)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(eventRow);
                 }
             }
         }
@@ -1441,7 +1441,7 @@ namespace Baseline
                         }
                         feature = cursor.NextFeature();
                     }
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(cursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cursor);
                 }
             }
         }
@@ -1645,8 +1645,8 @@ namespace Baseline
             // The insert cursor buffers rows, so Flush is needed before release or buffered rows
             // can be lost.
             insertCursor.Flush();
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(insertCursor);
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(insertRowBuffer);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(insertCursor)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(insertCursor);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(insertRowBuffer)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(insertRowBuffer);
         }
 
         private void CopyElevationValues(ElevationEvent fromEvent, ElevationEvent toEvent)

@@ -3,7 +3,7 @@
 // sub-folder holding a "_dataset.sr" file with its spatial reference code, a feature class one "<name>.fc" text file,
 // a table one "<name>.tab" text file, a terrain/raster/mosaic dataset a "<name>.terrain"/".raster"/".mosaic" text file.
 // A .fc/.tab file: line 1 "#<kind>\t<key>=<value>..." (geometry type, srid, shape field), line 2 the fields
-// ("name:type:length"), then one row per line (tab separated, geometry as WKT, "\N" for null).
+// ("name:type:length"), then one row per line (tab separated, geometry as WKT, "LINESTRING M"/"ZM" where the shape carries measures, "\N" for null).
 using System;
 using System.Collections.Generic;
 using System.Data;

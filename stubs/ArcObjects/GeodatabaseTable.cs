@@ -170,7 +170,14 @@ namespace ESRI.ArcGIS.Geodatabase
         {
             if (value == null || value is DBNull) return "\\N";
             var g = value as GeometryBase;
-            if (g != null) return new WKTWriter(_hasZ ? 3 : 2).Write(g.ToNts());
+            if (g != null)
+            {
+                // measures are kept where the shape carries them ("LINESTRING M" / "ZM")
+                var n = g.ToNts();
+                var writer = new WKTWriter(_hasZ ? 3 : 2);
+                if (n.Coordinates.Any(c => !double.IsNaN(c.M))) writer.OutputOrdinates |= NetTopologySuite.Geometries.Ordinates.M;
+                return writer.Write(n);
+            }
             if (value is DateTime) return ((DateTime)value).ToString("o", CultureInfo.InvariantCulture);
             if (value is IFormattable) return ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture);
             return Store.Escape(value.ToString());

@@ -259,7 +259,9 @@ namespace ESRI.ArcGIS.Geometry
 
         internal static Nts.Coordinate[] Coords(IEnumerable<IPoint> points)
         {
-            return points.Select(p => (Nts.Coordinate)new Nts.CoordinateZ(p.X, p.Y, p.Z)).ToArray();
+            var list = points.ToList();
+            bool hasM = list.Any(p => !double.IsNaN(p.M) && p.M != 0);
+            return list.Select(p => hasM ? new Nts.CoordinateZM(p.X, p.Y, p.Z, p.M) : (Nts.Coordinate)new Nts.CoordinateZ(p.X, p.Y, p.Z)).ToArray();
         }
     }
 
@@ -273,10 +275,10 @@ namespace ESRI.ArcGIS.Geometry
         public double M { get; set; }
         public override bool IsEmpty { get { return !_set; } }
         public override esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPoint; } }
-        public override Nts.Geometry ToNts() { return IsEmpty ? Factory.CreatePoint() : (Nts.Geometry)Factory.CreatePoint(new Nts.CoordinateZ(X, Y, Z)); }
+        public override Nts.Geometry ToNts() { return IsEmpty ? Factory.CreatePoint() : (Nts.Geometry)Factory.CreatePoint(Coords(new[] { this })[0]); }
         internal static PointClass From(Nts.Coordinate c)
         {
-            return new PointClass { X = c.X, Y = c.Y, Z = double.IsNaN(c.Z) ? 0 : c.Z };
+            return new PointClass { X = c.X, Y = c.Y, Z = double.IsNaN(c.Z) ? 0 : c.Z, M = double.IsNaN(c.M) ? 0 : c.M };
         }
     }
 
