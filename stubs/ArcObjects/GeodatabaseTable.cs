@@ -108,9 +108,17 @@ namespace ESRI.ArcGIS.Geodatabase
             return f;
         }
 
+        // what each file's last save in this process was: an instance loaded before another one saved reads it again,
+        // as every opening of a geodatabase table sees the same rows
+        private static readonly Dictionary<string, int> Versions = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        private int _version;
+
+        private int Version { get { lock (Versions) { int v; return Versions.TryGetValue(FilePath, out v) ? v : 0; } } }
+
         private void Load()
         {
-            if (_loaded) return;
+            if (_loaded && (_version == Version || !File.Exists(FilePath))) return;
+            _version = Version;
             var lines = File.ReadAllLines(FilePath, Encoding.UTF8);
             var head = lines[0].Split('\t');
             _isFeatureClass = head[0] == "#FEATURECLASS";
@@ -195,6 +203,7 @@ namespace ESRI.ArcGIS.Geodatabase
             sb.Append('\n');
             foreach (var row in Rows) sb.Append(string.Join("\t", row.Select(Format))).Append('\n');
             File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
+            lock (Versions) Versions[FilePath] = _version = Version + 1;
         }
 
         public override esriDatasetType Type
@@ -354,7 +363,8 @@ namespace ESRI.ArcGIS.Geodatabase
             }
             var list = rows.ToList();
             foreach (var r in list) dt.Rows.Add(usable.Select(i => r[i] ?? DBNull.Value).ToArray());
-            var expression = where.Replace("\"", "");
+            // System.Data has no ABS: Abs(x) is written out with IIF
+            var expression = System.Text.RegularExpressions.Regex.Replace(where.Replace("\"", ""), @"\bAbs\(([^()]*)\)", "IIF(($1) < 0, -($1), ($1))", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             var selected = new HashSet<System.Data.DataRow>(dt.Select(expression));
             for (int i = 0; i < list.Count; i++) if (selected.Contains(dt.Rows[i])) yield return list[i];
         }

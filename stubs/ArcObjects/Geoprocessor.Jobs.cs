@@ -83,7 +83,7 @@ namespace ESRI.ArcGIS.Geoprocessor
 
         /// <summary>
         /// One feature per value of the dissolve fields (or one feature in all when none is given), the shapes unioned
-        /// (lines merged where they join end to end; SINGLE_PART gives each part its own feature), with the dissolve
+        /// (lines merged where they join end to end; SINGLE_PART gives each part its own feature and statistics), with the dissolve
         /// fields and a "&lt;STAT&gt;_&lt;field&gt;" field per "field stat" pair of the statistics fields.
         /// </summary>
         private static TableImpl Dissolve(DataManagementTools.Dissolve dissolve, bool overwrite)
@@ -106,23 +106,6 @@ namespace ESRI.ArcGIS.Geoprocessor
             var table = NewTable(Target.Of(dissolve.out_feature_class).Prepare(overwrite), fields, source.ShapeFieldName, source.Srid, source.ShapeType);
             foreach (var group in source.Rows.Where(r => r[s] is GeometryBase).GroupBy(r => string.Join("\u0001", keys.Select(k => Text(r[k])))))
             {
-                var values = keys.Select(k => group.First()[k]).ToList();
-                foreach (var x in stats)
-                {
-                    var all = group.Select(r => r[x.Field]).Where(v => !(v is System.DBNull)).ToList();
-                    var numbers = x.Stat == "FIRST" || x.Stat == "LAST" || x.Stat == "COUNT" ? null : all.Select(v => System.Convert.ToDouble(v, CultureInfo.InvariantCulture)).ToList();
-                    switch (x.Stat)
-                    {
-                        case "FIRST": values.Add(group.First()[x.Field]); break;
-                        case "LAST": values.Add(group.Last()[x.Field]); break;
-                        case "COUNT": values.Add(all.Count); break;
-                        case "SUM": values.Add(numbers.Sum()); break;
-                        case "MEAN": values.Add(numbers.Count > 0 ? (object)numbers.Average() : System.DBNull.Value); break;
-                        case "MIN": values.Add(numbers.Count > 0 ? (object)numbers.Min() : System.DBNull.Value); break;
-                        case "MAX": values.Add(numbers.Count > 0 ? (object)numbers.Max() : System.DBNull.Value); break;
-                        default: throw new System.ArgumentException("ERROR 000800: Statistic " + x.Stat + " is not supported by the stand-in.");
-                    }
-                }
                 var union = NetTopologySuite.Geometries.Utilities.GeometryCombiner.Combine(group.Select(r => ((GeometryBase)r[s]).ToNts()).ToList()).Union();
                 if (source.ShapeType == esriGeometryType.esriGeometryPolyline)
                 {
@@ -132,8 +115,30 @@ namespace ESRI.ArcGIS.Geoprocessor
                 }
                 var parts = singlePart ? Enumerable.Range(0, union.NumGeometries).Select(union.GetGeometryN).ToList() : new List<NetTopologySuite.Geometries.Geometry> { union };
                 foreach (var part in parts)
+                {
+                    // a single part's statistics are those of the input features that make it up
+                    var within = singlePart ? part.Buffer(1e-6) : null;
+                    var members = group.Where(r => within == null || within.Covers(((GeometryBase)r[s]).ToNts())).ToList();
+                    var values = keys.Select(k => group.First()[k]).ToList();
+                    foreach (var x in stats)
+                    {
+                        var all = members.Select(r => r[x.Field]).Where(v => !(v is System.DBNull)).ToList();
+                        var numbers = x.Stat == "FIRST" || x.Stat == "LAST" || x.Stat == "COUNT" ? null : all.Select(v => System.Convert.ToDouble(v, CultureInfo.InvariantCulture)).ToList();
+                        switch (x.Stat)
+                        {
+                            case "FIRST": values.Add(members.First()[x.Field]); break;
+                            case "LAST": values.Add(members.Last()[x.Field]); break;
+                            case "COUNT": values.Add(all.Count); break;
+                            case "SUM": values.Add(numbers.Sum()); break;
+                            case "MEAN": values.Add(numbers.Count > 0 ? (object)numbers.Average() : System.DBNull.Value); break;
+                            case "MIN": values.Add(numbers.Count > 0 ? (object)numbers.Min() : System.DBNull.Value); break;
+                            case "MAX": values.Add(numbers.Count > 0 ? (object)numbers.Max() : System.DBNull.Value); break;
+                            default: throw new System.ArgumentException("ERROR 000800: Statistic " + x.Stat + " is not supported by the stand-in.");
+                        }
+                    }
                     table.InsertValues(new object[] { System.DBNull.Value, GeometryBase.FromNts(part, source.SpatialReference) }
                         .Concat(values.Select((v, i) => As(fields[i].Type, v))).ToArray());
+                }
             }
             table.Save();
             return table;

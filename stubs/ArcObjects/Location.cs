@@ -105,7 +105,7 @@ namespace ESRI.ArcGIS.Location
         private static string Id(object value) { return Convert.ToString(value, CultureInfo.InvariantCulture); }
 
         /// <summary>The point of the line at the measure, or null when the line's measures do not reach it.</summary>
-        private static PointClass At(PolylineClass line, double m)
+        internal static PointClass At(PolylineClass line, double m)
         {
             var points = line.Parts.SelectMany(p => p.Points).ToList();
             bool hasM = points.Any(p => !double.IsNaN(p.M) && p.M != 0);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -29,6 +30,38 @@ namespace Baseline.Legacy.Tests
             // the measures stay with the routes; an event beyond its route's measures matches none (0)
             Assert.Equal("LINESTRING M(0 0 0, 10 0 10)", Data.Rows(variant, "hoogte/kades_routes.fc")[0].Split('\t')[1]);
             Assert.Equal(new[] { "1|5", "2|4", "0|25" }, Data.Rows(variant, "kades_events.tab").Select(r => r.Split('\t')).Select(r => r[1] + "|" + r[2]));
+        }
+
+        [Fact]
+        public void ConversionSplitsMergesAndMovesAsideWhatCannotBeConverted()
+        {
+            var system = Stand.Start();
+            var variant = ConversionWaquaTests.OlderVariant("v1");
+            system.Settings.ActiveVariant = variant;
+            var gdb = Path.Combine(variant, "baseline.gdb");
+            // route 1 has two parts, routes 2 and 3 share NUMMER 5 and touch at (110 0), route 4 carries a -999 height
+            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
+                + "OBJECTID:OID\tShape:Geometry\tNUMMER:Integer\n1\tMULTILINESTRING M ((0 0 0, 10 0 10), (20 0 20, 30 0 30))\t1\n"
+                + "2\tLINESTRING M (100 0 0, 110 0 10)\t5\n3\tLINESTRING M (110 0 20, 120 0 30)\t5\n4\tLINESTRING M (0 50 0, 5 50 5, 10 50 10)\t9\n");
+            var heights = "KRUINHOOGTE:Double\tLINKERHOOGTE:Double\tRECHTERHOOGTE:Double\tKRUINBREEDTE:Double\tTALUDHELLINGLINKS:Double\tTALUDHELLINGRECHTS:Double\tRUWHEIDSCODE:Integer\tKENMERK:String";
+            File.WriteAllText(Path.Combine(gdb, "kades_events.tab"), "#TABLE\nOBJECTID:OID\tNUMMER:Integer\tMEASURE:Double\t" + heights + "\n"
+                + "1\t1\t0\t3\t1\t1\t2\t3\t3\t0\tk\n2\t1\t10\t4\t1\t1\t2\t3\t3\t0\tk\n3\t5\t0\t5\t1\t1\t2\t3\t3\t0\tk\n4\t5\t30\t6\t1\t1\t2\t3\t3\t0\tk\n"
+                + "5\t5\t60\t7\t1\t1\t2\t3\t3\t0\tk\n6\t9\t0\t-999\t1\t1\t2\t3\t3\t0\tk\n7\t9\t10\t2\t1\t1\t2\t3\t3\t0\tk\n");
+
+            var function = new FunctionConversionLinesPoints(new Dictionary<string, bool> { { "kade", true }, { "krib", false }, { "hverschil", false }, { "ban", false }, { "breuk", false }, { "renumber", true }, { "conversion", true } });
+            function.Execute();
+
+            Func<string, string[]> rows = name => Data.Rows(variant, name).Select(r => string.Join("|", r.Split('\t').Skip(1).Take(3))).ToArray();
+            Assert.Equal(4, Data.Rows(variant, "hoogte/kades_routes_orig.fc").Count());
+            Assert.Equal(new[] { "5|60|7" }, rows("kades_events_Unlocated.tab"));
+            // the multipart route exploded (its parts keep their measures), routes 2 and 3 merged with new measures
+            Assert.Equal(new[] { "LINESTRING M(0 0 0, 10 0 10)|1", "LINESTRING M(20 0 20, 30 0 30)|1", "LINESTRING M(100 0 31, 110 0 81, 120 0 131)|3" },
+                Data.Rows(variant, "hoogte/kades_routes.fc").Select(r => string.Join("|", r.Split('\t').Skip(1).Take(2))));
+            // events carried to the merged route's measures, and one at each vertex with heights interpolated
+            Assert.Equal(new[] { "1|0|3", "1|10|4", "3|31|5", "3|131|6", "1|20|4", "1|30|4", "3|81|5.5" }, rows("kades_events.tab"));
+            Assert.Equal(new[] { "LINESTRING M(0 50 0, 5 50 5, 10 50 10)|2" },
+                Data.Rows(variant, "hoogte/kades_routes_IncorrectElevation.fc").Select(r => string.Join("|", r.Split('\t').Skip(1).Take(2))));
+            Assert.Equal(new[] { "2|0|-999", "2|10|2", "2|5|-498.5" }, rows("kades_events_IncorrectElevation.tab"));
         }
     }
 }

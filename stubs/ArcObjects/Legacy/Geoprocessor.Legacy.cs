@@ -5,7 +5,8 @@
 // polygon overlays Union and Intersect (output fields "FID_<input>" and each input's fields, a clashing name taking
 // "_1"; a polygon output gets Shape_Length and Shape_Area as a file geodatabase keeps them), and Select Layer By
 // Attribute: a feature layer keeps the selection, and Calculate Field given that layer (or its name in the host's map)
-// works on the selected rows only. Other tools stay unavailable.
+// works on the selected rows only; Transform Route Events: point events (route id NUMMER or NUMBER, MEASURE) placed on
+// the old routes and given the id and measure of each target route through that place. Other tools stay unavailable.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -69,7 +70,53 @@ namespace ESRI.ArcGIS.Geoprocessor
             if (union != null) { result.ReturnValue = Overlay(Inputs(union.in_features), union.out_feature_class, overwrite, true); return true; }
             var intersect = p as AnalysisTools.Intersect;
             if (intersect != null) { result.ReturnValue = Overlay(Inputs(intersect.in_features), intersect.out_feature_class, overwrite, false); return true; }
+            var transform = p as LinearReferencingTools.TransformRouteEvents;
+            if (transform != null) { result.ReturnValue = TransformRouteEvents(transform, overwrite); return true; }
             return false;
+        }
+
+        /// <summary>Each event located on its old route, then once per target route within 0.001 of that place.</summary>
+        private static TableImpl TransformRouteEvents(LinearReferencingTools.TransformRouteEvents transform, bool overwrite)
+        {
+            TableImpl events = Table(transform.in_table), routes = Table(transform.in_routes), targets = Table(transform.target_routes);
+            string idName = events.FindField("NUMMER") >= 0 ? "NUMMER" : "NUMBER";
+            int id = events.FindField(idName), measure = events.FindField("MEASURE"), routeId = routes.FindField(idName), targetId = targets.FindField(idName);
+            if (id < 0 || measure < 0 || routeId < 0 || targetId < 0) throw new ArgumentException("ERROR 000728: Field " + idName + " or MEASURE does not exist within table.");
+            var lines = routes.Rows.Where(r => r[routes.ShapeIndex] is PolylineClass).ToLookup(r => Convert.ToString(r[routeId], CultureInfo.InvariantCulture), r => (PolylineClass)r[routes.ShapeIndex]);
+            var rows = new List<object[]>();
+            foreach (var e in events.Rows)
+            {
+                if (e[measure] is DBNull) continue;
+                var point = lines[Convert.ToString(e[id], CultureInfo.InvariantCulture)]
+                    .Select(l => Location.RouteEventSourceNameClass.At(l, Convert.ToDouble(e[measure], CultureInfo.InvariantCulture))).FirstOrDefault(x => x != null);
+                if (point == null) continue;
+                foreach (var t in targets.Rows.Where(r => r[targets.ShapeIndex] is PolylineClass))
+                {
+                    double m = MeasureAt((PolylineClass)t[targets.ShapeIndex], point.X, point.Y);
+                    if (double.IsNaN(m)) continue;
+                    var row = (object[])e.Clone();
+                    row[id] = As(events.Fields.get_Field(id).Type, t[targetId]);
+                    row[measure] = m;
+                    rows.Add(row);
+                }
+            }
+            return TableImpl.CreateLike(events, Target.Of(transform.out_table).Prepare(overwrite), rows);
+        }
+
+        /// <summary>The line's measure at the point (interpolated on the nearest segment), NaN when the point is off the line.</summary>
+        private static double MeasureAt(PolylineClass line, double x, double y)
+        {
+            double best = 0.001, m = double.NaN;
+            foreach (var part in line.Parts)
+                for (int i = 0; i + 1 < part.Points.Count; i++)
+                {
+                    IPoint a = part.Points[i], b = part.Points[i + 1];
+                    double dx = b.X - a.X, dy = b.Y - a.Y, l2 = dx * dx + dy * dy;
+                    double t = l2 == 0 ? 0 : Math.Max(0, Math.Min(1, ((x - a.X) * dx + (y - a.Y) * dy) / l2));
+                    double d = Math.Sqrt(Math.Pow(a.X + t * dx - x, 2) + Math.Pow(a.Y + t * dy - y, 2));
+                    if (d <= best) { best = d; m = a.M + t * (b.M - a.M); }
+                }
+            return m;
         }
 
         private static List<TableImpl> Inputs(object value)
