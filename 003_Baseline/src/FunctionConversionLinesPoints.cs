@@ -33,7 +33,7 @@ namespace Baseline
         /// uiResults must be a Dictionary&lt;string,bool&gt; holding the keys "conversion" and
         /// "renumber", or the indexers throw. Other true keys choose the datasets.
         /// </summary>
-        public FunctionConversionLinesPoints(object uiResults) : base("Function Conversion of lines and points", -1)
+        public FunctionConversionLinesPoints(object uiResults) : base("Function Conversion of lines and points", 0)
         {
             datasetPropertiesList = GetConversionLinePointDatasetPropertiesList(uiResults as Dictionary<string, bool>);
             optionConversion = (uiResults as Dictionary<string, bool>)["conversion"];

@@ -54,7 +54,11 @@ namespace Baseline.Legacy.Tests
             var input = (Dictionary<string, bool>)Dialog.Run(() => new FunctionConversionLinesPointsUI().Execute(), dialog => dialog.Check(0, true));
             Assert.True(input["kade"] && !input["krib"] && input["renumber"] && input["conversion"]);
             var function = new FunctionConversionLinesPoints(input);
+            int reached = -1;
+            function.ProgressUpdate = count => reached = count;
             function.Execute();
+            // the progress bar's range is the steps the job reports
+            Assert.Equal(function.ProgressSteps, reached);
 
             Func<string, string[]> rows = name => Data.Rows(variant, name).Select(r => string.Join("|", r.Split('\t').Skip(1).Take(7))).ToArray();
             Assert.Equal(4, Data.Rows(variant, "hoogte/kades_routes_orig.fc").Count());
