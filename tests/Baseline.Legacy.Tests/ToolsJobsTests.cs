@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -6,7 +7,7 @@ using Xunit;
 
 namespace Baseline.Legacy.Tests
 {
-    /// <summary>The language choice and the ASCII export, from their dialogs.</summary>
+    /// <summary>The language choice and the ASCII export from their dialogs, and the elevation model behind its 3D check.</summary>
     [Collection("Jobs")]
     public class ToolsJobsTests
     {
@@ -27,6 +28,18 @@ namespace Baseline.Legacy.Tests
                 system.Settings.Language = "en-US";
                 Thread.CurrentThread.CurrentUICulture = before;
             }
+        }
+
+        [Fact]
+        public void ElevationModelIsRefusedWithoutThe3DAnalystLicence()
+        {
+            Stand.Start();
+            var variant = ConversionWaquaTests.OlderVariant("v1");
+            var none = new Dictionary<string, bool>();
+            var function = new FunctionComputeElevationModel(new List<object> { variant, none, new Dictionary<string, bool> { { "kades", true } }, "kruinhoogte", none });
+
+            var refused = Assert.Throws<BaselineException>(() => function.Validate());
+            Assert.Contains("3D Analyst license is required", refused.Message);
         }
 
         [Fact]
