@@ -1,6 +1,7 @@
 // Stand-in for ArcObjects namespace ESRI.ArcGIS.Carto: only the types and members the project's code calls.
 // A map is a list of layers; a layer file is a text file, one layer a line, indented by tabs under its group:
-// "<kind>\t<name>[\t<data source type>]" with kind Group, Feature, Terrain, Raster or Mosaic.
+// "<kind>\t<name>[\t<data source type>]" with kind Group, Feature, Terrain, Raster or Mosaic; a feature layer on a
+// dataset adds "\t<dataset path>", and with a table joined "\t<table path>\t<table field>\t<layer field>".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -220,7 +221,18 @@ namespace ESRI.ArcGIS.Carto
         public ISpatialReference SpatialReference { get { return FeatureClass == null ? null : ((IGeoDataset)FeatureClass).SpatialReference; } }
         public IEnvelope Extent { get { return AreaOfInterest; } }
         internal override string Kind { get { return "Feature"; } }
-        internal override string Extra { get { return DataSourceType; } }
+        internal override string Extra
+        {
+            get
+            {
+                var source = FeatureClass as StoreDataset;
+                if (source == null) return DataSourceType;
+                var join = RelationshipClass as RelationshipClassImpl;
+                var table = join == null ? null : join.OriginClass as StoreDataset;
+                return DataSourceType + "\t" + Path.ChangeExtension(source.FilePath, null)
+                    + (table == null ? "" : "\t" + Path.ChangeExtension(table.FilePath, null) + "\t" + join.OriginPrimaryKey + "\t" + join.OriginForeignKey);
+            }
+        }
     }
 
     public partial class GroupLayerClass : LayerBase, IGroupLayer, ICompositeLayer
@@ -375,6 +387,10 @@ namespace ESRI.ArcGIS.Carto
                 default:
                     var fl = new FeatureLayerClass();
                     if (parts.Length > 2) fl.DataSourceType = parts[2];
+                    if (parts.Length > 3) fl.FeatureClass = ESRI.ArcGIS.Geoprocessor.Target.Of(parts[3]).Existing as IFeatureClass;
+                    if (parts.Length > 6)
+                        fl.DisplayRelationshipClass(new RelationshipClassImpl { OriginClass = ESRI.ArcGIS.Geoprocessor.Target.Of(parts[4]).Existing as IObjectClass,
+                            DestinationClass = fl.FeatureClass as IObjectClass, OriginPrimaryKey = parts[5], OriginForeignKey = parts[6] }, esriJoinType.esriLeftOuterJoin);
                     layer = fl;
                     break;
             }

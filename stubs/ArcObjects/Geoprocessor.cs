@@ -154,6 +154,8 @@ namespace ESRI.ArcGIS.Geoprocessor
 
         private static TableImpl Table(object value)
         {
+            var file = value as string;
+            if (file != null && file.EndsWith(".lyr", StringComparison.OrdinalIgnoreCase)) return LayerFileTable(file);
             var d = Target.Of(value).Existing as TableImpl;
             if (d == null) throw new ArgumentException("Dataset " + Geoprocessor.Name(value) + " does not exist or is not supported.");
             d.EnsureLoaded();

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Baseline.Legacy.Tests
 {
-    /// <summary>The water-level model from its dialog's values (behind the dialog's 3D Analyst check): the water-free file loaded and joined to the grid cells.</summary>
+    /// <summary>The water-level model from its dialog's values (behind the dialog's 3D Analyst check): the water-free file loaded and joined to the grid cells, the dry cells dissolved, the wet points selected, and the terrain refused without 3D Analyst.</summary>
     [Collection("Jobs")]
     public class WaterLevelModelTests
     {
@@ -36,16 +36,27 @@ namespace Baseline.Legacy.Tests
             var table = Path.Combine(variant, "baseline.gdb", "Watervrij_gebied.tab");
             string[] loaded = null;
             function.ProgressUpdate = step => { if (step == 2) loaded = File.ReadAllLines(table); };
-            // The stand-in's Select takes no layer file (Droge_vlakken.lyr, the grid cells joined to the table) as its input,
-            // so the job stops at the selection of the dry cells, before the terrain's 3D Analyst tools.
-            Assert.Throws<BaselineException>(() => function.Execute());
+            // the run goes through the dry cells and the wet points to the terrain, which needs 3D Analyst
+            var refusal = Assert.Throws<BaselineException>(() => function.Execute());
+            Assert.Contains("is not licensed", refusal.Message);
 
             // the water-free file loaded into the table, column for column; the grid cells indexed on id for the join
             Assert.Equal(new[] { "1|-999999|1", "2|-999999|2", "3|2.5|3" },
                 loaded.Skip(2).Select(l => l.Split('\t')).Select(r => r[0] + "|" + r[3] + "|" + r[6]));
             Assert.Contains("INDEX_id=id", File.ReadAllLines(Path.Combine(rooster, "rooster_ws_vlakken.fc.idx")));
-            // the table was only lent to the job
+            // the dry cells (height -999999 from the joined table) dissolved into one polygon on the joined height field
+            var memory = Path.Combine(Path.GetTempPath(), "in_memory.gdb");
+            var dissolved = File.ReadAllLines(Path.Combine(memory, "Droge_vlakken_opgelost.fc"));
+            Assert.Equal("OBJECTID:OID\tShape:Geometry\tWatervrij_gebied_hoogte:Single", dissolved[1]);
+            Assert.Equal(new[] { "-999999" }, dissolved.Skip(2).Select(l => l.Split('\t')[2]));
+            Assert.Equal(200, new NetTopologySuite.IO.WKTReader().Read(dissolved[2].Split('\t')[1]).Area, 6);
+            // only the wet point kept, with its joined height
+            var points = File.ReadAllLines(Path.Combine(memory, "Waterhoogte_punten_geselecteerd.fc"));
+            int height = points[1].Split('\t').ToList().IndexOf("Watervrij_gebied_hoogte:Single");
+            Assert.Equal(new[] { "POINT (25 5)|2.5" }, points.Skip(2).Select(l => l.Split('\t')).Select(r => r[1] + "|" + r[height]));
+            // the table was only lent to the job, the dry cells' layer file too (the wet points' one the code leaves behind)
             Assert.False(File.Exists(table));
+            Assert.Equal(new[] { "Waterhoogte_punten.lyr" }, Directory.GetFiles(grid, "*.lyr").Select(Path.GetFileName));
         }
     }
 }

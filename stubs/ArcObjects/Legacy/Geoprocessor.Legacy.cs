@@ -6,7 +6,8 @@
 // "_1"; a polygon output gets Shape_Length and Shape_Area as a file geodatabase keeps them), and Select Layer By
 // Attribute: a feature layer keeps the selection, and Calculate Field given that layer (or its name in the host's map)
 // works on the selected rows only; Transform Route Events: point events (route id NUMMER or NUMBER, MEASURE) placed on
-// the old routes and given the id and measure of each target route through that place. Other tools stay unavailable.
+// the old routes and given the id and measure of each target route through that place. A tool given a layer file (.lyr)
+// reads its layer's rows, joined to the layer's table when it has one. Other tools stay unavailable.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -257,10 +258,43 @@ namespace ESRI.ArcGIS.Geoprocessor
             return table;
         }
 
+        /// <summary>
+        /// The rows of a layer file's layer: its feature class, or with a table joined the joined rows, whose fields a
+        /// where clause names unqualified (the side that has it) or as "table.field".
+        /// </summary>
+        private static TableImpl LayerFileTable(string file)
+        {
+            var layerFile = new Carto.LayerFileClass();
+            if (!layerFile.get_IsPresent(file)) throw new ArgumentException("Dataset " + file + " does not exist or is not supported.");
+            layerFile.Open(file);
+            var layer = layerFile.Layer as Carto.FeatureLayerClass;
+            var features = layer == null ? null : layer.FeatureClass as TableImpl;
+            if (features == null) throw new ArgumentException("Dataset " + file + " does not exist or is not supported.");
+            features.EnsureLoaded();
+            var join = layer.RelationshipClass as RelationshipClassImpl;
+            if (join == null) return features;
+            var table = (TableImpl)join.OriginClass;
+            table.EnsureLoaded();
+            return TableImpl.Joined(features, join.OriginForeignKey, table, join.OriginPrimaryKey);
+        }
+
         private static TableImpl SelectRows(object input, object output, object where, bool overwrite)
         {
             var source = Table(input);
-            var filter = new QueryFilterClass { WhereClause = Text(where) };
+            var text = Text(where);
+            if (source.JoinNames != null)
+            {
+                var pieces = text.Split('\'');
+                for (int i = 0; i < pieces.Length; i += 2)
+                    pieces[i] = Regex.Replace(pieces[i], @"\b([A-Za-z_]\w*)(?:\.([A-Za-z_]\w*))?\b", m =>
+                    {
+                        string name;
+                        if (m.Groups[2].Success) return m.Groups[1].Value + "_" + m.Groups[2].Value;
+                        return source.JoinNames.TryGetValue(m.Value, out name) && name != null ? name : m.Value;
+                    });
+                text = string.Join("'", pieces);
+            }
+            var filter = new QueryFilterClass { WhereClause = text };
             return TableImpl.CreateLike(source, Target.Of(output).Prepare(overwrite), source.Select(filter).Select(r => (object[])r.Clone()).ToList());
         }
 
