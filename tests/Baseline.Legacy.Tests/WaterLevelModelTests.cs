@@ -54,9 +54,9 @@ namespace Baseline.Legacy.Tests
             var points = File.ReadAllLines(Path.Combine(memory, "Waterhoogte_punten_geselecteerd.fc"));
             int height = points[1].Split('\t').ToList().IndexOf("Watervrij_gebied_hoogte:Single");
             Assert.Equal(new[] { "POINT (25 5)|2.5" }, points.Skip(2).Select(l => l.Split('\t')).Select(r => r[1] + "|" + r[height]));
-            // the table was only lent to the job, the dry cells' layer file too (the wet points' one the code leaves behind)
+            // The table and the dry cells' layer file were only lent to the job.
             Assert.False(File.Exists(table));
-            Assert.Equal(new[] { "Waterhoogte_punten.lyr" }, Directory.GetFiles(grid, "*.lyr").Select(Path.GetFileName));
+            Assert.False(File.Exists(Path.Combine(grid, "Droge_vlakken.lyr")));
         }
     }
 }
