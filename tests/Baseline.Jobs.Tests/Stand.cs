@@ -47,6 +47,14 @@ namespace Baseline.Jobs.Tests
             return area;
         }
 
+        /// <summary>A new area with a land or sea variant made as the Add command makes it.</summary>
+        public static string NewVariant(string name = "v1", bool sea = false)
+        {
+            var area = NewArea();
+            new FunctionAddVariantOrMeasure().Execute(new List<string> { "Variant", sea ? "true" : "false", area, name });
+            return Path.Combine(area, name);
+        }
+
         public static string NewFolder(string name)
         {
             var path = Path.Combine(Root, Guid.NewGuid().ToString("N").Substring(0, 8), name);
@@ -165,6 +173,16 @@ namespace Baseline.Jobs.Tests
             }
         }
 
+        /// <summary>The controls of the given type in a control, at every depth but inside one of the type.</summary>
+        public static IEnumerable<T> All<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T) yield return (T)c;
+                else foreach (var inner in All<T>(c)) yield return inner;
+            }
+        }
+
         /// <summary>The rows of a dialog, top to bottom.</summary>
         public class Rows
         {
@@ -172,20 +190,12 @@ namespace Baseline.Jobs.Tests
             public Rows(Form form) { _rows = All<BaseControl>(form).ToList(); }
 
             public BaseControl this[int index] { get { return _rows[index]; } }
+            public int Count { get { return _rows.Count; } }
 
             public Rows Text(int row, string text) { All<TextBox>(_rows[row]).First().Text = text; return this; }
             public Rows Check(int row, bool value) { All<CheckBox>(_rows[row]).First().Checked = value; return this; }
             public Rows Choose(int row, int option) { All<RadioButton>(_rows[row]).ElementAt(option).Checked = true; return this; }
             public Rows Click(int row) { All<Button>(_rows[row]).First().PerformClick(); return this; }
-
-            private static IEnumerable<T> All<T>(Control parent) where T : Control
-            {
-                foreach (Control c in parent.Controls)
-                {
-                    if (c is T) yield return (T)c;
-                    else foreach (var inner in All<T>(c)) yield return inner;
-                }
-            }
         }
     }
 }

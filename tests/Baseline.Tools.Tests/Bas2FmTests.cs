@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Baseline.Functions;
+using Baseline.Jobs.Tests;
 using Xunit;
 
 namespace Baseline.Tools.Tests

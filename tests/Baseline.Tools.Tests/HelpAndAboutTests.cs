@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Baseline.Jobs.Tests;
 using Xunit;
 
 namespace Baseline.Tools.Tests

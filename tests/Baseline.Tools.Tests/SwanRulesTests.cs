@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using Baseline.Jobs.Tests;
 using Xunit;
 
 namespace Baseline.Tools.Tests

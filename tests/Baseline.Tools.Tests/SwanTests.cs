@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Baseline.Jobs.Tests;
 using Xunit;
 
 namespace Baseline.Tools.Tests
@@ -45,9 +46,8 @@ namespace Baseline.Tools.Tests
             var offered = new[] { "Depth from terr/raster", "Obstacles", "Output locs", "elevation interpolation" };
             return (List<object>)Dialog.Run(() => new FunctionConversionModelUI().Execute(false), rows =>
             {
-                Dialog.Type(rows[2], "run1");
-                Dialog.Type(rows[3], swn);
-                foreach (var box in rows.SelectMany(r => Dialog.All<CheckBox>(r)).Where(c => offered.Contains(c.Text)))
+                rows.Text(2, "run1").Text(3, swn);
+                foreach (var box in Enumerable.Range(0, rows.Count).SelectMany(i => Dialog.All<CheckBox>(rows[i])).Where(c => offered.Contains(c.Text)))
                     box.Checked = options.Contains(box.Text);
             });
         }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Baseline.Commands;
 using ESRI.ArcGIS.ADF.BaseClasses;
+using Baseline.Jobs.Tests;
 using Xunit;
 
 namespace Baseline.Tools.Tests
