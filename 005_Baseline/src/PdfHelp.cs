@@ -38,7 +38,11 @@ namespace Baseline
             if (!string.IsNullOrEmpty(namedDestination))
                 target = new System.Uri(path).AbsoluteUri + "#nameddest=" + namedDestination;
 
-            Process.Start(new ProcessStartInfo(target) { UseShellExecute = true });
+            // Off Windows the document goes to xdg-open itself: Mono's shell-execute doesn't fall back to it.
+            if (System.Environment.OSVersion.Platform == System.PlatformID.Unix)
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + target + "\"") { UseShellExecute = false });
+            else
+                Process.Start(new ProcessStartInfo(target) { UseShellExecute = true });
         }
     }
 }
