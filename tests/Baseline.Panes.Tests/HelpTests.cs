@@ -1,4 +1,6 @@
+using System.Reflection;
 using Baseline.Controls.Common.ViewModels;
+using Baseline.Logic.Logic;
 using Baseline.Logic.PythonTools;
 using Baseline.Logic.Util;
 using Xunit;
@@ -29,5 +31,34 @@ public class HelpTests
         Assert.True(ids.Count > 30);
         Assert.All(ids, id => Assert.Contains("/" + id + " [", help));
         Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "Help", "Baseline7_Dataprotocol.pdf")));
+    }
+
+    [Fact]
+    public void HelpButtonsAndAPanesHelpHandTheInstalledDocumentsToTheBrowser()
+    {
+        // The browser is this test's own msedge, which notes what it is handed.
+        var browser = Directory.CreateDirectory(TestHost.NewPath("browser")).FullName;
+        var opened = Path.Combine(browser, "opened.txt");
+        File.WriteAllText(Path.Combine(browser, "msedge"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+        File.SetUnixFileMode(Path.Combine(browser, "msedge"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", browser + Path.PathSeparator + path);
+        try
+        {
+            foreach (var button in new[] { "ButtonHelp", "ButtonDataProtocol" })
+            {
+                var click = TestHost.AddIn.GetType("Baseline.AddIn.Toolbar.Help." + button, true)!;
+                click.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(Activator.CreateInstance(click, true), null);
+            }
+            // A pane's help button (BaselineRunFunction) opens the help at the pane's help id.
+            HelpLogic.OpenHelpPdf("Baseline7_Help.pdf", "dest_5_1_2");
+        }
+        finally { Environment.SetEnvironmentVariable("PATH", path); }
+
+        for (var i = 0; i < 100 && (!File.Exists(opened) || File.ReadAllLines(opened).Length < 3); i++)
+            Thread.Sleep(100);
+        var help = Path.Join(LocalSettings.Instance.InstallationPath, "Help");
+        Assert.Equal(new[] { "file://" + help + "/Baseline7_Dataprotocol.pdf", "file://" + help + "/Baseline7_Help.pdf",
+            "file://" + help + "/Baseline7_Help.pdf#nameddest=dest_5_1_2" }, File.ReadAllLines(opened).Order());
     }
 }
