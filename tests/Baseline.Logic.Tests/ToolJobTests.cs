@@ -13,7 +13,7 @@ using Baseline.Logic.Protocol;
 using Xunit;
 
 /// <summary>
-/// The C# tools of the add-in (clip, assimilate, check, batch), each run as its pane's view model runs it:
+/// The C# tools of the add-in (clip, assimilate, check, batch validation), each run as its pane's view model runs it:
 /// its function or logic class with a log in the variant, on the file-backed Pro stand-in.
 /// </summary>
 public class ToolJobTests
@@ -148,28 +148,6 @@ public class ToolJobTests
         Assert.False(refused.Succesful);
         Assert.Contains("protocol check must succeed", refused.Message);
         Assert.False(none.Succesful);
-    }
-
-    private static List<string> NetCdfParameters(string variantPath) =>
-        new() { Path.Combine(variantPath, "models", "grid_net.nc"), Path.Combine(variantPath, "models", "geom.nc"), Path.Combine(variantPath, "models") };
-
-    [Fact]
-    public async Task Batch_SavedRelativeToTheVariantRunsItsToolsOnTheVariant()
-    {
-        var variant = NewVariant();
-        var list = new BatchList { SkipProtocol = true };
-        list.SetTool("bas2fm2", NetCdfParameters(variant.Path));
-        list.SetRelative(variant.Path);
-        MetainfoHelper.SaveBatchList(variant.Path, list);
-        MetainfoHelper.RefreshProtocolSatus(variant.Path, true);
-        Assert.StartsWith("*", MetainfoHelper.GetBatchList(variant.Path).Batch[0].Parameters[0]);
-        int runs = Geoprocessing.History.Count;
-
-        Assert.True(await BatchLogic.RunBatchesAsync(new List<string> { variant.Path }));
-
-        var run = Assert.Single(Geoprocessing.History.Skip(runs));
-        Assert.EndsWith("bas2fm2", run.Tool);
-        Assert.Equal(NetCdfParameters(variant.Path), run.Values);
     }
 
     [Fact]

@@ -102,4 +102,36 @@ public class CSharpPaneTests
         Assert.NotEmpty(Directory.GetFiles(output, "FunctionMerge*", SearchOption.AllDirectories));
         Assert.False(Directory.Exists(Path.Combine(output, "merged")));
     }
+
+    [Fact]
+    public async Task Batch_ConfiguredForAVariantIsReadBackAndRunsItsToolsOnIt()
+    {
+        var variant = TestHost.NewVariant();
+        var models = Path.Combine(variant.Path, "models");
+        var parameters = new List<string> { Path.Combine(models, "grid_net.nc"), Path.Combine(models, "geom.nc"), models };
+
+        // The configure pane, as the batch pane finds it, saves the checked tools for the variant.
+        var configure = ArcGIS.Desktop.Framework.FrameworkApplication.DockPaneManager.Find("Baseline_AddIn_Panels_BatchDockpanes_PaneFunctionSelection")!;
+        object? Get(string name) => configure.GetType().GetProperty(name)!.GetValue(configure);
+        void Set(string name, object value) => configure.GetType().GetProperty(name)!.SetValue(configure, value);
+        configure.GetType().GetField("VariantPath")!.SetValue(configure, variant.Path);
+        foreach (var (name, value) in new (string, object)[] { ("NetCdfChecked", true), ("SkipIfProtocol", true), ("InGrid", parameters[0]), ("InNetGeom", parameters[1]), ("Output", models) })
+            Set(name, value);
+        configure.GetType().GetMethod("OnSaveBatch")!.Invoke(configure, null);
+        MetainfoHelper.RefreshProtocolSatus(variant.Path, true);
+
+        // The batch pane lists the variant and shows its saved configuration again (paths relative to the variant).
+        var batch = Activator.CreateInstance(TestHost.AddIn.GetType("Baseline.AddIn.Panels.ToolsDockpanes.BatchDockpanes.PaneBatchFunctionsViewModel", true)!, true)!;
+        batch.GetType().GetMethod("AddVariant")!.Invoke(batch, new object[] { variant.Path });
+        Set("NetCdfChecked", false);
+        batch.GetType().GetMethod("CustomizeSelectedVariant")!.Invoke(batch, new object[] { 0 });
+        Assert.True((bool)Get("NetCdfChecked")!);
+        Assert.Equal("*" + Path.DirectorySeparatorChar + Path.Combine("models", "geom.nc"), Get("InNetGeom"));
+
+        var runs = ArcGIS.Desktop.Core.Geoprocessing.Geoprocessing.History.Count;
+        Assert.True(await RunAsync((IRunFunction)batch));
+        var run = Assert.Single(ArcGIS.Desktop.Core.Geoprocessing.Geoprocessing.History.Skip(runs));
+        Assert.EndsWith("bas2fm2", run.Tool);
+        Assert.Equal(parameters, run.Values);
+    }
 }
