@@ -32,10 +32,7 @@ namespace Baseline
         ContainsWhiteSpaces,
         Invalid,
         NotExists,
-        Exists,
-        None,
-        Version,
-        Grid
+        Exists
     }
 
     /// <summary>

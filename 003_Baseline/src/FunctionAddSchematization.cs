@@ -41,9 +41,8 @@ namespace Baseline
             if (String.IsNullOrEmpty(newSchematizationName)) throw new BaselineException(Baseline_Core.ErrorGridNameNotSpecified);
 
             var checkState = VariantDataHelper.CheckStateVariantDir(variantDir);
-            // Only directories recognised as a variant may take a schematization; empty, version
-            // and grid directories are refused.
-            if (checkState == VariantDirState.None || checkState == VariantDirState.Version || checkState == VariantDirState.Grid)
+            // Only directories recognised as a variant may take a schematization.
+            if (checkState != VariantDirState.Exists)
                 throw new BaselineException(string.Format(Baseline_Core.ErrorDirIsNotVariant, variantDir));
 
             VariantDataHelper.CreateSchematization(new DirectoryInfo(variantDir), newSchematizationName, modelType);

@@ -171,7 +171,7 @@ namespace Baseline
                 // between label and parameter indices.
                 var prInputFolder = baseForm.AddFolderControl(Localization.Baseline_UI.LblSelectInputDirectory,
                     inputDir, true);
-                var prCdfFile = baseForm.AddStringControl(Labels[0], cdfFilePrefix, true);
+                var prCdfFile = baseForm.AddStringControl(Labels[0], cdfFilePrefix, false);
                 var prOutputFolder = baseForm.AddFolderControl(Labels[1], bas2fmOutputDir, false);
                 var prInputGridFile = baseForm.AddFileControl(Labels[2], netCdfFile, "netCDF|*.nc");
                 var prInputNetgeomFile = baseForm.AddFileControl(Labels[3], netGeomCombi, "netCDF|*.nc");

@@ -94,6 +94,8 @@ namespace Baseline.Jobs.Tests
 
             Assert.True(VariantDataHelper.IsSchematization(Path.Combine(variant, "models", "swan", "grida"), variant, ModelType.Swan));
             Assert.Throws<BaselineException>(() => new FunctionAddSchematization().Execute(new List<string> { "Swan", variant, "" }));
+            Assert.Throws<BaselineException>(() => new FunctionAddSchematization().Execute(new List<string> { "Swan", area, "gridb" }));
+            Assert.False(Directory.Exists(Path.Combine(area, "models")));
         }
     
         [Fact]

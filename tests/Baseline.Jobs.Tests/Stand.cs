@@ -192,7 +192,14 @@ namespace Baseline.Jobs.Tests
             public BaseControl this[int index] { get { return _rows[index]; } }
             public int Count { get { return _rows.Count; } }
 
-            public Rows Text(int row, string text) { All<TextBox>(_rows[row]).First().Text = text; return this; }
+            /// <summary>Types into a row's text box, which a user can't do in a read-only one.</summary>
+            public Rows Text(int row, string text)
+            {
+                var box = All<TextBox>(_rows[row]).First();
+                if (box.ReadOnly) throw new InvalidOperationException("Row " + row + " is read-only.");
+                box.Text = text;
+                return this;
+            }
             public Rows Check(int row, bool value) { All<CheckBox>(_rows[row]).First().Checked = value; return this; }
             public Rows Choose(int row, int option) { All<RadioButton>(_rows[row]).ElementAt(option).Checked = true; return this; }
             public Rows Click(int row) { All<Button>(_rows[row]).First().PerformClick(); return this; }

@@ -112,6 +112,28 @@ namespace Baseline.Jobs.Tests
             Assert.DoesNotContain(", 0 -50", polygon);
         }
     
+        [Fact]
+        public void ClipAndEraseOfAMeasureByTwoNamedPolygonsMakeEachOutput()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var measure = Measure(area, "m1", new string[0], new[] { "bridge_routes" },
+                "locations/bridge_routes.fc=1|LINESTRING (0 0, 100 0)|1", "locations/bridge_routes.fc=2|LINESTRING (200 0, 300 0)|2");
+            var clipClass = Data.PolygonClass(28992, West + "|west", East + "|east");
+
+            new FunctionClip().Execute(ClipDialog(() => new FunctionClipUI().Execute(), measure, clipClass, "ignored"));
+            Assert.Contains("LINESTRING (0 0, 100 0)", Assert.Single(Data.Rows(Path.Combine(area, "west"), "locations/bridge_routes.fc")));
+            Assert.Contains("LINESTRING (200 0, 300 0)", Assert.Single(Data.Rows(Path.Combine(area, "east"), "locations/bridge_routes.fc")));
+            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(clipClass), "temp_clip_*"));
+
+            var eraseClass = Data.PolygonClass(28992, West + "|west", "POLYGON((400 -10, 500 -10, 500 10, 400 10, 400 -10))|far");
+            new FunctionErase().Execute(ClipDialog(() => new FunctionEraseUI().Execute(), measure, eraseClass, "m2"));
+            var erased = Path.Combine(area, "m2");
+            Assert.Contains("LINESTRING (200 0, 300 0)", Assert.Single(Data.Rows(erased, "locations/bridge_routes.fc")));
+            Assert.Null(Data.Rows(erased, "elevation/bedlevel_points.fc"));
+        }
+
         /// <summary>A measure of the area with its lists, its classes' rows and a successful protocol check behind it.</summary>
         internal static string Measure(string area, string name, string[] eraseList, string[] appendList, params string[] classRows)
         {

@@ -44,6 +44,15 @@ namespace Baseline.Tools.Tests
         }
 
         [Fact]
+        public void TheDFlowFmParametersDialogTakesTheModelNameTyped()
+        {
+            var system = Stand.Start();
+            system.Settings.ActiveVariantPath = Stand.NewVariant();
+            var parameters = (List<string>)Dialog.Run(() => new FunctionBas2FmUi().Execute(true), rows => rows.Text(1, "rhine"));
+            Assert.Equal("rhine", parameters[1]);
+        }
+
+        [Fact]
         public void BatchStepsHandTheirParametersToTheirToolboxTools()
         {
             var system = Stand.Start();

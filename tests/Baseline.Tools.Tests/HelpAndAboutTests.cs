@@ -44,7 +44,7 @@ namespace Baseline.Tools.Tests
             {
                 var texts = Dialog.All<Label>(about).Select(l => l.Text).ToList();
                 Assert.Contains(Localization.Baseline_UI.ProductName, texts);
-                Assert.Contains(texts, t => t.EndsWith(" " + SystemHelper.GetVersionInfo()));
+                Assert.Contains(texts, t => t.EndsWith(" " + typeof(BaselineAboutBox).Assembly.GetName().Version));
             }
         }
     }
