@@ -16,9 +16,9 @@ using ESRI.ArcGIS.SpatialAnalystTools;
 namespace Baseline
 {
     /// <summary>
-    /// Runs the host's geoprocessing tools for the functions and opens the tools of the project's own toolbox
-    /// (BaselineTools.tbx, beside the assembly). A tool that fails raises a BaselineException with the tool's messages;
-    /// the toolbox openers report success as a boolean.
+    /// Runs the host's geoprocessing tools for the functions and the tools of the project's own toolbox
+    /// (BaselineTools.tbx in the Scripts folder beside the assembly, where the tool dialogs open it). A tool that fails
+    /// raises a BaselineException with the tool's messages; the toolbox runs report success as a boolean.
     /// </summary>
     public partial class GeoProcessor
     {
@@ -48,7 +48,6 @@ namespace Baseline
             public bool Embed { get; private set; }
         }
 
-        private const string BaselineToolbox = "BaselineTools.tbx";
         private readonly MapHelper _mapHelper;
 
         public GeoProcessor(MapHelper mapHelper)
@@ -351,7 +350,7 @@ namespace Baseline
         {
             var gp = new ESRI.ArcGIS.Geoprocessor.Geoprocessor();
             gp.OverwriteOutput = true;
-            gp.AddToolbox(Path.Combine(SystemHelper.AssemblyDir, BaselineToolbox));
+            gp.AddToolbox(Path.Combine(ScriptsDir, BaselineToolsToolbox));
             IVariantArray values = new VarArrayClass();
             foreach (var parameter in parameters)
             {

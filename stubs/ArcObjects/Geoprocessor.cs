@@ -1,8 +1,9 @@
 // Stand-in for ArcObjects namespace ESRI.ArcGIS.Geoprocessor: the host's geoprocessor. The system tools the project's
 // code has needed so far work on the file-backed store (copy, append, delete, fields, index, clip, erase, multipart to
-// singlepart, repair; more in Geoprocessor.Jobs.cs); any other tool, and every tool of a toolbox the machine does not
-// have, answers as a host without that tool: Execute returns null and the messages name the tool and the parameters it
-// was given. The 3D and Spatial Analyst tools are refused, as on a machine without those licences.
+// singlepart, repair; more in Geoprocessor.Jobs.cs); any other tool answers as a host without that tool: Execute
+// returns null and the messages name the tool and the parameters it was given. A tool of the product's own toolbox is
+// recorded with its parameters and succeeds when that toolbox file is where the code looks, and is not available else.
+// The 3D and Spatial Analyst tools are refused, as on a machine without those licences.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,15 +79,25 @@ namespace ESRI.ArcGIS.Geoprocessor
             }
         }
 
-        /// <summary>A toolbox tool: the toolboxes are not on this machine, so the tool and its parameters are shown and it fails.</summary>
+        /// <summary>
+        /// A tool of the product's own toolbox, which can't be run here: when an added toolbox is where the code looks,
+        /// the tool is recorded with the parameters it was given and succeeds; else it is not available.
+        /// </summary>
         public IGeoProcessorResult Execute(string toolName, IVariantArray parameters, ITrackCancel trackCancel)
         {
             _messages.Clear();
             var values = new List<string>();
             for (int i = 0; i < parameters.Count; i++) values.Add(Convert.ToString(parameters.get_Element(i)));
             _messages.Add("Executing: " + toolName + " " + string.Join(" ", values.Select(v => "\"" + v + "\"")));
-            _messages.Add("ERROR 000816: The tool " + toolName + " is not available on this machine (toolbox " + string.Join(";", _toolboxes) + ").");
-            return null;
+            string toolbox = _toolboxes.FirstOrDefault(File.Exists);
+            if (toolbox == null)
+            {
+                _messages.Add("ERROR 000816: The tool " + toolName + " is not available on this machine (toolbox " + string.Join(";", _toolboxes) + ").");
+                return null;
+            }
+            _messages.Add(toolName + " (" + toolbox + ") recorded.");
+            _messages.Add("Succeeded.");
+            return new GeoProcessorResultImpl { ReturnValue = toolName };
         }
 
         private static string Describe(IGPProcess process)

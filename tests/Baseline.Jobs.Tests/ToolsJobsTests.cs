@@ -226,23 +226,26 @@ namespace Baseline.Jobs.Tests
         }
     
         [Fact]
-        public void CheckVariantStartsTheChecksAndReadsTheirVerdictWhichAnEarlierLogDoesNotGive()
+        public void CheckVariantRunsTheChecksAndGivesTheVerdictTheirLogsEndIn()
         {
             var system = Stand.Start();
             system.Settings.Projection = "28992";
             var variant = LandVariant(Stand.NewArea(), "v1");
             ProtocolChecked(variant);
             DataManagementJobsTests.SetActiveVariant(variant);
+            var contentLog = Path.Combine(VariantDataHelper.LogPath(variant), DataProtocol.Files.ContentCheckLogFile);
 
             var input = Dialog.Run(() => new FunctionCheckVariantUI().Execute(), rows => { });
             Assert.Equal(new List<string> { variant, "True", "True" }, input);
+            File.WriteAllText(contentLog, "checked\nContentCheck succeeded\n");
+            var good = new FunctionCheckVariant();
+            good.Execute(input);
+            Assert.False(good.ScriptProducedErrors);
+
+            File.WriteAllText(contentLog, "ContentCheck succeeded\n2 errors found\n");
             var check = new FunctionCheckVariant();
             check.Execute(input);
             Assert.True(check.ScriptProducedErrors);
-
-            var none = new FunctionCheckVariant();
-            none.Execute(new List<string> { variant, "False", "False" });
-            Assert.False(none.ScriptProducedErrors);
         }
     
         /// <summary>

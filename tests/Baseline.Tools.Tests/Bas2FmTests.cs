@@ -9,8 +9,8 @@ namespace Baseline.Tools.Tests
 {
     /// <summary>
     /// D-Flow FM: the conversion command (behind its 3D Analyst check) opens the bas2fm tool on the active variant, and
-    /// the batch steps hand their parameters to their toolbox tools, which are not on this machine: each step logs that
-    /// it finished with errors and goes on.
+    /// the batch steps hand their parameters to their toolbox tools, which the host runs from the toolbox where the code
+    /// looks for it.
     /// </summary>
     [Collection("Tools")]
     public class Bas2FmTests
@@ -73,9 +73,9 @@ namespace Baseline.Tools.Tests
                 Assert.Equal(new[] { 0, 1 }, reported);
                 Assert.Contains("Executing: " + step.Value, Logged());
             }
-            Assert.Contains("Finished executing bas2fm with errors for variant/measure " + variant, Logged());
-            Assert.Contains("Finished executing netCDF with errors for variant/measure " + variant, Logged());
-            Assert.Contains("Finished executing InitialWaterLevel with errors for variant/measure " + variant, Logged());
+            Assert.Contains("Finished executing bas2fm for variant/measure " + variant, Logged());
+            Assert.Contains("Finished executing netCDF for variant/measure " + variant, Logged());
+            Assert.Contains("Finished executing InitialWaterLevel for variant/measure " + variant, Logged());
         }
     }
 }
