@@ -22,6 +22,8 @@ namespace Baseline
         private readonly string _outputDir;
         private readonly SwanData _swanData;
         private readonly bool _convertGrdToRgf;
+        // The older dialog gives three values, for a variant of the older data protocol.
+        private readonly bool _older;
 
         // FB-10555: clip rgf with terrain size
         private readonly string _clippingFcPath;
@@ -38,6 +40,7 @@ namespace Baseline
             var uiParameters = (List<object>)_uiResult;
             _activeVariant = (string)uiParameters[0];
             _rgfFileFullName = (string)uiParameters[1];
+            _older = uiParameters.Count < 4;
 
             // Convert if Swan definition file is chosen else keep as is
             _swanData = new SwanData(_rgfFileFullName);
@@ -77,7 +80,7 @@ namespace Baseline
             }
 
          // FB-10555
-         var value = uiParameters[3];
+         var value = _older ? null : uiParameters[3];
          // A null clipping feature class means no clipping; the empty path then also suppresses
          // the clipping log line in Execute.
          if (value == null)
@@ -101,7 +104,8 @@ namespace Baseline
         public override void Validate()
         {
             StringBuilder stringBuilder = new StringBuilder() ;
-            VariantDataHelper.CheckActiveVariant(_activeVariant);
+            if (_older) GeoDatabaseHelper.CheckActiveVariant(_activeVariant);
+            else VariantDataHelper.CheckActiveVariant(_activeVariant);
 
             if (!_rgfFileFullName.Equals(string.Empty) && !IOHelper.FileExists(_rgfFileFullName))
             {
@@ -113,7 +117,7 @@ namespace Baseline
 
             // The output directory must lie in a grid directory of the variant, because the
             // generated feature classes are written relative to it.
-            if (!VariantDataHelper.IsRoosterDir(_activeVariant, _outputDir))
+            if (!(_older ? GeoDatabaseHelper.IsRoosterDir(_activeVariant, _outputDir) : VariantDataHelper.IsRoosterDir(_activeVariant, _outputDir)))
             {
                stringBuilder.AppendFormat(
                 "RGF file '{0}' is not located in a grid directory{1}. It should be located in the directory '../[variant or measure]/modellen/[modeltype]/[rooster]/..'.",
@@ -235,7 +239,8 @@ namespace Baseline
               _onlyRoosmnl.ToString()
           };
 
-            VariantDataHelper.WriteRgfListFile(_activeVariant, rgfListItem, toCompareLijsten);
+            if (_older) GeoDatabaseHelper.WriteRgfListFile(_activeVariant, rgfListItem, toCompareLijsten);
+            else VariantDataHelper.WriteRgfListFile(_activeVariant, rgfListItem, toCompareLijsten);
         }
 
         /// <summary>
