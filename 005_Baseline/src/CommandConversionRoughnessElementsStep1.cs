@@ -128,8 +128,8 @@ namespace Baseline
                     // already reaches the bar.
                     functionConversionRoughnessElements.ProgressUpdate = count => progressor.Count = count;
                     functionConversionRoughnessElements.Execute(functionResult);
-                    // The trailing "1" fills the step placeholder in the shared finished message.
-                    // Step 2 passes "2".
+                    // The trailing "1" (step 2 passes "2") has no placeholder in the shared finished
+                    // message and is not shown.
                     BaselineMessageBox.ShowMessage(string.Format(BaselineResources.DlgMessageFunctionFinished, (string.Format(BaselineResources.DlgConversionToRoughnessElementsTitle)), "1"));
                 }
                 else

@@ -123,7 +123,7 @@ namespace Baseline
                     // run moves the bar.
                     functionConversionRoughnessElements.ProgressUpdate = count => progressor.Count = count;
                     functionConversionRoughnessElements.Execute(functionResult);
-                    // "2" fills the step-number placeholder in the shared completion message.
+                    // "2" has no placeholder in the shared completion message and is not shown.
                     BaselineMessageBox.ShowMessage(string.Format(BaselineResources.DlgMessageFunctionFinished, (string.Format(BaselineResources.DlgConversionToRoughnessElementsTitle)),"2"));
                 }
                 else

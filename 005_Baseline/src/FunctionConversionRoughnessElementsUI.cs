@@ -250,7 +250,7 @@ namespace Baseline
             // always comes before any error.
             str.Insert(0, string.Format("{0}{1}", Baseline_UI.MessageValidationTitle, "\n\n"));
 
-            if (!GeoDatabaseHelper.IsSchematization(sobekPath, variantPath, ModelType.Sobek_3))
+            if (!GeoDatabaseHelper.IsSchematization(sobekPath, variantPath, ModelType.Sobek))
             {
                 str.AppendFormat(string.Format("{0}{1}", string.Format(Baseline_UI.MessageSobekPathInvalid, sobekPath), "\n\n"));
                 errors = invalidSobek = true;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Baseline.Jobs.Tests;
+using Baseline.Tools.Tests;
 using Xunit;
 
 namespace Baseline.Legacy.Tests
@@ -69,6 +70,45 @@ namespace Baseline.Legacy.Tests
             File.Delete(Path.Combine(sobek, "invoer", "waq2prof.inv"));
             new FunctionConversionRoughnessElements().Execute(new List<object> { Waq2ProfAction.None, false, sobek, sds, 1, 3, Options(), Levels() });
             Assert.False(File.Exists(Path.Combine(sobek, "invoer", "waq2prof.inv")));
+        }
+
+        [Fact]
+        public void RoughnessStepsRunFromTheirCommandsOnASobekFolderOfTheVariant()
+        {
+            var system = Stand.Start();
+            var variant = ConversionWaquaTests.OlderVariant("v1");
+            system.Settings.ActiveVariant = variant;
+            var sobek = Path.Combine(GeoDatabaseHelper.SobekPath(variant), "model1");
+            var invoer = Path.Combine(sobek, "invoer");
+            Directory.CreateDirectory(invoer);
+            Directory.CreateDirectory(Path.Combine(sobek, "uitvoer"));
+            // a SOBEK 3 model: its roughness file, no SOBEK-RE one
+            foreach (var file in new[] { "SDS-model", GeoDatabaseHelper.DataProtocol.FileNames.SobekResultsCsvFile,
+                GeoDatabaseHelper.DataProtocol.FileNames.SobekSchematizationCsvFile, GeoDatabaseHelper.DataProtocol.FileNames.Sobek3RoughnessFile })
+                File.WriteAllText(Path.Combine(invoer, file), "");
+
+            System.Func<ESRI.ArcGIS.ADF.BaseClasses.BaseCommand, List<string>> run = command =>
+            {
+                command.OnCreate(Stand.Application);
+                // the log gate's question whether to abort (another job's log may end unfinished) is answered No
+                return MessageBoxes.Answer(() => Dialog.Run(() => { command.OnClick(); return null; },
+                    rows => rows.Text(1, sobek).Text(2, Path.Combine(invoer, "SDS-model")).Text(4, "3")))
+                    .Where(b => b != Localization.Baseline_UI.DlgMessageAbortFunction).ToList();
+            };
+            Assert.Equal(new[] { "Conversion to SOBEK roughness elements finished." }, run(new CommandConversionRoughnessElementsStep1()));
+            Assert.Equal("1", Input(sobek)["maakruwheid"]);
+            Assert.Contains("roughness made", File.ReadAllText(Path.Combine(sobek, "uitvoer", "waq2prof_ruwheden.log")));
+
+            // step 2 on the discharges SOBEK computed asks to use their file (the box's OK is no Yes: nothing to do)
+            File.WriteAllText(Path.Combine(invoer, GeoDatabaseHelper.DataProtocol.FileNames.SobekAfvoerFile), "");
+            var boxes = run(new CommandConversionRoughnessElementsStep2());
+            Assert.Equal(2, boxes.Count);
+            Assert.Contains(GeoDatabaseHelper.DataProtocol.FileNames.SobekAfvoerFile, boxes[0]);
+            Assert.Equal("Conversion to SOBEK roughness elements finished.", boxes[1]);
+
+            // a folder that is no SOBEK model of the variant is refused by name
+            var refused = Assert.Throws<BaselineException>(() => Dialog.Run(() => new FunctionConversionRoughnessElementsUI().Execute(1), rows => rows.Text(1, invoer)));
+            Assert.Contains("The SOBEK folder " + invoer + " is not valid.", refused.Message);
         }
 
         [Fact]

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace Baseline.Tools.Tests
 {
-    /// <summary>Answers the message boxes a job shows, as a user clicks them away, and keeps their texts.</summary>
+    /// <summary>Answers the message boxes a job shows, as a user clicks them away, and keeps their texts (the job's own dialogs are left to Dialog.Run).</summary>
     public static class MessageBoxes
     {
         public static List<string> Answer(Action job)
@@ -14,7 +14,7 @@ namespace Baseline.Tools.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToList())
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && !(f is BaseForm)).ToList())
                 {
                     texts.Add(Text(form));
                     form.DialogResult = DialogResult.OK;
