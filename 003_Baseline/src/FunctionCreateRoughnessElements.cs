@@ -95,8 +95,9 @@ namespace Baseline
             foreach (var item in inputPolygonItems)
                 if (item.Value) polygonFeatureClassesToProcess.Add(item.Key);
 
+            // The dialog lists lanes among the lines; trees are made of them with the points.
             foreach (var item in inputPolylineItems)
-                if (item.Value) polylineFeatureClassesToProcess.Add(item.Key);
+                if (item.Value) (pointFeatureClasses.Contains(item.Key) ? pointFeatureClassesToProcess : polylineFeatureClassesToProcess).Add(item.Key);
 
             foreach (var item in inputPointItems)
                 if (item.Value) pointFeatureClassesToProcess.Add(item.Key);

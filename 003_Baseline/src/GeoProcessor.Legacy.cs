@@ -149,7 +149,13 @@ namespace Baseline
             IWorkspace scratch = new ESRI.ArcGIS.DataSourcesGDB.FileGDBWorkspaceFactoryClass().OpenFromFile(scratchPath, 0);
             if (((IWorkspace2)scratch).get_NameExists(esriDatasetType.esriDTFeatureClass, name))
                 ((IDataset)((IFeatureWorkspace)scratch).OpenFeatureClass(name)).Delete();
-            return FeatureClassHelper.CreateFeatureClass(scratch, name, FeatureClassHelper.OpenFeatureClass(workspace, templateName));
+            // Made in scratchPath itself: the helper that copies a class's fields makes it in that class's feature dataset.
+            IFeatureClass template = FeatureClassHelper.OpenFeatureClass(workspace, templateName);
+            IFeatureClass created = FeatureClassHelper.CreateFeatureClass(scratch, spatialReference, name, template.ShapeType);
+            for (int i = 0; i < template.Fields.FieldCount; i++)
+                if (template.Fields.get_Field(i).Type != esriFieldType.esriFieldTypeOID && template.Fields.get_Field(i).Type != esriFieldType.esriFieldTypeGeometry)
+                    created.AddField(template.Fields.get_Field(i));
+            return created;
         }
 
         public ITable TransformRouteEvents(string inputEvents, string inputRoutes, string targetRoutes, string outputTable)

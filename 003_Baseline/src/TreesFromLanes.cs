@@ -70,9 +70,9 @@ namespace Baseline
             {
                 // Both cursors hold COM resources; releasing them in finally frees them even when
                 // a cast or insert throws.
-                if (lanesCursor != null)
+                if (lanesCursor != null && Marshal.IsComObject(lanesCursor))
                     Marshal.FinalReleaseComObject(lanesCursor);
-                if (insertCursor != null)
+                if (insertCursor != null && Marshal.IsComObject(insertCursor))
                     Marshal.FinalReleaseComObject(insertCursor);
             }
 

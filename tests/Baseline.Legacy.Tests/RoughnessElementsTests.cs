@@ -62,6 +62,36 @@ namespace Baseline.Legacy.Tests
         }
 
         [Fact]
+        public void LanesChosenInTheDialogGiveTreesAlongThem()
+        {
+            var system = Stand.Start();
+            var variant = ConversionWaquaTests.OlderVariant("v1");
+            system.Settings.ActiveVariant = variant;
+            var ruwheid = Path.Combine(variant, "baseline.gdb", "ruwheid");
+            // a variant without roughness elements yet: the dialog asks nothing before handing its choice over
+            foreach (var name in new[] { "ruwheid_vlakken", "ruwheid_lijnen", "ruwheid_punten" })
+                File.Delete(Path.Combine(ruwheid, name + ".fc"));
+            Data.Add(variant, "ruwheid/ecotopen_ruwheid.fc", "1|POLYGON ((0 0, 20 0, 20 10, 0 10, 0 0))|102|gras");
+            File.WriteAllText(Path.Combine(ruwheid, "lanen.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
+                + "OBJECTID:OID\tShape:Geometry\tKENMERK:String:100\tDIAMETER:Double\tHOOGTE:Double\tAFSTAND:Double\n"
+                + "1\tLINESTRING (0 5, 20 5)\teiken\t0.5\t12\t10\n2\tLINESTRING (0 8, 10 8)\tpopulieren\t0.3\t20\t5\n");
+            File.WriteAllText(Path.Combine(ruwheid, "bomen.fc"), "#FEATURECLASS\tgeometry=Point\tsrid=28992\thasZ=0\tshape=Shape\n"
+                + "OBJECTID:OID\tShape:Geometry\tKENMERK:String:100\tDIAMETER:Double\tHOOGTE:Double\n1\tPOINT (3 4)\tbeuk\t0.4\t10\n");
+
+            // the lanes are offered (and checked) among the lines
+            var input = Dialog.Run(() => new FunctionCreateRoughnessElementsUI().Execute(false, false), rows => { });
+            Assert.True(((Dictionary<string, bool>)((List<object>)input)[2])["lanen"]);
+            var function = new FunctionCreateRoughnessElements(input);
+            function.Validate();
+            function.Execute();
+
+            // a tree every AFSTAND along each lane, with the lane's KENMERK, then the trees of bomen
+            var trees = Data.Rows(variant, "ruwheid/ruwheid_punten.fc").Select(r => r.Split('\t')).Select(r => r.First(f => f.StartsWith("POINT")) + "|" + r[2]);
+            Assert.Equal(new[] { "POINT (0 5)|eiken", "POINT (10 5)|eiken", "POINT (20 5)|eiken", "POINT (0 8)|populieren", "POINT (5 8)|populieren",
+                "POINT (10 8)|populieren", "POINT (3 4)|beuk" }, trees);
+        }
+
+        [Fact]
         public void LinesRefusedForAMissingTemplateKeepTheVariantsLines()
         {
             var system = Stand.Start();
