@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
+using System.Threading;
 using ESRI.ArcGIS.ADF.CATIDs;
 using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.ADF.BaseClasses;
@@ -59,6 +61,13 @@ namespace Baseline
 
         public ArcMapToolbar()
         {
+            BaselineSystem baseline = BaselineSystem.GetInstance();
+
+            // The saved language is applied before any item is added, so captions read from
+            // localized resources use it.
+            baseline.CultureInfo = new CultureInfo(baseline.Settings.Language, false);
+            Thread.CurrentThread.CurrentUICulture = baseline.CultureInfo;
+
             // Items are added by ProgID in this order. Each string must match the ProgID a menu or
             // tool registers with.
             AddItem("Baseline.MenuDataManagement");

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Baseline.Legacy.Tests
 {
-    /// <summary>The language choice and the ASCII export from their dialogs, and the elevation model behind its 3D check.</summary>
+    /// <summary>The language choice (applied at once and at the next start) and the ASCII export from their dialogs, and the elevation model behind its 3D check.</summary>
     [Collection("Jobs")]
     public class ToolsJobsTests
     {
@@ -20,6 +20,18 @@ namespace Baseline.Legacy.Tests
             {
                 Dialog.Run(() => { new CommandLanguage().OnClick(); return null; }, rows => rows.Choose(0, 1));
                 Assert.Equal("nl-NL", system.Settings.Language);
+                Assert.Equal("nl-NL", Thread.CurrentThread.CurrentUICulture.Name);
+                Assert.Equal("nl-NL", system.CultureInfo.Name);
+
+                // the next start: the host makes the toolbar before any caption is read
+                Thread.CurrentThread.CurrentUICulture = before;
+                system.CultureInfo = new CultureInfo("en-US");
+                using (var window = new ArcMap.MainWindow())
+                {
+                    var host = new ArcMap.ArcMapHost(window);
+                    host.RegisterComponents(typeof(ArcMapToolbar).Assembly);
+                    Assert.IsType<ArcMapToolbar>(Assert.Single(host.CreateToolbars()));
+                }
                 Assert.Equal("nl-NL", Thread.CurrentThread.CurrentUICulture.Name);
                 Assert.Equal("nl-NL", system.CultureInfo.Name);
             }
