@@ -240,8 +240,8 @@ namespace ESRI.ArcGIS.Geometry
                 {
                     var poly = (Nts.Polygon)g.GetGeometryN(i);
                     if (poly.IsEmpty) continue;
-                    pg.Parts.Add(RingClass.From(poly.ExteriorRing));
-                    foreach (var hole in poly.InteriorRings) pg.Parts.Add(RingClass.From(hole));
+                    pg.Parts.Add(RingClass.From(poly.ExteriorRing, false));
+                    foreach (var hole in poly.InteriorRings) pg.Parts.Add(RingClass.From(hole, true));
                 }
                 result = pg;
             }
@@ -335,6 +335,14 @@ namespace ESRI.ArcGIS.Geometry
         {
             var r = new RingClass();
             foreach (var c in ls.Coordinates) r.Points.Add(PointClass.From(c));
+            return r;
+        }
+
+        /// <summary>A polygon's ring turned as ArcObjects keeps it (and ToNts reads it): exterior clockwise, interior counter-clockwise.</summary>
+        internal static RingClass From(Nts.LineString ls, bool interior)
+        {
+            var r = From(ls);
+            if (NetTopologySuite.Algorithm.Orientation.IsCCW(ls.CoordinateSequence) != interior) r.ReverseOrientation();
             return r;
         }
     }

@@ -47,17 +47,18 @@ namespace Baseline.Legacy.Tests
             Directory.CreateDirectory(topografie);
             File.WriteAllText(Path.Combine(topografie, "_dataset.sr"), "28992");
             File.WriteAllText(Path.Combine(topografie, "plassen.fc"), "#FEATURECLASS\tgeometry=Polygon\tsrid=28992\thasZ=0\tshape=Shape\n"
-                + "OBJECTID:OID\tShape:Geometry\tRUWHEIDSCODE:Integer\tKENMERK:String:100\n1\tPOLYGON ((10 0, 30 0, 30 10, 10 10, 10 0))\t1\tplas\n");
+                + "OBJECTID:OID\tShape:Geometry\tRUWHEIDSCODE:Integer\tKENMERK:String:100\n1\tMULTIPOLYGON (((10 0, 30 0, 30 10, 10 10, 10 0)), ((40 0, 50 0, 50 10, 40 10, 40 0)))\t1\tplas\n");
             Data.Add(variant, "ruwheid/ecotopen_ruwheid.fc", "1|POLYGON ((0 0, 20 0, 20 10, 0 10, 0 0))|102|gras");
 
             var function = new FunctionCreateRoughnessElements(new List<string> { variant, "ecotopen_ruwheid", "plassen" });
             function.Validate();
             function.Execute();
 
-            // the lake takes its overlap with the ecotopes; each code one polygon with its KENMERK
+            // the lake (two parts, written counter-clockwise as WKT has them) takes its overlap with the ecotopes; dissolved on
+            // the code, each part one polygon with its KENMERK
             var rows = Data.Rows(variant, "ruwheid/ruwheid_vlakken.fc").Select(r => r.Split('\t')).ToList();
             var reader = new NetTopologySuite.IO.WKTReader();
-            Assert.Equal(new[] { "1|plas|200", "102|gras|100" },
+            Assert.Equal(new[] { "1|plas|100", "1|plas|200", "102|gras|100" },
                 rows.Select(r => r[2] + "|" + r[3] + "|" + reader.Read(r[1]).Area.ToString(System.Globalization.CultureInfo.InvariantCulture)).OrderBy(x => x));
         }
 
