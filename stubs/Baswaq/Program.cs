@@ -4,11 +4,12 @@
 // into the working folder: roos-id.asc ("id,m,n" per grid point, id = (n-1)*mmax+m), the points roos-bp_p.gen (grid
 // points) and roos-ws_p.gen (cell centres), the cell polygons roos-ws_v.gen, roos-bp_v.gen, roos-u_v.gen and
 // roos-v_v.gen, and the grid lines roos-m_l.gen and roos-n_l.gen. With 21 (a GRD file), 23 and 24 it writes the grid
-// as an RGF file. With the model input (codes 41 and up) it writes, beside the exported files, the model files the
-// core reads back: rrbbw_v.gen (the grid cells whose centre lies in the sections of 41) and srrbbw_l.gen (their outer
-// cell edges); ovlbw_l.gen/.asc (the weir lines of 101, each with the values of its nearest weir point of 102/104,
-// padded to baswaq's ten attributes) and shwvlbw_l.gen (the high-water-free lines of 151), these two as given, not
-// laid onto the grid lines. Other codes it only lists. The log's last line says it finished.
+// as an RGF file. With the model input (codes 41 and up, then 132) it writes, beside the exported files (with none, in
+// the geometry folder of the working folder of 11), the model files the core reads back: rrbbw_v.gen (the grid cells whose centre lies in the sections of 41) and srrbbw_l.gen (their outer
+// cell edges); ovlbw_l.gen/.asc and the run's <run id of 1>.fxw (the weir lines of 101, each with the values of its
+// nearest weir point of 102/104, padded to baswaq's ten attributes; empty without 101) and shwvlbw_l.gen (the
+// high-water-free lines of 151), these as given, not laid onto the grid lines. Other codes it only lists. The log's
+// last line says it finished.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -201,9 +202,9 @@ namespace Baswaq
         private static void WriteModelFiles(List<KeyValuePair<string, string>> codes, double[,] x, double[,] y)
         {
             Func<string, string> file = code => codes.Where(c => c.Key == code).Select(c => Local(c.Value)).FirstOrDefault();
+            if (!codes.Any(c => c.Key == "132")) return;
             var input = codes.FirstOrDefault(c => int.TryParse(c.Key, out int n) && n >= 41 && n != 132);
-            if (input.Key == null) return;
-            string folder = Path.GetDirectoryName(Local(input.Value));
+            string folder = input.Key != null ? Path.GetDirectoryName(Local(input.Value)) : Path.Combine(Local(codes.First(c => c.Key == "11").Value), "geometry");
             Func<double, double, string> xy = (a, b) => a.ToString("R", En) + "," + b.ToString("R", En);
             if (file("41") != null)
             {
@@ -233,26 +234,27 @@ namespace Baswaq
                 File.WriteAllText(Path.Combine(folder, "rrbbw_v.gen"), cells.ToString());
                 File.WriteAllText(Path.Combine(folder, "srrbbw_l.gen"), edges.ToString());
             }
+            var weirs = new Shapes();
+            var attributes = new StringBuilder();
             if (file("101") != null)
             {
                 var points = file("102") == null ? new List<double[]>() : File.ReadAllLines(file("102")).Where(l => l.Trim() != "END" && l.Trim().Length > 0)
                     .Select(l => Numbers(new[] { l })).ToList();
                 var values = file("104") == null ? new Dictionary<int, string[]>() : File.ReadAllLines(file("104")).Where(l => l.Trim().Length > 0)
                     .Select(l => l.Split(',')).ToDictionary(a => int.Parse(a[0].Split('.')[0], En), a => a.Skip(1).ToArray());
-                var lines = new Shapes();
-                var attributes = new StringBuilder();
                 int id = 0;
                 foreach (var line in ReadBlocks(file("101")))
                 {
-                    lines.Add(++id, line.Item2.Select(p => xy(p[0], p[1])).ToArray());
+                    weirs.Add(++id, line.Item2.Select(p => xy(p[0], p[1])).ToArray());
                     var nearest = points.OrderBy(p => Distance(line.Item2, p[1], p[2])).FirstOrDefault();
                     string[] own;
                     if (nearest == null || !values.TryGetValue((int)nearest[0], out own)) own = new string[0];
                     attributes.AppendLine(string.Join(",", new[] { id.ToString(En) }.Concat(own.Select(v => v.Trim())).Concat(Enumerable.Repeat("0", 10)).Take(11)));
                 }
-                File.WriteAllText(Path.Combine(folder, "ovlbw_l.gen"), lines.ToString());
-                File.WriteAllText(Path.Combine(folder, "ovlbw_l.asc"), attributes.ToString());
             }
+            File.WriteAllText(Path.Combine(folder, "ovlbw_l.gen"), weirs.ToString());
+            File.WriteAllText(Path.Combine(folder, "ovlbw_l.asc"), attributes.ToString());
+            File.WriteAllText(Path.Combine(folder, codes.First(c => c.Key == "1").Value.Trim() + ".fxw"), weirs.ToString());
             if (file("151") != null)
             {
                 var lines = new Shapes();

@@ -8,8 +8,9 @@ using Xunit;
 
 /// <summary>
 /// The SWAN conversion as its pane runs it (ConversionLogic.Convert): the rooster grid built by baswaq (the stand-in
-/// installed from executables.zip, run through its batch file), the variant's data written as baswaq input, up to the
-/// bed-level interpolation that Spatial Analyst refuses on a machine without its licence.
+/// installed from executables.zip, run through its batch file), the variant's data written as baswaq input and the
+/// model files it makes read back; the bed levels stay empty, as Spatial Analyst refuses their interpolation on a
+/// machine without its licence.
 /// </summary>
 public class SwanJobTests
 {
@@ -27,7 +28,7 @@ public class SwanJobTests
     }
 
     [Fact]
-    public async Task Convert_BuildsTheRoosterThroughBaswaqExportsTheSectionsAndStopsAtTheBedLevelsForSpatialAnalystIsUnlicensed()
+    public async Task Convert_BuildsTheRoosterAndReadsBackBaswaqsModelFilesOfEachPassWithoutTheBedLevelsSpatialAnalystRefuses()
     {
         var (variant, swn) = SwanVariant();
         var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
@@ -40,13 +41,17 @@ public class SwanJobTests
         Assert.Equal(6, TestData.Shapes(rooster, "rooster_ws_vlakken").Count);
         Assert.Equal(4 + 3, TestData.Shapes(rooster, "rooster_mn_lijnen").Count);
         Assert.Empty(Directory.GetFiles(folder, "roos*"));
-        Assert.True(File.Exists(Path.Combine(folder, "geometry", "in_sectie_v.gen")));
+        // Each pass's run file is kept under the pass's name (a third pass needs flow-blocking lines); the grid cells
+        // baswaq puts in the exported sections are read back into the input geodatabase.
+        var geometry = Path.Combine(folder, "geometry");
+        Assert.Equal(new[] { "grid1_embankment.fxw", "grid1_groyne.fxw" }, Directory.GetFiles(geometry, "*.fxw").Select(Path.GetFileName).OrderBy(n => n));
+        Assert.Equal(6, TestData.Shapes(Path.Combine(geometry, "invoer.gdb"), "rekenroosterbegrenzing_vlakken").Count);
         var logs = TestData.Logs(variant.Path);
         Assert.Contains("Baswaq process successfully finished", logs);
         Assert.Contains("Observations2", logs);
         Assert.Contains("Spatial Analyst extension license is not available", logs);
-        Assert.Empty(TestData.Shapes(Path.Combine(folder, "geometry", "invoer.gdb"), "bodemhoogte_punten"));
-        Assert.False(result);
+        Assert.Empty(TestData.Shapes(Path.Combine(geometry, "invoer.gdb"), "bodemhoogte_punten"));
+        Assert.True(result);
     }
 
     [Fact]

@@ -724,8 +724,8 @@ namespace Baseline.Logic.Logic
             if (_itemsToProcess.Count > 0 || _processElevationTerrain)
             {
                 baswaq.CreateModelInputFile(RunId, _bodemhoogteType);
-                string inputBaswaq = _roosterSourcePath + "\\" + LocalSettings.Instance.BaswaqWaquaInputFile;
-                string newInputBaswaq = $"{_roosterSourcePath}\\{LocalSettings.Instance.BaswaqWaquaInputFile}.{newNameBaswaqOutput}";
+                string inputBaswaq = Path.Join(_roosterSourcePath, LocalSettings.Instance.BaswaqWaquaInputFile);
+                string newInputBaswaq = Path.Join(_roosterSourcePath, $"{LocalSettings.Instance.BaswaqWaquaInputFile}.{newNameBaswaqOutput}");
                 log.Info($"Swan 1012: Rename inputBaswaq file: {inputBaswaq} to {System.IO.Path.GetFileName(newInputBaswaq)}");
                 // The existing copy is deleted first because File.Copy without overwrite throws
                 // when the target exists. The original input file stays in place for the run.
@@ -743,18 +743,18 @@ namespace Baseline.Logic.Logic
                 }
                 // For example, RunId r1 in the groyne pass turns r1.fxw into r1_groyne.fxw. The
                 // target is deleted first because File.Move throws when it exists.
-                string outputBaswaq = _geometryPath + "\\" + RunId + ".fxw";
-                string newOutputBaswaq = $"{_geometryPath}\\{RunId}_{newNameBaswaqOutput}.fxw";
+                string outputBaswaq = Path.Join(_geometryPath, RunId + ".fxw");
+                string newOutputBaswaq = Path.Join(_geometryPath, $"{RunId}_{newNameBaswaqOutput}.fxw");
                 log.Info($"Swan 1012: Rename outputBaswaq file: {outputBaswaq} to {System.IO.Path.GetFileName(newOutputBaswaq)}");
                 if (File.Exists(newOutputBaswaq)) File.Delete(newOutputBaswaq);
                 File.Move(outputBaswaq, newOutputBaswaq);
 
                 // ovlbw_l.asc and ovlbw_l.gen become, for example, groyne_l.asc and groyne_l.gen.
                 // Both files must exist, or File.Move throws.
-                string waqLen = _geometryPath + "\\ovlbw_l.asc";
-                string genLen = _geometryPath + "\\ovlbw_l.gen";
-                string newWaqLen = _geometryPath + "\\" + newNameBaswaqOutput + "_l.asc";
-                string newGenLen = _geometryPath + "\\" + newNameBaswaqOutput + "_l.gen";
+                string waqLen = Path.Join(_geometryPath, "ovlbw_l.asc");
+                string genLen = Path.Join(_geometryPath, "ovlbw_l.gen");
+                string newWaqLen = Path.Join(_geometryPath, newNameBaswaqOutput + "_l.asc");
+                string newGenLen = Path.Join(_geometryPath, newNameBaswaqOutput + "_l.gen");
                 log.Info($"Swan 1012: Rename asc/gen files: {System.IO.Path.GetFileNameWithoutExtension(genLen)} to {System.IO.Path.GetFileNameWithoutExtension(newGenLen)}");
                 if (File.Exists(newWaqLen)) File.Delete(newWaqLen);
                 File.Move(waqLen, newWaqLen);
