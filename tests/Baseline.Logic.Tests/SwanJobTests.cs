@@ -3,6 +3,7 @@ using Baseline.Logic;
 using Baseline.Logic.Data;
 using Baseline.Logic.Enums;
 using Baseline.Logic.Logic;
+using Baseline.Logic.Processing;
 using Baseline.Logic.Util;
 using Xunit;
 
@@ -52,6 +53,24 @@ public class SwanJobTests
         Assert.Contains("Spatial Analyst extension license is not available", logs);
         Assert.Empty(TestData.Shapes(Path.Combine(geometry, "invoer.gdb"), "bodemhoogte_punten"));
         Assert.True(result);
+    }
+
+    [Fact]
+    public async Task Convert_AfterAConversionThatStoppedExportsTheSectionsAgain()
+    {
+        var (variant, swn) = SwanVariant();
+        TestData.AddRows(variant.GdbPath, "section_polygons", "POLYGON((2000 3000,2100 3000,2100 3100,2000 3100,2000 3000))");
+        var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
+
+        // Two sections apart dissolve into two rings, which baswaq can't take: the conversion stops.
+        Assert.False(await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid1", swn, true, false, true, false, null, false, true));
+        Assert.Contains("more than 1 exterior ring", TestData.Logs(variant.Path));
+        GeoTools.DeleteRows(log, Path.Combine(variant.GdbPath, "models", "section_polygons"));
+        TestData.AddRows(variant.GdbPath, "section_polygons", "POLYGON((900 1900,1400 1900,1400 2300,900 2300,900 1900))");
+
+        Assert.True(await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid1", swn, true, false, true, false, null, false, true));
+
+        Assert.Equal(6, TestData.Shapes(Path.Combine(Path.GetDirectoryName(swn)!, "geometry", "invoer.gdb"), "rekenroosterbegrenzing_vlakken").Count);
     }
 
     [Fact]

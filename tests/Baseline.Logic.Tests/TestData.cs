@@ -15,7 +15,7 @@ using Xunit;
 /// The user's data folder (settings, log, templates) is a fresh temporary folder for the test run;
 /// the variant and measure templates hold a few feature classes of the data protocol.
 /// </summary>
-internal static class TestData
+internal static partial class TestData
 {
     public static string Root { get; } = Path.Combine(Path.GetTempPath(), "baseline-logic-tests-" + Guid.NewGuid().ToString("N")[..8]);
 
@@ -64,27 +64,6 @@ internal static class TestData
             }
         }
         Assert.True(builder.Build(), string.Join("; ", builder.ErrorMessages));
-    }
-
-    /// <summary>Adds rows with the given shapes (WKT) to a feature class of the store; text fields get "n" + object id.</summary>
-    public static void AddRows(string gdbPath, string featureClass, params string[] shapes)
-    {
-        var file = FileStore.FindInWorkspace(FileStore.Normalize(gdbPath), featureClass)!;
-        var data = FileStore.Read(file);
-        foreach (var shape in shapes)
-        {
-            var id = data.NextObjectId++;
-            data.Rows.Add(data.Fields.Select(f => f.Type == FieldType.OID ? id.ToString() : f.Type == FieldType.Geometry ? shape : "n" + id).ToList());
-        }
-        FileStore.Write(file, data);
-    }
-
-    /// <summary>The shapes of a feature class, as NetTopologySuite geometries.</summary>
-    public static List<NetTopologySuite.Geometries.Geometry> Shapes(string gdbPath, string featureClass)
-    {
-        var data = FileStore.Read(FileStore.FindInWorkspace(FileStore.Normalize(gdbPath), featureClass)!);
-        int shape = data.Fields.FindIndex(f => f.Type == FieldType.Geometry);
-        return data.Rows.Select(r => new NetTopologySuite.IO.WKTReader().Read(r[shape])).ToList();
     }
 
     /// <summary>The text of the log files in a variant's logs folder.</summary>

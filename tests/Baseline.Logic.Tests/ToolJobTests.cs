@@ -105,6 +105,8 @@ public class ToolJobTests
         var shapes = TestData.Shapes(variant.GdbPath, "section_polygons");
         Assert.Equal(new[] { 50.0, 100.0 }, shapes.Select(g => g.Area).OrderBy(a => a));
         Assert.Equal(15, shapes.Aggregate((a, b) => a.Union(b)).EnvelopeInternal.MaxX);
+        // The model boundary is the sections dissolved, put in before the terrain is built.
+        Assert.Equal(150.0, Assert.Single(TestData.Shapes(variant.GdbPath, "model_area_polygon")).Area);
         // The terrain is rebuilt after the data: the test template has no terrain inputs.
         Assert.False(result.Succesful);
         Assert.Contains("Building terrain for assimilated variant", TestData.Logs(variant.Path));
@@ -178,6 +180,7 @@ public class MergeJobTests
     {
         var land = DirectoryLogic.CreateVariantFromTemplate(TestData.Log, TestData.NewPath("land"), SurfaceType.Land);
         var sea = DirectoryLogic.CreateVariantFromTemplate(TestData.Log, TestData.NewPath("sea"), SurfaceType.Sea);
+        TestData.AddRows(sea.GdbPath, "elevation_raster", "POINT(5 5)", "POINT(15 5)");
         var gdbPath = TestData.NewPath("clip.gdb");
         TestData.CreateTemplate(gdbPath, ("clip", "clip_polygons"));
         TestData.AddRows(gdbPath, "clip_polygons", "POLYGON((0 0,10 0,10 10,0 10,0 0))");
@@ -188,8 +191,9 @@ public class MergeJobTests
 
         var result = await new MergeFunction(log, land.Path, sea.Path, true, gdb.OpenDataset<FeatureClass>("clip_polygons"), output, "merged", true).Run();
 
-        // The sea variant is clipped into the output first; the land clip then needs a terrain.
-        Assert.True(Directory.Exists(GeodatabaseHelper.GetPathToBaselineDatabase(Path.Combine(output, "merged"))));
+        // The sea variant's raster cells are clipped into the output first; the land clip then needs a terrain.
+        var cells = TestData.Shapes(GeodatabaseHelper.GetPathToBaselineDatabase(Path.Combine(output, "merged")), "elevation_raster");
+        Assert.Equal("POINT (5 5)", Assert.Single(cells).AsText());
         Assert.False(result.Succesful);
         Assert.Contains("3D Analyst extension license is not available", File.ReadAllText(Path.Combine(output, "FunctionMerge.log")));
     }

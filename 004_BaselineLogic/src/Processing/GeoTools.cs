@@ -37,7 +37,7 @@ namespace Baseline.Logic.Processing
 
         // Data management
         public static PythonProcessResult AddField(ILog log, string table, string field, FieldType type) => Run(log, "management.AddField", false, table, field, FieldTypeName(type));
-        public static PythonProcessResult Append(ILog log, string inputs, string target, string schemaType = "TEST", string? fieldMapping = null) => Run(log, "management.Append", false, inputs, target, schemaType, fieldMapping);
+        public static PythonProcessResult Append(ILog log, string inputs, string target, string schemaType = "NO_TEST", string? fieldMapping = null) => Run(log, "management.Append", false, inputs, target, schemaType, fieldMapping);
         public static PythonProcessResult AddRasterToMosaicDataset(ILog log, IEnumerable<string> rasters, string mosaicDataset, string rasterType) => Run(log, "management.AddRastersToMosaicDataset", false, mosaicDataset, rasterType, rasters);
         public static PythonProcessResult CalculateField(ILog log, string table, string field, string expression, string expressionType = "PYTHON3", string? codeBlock = null) =>
             Run(log, "management.CalculateField", false, table, field, expression, expressionType, codeBlock);
@@ -52,8 +52,8 @@ namespace Baseline.Logic.Processing
         public static PythonProcessResult Delete(ILog log, IEnumerable<string> datasets) => Run(log, "management.Delete", false, datasets);
         public static PythonProcessResult DeleteField(ILog log, string table, string field) => Run(log, "management.DeleteField", false, table, field);
         public static PythonProcessResult DeleteRows(ILog log, string table) => Run(log, "management.DeleteRows", false, table);
-        public static PythonProcessResult Dissolve(ILog log, string input, string output, string? dissolveField = null, string? statisticsFields = null, bool multiPart = true) =>
-            Run(log, "management.Dissolve", false, input, output, dissolveField, statisticsFields, multiPart ? "MULTI_PART" : "SINGLE_PART");
+        public static PythonProcessResult Dissolve(ILog log, string input, string output, string? dissolveField = null, string? statisticsFields = null, bool overwrite = false) =>
+            Run(log, "management.Dissolve", overwrite, input, output, dissolveField, statisticsFields, "MULTI_PART");
         public static PythonProcessResult Merge(ILog log, IEnumerable<string> inputs, string output) => Run(log, "management.Merge", false, inputs, output);
         public static PythonProcessResult Mosaic(ILog log, IEnumerable<string> inputs, string target) => Run(log, "management.Mosaic", false, inputs, target);
         public static PythonProcessResult MultipartToSinglepart(ILog log, string input, string output, bool overwrite = false) => Run(log, "management.MultipartToSinglepart", overwrite, input, output);
@@ -61,7 +61,7 @@ namespace Baseline.Logic.Processing
         public static PythonProcessResult ProjectOverride(ILog log, string input, string output, SpatialReference spatialReference, string? transformation) => Run(log, "management.Project", true, input, output, spatialReference, transformation);
         public static PythonProcessResult ProjectRaster(ILog log, string input, string output, SpatialReference spatialReference, string? transformation, string? resampling) => Run(log, "management.ProjectRaster", false, input, output, spatialReference, resampling, null, transformation);
         public static PythonProcessResult ClipRaster(ILog log, string input, string? rectangle, string output, string template, bool clippingGeometry, int? noData) =>
-            Run(log, "management.Clip", false, input, rectangle, output, template, noData, clippingGeometry ? "ClippingGeometry" : "NONE");
+            Run(log, "management.Clip", true, input, rectangle, output, template, noData, clippingGeometry ? "ClippingGeometry" : "NONE");
         public static PythonProcessResult RenameField(ILog log, string table, string field, string newName) => Run(log, "management.AlterField", false, table, field, newName);
         public static PythonProcessResult RepairGeometry(ILog log, string features) => Run(log, "management.RepairGeometry", false, features);
 
