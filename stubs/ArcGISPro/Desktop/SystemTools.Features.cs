@@ -109,6 +109,23 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
         private static void ClipRaster(IReadOnlyList<string> v, bool overwrite, List<IGPMessage> messages) =>
             Overlay(new[] { v[0], v[3], v[2] }, overwrite, (a, b) => a.Intersection(b));
 
+        /// <summary>
+        /// inputs, target raster: the cells of the inputs put into the target raster in place, a cell replacing the
+        /// target's cell at its place (mosaic operator LAST).
+        /// </summary>
+        private static void Mosaic(IReadOnlyList<string> v, bool overwrite, List<IGPMessage> messages)
+        {
+            var (file, target) = Load(v[1]);
+            foreach (var input in v[0].Split(';', StringSplitOptions.RemoveEmptyEntries).Select(i => Load(i.Trim('\'', ' ')).Data))
+                foreach (var row in input.Rows)
+                {
+                    var cell = Shape(input, row)?.Coordinate;
+                    target.Rows.RemoveAll(r => Shape(target, r)?.Coordinate.Equals2D(cell) == true);
+                    Add(target, MapRow(input, row, target));
+                }
+            FileStore.Write(file, target);
+        }
+
         private static void Erase(IReadOnlyList<string> v, bool overwrite, List<IGPMessage> messages) => Overlay(v, overwrite, (a, b) => a.Difference(b));
 
         /// <summary>The input features outside the update features, then the update features, in the input's fields.</summary>

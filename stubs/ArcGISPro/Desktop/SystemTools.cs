@@ -27,6 +27,8 @@ namespace ArcGIS.Desktop.Core.Geoprocessing
             ["management.CalculateField"] = CalculateField,
             ["management.CreateFeatureclass"] = CreateFeatureclass,
             ["management.DefineProjection"] = DefineProjection,
+            ["management.Project"] = Project,
+            ["management.Mosaic"] = Mosaic,
             ["management.Compact"] = (v, o, m) => { },
             ["analysis.Clip"] = Clip,
             ["management.Clip"] = ClipRaster,
