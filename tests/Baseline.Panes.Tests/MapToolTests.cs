@@ -48,4 +48,27 @@ public class MapToolTests
         }
         Assert.Equal(new[] { "1.50", "2.25" }, labels.OrderBy(l => l));
     }
+
+    [Fact]
+    public async Task MapTool3DLineLabels_ShowsItsRefusalOfAMapWithout3DLines()
+    {
+        foreach (var name in new[] { "terrain_edge_3d_lines", "terrain_jump_3d_routes" })
+            MapView.Active!.Map.FindLayers(name, true).ToList().ForEach(l => MapView.Active.Map.RemoveLayer(l.Parent as Layer ?? l));
+        var tool = Activator.CreateInstance(TestHost.AddIn.GetType("Baseline.AddIn.Toolbar.Tools.MapTool3DLineLabels", true)!, true)!;
+        var shown = new StringWriter();
+        var error = Console.Error;
+
+        // The stand-in's message box writes to standard error.
+        Console.SetError(shown);
+        try
+        {
+            await (Task)tool.GetType().GetMethod("OnToolActivateAsync", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(tool, new object[] { false })!;
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+
+        Assert.Contains("The 3D line layers (terrain_edge_3d_lines, terrain_jump_3d_routes) were not found in the active map", shown.ToString());
+    }
 }

@@ -1,5 +1,6 @@
 using ArcGIS.Core.Geometry;
 using ArcGIS.Desktop.Framework;
+using ArcGIS.Desktop.Framework.Dialogs;
 using ArcGIS.Desktop.Framework.Threading.Tasks;
 using ArcGIS.Desktop.Mapping;
 
@@ -18,10 +19,10 @@ namespace Baseline.AddIn.Toolbar.Tools
 {
     /// <summary>
     /// Sketch tool that labels the vertices of a drawn line. It redraws the terrain-jump and
-    /// breakline layers on RefreshMapEventArgs, and it switches the active tool on
-    /// SetActiveToolEventArgs.
+    /// breakline layers on RefreshMapEventArgs, it switches the active tool on
+    /// SetActiveToolEventArgs, and it shows the labelling's refusals on MessageboxEvent.
     /// </summary>
-    internal class MapTool3DLineLabels : MapTool, ISubscriber<RefreshMapEventArgs>, ISubscriber<SetActiveToolEventArgs>
+    internal class MapTool3DLineLabels : MapTool, ISubscriber<RefreshMapEventArgs>, ISubscriber<SetActiveToolEventArgs>, ISubscriber<MessageboxEvent>
     {
         private string LastTool { get; set; } = string.Empty;
 
@@ -88,6 +89,11 @@ namespace Baseline.AddIn.Toolbar.Tools
         public void OnEventHandler(RefreshMapEventArgs e)
         {
             Refresh();
+        }
+
+        public void OnEventHandler(MessageboxEvent e)
+        {
+            MessageBox.Show(e.Message);
         }
 
         public void OnEventHandler(SetActiveToolEventArgs e)
