@@ -47,25 +47,6 @@ internal static partial class TestData
     /// <summary>A new, not yet existing folder path under the test root.</summary>
     public static string NewPath(string name) => Path.Combine(Root, "work", Guid.NewGuid().ToString("N")[..8], name);
 
-    public static void CreateTemplate(string gdbPath, params (string Dataset, string FeatureClass)[] featureClasses)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(gdbPath)!);
-        using var gdb = SchemaBuilder.CreateGeodatabase(new FileGeodatabaseConnectionPath(new Uri(gdbPath)));
-        var sr = SpatialReferenceBuilder.CreateSpatialReference(28992);
-        var builder = new SchemaBuilder(gdb);
-        foreach (var group in featureClasses.GroupBy(f => f.Dataset))
-        {
-            var dataset = new FeatureDatasetDescription(group.Key, sr);
-            builder.Create(dataset);
-            foreach (var (_, name) in group)
-            {
-                var fields = new List<FieldDescription> { FieldDescription.CreateObjectIDField(), FieldDescription.CreateStringField("NAME", 50) };
-                builder.Create(dataset, new FeatureClassDescription(name, fields, new ShapeDescription(GeometryType.Polygon, sr)));
-            }
-        }
-        Assert.True(builder.Build(), string.Join("; ", builder.ErrorMessages));
-    }
-
     /// <summary>The text of the log files in a variant's logs folder.</summary>
     public static string Logs(string variantPath) =>
         string.Join("\n", Directory.GetFiles(Path.Combine(variantPath, "metainfo", "logs")).Select(File.ReadAllText));

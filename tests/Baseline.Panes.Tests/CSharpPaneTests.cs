@@ -4,6 +4,7 @@ using Baseline.Controls.Common.Interfaces;
 using Baseline.Logic;
 using Baseline.Logic.Enums;
 using Baseline.Logic.Helpers;
+using Baseline.Logic.Logic;
 using Baseline.Logic.Util;
 using Xunit;
 
@@ -27,6 +28,22 @@ public class CSharpPaneTests
     private static string Logs(string variantPath) =>
         string.Join("\n", Directory.GetFiles(Path.Combine(variantPath, "metainfo", "logs")).Select(File.ReadAllText));
 
+    /// <summary>A new geodatabase with clip_polygons holding the given polygons, named n1, n2, ...: its path.</summary>
+    private static string ClipFeatureClass(params string[] polygons)
+    {
+        var gdbPath = TestHost.NewPath("clip.gdb");
+        TestData.CreateTemplate(gdbPath, ("clip", "clip_polygons"));
+        TestData.AddRows(gdbPath, "clip_polygons", polygons);
+        return Path.Combine(gdbPath, "clip", "clip_polygons");
+    }
+
+    private static Baseline.Logic.Data.Variant NewSeaVariant(params string[] cells)
+    {
+        var variant = DirectoryLogic.CreateVariantFromTemplate(LogLogic.Instance, TestHost.NewPath("sea"), SurfaceType.Sea);
+        TestData.AddRows(variant.GdbPath, "elevation_raster", cells);
+        return variant;
+    }
+
     [Fact]
     public async Task AddVariantMeasure_CreatesTheChosenKindFromItsTemplate()
     {
@@ -49,33 +66,65 @@ public class CSharpPaneTests
 
         Assert.True(Directory.Exists(Path.Combine(variant.Path, "models", "swan", "grid1", "geometry", "output_locations")));
         Assert.Contains("There is no Name Grid specified", Logs(variant.Path));
+
+        // The variant's folders have no place for a SFINCS schematization: it is refused, no folder is made.
+        Assert.False(await RunAsync(Pane("PaneAddSchematizationViewModel", ("FolderPath", variant.Path), ("GridName", "grid2"), ("IsSwan", false))));
+        Assert.False(Directory.Exists(Path.Combine(variant.Path, "grid2")));
     }
 
     [Fact]
-    public async Task SetProjection_RefusesAGeographicReference()
+    public async Task SetProjection_ProjectsTheLandTemplateThenStopsAtItsTerrainFor3DAnalystIsUnlicensed()
     {
         Assert.False(await RunAsync(Pane("PaneSetProjectionViewModel", ("SelectedSpatialReference", SpatialReferenceBuilder.CreateSpatialReference(4326)))));
         Assert.False(await RunAsync(Pane("PaneSetProjectionViewModel")));
+
+        // A model boundary at RD New's origin in the shipped land template, projected to WGS 84 / UTM zone 31N.
+        var shipped = GeodatabaseHelper.GetPathToBaselineDatabase(LocalSettings.Instance.GetDefaultTemplate(VariantType.Variant, SurfaceType.Land));
+        TestData.AddRows(shipped, "model_area_polygon", "POLYGON((155000 463000,155100 463000,155100 463100,155000 463000))");
+        try
+        {
+            Assert.False(await RunAsync(Pane("PaneSetProjectionViewModel", ("SelectedSpatialReference", SpatialReferenceBuilder.CreateSpatialReference(32631)))));
+
+            var template = GeodatabaseHelper.GetPathToBaselineDatabase(LocalSettings.Instance.GetTemplate(VariantType.Variant, SurfaceType.Land));
+            var origin = Assert.Single(TestData.Shapes(template, "model_area_polygon")).Coordinates[0];
+            Assert.InRange(origin.X, 663000, 664000);
+            Assert.InRange(origin.Y, 5780500, 5781500);
+            Assert.Equal(32631, ArcGIS.Core.Data.FileStore.ReadDatasetWkid(Path.Combine(template, "elevation")));
+            Assert.Contains(ArcGIS.Desktop.Core.Geoprocessing.Geoprocessing.History, r => r.Tool == "3d.CreateTerrain");
+        }
+        finally
+        {
+            // The shipped template as it was, and the working templates back in RD New.
+            Baseline.Logic.Processing.GeoTools.DeleteRows(LogLogic.Instance, Path.Combine(shipped, "elevation", "model_area_polygon"));
+            Assert.True(await RunAsync(Pane("PaneSetProjectionViewModel", ("SelectedSpatialReference", SpatialReferenceBuilder.CreateSpatialReference(28992)))));
+        }
     }
 
     [Fact]
-    public async Task Assimilate_RunsOnTheInputVariantAndRefusesOneWithoutMeasures()
+    public async Task Assimilate_MosaicsTheSeaMeasuresRasterIntoTheSeaVariants()
     {
-        var variant = TestHost.NewVariant();
+        var variant = NewSeaVariant("POINT(5 5)", "POINT(15 5)");
+        var measure = DirectoryLogic.CreateEmptyMeasure(LogLogic.Instance, Path.Combine(Path.GetDirectoryName(variant.Path)!, "measure"), variant, SurfaceType.Sea)!;
+        TestData.AddRows(measure.GdbPath, "elevation_raster", "POINT(15 5)", "POINT(25 5)");
+        File.WriteAllText(Path.Combine(measure.Path, "metainfo", "lists", "append_list.txt"), "elevation_raster\n");
+        File.WriteAllText(Path.Combine(variant.Path, "metainfo", "lists", "measure_list.txt"), "../measure\n");
 
-        Assert.False(await RunAsync(Pane("PaneAssimilateMeasureViewModel", ("InputVariant", variant.Path), ("SkipProtocol", true))));
+        Assert.True(await RunAsync(Pane("PaneAssimilateMeasureViewModel", ("InputVariant", variant.Path), ("SkipProtocol", true))), Logs(variant.Path));
 
-        Assert.Contains("FunctionAssimilateMeasures", string.Join("\n", Directory.GetFiles(Path.Combine(variant.Path, "metainfo", "logs"))));
+        Assert.Equal(new[] { 5.0, 15.0, 25.0 }, TestData.Shapes(variant.GdbPath, "elevation_raster").Select(c => c.Coordinate.X).OrderBy(x => x));
     }
 
     [Fact]
-    public async Task Clip_CutsTheVariantByTheChosenFeatureClassIntoTheOutput()
+    public async Task Clip_CutsASeaVariantsRasterIntoAnOutputForEachNamedPolygon()
     {
-        var variant = TestHost.NewVariant();
+        var variant = NewSeaVariant("POINT(5 5)", "POINT(25 5)", "POINT(50 50)");
         var output = TestHost.NewPath("out");
 
-        Assert.False(await RunAsync(Pane("PaneClipViewModel", ("InputVariant", variant.Path), ("OutputPath", output), ("OutputName", "clipped"))));
-        Assert.Contains("clip", Logs(variant.Path), StringComparison.OrdinalIgnoreCase);
+        Assert.True(await RunAsync(Pane("PaneClipViewModel", ("InputVariant", variant.Path), ("OutputPath", output), ("OutputName", "clipped"),
+            ("ClipFeature", ClipFeatureClass("POLYGON((0 0,10 0,10 10,0 10,0 0))", "POLYGON((20 0,30 0,30 10,20 10,20 0))")))), Logs(variant.Path));
+
+        foreach (var (name, x) in new[] { ("n1", 5.0), ("n2", 25.0) })
+            Assert.Equal(x, Assert.Single(TestData.Shapes(GeodatabaseHelper.GetPathToBaselineDatabase(Path.Combine(output, name)), "elevation_raster")).Coordinate.X);
     }
 
     [Fact]
@@ -91,16 +140,18 @@ public class CSharpPaneTests
     }
 
     [Fact]
-    public async Task MergeLandSea_LogsInTheOutputFolderAndRefusesAMissingSeaVariant()
+    public async Task MergeLandSea_SeaToLandClipsTheLandVariantIntoTheOutputThenStopsAtItsTerrainFor3DAnalystIsUnlicensed()
     {
         var land = TestHost.NewVariant();
+        TestData.AddRows(land.GdbPath, "section_polygons", "POLYGON((0 0,10 0,10 10,0 10,0 0))", "POLYGON((20 0,30 0,30 10,20 10,20 0))");
         var output = Directory.CreateDirectory(TestHost.NewPath("out")).FullName;
 
-        Assert.False(await RunAsync(Pane("PaneMergeLandSeaViewModel", ("LandVariant", land.Path), ("SeaVariant", TestHost.NewPath("sea")),
-            ("LandToSea", "Land To Sea"), ("OutputDirectory", output), ("OutputName", "merged"))));
+        Assert.False(await RunAsync(Pane("PaneMergeLandSeaViewModel", ("LandVariant", land.Path), ("SeaVariant", NewSeaVariant().Path),
+            ("LandToSea", "Sea To Land"), ("NetCdfFeatureclass", ClipFeatureClass("POLYGON((5 -5,25 -5,25 5,5 5,5 -5))")), ("OutputDirectory", output), ("OutputName", "merged"))));
 
-        Assert.NotEmpty(Directory.GetFiles(output, "FunctionMerge*", SearchOption.AllDirectories));
-        Assert.False(Directory.Exists(Path.Combine(output, "merged")));
+        var clipped = TestData.Shapes(GeodatabaseHelper.GetPathToBaselineDatabase(Path.Combine(output, "merged")), "section_polygons");
+        Assert.Equal(new[] { 25.0, 25.0 }, clipped.Select(g => g.Area));
+        Assert.Contains("3D Analyst extension license is not available", File.ReadAllText(Directory.GetFiles(output, "FunctionMerge*", SearchOption.AllDirectories).First()));
     }
 
     [Fact]

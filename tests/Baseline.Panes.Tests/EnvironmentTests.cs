@@ -32,9 +32,11 @@ public class EnvironmentTests
     {
         PlaceWheels("7.9.0", "7.10.0");
         var log = LogLogic.Instance;
+        Assert.True(await PythonEnvironment.CloneEnvironment(log));
         Assert.False(await PythonEnvironment.HasBaselineTools(log));
 
-        // The install pane's run: with the Baseline tools missing it asks for an update, which installs.
+        // The install pane's run: with the Baseline tools missing from the cloned environment it asks for an update,
+        // which installs.
         var pane = new Baseline.AddIn.Panels.GeneralDockpanes.PaneInstallEnvironmentViewModel();
         await pane.CheckPythonEnvrionment(new Version(3, 0, 0));
         Assert.Equal("Update", pane.InstallAction);

@@ -164,14 +164,13 @@ namespace Baseline
             // An existing grid folder is left untouched and reported as false.
             if (Directory.Exists(currentPath)) return false;
 
-            var gridDirectory = modelDirectory.CreateSubdirectory(gridName);
-            // WAQUA and SWAN share the template; for other types the empty grid folder is still
-            // created but the call returns false.
+            // WAQUA and SWAN share the template; other types (SFINCS) have no model folder in the
+            // variant tree and no template, so no folder is created and the call returns false.
             switch (modelType)
             {
                 case ModelType.WAQUA:
                 case ModelType.SWAN:
-                    CreateSchematization(_waquaSwanSchematization.Children, gridDirectory);
+                    CreateSchematization(_waquaSwanSchematization.Children, modelDirectory.CreateSubdirectory(gridName));
                     break;
                 default:
                     return false;

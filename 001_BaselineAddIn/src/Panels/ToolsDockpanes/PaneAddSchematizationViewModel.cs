@@ -81,8 +81,13 @@ internal class PaneAddSchematizationViewModel : BaselineToolViewModel, IRunFunct
         }
 
         var info = new DirectoryInfo(FolderPath);
-        // Runs synchronously, so the returned task is already complete.
-        VariantDataHelper.CreateSchematization(info, GridName, type);
+        // Runs synchronously, so the returned task is already complete. An existing grid, or a type
+        // the variant's folders have no place for, is refused.
+        if (!VariantDataHelper.CreateSchematization(info, GridName, type))
+        {
+            log.Message($"{type} schematization named {GridName} could not be added for variant stored at {FolderPath}", MessageType.Error);
+            return Task.FromResult(false);
+        }
         log.Message($"{type} schematization named {GridName} added for variant stored at {FolderPath}");
         return Task.FromResult(true);
     }
