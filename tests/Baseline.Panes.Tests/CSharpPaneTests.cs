@@ -81,6 +81,7 @@ public class CSharpPaneTests
         // A model boundary at RD New's origin in the shipped land template, projected to WGS 84 / UTM zone 31N.
         var shipped = GeodatabaseHelper.GetPathToBaselineDatabase(LocalSettings.Instance.GetDefaultTemplate(VariantType.Variant, SurfaceType.Land));
         TestData.AddRows(shipped, "model_area_polygon", "POLYGON((155000 463000,155100 463000,155100 463100,155000 463000))");
+        var runs = ArcGIS.Desktop.Core.Geoprocessing.Geoprocessing.History.Count;
         try
         {
             Assert.False(await RunAsync(Pane("PaneSetProjectionViewModel", ("SelectedSpatialReference", SpatialReferenceBuilder.CreateSpatialReference(32631)))));
@@ -90,7 +91,7 @@ public class CSharpPaneTests
             Assert.InRange(origin.X, 663000, 664000);
             Assert.InRange(origin.Y, 5780500, 5781500);
             Assert.Equal(32631, ArcGIS.Core.Data.FileStore.ReadDatasetWkid(Path.Combine(template, "elevation")));
-            Assert.Contains(ArcGIS.Desktop.Core.Geoprocessing.Geoprocessing.History, r => r.Tool == "3d.CreateTerrain");
+            Assert.Equal("3d.CreateTerrain", ArcGIS.Desktop.Core.Geoprocessing.Geoprocessing.History.Skip(runs).Last().Tool);
         }
         finally
         {
