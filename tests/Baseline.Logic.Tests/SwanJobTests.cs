@@ -3,13 +3,15 @@ using Baseline.Logic;
 using Baseline.Logic.Data;
 using Baseline.Logic.Enums;
 using Baseline.Logic.Logic;
+using Baseline.Logic.Processing;
 using Baseline.Logic.Util;
 using Xunit;
 
 /// <summary>
 /// The SWAN conversion as its pane runs it (ConversionLogic.Convert): the rooster grid built by baswaq (the stand-in
-/// installed from executables.zip, run through its batch file), the variant's data written as baswaq input, up to the
-/// bed-level interpolation that Spatial Analyst refuses on a machine without its licence.
+/// installed from executables.zip, run through its batch file), the variant's data written as baswaq input and the
+/// model files it makes read back; the bed levels stay empty, as Spatial Analyst refuses their interpolation on a
+/// machine without its licence.
 /// </summary>
 public class SwanJobTests
 {
@@ -27,7 +29,7 @@ public class SwanJobTests
     }
 
     [Fact]
-    public async Task Convert_BuildsTheRoosterThroughBaswaqExportsTheSectionsAndStopsAtTheBedLevelsForSpatialAnalystIsUnlicensed()
+    public async Task Convert_BuildsTheRoosterAndReadsBackBaswaqsModelFilesOfEachPassWithoutTheBedLevelsSpatialAnalystRefuses()
     {
         var (variant, swn) = SwanVariant();
         var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
@@ -40,13 +42,35 @@ public class SwanJobTests
         Assert.Equal(6, TestData.Shapes(rooster, "rooster_ws_vlakken").Count);
         Assert.Equal(4 + 3, TestData.Shapes(rooster, "rooster_mn_lijnen").Count);
         Assert.Empty(Directory.GetFiles(folder, "roos*"));
-        Assert.True(File.Exists(Path.Combine(folder, "geometry", "in_sectie_v.gen")));
+        // Each pass's run file is kept under the pass's name (a third pass needs flow-blocking lines); the grid cells
+        // baswaq puts in the exported sections are read back into the input geodatabase.
+        var geometry = Path.Combine(folder, "geometry");
+        Assert.Equal(new[] { "grid1_embankment.fxw", "grid1_groyne.fxw" }, Directory.GetFiles(geometry, "*.fxw").Select(Path.GetFileName).OrderBy(n => n));
+        Assert.Equal(6, TestData.Shapes(Path.Combine(geometry, "invoer.gdb"), "rekenroosterbegrenzing_vlakken").Count);
         var logs = TestData.Logs(variant.Path);
         Assert.Contains("Baswaq process successfully finished", logs);
         Assert.Contains("Observations2", logs);
         Assert.Contains("Spatial Analyst extension license is not available", logs);
-        Assert.Empty(TestData.Shapes(Path.Combine(folder, "geometry", "invoer.gdb"), "bodemhoogte_punten"));
-        Assert.False(result);
+        Assert.Empty(TestData.Shapes(Path.Combine(geometry, "invoer.gdb"), "bodemhoogte_punten"));
+        Assert.True(result);
+    }
+
+    [Fact]
+    public async Task Convert_AfterAConversionThatStoppedExportsTheSectionsAgain()
+    {
+        var (variant, swn) = SwanVariant();
+        TestData.AddRows(variant.GdbPath, "section_polygons", "POLYGON((2000 3000,2100 3000,2100 3100,2000 3100,2000 3000))");
+        var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
+
+        // Two sections apart dissolve into two rings, which baswaq can't take: the conversion stops.
+        Assert.False(await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid1", swn, true, false, true, false, null, false, true));
+        Assert.Contains("more than 1 exterior ring", TestData.Logs(variant.Path));
+        GeoTools.DeleteRows(log, Path.Combine(variant.GdbPath, "models", "section_polygons"));
+        TestData.AddRows(variant.GdbPath, "section_polygons", "POLYGON((900 1900,1400 1900,1400 2300,900 2300,900 1900))");
+
+        Assert.True(await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid1", swn, true, false, true, false, null, false, true));
+
+        Assert.Equal(6, TestData.Shapes(Path.Combine(Path.GetDirectoryName(swn)!, "geometry", "invoer.gdb"), "rekenroosterbegrenzing_vlakken").Count);
     }
 
     [Fact]
