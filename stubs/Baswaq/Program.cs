@@ -5,8 +5,8 @@
 // points) and roos-ws_p.gen (cell centres), the cell polygons roos-ws_v.gen, roos-bp_v.gen, roos-u_v.gen and
 // roos-v_v.gen, and the grid lines roos-m_l.gen and roos-n_l.gen. With 21 (a GRD file), 23 and 24 it writes the grid
 // as an RGF file. With the model input (codes 41 and up, then 132) it writes, beside the exported files (with none, in
-// the geometry folder of the working folder of 11), the model files the core reads back: rrbbw_v.gen (the grid cells whose centre lies in the sections of 41) and srrbbw_l.gen (their outer
-// cell edges); ovlbw_l.gen/.asc and the run's <run id of 1>.fxw (the weir lines of 101, each with the values of its
+// the geometry folder of the working folder of 11), the model files the core reads back: rrbbw_v.gen (the grid cells
+// whose centre lies in the sections of 41) and srrbbw_l.gen (their outer cell edges); ovlbw_l.gen/.asc and the run's <run id of 1>.fxw (the weir lines of 101, each with the values of its
 // nearest weir point of 102/104, padded to baswaq's ten attributes; empty without 101) and shwvlbw_l.gen (the
 // high-water-free lines of 151), these as given, not laid onto the grid lines. Other codes it only lists. The log's
 // last line says it finished.
