@@ -69,6 +69,7 @@ namespace Baseline
             baseline.Log.Info(EnumLogType.General, $"Created area '{areaName}' stored at '{areaInfo.FullName}'");
 
             baseline.Log.Info(EnumLogType.General, $"Function successfully finished at {DateTime.Now:dd-MM-yyyy HH:mm:ss}");
+            baseline.Log.FinishFunctionLogger();
         }
     }
 }

@@ -48,6 +48,7 @@ namespace Baseline
             VariantDataHelper.CreateSchematization(new DirectoryInfo(variantDir), newSchematizationName, modelType);
             baselineSystem.Log.Info(EnumLogType.Function, $@"{modelType} schematization named {newSchematizationName} added for variant stored at {variantDir}");
             baselineSystem.Log.Info(EnumLogType.Function, $@"Function successfully finished at {DateTime.Now:dd-MM-yyyy HH:mm:ss}");
+            baselineSystem.Log.FinishFunctionLogger();
         }
     }
 }

@@ -43,6 +43,7 @@ namespace Baseline
 
             CreateNewVariantOrMeasure(areaDirectory, variantName, variantType, seaVariant, baselineSystem.Log, settings);
             baselineSystem.Log.Info(EnumLogType.Function, $@"Function successfully finished at {DateTime.Now:dd-MM-yyyy HH:mm:ss}");
+            baselineSystem.Log.FinishFunctionLogger();
         }
 
         /// <summary>

@@ -200,6 +200,7 @@ namespace Baseline
             baseline.MapHelper.AssignDatasourceToLayer(settings.ActiveVariant, newEvent);
             baseline.MapHelper.RefreshContentsView();
             baseline.Log.Info(EnumLogType.UserActionsDebugging, String.Format("Function successfully finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+            baseline.Log.FinishFunctionLogger();
         }
         #endregion
 

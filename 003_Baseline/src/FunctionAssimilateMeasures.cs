@@ -770,6 +770,7 @@ namespace Baseline
                 Baseline.Log.Error(EnumLogType.Output,
                     $"Function finished at {DateTime.Now:dd-MM-yyyy HH:mm:ss}; {errorMessage}");
             }
+            Baseline.Log.FinishFunctionLogger();
         }
     }
 }

@@ -139,8 +139,7 @@ namespace Baseline
         }
 
         /// <summary>
-        /// Writes the closing line into each variant's own log, so the batch logger is left
-        /// pointing at the last variant's folder.
+        /// Writes the closing line into each variant's own log, then finishes the batch log.
         /// </summary>
         public void WriteFinishedToLog()
         {
@@ -159,6 +158,7 @@ namespace Baseline
                                                                    DateTime.Now, functionBatchVariant.NofValidationErrors)));
                 }
             }
+            Baseline.Log.FinishBatchLogger();
         }
 
         /// <summary>

@@ -352,6 +352,7 @@ namespace Baseline
             {
                 Baseline.Log.Error(EnumLogType.NoDateTime, string.Format("Function finished at {0:dd-MM-yyyy HH:mm:ss}; {1}", DateTime.Now, errorMessage));
             }
+            Baseline.Log.FinishBatchLogger();
         }
 
         #endregion methods

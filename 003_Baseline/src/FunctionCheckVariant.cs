@@ -112,6 +112,7 @@ namespace Baseline
                 Baseline.Log.Info(EnumLogType.CheckScript,
                     string.Format(string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
             }
+            Baseline.Log.FinishFunctionLogger();
 
             ProgressUpdate?.Invoke(Progress++);
         }

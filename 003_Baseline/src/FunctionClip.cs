@@ -100,6 +100,7 @@ namespace Baseline
             // Elapsed time is shown in minutes with one decimal, e.g. 90 seconds prints as "1.5
             // min".
             Baseline.Log.Info(EnumLogType.Detail, $"Function clip successfully finished. Elapsed: {(DateTime.Now - funcStartTime).TotalMinutes:#0.#} min");
+            Baseline.Log.FinishFunctionLogger();
         }
 
         /// <summary>

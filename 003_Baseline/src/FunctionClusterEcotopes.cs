@@ -195,6 +195,7 @@ namespace Baseline
                 ProgressUpdate(Progress++);
             baseline.MapHelper.RefreshContentsView();
             baseline.Log.Info(EnumLogType.UserActionsDebugging, String.Format("Function successfully finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+            baseline.Log.FinishFunctionLogger();
         }
         #endregion
     }

@@ -622,6 +622,7 @@ namespace Baseline
                 {
                     baseline.Log.Warn(EnumLogType.Debug, string.Format("Temp dir {0} could not be removed (entirely).", tempPath));
                 }
+                baseline.Log.FinishFunctionLogger();
             }
         }
 

@@ -102,6 +102,7 @@ namespace Baseline
             baseline.MapHelper.RefreshContentsView();
 
             baseline.Log.Info(EnumLogType.Function, String.Format("Function successfully finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+            baseline.Log.FinishFunctionLogger();
         }
 
         /// <summary>

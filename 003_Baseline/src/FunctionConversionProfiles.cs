@@ -54,6 +54,7 @@ namespace Baseline
             baseline.Log.Info(EnumLogType.File, String.Format("See {0} for more info", waq2ProfLogFileFullName));
             if (ProgressUpdate != null) ProgressUpdate(Progress++);
             baseline.Log.Info(EnumLogType.File, String.Format("Function successfully finished at {0}", System.DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+            baseline.Log.FinishFunctionLogger();
         }
 
         /// <summary>

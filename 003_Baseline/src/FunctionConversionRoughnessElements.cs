@@ -52,6 +52,7 @@ namespace Baseline
             if (action == Waq2ProfAction.Abord)
             {
                 baseline.Log.Info(EnumLogType.Functional, string.Format("Function successfully finished at {0} (nothing to do).", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 return;
             }
 
@@ -78,6 +79,7 @@ namespace Baseline
 
             // tell the user that the function was succesfully completed and logging stops
             baseline.Log.Info(EnumLogType.Functional, string.Format("Function successfully finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+            baseline.Log.FinishFunctionLogger();
         }
 
         private string ExecuteWaq2Prof(string waq2ProfInputFileFullName, string waq2ProfLogFileFullName)

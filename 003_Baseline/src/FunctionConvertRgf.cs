@@ -217,6 +217,7 @@ namespace Baseline
 
         Baseline.Log.Info(EnumLogType.SubSection, string.Format("Baswaq generated files deleted in " + _outputDir));
         Baseline.Log.Info(EnumLogType.SubSection, string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+        Baseline.Log.FinishFunctionLogger();
       }
 
       public void WriteToListFile()

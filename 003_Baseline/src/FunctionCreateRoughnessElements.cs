@@ -267,6 +267,7 @@ namespace Baseline
             baseline.MapHelper.RefreshContentsView();
 
             baseline.Log.Info(EnumLogType.NonArcGIS, $"Function successfully finished at {DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")}");
+            baseline.Log.FinishFunctionLogger();
         }
 
         public void WriteToListFile()

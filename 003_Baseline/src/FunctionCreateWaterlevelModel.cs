@@ -125,6 +125,7 @@ namespace Baseline
 
                 // tell the user that the function was succesfully completed and logging stops
                 baseline.Log.Info(EnumLogType.Functional, string.Format("Function finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
             }
         }
 

@@ -62,6 +62,7 @@ namespace Baseline
             Baseline.Log.Info(EnumLogType.SubSection, $"Function successfully finished at {DateTime.Now:dd-MM-yyyy HH:mm:ss}");
 
             Baseline.Log.Info(EnumLogType.Subsection, $"Function Erase successfully finished. Elapsed: {(DateTime.Now - beforeTime).TotalMinutes:#0.#} min");
+            Baseline.Log.FinishFunctionLogger();
         }
     }
   #endregion Implementation of baseline function abstract methods

@@ -36,6 +36,7 @@ namespace Baseline
             ESRI_generate.UnGenerate(fc, null, outputFile, null, true);
             sys.Log.Info(EnumLogType.UserActionsDebugging, String.Format("Exported featureclass {0} to folder {1}", fc.AliasName, outputFile));          
             sys.Log.Info(EnumLogType.UserActionsDebugging, String.Format("Function successfully finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));          
+            sys.Log.FinishFunctionLogger();
         }
         #endregion
     }

@@ -155,6 +155,7 @@ namespace Baseline
             }
 
             baseline.Log.Info(EnumLogType.Core, string.Format("Function successfully finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+            baseline.Log.FinishFunctionLogger();
         }
 
         /// <summary>

@@ -157,6 +157,7 @@ namespace Baseline
             }
             
             this.Baseline.Log.Info(EnumLogType.General, $"Function successfully finished at {DateTime.Now:dd-MM-yyyy HH:mm:ss}");
+            this.Baseline.Log.FinishFunctionLogger();
             
             ProgressUpdate?.Invoke(Progress++);
         }

@@ -154,6 +154,7 @@ namespace Baseline
             #endregion
 
             baseline.Log.Info(EnumLogType.File, String.Format("Function successfully finished at {0}",System.DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+            baseline.Log.FinishFunctionLogger();
         }
     }
 }

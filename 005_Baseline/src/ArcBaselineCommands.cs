@@ -471,6 +471,7 @@ namespace Baseline
                 baseline.Log.Error(EnumLogType.Batch, ex.Message);
                 baseline.Log.Error(EnumLogType.Batch, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.Batch, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+                baseline.Log.FinishFunctionLogger();
 
                 baseline.Log.Error(EnumLogType.Log, ex.Message);
                 baseline.Log.Info(EnumLogType.Log, "Command ConversionSwan incorrectly finished");
@@ -490,6 +491,7 @@ namespace Baseline
                 baseline.Log.Error(EnumLogType.Batch, exceptionMessage);
                 baseline.Log.Error(EnumLogType.Batch, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.Batch, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+                baseline.Log.FinishFunctionLogger();
 
                 baseline.Log.Error(EnumLogType.Log, exceptionMessage);
                 baseline.Log.Error(EnumLogType.Log, ex.StackTrace);

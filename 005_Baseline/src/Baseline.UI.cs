@@ -196,6 +196,7 @@ namespace Baseline
         baseline.Log.Error(EnumLogType.General, ex.Message);
         // The timestamp is day-month-year with a 24-hour clock, for example 31-12-2023 23:59:59.
         baseline.Log.Info(EnumLogType.General, string.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+        baseline.Log.FinishFunctionLogger();
 
         //Write the message in the File log
         baseline.Log.Error(EnumLogType.File, ex.Message);
@@ -207,6 +208,7 @@ namespace Baseline
         baseline.Log.Error(EnumLogType.General, ex.Message);
         baseline.Log.Error(EnumLogType.General, ex.StackTrace);
         baseline.Log.Info(EnumLogType.General, string.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+        baseline.Log.FinishFunctionLogger();
 
         //Write the message in the File log
         baseline.Log.Error(EnumLogType.File, ex.Message);

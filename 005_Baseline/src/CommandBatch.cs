@@ -223,6 +223,8 @@ namespace Baseline
 
                 // Timestamp is day first with a 24-hour clock.
                 baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format(string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}",System.DateTime.Now)));
+                baselineSystem.Log.FinishFunctionLogger();
+                baselineSystem.Log.FinishBatchLogger();
                 baselineSystem.Log.Error(EnumLogType.File, baselineException.Message);
                 baselineSystem.Log.Info(EnumLogType.File, "Command Batch incorrectly finished");
             }
@@ -234,6 +236,8 @@ namespace Baseline
                 baselineSystem.Log.Error(EnumLogType.ErrorAndLogfile, exception.StackTrace);
 
                 baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format(string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now)));
+                baselineSystem.Log.FinishFunctionLogger();
+                baselineSystem.Log.FinishBatchLogger();
                 baselineSystem.Log.Error(EnumLogType.File, exception.Message);
                 baselineSystem.Log.Error(EnumLogType.File, exception.StackTrace);
 

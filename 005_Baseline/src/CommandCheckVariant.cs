@@ -176,6 +176,7 @@ namespace Baseline
 				BaselineMessageBox.ShowError(bex.Message);
 				baseline.Log.Error(EnumLogType.Error, bex.Message);
 				baseline.Log.Info(EnumLogType.Error, String.Format(String.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
+				baseline.Log.FinishFunctionLogger();
 
 				baseline.Log.Error(EnumLogType.Basic, bex.Message);
 				baseline.Log.Info(EnumLogType.Basic, "Command CheckVariant incorrectly finished");
@@ -188,6 +189,7 @@ namespace Baseline
 				baseline.Log.Error(EnumLogType.Error, ex.Message);
 				baseline.Log.Error(EnumLogType.Error, ex.StackTrace);
 				baseline.Log.Info(EnumLogType.Error, String.Format(String.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
+				baseline.Log.FinishFunctionLogger();
 
 				baseline.Log.Error(EnumLogType.Basic, ex.Message);
 				baseline.Log.Error(EnumLogType.Basic, ex.StackTrace);

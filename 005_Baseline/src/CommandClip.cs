@@ -182,6 +182,7 @@ namespace Baseline
                 baselineSystem.Log.Error(EnumLogType.Logfile, baselineException.Message);
 
                 baselineSystem.Log.Info(EnumLogType.Logfile, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now));
+                baselineSystem.Log.FinishFunctionLogger();
                 baselineSystem.Log.Error(EnumLogType.File, baselineException.Message);
                 baselineSystem.Log.Info(EnumLogType.File, "Command Clip incorrectly finished");
             }
@@ -200,6 +201,7 @@ namespace Baseline
                 baselineSystem.Log.Error(EnumLogType.Logfile, exception.StackTrace);
 
                 baselineSystem.Log.Info(EnumLogType.Logfile, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now));
+                baselineSystem.Log.FinishFunctionLogger();
                 baselineSystem.Log.Error(EnumLogType.File, strExceptionMessage);
                 baselineSystem.Log.Error(EnumLogType.File, exception.StackTrace);
 

@@ -231,6 +231,7 @@ namespace Baseline
                 system.Log.Error(EnumLogType.Detail, ex.Message);
                 // The time stamp uses day-month-year order and a 24-hour clock.
                 system.Log.Info(EnumLogType.Detail, String.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.Basic, ex.Message);
                 system.Log.Info(EnumLogType.Basic, "Command ClusterEcotopes incorrectly finished");
                 return;
@@ -244,6 +245,7 @@ namespace Baseline
                 // The stack trace is logged only for unexpected errors.
                 system.Log.Error(EnumLogType.Detail, ex.StackTrace);
                 system.Log.Info(EnumLogType.Detail, String.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.Basic, ex.Message);
                 system.Log.Error(EnumLogType.Basic, ex.StackTrace);
                 system.Log.Info(EnumLogType.Basic, "Command ClusterEcotopes incorrectly finished");

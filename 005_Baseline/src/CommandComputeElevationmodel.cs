@@ -201,6 +201,7 @@ namespace Baseline
                 BaselineMessageBox.ShowError(e.Message);
                 system.Log.Error(EnumLogType.ErrorMessage, e.Message);
                 system.Log.Info(EnumLogType.ErrorMessage, String.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.Log, e.Message);
                 system.Log.Info(EnumLogType.Log, "Command ComputeElevationmodel incorrectly finished");
             }
@@ -210,6 +211,7 @@ namespace Baseline
                 system.Log.Error(EnumLogType.ErrorMessage, e.Message);
                 system.Log.Error(EnumLogType.ErrorMessage, e.StackTrace);
                 system.Log.Info(EnumLogType.ErrorMessage, String.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.Log, e.Message);
                 system.Log.Error(EnumLogType.Log, e.StackTrace);
                 system.Log.Info(EnumLogType.Log, "Command ComputeElevationmodel incorrectly finished");

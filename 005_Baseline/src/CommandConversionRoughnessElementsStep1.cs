@@ -145,6 +145,7 @@ namespace Baseline
                 BaselineMessageBox.ShowError(be.Message);
                 baseline.Log.Error(EnumLogType.User, be.Message);
                 baseline.Log.Info(EnumLogType.User, string.Format($"Function incorrectly finished at {DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")}"));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.Debug, be.Message);
                 baseline.Log.Info(EnumLogType.Debug, "Command Waq2prof (conversion roughness elements - step 1) incorrectly finished");
             }
@@ -154,6 +155,7 @@ namespace Baseline
                 baseline.Log.Error(EnumLogType.User, e.Message);
                 baseline.Log.Error(EnumLogType.User, e.StackTrace);
                 baseline.Log.Info(EnumLogType.User, $"Function incorrectly finished at {DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")}");
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.Debug, e.Message);
                 baseline.Log.Error(EnumLogType.Debug, e.StackTrace);
                 baseline.Log.Info(EnumLogType.Debug, "Command Waq2prof (conversion roughness elements - step 1) incorrectly finished");

@@ -217,6 +217,7 @@ namespace Baseline
                 baseline.Log.Info(EnumLogType.Both,
                                   String.Format("Function incorrectly finished at {0}",
                                                 DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.External, ex.Message);
                 baseline.Log.Info(EnumLogType.External, "Command CreateWaterlevelModel incorrectly finished");
             }
@@ -231,6 +232,7 @@ namespace Baseline
                 baseline.Log.Info(EnumLogType.Both,
                                   String.Format("Function incorrectly finished at {0}",
                                                 DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.External, ex.Message);
                 baseline.Log.Error(EnumLogType.External, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.External, "Command CreateWaterlevelModel incorrectly finished");

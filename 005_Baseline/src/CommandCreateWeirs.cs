@@ -209,6 +209,7 @@ namespace Baseline
                 baseline.Log.Info(EnumLogType.Both,
                                   String.Format("Function incorrectly finished at {0}",
                                                 DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.External, ex.Message);
                 baseline.Log.Info(EnumLogType.External, "Command AddWeirs incorrectly finished");
             }
@@ -221,6 +222,7 @@ namespace Baseline
                 baseline.Log.Info(EnumLogType.Both,
                                   String.Format("Function incorrectly finished at {0}",
                                                 DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.External, ex.Message);
                 baseline.Log.Error(EnumLogType.External, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.External, "Command AddWeirs incorrectly finished");

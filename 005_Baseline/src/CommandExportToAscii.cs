@@ -192,6 +192,7 @@ namespace Baseline
                 baseline.Log.Info(EnumLogType.Both,
                                   String.Format("Function incorrectly finished at {0}",
                                                 DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.External, ex.Message);
                 baseline.Log.Info(EnumLogType.External, "Command ExportToAscii incorrectly finished");
             }
@@ -204,6 +205,7 @@ namespace Baseline
                 baseline.Log.Info(EnumLogType.Both,
                                   String.Format("Function incorrectly finished at {0}",
                                                 DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.External, ex.Message);
                 baseline.Log.Error(EnumLogType.External, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.External, "Command ExportToAscii incorrectly finished");

@@ -207,6 +207,7 @@ namespace Baseline
 				//write to logs
 				bls.Log.Error(EnumLogType.Function, exc.Message);
 				bls.Log.Info(EnumLogType.Function, String.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+				bls.Log.FinishFunctionLogger();
 
 				bls.Log.Error(EnumLogType.File, exc.Message);
 				bls.Log.Info(EnumLogType.File, "Command Waq2prof (RelationSobekWaqua) incorrectly finished");
@@ -219,6 +220,7 @@ namespace Baseline
 				bls.Log.Error(EnumLogType.Function, exc.StackTrace);
 
 				bls.Log.Info(EnumLogType.Function, string.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+				bls.Log.FinishFunctionLogger();
 
 				bls.Log.Error(EnumLogType.File, exc.Message);
 				bls.Log.Error(EnumLogType.File, exc.StackTrace);

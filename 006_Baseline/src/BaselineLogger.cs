@@ -22,6 +22,8 @@ namespace Baseline
         private ILog _batchLogger;
         private ILog _compareLogger;
         private ILog _contextLogger;
+        // The context a function's log returns to when it finishes: the batch while a batch log is active.
+        private ILog _outerLogger;
         private Settings _settings;
 
         /// <summary>
@@ -42,6 +44,7 @@ namespace Baseline
             _batchLogger = LogManager.GetLogger(type + "_Batch");
             _compareLogger = LogManager.GetLogger(type + "_Compare");
             _contextLogger = _systemLogger;
+            _outerLogger = _systemLogger;
         }
 
         /// <summary>
@@ -123,6 +126,7 @@ namespace Baseline
                 ActivateAppender("BatchLogFileAppender", fileName);
             }
             _contextLogger = _batchLogger;
+            _outerLogger = _batchLogger;
             return fileName;
         }
 
@@ -202,7 +206,7 @@ namespace Baseline
             {
                 CloseAppender("FunctionLogFileAppender");
             }
-            _contextLogger = _systemLogger;
+            _contextLogger = _outerLogger;
         }
 
         /// <summary>
@@ -219,6 +223,7 @@ namespace Baseline
                 CloseAppender("BatchLogFileAppender");
             }
             _contextLogger = _systemLogger;
+            _outerLogger = _systemLogger;
         }
 
         /// <summary>
@@ -303,8 +308,8 @@ namespace Baseline
 
         /// <summary>
         /// A logType outside the four handled values goes to the logger of the current context: the
-        /// function logger after ActivateFunctionLogger, the batch logger after ActivateBatchLogger,
-        /// else the system logger.
+        /// function logger from ActivateFunctionLogger to FinishFunctionLogger, the batch logger from
+        /// ActivateBatchLogger to FinishBatchLogger, else the system logger.
         /// </summary>
         private ILog GetLogger(EnumLogType logType)
         {

@@ -95,13 +95,19 @@ namespace Baseline.Util.Tests
             logger.FinishFunctionLogger();
             logger.ActivateBatchLogger(_dir);
             logger.Warn(EnumLogType.Validation, "in batch");
+            logger.ActivateFunctionLogger("Check", _dir);
+            logger.FinishFunctionLogger();
+            logger.Info(EnumLogType.Validation, "batch after its function");
             logger.FinishBatchLogger();
+            logger.Info(EnumLogType.Detail, "after");
             logger.Info(EnumLogType.Compare, "compare");
 
             Assert.Equal(name, LoggerOf("before"));
             Assert.Equal(name + "_Functions", LoggerOf("in function"));
             Assert.Equal(name, LoggerOf("system"));
             Assert.Equal(name + "_Batch", LoggerOf("in batch"));
+            Assert.Equal(name + "_Batch", LoggerOf("batch after its function"));
+            Assert.Equal(name, LoggerOf("after"));
             Assert.Equal(name + "_Compare", LoggerOf("compare"));
         }
 

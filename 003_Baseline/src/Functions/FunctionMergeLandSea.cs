@@ -290,6 +290,7 @@ namespace Baseline.Functions
             var gbMemEnd = SystemHelper.GetMemoryProcessMb();
             Baseline.Log.Info(EnumLogType.ArcToolbox,
                 $"Function Merge Land and Sea successfully finished. Elapsed: {(DateTime.Now - start).TotalMinutes:#0.#} min, Mem: {gbMemEnd:#0} MB");
+            Baseline.Log.FinishFunctionLogger();
         }
 
         /// <summary>

@@ -124,6 +124,7 @@ namespace Baseline.Commands
                 BaselineMessageBox.ShowError(ex.Message);
                 baseline.Log.Error(EnumLogType.Module, ex.Message);
                 baseline.Log.Info(EnumLogType.Module, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.Function, ex.Message);
                 baseline.Log.Info(EnumLogType.Function, "Command AddActiveVariant incorrectly finished");
             }
@@ -133,6 +134,7 @@ namespace Baseline.Commands
                 baseline.Log.Error(EnumLogType.Module, ex.Message);
                 baseline.Log.Error(EnumLogType.Module, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.Module, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.Function, ex.Message);
                 baseline.Log.Error(EnumLogType.Function, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.Function, "Command AddActiveVariant incorrectly finished");

@@ -147,6 +147,7 @@ namespace Baseline.Commands
         BaselineMessageBox.ShowError(baselineException.Message);
         baselineSystem.Log.Error(EnumLogType.LogFile, baselineException.Message);
         baselineSystem.Log.Info(EnumLogType.LogFile, string.Format(@"Function incorrectly finished at {0}", DateTime.Now.ToString(@"dd-MM-yyyy HH:mm:ss")));
+        baselineSystem.Log.FinishFunctionLogger();
         baselineSystem.Log.Error(EnumLogType.Both, baselineException.Message);
         baselineSystem.Log.Info(EnumLogType.Both, @"Command ConversionLinesPoints incorrectly finished");
       }
@@ -157,6 +158,7 @@ namespace Baseline.Commands
         baselineSystem.Log.Error(EnumLogType.LogFile, ex.Message);
         baselineSystem.Log.Error(EnumLogType.LogFile, ex.StackTrace);
         baselineSystem.Log.Info(EnumLogType.LogFile, string.Format(@"Function incorrectly finished at {0}", DateTime.Now.ToString(@"dd-MM-yyyy HH:mm:ss")));
+        baselineSystem.Log.FinishFunctionLogger();
         baselineSystem.Log.Error(EnumLogType.Both, ex.Message);
         baselineSystem.Log.Error(EnumLogType.Both, ex.StackTrace);
         baselineSystem.Log.Info(EnumLogType.Both, @"Command ConversionLinesPoints incorrectly finished");

@@ -220,6 +220,7 @@ namespace Baseline.Commands
                 BaselineMessageBox.ShowError(exp.Message);
                 aBaselineSystem.Log.Error(EnumLogType.Screen, exp.Message);
                 aBaselineSystem.Log.Info(EnumLogType.Screen, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+                aBaselineSystem.Log.FinishFunctionLogger();
                 aBaselineSystem.Log.Error(EnumLogType.Logfile, exp.Message);
                 aBaselineSystem.Log.Info(EnumLogType.Logfile, "Command Erase incorrectly finished");
             }
@@ -237,6 +238,7 @@ namespace Baseline.Commands
                 aBaselineSystem.Log.Error(EnumLogType.Screen, msg);
                 aBaselineSystem.Log.Error(EnumLogType.Screen, exp.StackTrace);
                 aBaselineSystem.Log.Info(EnumLogType.Screen, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+                aBaselineSystem.Log.FinishFunctionLogger();
                 aBaselineSystem.Log.Error(EnumLogType.Logfile, msg);
                 aBaselineSystem.Log.Error(EnumLogType.Logfile, exp.StackTrace);
                 aBaselineSystem.Log.Info(EnumLogType.Logfile, "Command Erase incorrectly finished");

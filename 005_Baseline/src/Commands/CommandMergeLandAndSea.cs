@@ -220,6 +220,7 @@ namespace Baseline.Commands
                 system.Log.Error(EnumLogType.Production, baselineException.Message);
                 system.Log.Info(EnumLogType.Production, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}",
                                                                       DateTime.Now));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.DebugDetail, baselineException.Message);
                 system.Log.Info(EnumLogType.DebugDetail, "Command 'Merge Land and Sea' incorrectly finished");
             }
@@ -235,6 +236,7 @@ namespace Baseline.Commands
                 system.Log.Error(EnumLogType.Production, exception.StackTrace);
                 system.Log.Info(EnumLogType.Production, string.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}",
                                                                       DateTime.Now));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.DebugDetail, details);
                 system.Log.Error(EnumLogType.DebugDetail, exception.StackTrace);
                 system.Log.Info(EnumLogType.DebugDetail, "Command 'Merge Land and Sea' incorrectly finished");

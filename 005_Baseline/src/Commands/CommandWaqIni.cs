@@ -208,6 +208,7 @@ namespace Baseline.Commands
                 baseline.Log.Error(EnumLogType.Notify, ex.Message);
                 baseline.Log.Info(EnumLogType.Notify,
                     string.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.File, ex.Message);
                 baseline.Log.Info(EnumLogType.File, "Command WaqIni incorrectly finished");
                 #endregion
@@ -220,6 +221,7 @@ namespace Baseline.Commands
                 baseline.Log.Error(EnumLogType.Notify, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.Notify,
                     string.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                baseline.Log.FinishFunctionLogger();
                 baseline.Log.Error(EnumLogType.File, ex.Message);
                 baseline.Log.Error(EnumLogType.File, ex.StackTrace);
                 baseline.Log.Info(EnumLogType.File, "Command WaqIni incorrectly finished");
