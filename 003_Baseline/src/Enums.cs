@@ -35,7 +35,9 @@ namespace Baseline
         Exists,
         None,
         Version,
-        Grid
+        Grid,
+        /// <summary>The older dialogs' name for a folder that is a variant (GeoDatabaseHelper.CheckStateVariantDir gives Exists).</summary>
+        VariantDir = Exists
     }
 
     /// <summary>

@@ -13,8 +13,9 @@ namespace Baseline
     /// interpolation, [7] clip feature class or null. The chosen datasets are exported for baswaq, which
     /// turns them into model files on the grid of the SWAN file; these are read back into invoer.gdb.
     /// WAQUA and Delft3D take the older dialog's list (FunctionConversionModelUI.Legacy.cs) on a variant of the older
-    /// protocol: [2] the model's grid folder, [3] its RGF file, which is baswaq's grid, and [6] the bed-level type; they
-    /// export the older datasets, with the measuring points, wells, river kilometres and structures beside them.
+    /// protocol: [2] the model's grid folder, [3] its RGF file, which is baswaq's grid, [6] the bed-level type, [7] water
+    /// levels and [8] the water-level model; they export the older datasets, with the measuring points, wells, river
+    /// kilometres and structures beside them, and WriteToListFile saves the list for a batch.
     /// </summary>
     public class FunctionConversionModel : BaselineFunction
     {
@@ -32,6 +33,9 @@ namespace Baseline
         private readonly bool _older;
         private readonly string _gridFile;
         private readonly string _bodemhoogteType = DataProtocol.BodemhoogteTypes[0];
+        private readonly ModelType _modelType;
+        private readonly bool _waterlevels;
+        private readonly string _waterlevelModel;
 
         public FunctionConversionModel(ModelType modelType, object parameters)
             : base(modelType, 5)
@@ -43,15 +47,40 @@ namespace Baseline
             _datasets = (Dictionary<string, bool>)list[4];
             _elevationModel = (string)list[5];
             _older = modelType != ModelType.Swan;
+            _modelType = modelType;
             if (_older)
             {
                 _gridFile = (string)list[3];
                 _bodemhoogteType = (string)list[6];
+                _waterlevels = (bool)list[7];
+                _waterlevelModel = (string)list[8];
                 return;
             }
             _swanFile = (string)list[3];
             _zonalInterpolation = (bool)list[6];
             _clipFeatureClass = (IFeatureClass)list[7];
+        }
+
+        /// <summary>
+        /// Saves the older dialog's values as the variant's WAQUA or Delft3D list, read back by that dialog's batch path: run
+        /// id, grid folder, RGF file, the chosen datasets, the terrain and its bed-level type when chosen, and the water-level
+        /// prefix and model when water levels are.
+        /// </summary>
+        public void WriteToListFile()
+        {
+            LegacyDataProtocol dp = GeoDatabaseHelper.DataProtocol;
+            var list = new List<string> { _modelName, _swanFolder, _gridFile };
+            foreach (KeyValuePair<string, bool> dataset in _datasets)
+                if (dataset.Value)
+                    list.Add(dataset.Key);
+            if (_elevationModel == dp.Elevationmodels.BodemHoogteElevationmodelName + dp.Elevationmodels.Terrain)
+                list.AddRange(new[] { _elevationModel, _bodemhoogteType });
+            if (_waterlevels)
+                list.AddRange(new[] { dp.Elevationmodels.WaterLevelModelPrefix, _waterlevelModel });
+            if (_modelType == ModelType.Delft3D)
+                GeoDatabaseHelper.WriteDelft3DListFile(_variant, list);
+            else
+                GeoDatabaseHelper.WriteWaquaListFile(_variant, list);
         }
 
         public void Validate()

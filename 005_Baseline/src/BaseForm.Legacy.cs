@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -34,6 +35,18 @@ namespace Baseline
             return AddCheckBoxListControl(label, items.ToDictionary(i => i.Key, i => new KeyValuePair<bool, bool>(i.Value, true)), descriptions, false, 1);
         }
 
+        public RadioButtonListControl AddRadioButtonListControl(string label, List<string> labels, List<string> values, int selectedIndex, bool enabled)
+        {
+            RadioButtonListControl control = AddRadioButtonListControl(label, labels, values, selectedIndex);
+            control.Enabled = enabled;
+            return control;
+        }
+
+        public ComboBoxControl AddComboBoxControl(string label, IEnumerable<string> items, string selected)
+        {
+            return (ComboBoxControl)AddCustomControl(new ComboBoxControl(label, items, selected));
+        }
+
         public IntegerControl AddIntegerControl(string label, int value)
         {
             return (IntegerControl)AddCustomControl(new IntegerControl(label, value));
@@ -42,6 +55,32 @@ namespace Baseline
         public NumberControl AddNumberControl(string label, double value)
         {
             return (NumberControl)AddCustomControl(new NumberControl(label, value));
+        }
+    }
+
+    /// <summary>A choice from a drop-down list, the given one when listed, else the first; ReturnValue is its text (null for an empty list).</summary>
+    public class ComboBoxControl : BaseControl
+    {
+        private readonly ComboBox comboBox;
+
+        public ComboBoxControl(string labelText, IEnumerable<string> items, string selected)
+        {
+            comboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Left = Spacing, Top = AddLabelTop(labelText) + Spacing, Width = Width - 2 * Spacing };
+            comboBox.Items.AddRange(items.Cast<object>().ToArray());
+            comboBox.SelectedIndex = Math.Max(comboBox.Items.IndexOf(selected ?? string.Empty), comboBox.Items.Count > 0 ? 0 : -1);
+            Controls.Add(comboBox);
+            Height = PreferredSize.Height;
+        }
+
+        public override object ReturnValue
+        {
+            get { return (string)comboBox.SelectedItem; }
+        }
+
+        public override bool Validate(out string errorMessage)
+        {
+            errorMessage = null;
+            return true;
         }
     }
 

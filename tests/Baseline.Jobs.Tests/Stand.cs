@@ -125,7 +125,8 @@ namespace Baseline.Jobs.Tests
 
     /// <summary>
     /// Fills a dialog the way a user does: once its form is shown, the given action sets the values of its rows, then
-    /// OK is clicked; the dialog's own Execute returns what it returns to its command.
+    /// OK is clicked; the dialog's own Execute returns what it returns to its command. The newest form shown is the one
+    /// filled, so a dialog that a row's button opens is filled by a Dialog.Run inside the other's action.
     /// </summary>
     public static class Dialog
     {
@@ -135,7 +136,7 @@ namespace Baseline.Jobs.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                var form = System.Windows.Forms.Application.OpenForms.OfType<BaseForm>().FirstOrDefault(f => f.Visible);
+                var form = System.Windows.Forms.Application.OpenForms.OfType<BaseForm>().LastOrDefault(f => f.Visible);
                 if (form == null) return;
                 timer.Stop();
                 try

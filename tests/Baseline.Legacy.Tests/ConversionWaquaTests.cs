@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Baseline.Jobs.Tests;
 using Xunit;
 
 namespace Baseline.Legacy.Tests
 {
-    /// <summary>The WAQUA conversion from its dialog on a variant of the older protocol through FunctionConversionModel.</summary>
+    /// <summary>The WAQUA conversion from its dialog (the older copy's code) on a variant of the older protocol through FunctionConversionModel.</summary>
     [Collection("Jobs")]
     public class ConversionWaquaTests
     {
@@ -24,10 +26,9 @@ namespace Baseline.Legacy.Tests
             return variant;
         }
 
-        [Fact]
-        public void WaquaConversionHandsTheDialogsChosenSectionsToBaswaqAndReadsItsModelFilesBack()
+        /// <summary>An older variant with a section over the grid of 2 x 2 cells of 100 m in its WAQUA folder, whose RGF file it returns.</summary>
+        private static string VariantWithSectionAndGrid(BaselineSystem system)
         {
-            var system = Stand.Start();
             var variant = OlderVariant("v1");
             system.Settings.ActiveVariant = variant;
             var topografie = Path.Combine(variant, "baseline.gdb", "topografie");
@@ -35,15 +36,24 @@ namespace Baseline.Legacy.Tests
             File.Copy(Path.Combine(variant, "baseline.gdb", "hoogte", "_dataset.sr"), Path.Combine(topografie, "_dataset.sr"));
             File.WriteAllText(Path.Combine(topografie, "secties.fc"), "#FEATURECLASS\tgeometry=Polygon\tsrid=28992\thasZ=0\tshape=Shape\nOBJECTID:OID\tShape:Geometry\n"
                 + "1\tPOLYGON ((1000 2000, 1200 2000, 1200 2200, 1000 2200, 1000 2000))\n");
-            // A grid of 2 x 2 cells over the section.
-            var rgf = Path.Combine(variant, "grid.rgf");
+            Directory.CreateDirectory(GeoDatabaseHelper.WaquaPath(variant));
+            var rgf = Path.Combine(GeoDatabaseHelper.WaquaPath(variant), "grid.rgf");
             File.WriteAllText(rgf, "Coordinate System = Cartesian\n3 3\n0 0 0\n"
                 + " ETA= 1 1000 1100 1200\n ETA= 2 1000 1100 1200\n ETA= 3 1000 1100 1200\n"
                 + " ETA= 1 2000 2000 2000\n ETA= 2 2100 2100 2100\n ETA= 3 2200 2200 2200\n");
+            return rgf;
+        }
 
-            // Sections are offered unchecked: the user ticks them (the first box).
+        [Fact]
+        public void WaquaConversionHandsTheDialogsChosenSectionsToBaswaqAndReadsItsModelFilesBack()
+        {
+            var system = Stand.Start();
+            var rgf = VariantWithSectionAndGrid(system);
+            var variant = system.Settings.ActiveVariant;
+
+            // sections are offered ticked
             var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI(ModelType.Waqua).Execute(false, false, false, false, false),
-                rows => rows.Text(2, "run1").Text(4, rgf).Check(5, true));
+                rows => rows.Text(2, "run1").Text(4, rgf));
             Assert.Equal(new object[] { variant, "run1", GeoDatabaseHelper.WaquaPath(variant), rgf }, input.GetRange(0, 4));
             Assert.True(((Dictionary<string, bool>)input[4])["secties"]);
             Assert.Equal("none", input[5]);
@@ -57,6 +67,30 @@ namespace Baseline.Legacy.Tests
             var invoer = Path.Combine(GeoDatabaseHelper.WaquaPath(variant), "invoer");
             Assert.Equal(8, File.ReadAllLines(Path.Combine(invoer, "in_sectie_v.gen")).Length);
             Assert.Equal(2 + 4, File.ReadAllLines(Path.Combine(invoer, "invoer.gdb", "rekenroosterbegrenzing_vlakken.fc")).Length);
+        }
+
+        [Fact]
+        public void BatchDialogSavesTheConversionsValuesAsItsListAndTheConversionOpensWithThemInTheBatch()
+        {
+            var system = Stand.Start();
+            var rgf = VariantWithSectionAndGrid(system);
+            var variant = system.Settings.ActiveVariant;
+            Data.Add(variant, "ruwheid/ruwheid_vlakken.fc", "1|POLYGON ((1000 2000, 1100 2000, 1100 2200, 1000 2200, 1000 2000))|102|gras");
+            var lijsten = Directory.CreateDirectory(GeoDatabaseHelper.VariantSubDirectory(variant, "lijsten").FullName).FullName;
+
+            // The batch's WAQUA button opens the conversion for the batch: the weirs and the terrain, which earlier steps
+            // of the batch make, are offered ticked.
+            Dialog.Run(() => new FunctionBatchVariantUI().Execute(),
+                rows => Dialog.Run(() => { rows.Click(7); return null; }, conversion => conversion.Text(2, "run1").Text(4, rgf)));
+            var list = File.ReadAllLines(Path.Combine(lijsten, "waqua_list.txt"));
+            Assert.Equal(new[] { "run1", GeoDatabaseHelper.WaquaPath(variant), rgf, "secties", "overlaten", "rivierassen", "ruwheid_vlakken",
+                "bodemhoogte_terrainterrain", "bodemhoogtepunten" }, list);
+
+            // Opened in a batch that makes neither, the conversion takes the list's values for what the variant holds.
+            var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI(ModelType.Waqua).Execute(true, false, false, false, false), rows => { });
+            Assert.Equal(new object[] { variant, "run1", GeoDatabaseHelper.WaquaPath(variant), rgf }, input.GetRange(0, 4));
+            Assert.Equal(new[] { "secties", "ruwheid_vlakken" }, ((Dictionary<string, bool>)input[4]).Where(d => d.Value).Select(d => d.Key));
+            Assert.Equal("none", input[5]);
         }
     }
 }
