@@ -785,7 +785,8 @@ namespace Baseline
 			_baseline.GeoProcessor.CalculateField(roosPolygonsFeatureClass, featureClassRoosNumberAreaFieldName, expression);
 			_baseline.Log.Info(EnumLogType.ArcGis, "Copied field values of field " + shapeAreaFieldName + " to field " + featureClassRoosNumberAreaFieldName + " for feature class " + roosPolygonsFeatureClass);
 
-			string inputFeatureClass1 = DataProtocol.RoughnessPolygons.DatasetName;
+			// A WAQUA or Delft3D conversion has no SWAN file: its roughness polygons are the older protocol's.
+			string inputFeatureClass1 = null != _swanFile ? DataProtocol.RoughnessPolygons.DatasetName : GeoDatabaseHelper.DataProtocol.RuwheidVlakken.Name;
 			string inputFeatureClass1Fullpath = baselineWorkspace.PathName + @"\" + inputFeatureClass1;
 
 			string teAnalyserenFeatureClassIntersection = RoosterGeodatabaseFileFullName + @"\" + roosPolygonsFeatureClassName + @"_intersection";

@@ -15,7 +15,7 @@ namespace Baseline
     /// WAQUA and Delft3D take the older dialog's list (FunctionConversionModelUI.Legacy.cs) on a variant of the older
     /// protocol: [2] the model's grid folder, [3] its RGF file, which is baswaq's grid, [6] the bed-level type, [7] water
     /// levels and [8] the water-level model; they export the older datasets, with the measuring points, wells, river
-    /// kilometres and structures beside them, and WriteToListFile saves the list for a batch.
+    /// kilometres, structures and roughness beside them, and WriteToListFile saves the list for a batch.
     /// </summary>
     public class FunctionConversionModel : BaselineFunction
     {
@@ -150,7 +150,9 @@ namespace Baseline
         /// Writes the chosen datasets as ungenerate (and attribute) files into the geometry folder and enters each file in
         /// baswaq's code table: river-bed zones as sections (dissolved into one polygon, ACTIEF = 1), the weirs' routes
         /// and events, the river centre lines, output locations, and the flow-blocking lines and 'hwatvrij' polygon
-        /// outlines together as one high-water-free line file.
+        /// outlines together as one high-water-free line file. The older roughness is no input of baswaq and goes beside
+        /// it: the polygons cut with the u and v cells of the grid's rooster geodatabase (made by the RGF conversion in the
+        /// grid folder), each piece with its cell and its share of that cell, the lines and points as they are.
         /// </summary>
         private void ExportDatasets(Baswaq baswaq, IWorkspace workspace, string invoerPath, IGeometry clip)
         {
@@ -197,7 +199,8 @@ namespace Baseline
             if (Chosen(assenName))
             {
                 IFeatureClass rivierassen = FeatureClassHelper.OpenFeatureClass(workspace, assenName);
-                if (EsriGenerate.UnGeneratePolyline(rivierassen, null, invoerPath, "in_rivieras", false, null, out unGen, out asc, clip) == 0)
+                // The older dialog ticks the river axes with the weirs, also where the variant has none.
+                if (rivierassen == null || EsriGenerate.UnGeneratePolyline(rivierassen, null, invoerPath, "in_rivieras", false, null, out unGen, out asc, clip) == 0)
                     throw new BaselineException("in_rivieras_l has 0 records. Invalid for baswaq!");
                 baswaq.CodeTable.AddRivierAssen(unGen);
             }
@@ -218,7 +221,19 @@ namespace Baseline
                     throw new BaselineException("in_schot_l has 0 records. Invalid for baswaq!");
                 baswaq.CodeTable.AddHoogwatervrij(unGen);
             }
+            if (Chosen(dp.RuwheidVlakken.Name))
+            {
+                EsriGenerate.UnGenerateWaquaAttributes(baswaq.IntersectRoosUPolygons(workspace, "Shape_Area", "PERCENTAGE"), invoerPath, "in_ruwheid_u", RuwheidAttributes, out asc, clip);
+                EsriGenerate.UnGenerateWaquaAttributes(baswaq.IntersectRoosVPolygons(workspace, "Shape_Area", "PERCENTAGE"), invoerPath, "in_ruwheid_v", RuwheidAttributes, out asc, clip);
+            }
+            if (Chosen(dp.RuwheidLijnen.Name))
+                EsriGenerate.UnGeneratePolyline(FeatureClassHelper.OpenFeatureClass(workspace, dp.RuwheidLijnen.Name), null, invoerPath, "in_ruwheid", true, null, out unGen, out asc, clip);
+            if (Chosen(dp.RuwheidPunten.Name))
+                EsriGenerate.UnGeneratePoint(FeatureClassHelper.OpenFeatureClass(workspace, dp.RuwheidPunten.Name).Search(null, true), dp.RuwheidPunten.Name, null, invoerPath, "in_ruwheid", true, null, out unGen, out asc, clip);
         }
+
+        /// <summary>A roughness piece's grid cell, roughness code and share of the cell.</summary>
+        private static readonly List<string> RuwheidAttributes = new List<string> { Baswaq.MCoordFieldName, Baswaq.NCoordFieldName, "RUWHEIDSCODE", "PERCENTAGE" };
 
         /// <summary>The crest, left, right, type, slopes, width and roughness of the weir events, in baswaq's order.</summary>
         private static readonly List<string> OverlatenEventsAttributes = new List<string>

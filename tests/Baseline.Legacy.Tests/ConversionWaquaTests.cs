@@ -45,17 +45,23 @@ namespace Baseline.Legacy.Tests
         }
 
         [Fact]
-        public void WaquaConversionHandsTheDialogsChosenSectionsToBaswaqAndReadsItsModelFilesBack()
+        public void WaquaConversionHandsTheDialogsChosenSectionsToBaswaqAndExportsTheTickedRoughnessOnTheGrid()
         {
             var system = Stand.Start();
             var rgf = VariantWithSectionAndGrid(system);
             var variant = system.Settings.ActiveVariant;
+            // roughness over the west half of the grid; the RGF conversion made the grid's rooster geodatabase beside it
+            Data.Add(variant, "ruwheid/ruwheid_vlakken.fc", "1|POLYGON ((1000 2000, 1100 2000, 1100 2200, 1000 2200, 1000 2000))|102|gras");
+            Data.Add(variant, "ruwheid/ruwheid_lijnen.fc", "1|LINESTRING (1010 2010, 1090 2010)|1201|haag");
+            Data.Add(variant, "ruwheid/ruwheid_punten.fc", "1|POINT (1050 2150)|eik|0.5|12");
+            new FunctionConvertRgf(new List<object> { variant, rgf, new Dictionary<string, bool> { { "onlyroosmnl", false } }, null }).Execute();
 
-            // sections are offered ticked
+            // sections and roughness are offered ticked
             var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI(ModelType.Waqua).Execute(false, false, false, false, false),
                 rows => rows.Text(2, "run1").Text(4, rgf));
             Assert.Equal(new object[] { variant, "run1", GeoDatabaseHelper.WaquaPath(variant), rgf }, input.GetRange(0, 4));
-            Assert.True(((Dictionary<string, bool>)input[4])["secties"]);
+            var chosen = (Dictionary<string, bool>)input[4];
+            Assert.True(chosen["secties"] && chosen["ruwheid_vlakken"] && chosen["ruwheid_lijnen"] && chosen["ruwheid_punten"]);
             Assert.Equal("none", input[5]);
 
             var function = new FunctionConversionModel(ModelType.Waqua, input);
@@ -67,6 +73,30 @@ namespace Baseline.Legacy.Tests
             var invoer = Path.Combine(GeoDatabaseHelper.WaquaPath(variant), "invoer");
             Assert.Equal(8, File.ReadAllLines(Path.Combine(invoer, "in_sectie_v.gen")).Length);
             Assert.Equal(2 + 4, File.ReadAllLines(Path.Combine(invoer, "invoer.gdb", "rekenroosterbegrenzing_vlakken.fc")).Length);
+            // The roughness polygons cut with the u cells (m 2, n 1 and 2: half each) and the v cells (m 1, n 2: whole).
+            Assert.Equal(new[] { "2,1,102,0.500000", "2,2,102,0.500000" }, File.ReadAllLines(Path.Combine(invoer, "in_ruwheid_u.asc")).OrderBy(l => l));
+            Assert.Equal(new[] { "1,2,102,1.000000" }, File.ReadAllLines(Path.Combine(invoer, "in_ruwheid_v.asc")));
+            Assert.True(File.Exists(Path.Combine(invoer, "in_ruwheid_l.gen")) && File.Exists(Path.Combine(invoer, "in_ruwheid_p.gen")));
+        }
+
+        [Fact]
+        public void WeirsOnAVariantWithoutRiverAxesAreRefusedForTheAxesTheDialogTicksWithThem()
+        {
+            var system = Stand.Start();
+            var rgf = VariantWithSectionAndGrid(system);
+            var variant = system.Settings.ActiveVariant;
+            Data.Add(variant, "hoogte/overlaten_routes.fc", "1|LINESTRING (1000 2100, 1200 2100)|1|1");
+            Data.Add(variant, "overlaten_events.tab", "1|1|50|3.5|2|2|1");
+
+            // the weirs are offered ticked; the river axes, which the variant lacks, come with them
+            var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI(ModelType.Waqua).Execute(false, false, false, false, false),
+                rows => rows.Text(4, rgf));
+            Assert.True(((Dictionary<string, bool>)input[4])["overlaten"] && ((Dictionary<string, bool>)input[4])["rivierassen"]);
+
+            var function = new FunctionConversionModel(ModelType.Waqua, input);
+            function.Validate();
+            var refusal = Assert.Throws<BaselineException>(() => function.Execute());
+            Assert.Contains("in_rivieras_l", refusal.Message);
         }
 
         [Fact]

@@ -1,13 +1,14 @@
 // Stand-in for ArcObjects namespace ESRI.ArcGIS.Geoprocessor: the further system tools that the older functions of
 // Baseline.Core run (weirs, SOBEK-WAQUA relation, WAQUA initial water level ...), on the file-backed store: Calculate
-// Field with the expression forms those functions write (a field "[NAME]", a number, or "number + [NAME]"; a missing
-// Shape_Area/Shape_Length is the shape's own), Statistics, Merge, Select, Table Select, Rename, Create Table, and the
-// polygon overlays Union and Intersect (output fields "FID_<input>" and each input's fields, a clashing name taking
-// "_1"; a polygon output gets Shape_Length and Shape_Area as a file geodatabase keeps them), and Select Layer By
-// Attribute: a feature layer keeps the selection, and Calculate Field given that layer (or its name in the host's map)
-// works on the selected rows only; Transform Route Events: point events (route id NUMMER or NUMBER, MEASURE) placed on
-// the old routes and given the id and measure of each target route through that place. A tool given a layer file (.lyr)
-// reads its layer's rows, joined to the layer's table when it has one. Other tools stay unavailable.
+// Field with the expression forms those functions write (a field "[NAME]", a number, "number + [NAME]" or "[NAME] /
+// [NAME]"; a missing Shape_Area/Shape_Length is the shape's own), Statistics, Merge, Select, Table Select, Rename,
+// Create Table, and the polygon overlays Union and Intersect (output fields "FID_<input>" and each input's fields, a
+// clashing name taking "_1"; a polygon output gets Shape_Length and Shape_Area as a file geodatabase keeps them), and
+// Select Layer By Attribute: a feature layer keeps the selection, and Calculate Field given that layer (or its name in
+// the host's map) works on the selected rows only; Transform Route Events: point events (route id NUMMER or NUMBER,
+// MEASURE) placed on the old routes and given the id and measure of each target route through that place. A tool given
+// a layer file (.lyr) reads its layer's rows, joined to the layer's table when it has one. Other tools stay
+// unavailable.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -129,6 +130,7 @@ namespace ESRI.ArcGIS.Geoprocessor
 
         private static readonly Regex FieldForm = new Regex(@"^\s*\[(\w+)\]\s*$");
         private static readonly Regex SumForm = new Regex(@"^\s*(-?[0-9]+(?:\.[0-9]+)?)\s*\+\s*\[(\w+)\]\s*$");
+        private static readonly Regex QuotientForm = new Regex(@"^\s*\[(\w+)\]\s*/\s*\[(\w+)\]\s*$");
         private static readonly Regex NumberForm = new Regex(@"^\s*(-?[0-9]+(?:\.[0-9]+)?)\s*$");
 
         /// <summary>A feature layer given to a tool, or named as a layer of the host's map (a name, not a path).</summary>
@@ -157,12 +159,21 @@ namespace ESRI.ArcGIS.Geoprocessor
                 var read = FieldValue(table, m.Groups[2].Value);
                 value = r => { var v = read(r); return v is DBNull ? v : (object)(number + Convert.ToDouble(v, CultureInfo.InvariantCulture)); };
             }
+            else if ((m = QuotientForm.Match(expression)).Success)
+            {
+                Func<object[], object> dividend = FieldValue(table, m.Groups[1].Value), divisor = FieldValue(table, m.Groups[2].Value);
+                value = r =>
+                {
+                    object a = dividend(r), b = divisor(r);
+                    return a is DBNull || b is DBNull ? DBNull.Value : (object)(Convert.ToDouble(a, CultureInfo.InvariantCulture) / Convert.ToDouble(b, CultureInfo.InvariantCulture));
+                };
+            }
             else if ((m = NumberForm.Match(expression)).Success)
             {
                 double number = double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
                 value = r => number;
             }
-            else throw new ArgumentException("ERROR 000539: The stand-in calculates field copies, numbers and number + field only, not " + expression + ".");
+            else throw new ArgumentException("ERROR 000539: The stand-in calculates field copies, numbers, number + field and field / field only, not " + expression + ".");
             var type = table.Fields.get_Field(target).Type;
             foreach (var row in rows) row[target] = As(type, value(row));
             table.Save();
