@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace Baseline
 {
-    /// <summary>The dialog-library calls of the older dialogs: shorter forms of the controls, and whole/decimal number fields.</summary>
+    /// <summary>The dialog-library calls of the older dialogs: shorter forms of the controls, a radio list that can be disabled, a drop-down list, and whole/decimal number fields.</summary>
     public partial class BaseForm
     {
         public FolderControl AddFolderControl(string label, string path)
