@@ -32,7 +32,9 @@ namespace Baseline
         ContainsWhiteSpaces,
         Invalid,
         NotExists,
-        Exists
+        Exists,
+        /// <summary>The older dialogs' name for a folder that is a variant (GeoDatabaseHelper.CheckStateVariantDir gives Exists).</summary>
+        VariantDir = Exists
     }
 
     /// <summary>
