@@ -144,6 +144,7 @@ namespace Baseline
             baswaq.GenerateInputFeatureClasses(seaVariant, clippingGeometry);
             ReportProgress();
             Baseline.Log.Info(EnumLogType.Function, string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
+            Baseline.Log.FinishFunctionLogger();
         }
 
         /// <summary>

@@ -204,6 +204,7 @@ namespace Baseline
                 BaselineMessageBox.ShowError(e.Message);
                 system.Log.Error(EnumLogType.ErrorMessage, e.Message);
                 system.Log.Info(EnumLogType.ErrorMessage, String.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.Log, e.Message);
                 system.Log.Info(EnumLogType.Log, "Command ConversionDelft3D incorrectly finished");
             }
@@ -213,6 +214,7 @@ namespace Baseline
                 system.Log.Error(EnumLogType.ErrorMessage, e.Message);
                 system.Log.Error(EnumLogType.ErrorMessage, e.StackTrace);
                 system.Log.Info(EnumLogType.ErrorMessage, String.Format("Function incorrectly finished at {0}", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")));
+                system.Log.FinishFunctionLogger();
                 system.Log.Error(EnumLogType.Log, e.Message);
                 system.Log.Error(EnumLogType.Log, e.StackTrace);
                 system.Log.Info(EnumLogType.Log, "Command ConversionDelft3D incorrectly finished");
