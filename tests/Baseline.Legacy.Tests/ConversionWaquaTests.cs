@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Baseline.Jobs.Tests;
+using Baseline.Tools.Tests;
 using Xunit;
 
 namespace Baseline.Legacy.Tests
@@ -109,12 +110,15 @@ namespace Baseline.Legacy.Tests
             var lijsten = Directory.CreateDirectory(GeoDatabaseHelper.VariantSubDirectory(variant, "lijsten").FullName).FullName;
 
             // The batch's WAQUA button opens the conversion for the batch: the weirs and the terrain, which earlier steps
-            // of the batch make, are offered ticked.
+            // of the batch make, are offered ticked; the terrain needs 3D Analyst, which this machine lacks.
+            var boxes = MessageBoxes.Answer(() => Dialog.Run(() => new FunctionBatchVariantUI().Execute(),
+                rows => Dialog.Run(() => { rows.Click(7); return null; }, conversion => conversion.Text(2, "run1").Text(4, rgf))));
+            Assert.Contains(Localization.Baseline_UI.Message3DAnalystNotActivated, boxes);
+            Assert.False(File.Exists(Path.Combine(lijsten, "waqua_list.txt")));
             Dialog.Run(() => new FunctionBatchVariantUI().Execute(),
-                rows => Dialog.Run(() => { rows.Click(7); return null; }, conversion => conversion.Text(2, "run1").Text(4, rgf)));
+                rows => Dialog.Run(() => { rows.Click(7); return null; }, conversion => conversion.Text(2, "run1").Text(4, rgf).Choose(6, 0)));
             var list = File.ReadAllLines(Path.Combine(lijsten, "waqua_list.txt"));
-            Assert.Equal(new[] { "run1", GeoDatabaseHelper.WaquaPath(variant), rgf, "secties", "overlaten", "rivierassen", "ruwheid_vlakken",
-                "bodemhoogte_terrainterrain", "bodemhoogtepunten" }, list);
+            Assert.Equal(new[] { "run1", GeoDatabaseHelper.WaquaPath(variant), rgf, "secties", "overlaten", "rivierassen", "ruwheid_vlakken" }, list);
 
             // Opened in a batch that makes neither, the conversion takes the list's values for what the variant holds.
             var input = (List<object>)Dialog.Run(() => new FunctionConversionModelUI(ModelType.Waqua).Execute(true, false, false, false, false), rows => { });
