@@ -3,6 +3,7 @@ using log4net;
 using log4net.Repository.Hierarchy;
 using IAppender = log4net.Appender.IAppender;
 using RollingFileAppender = log4net.Appender.RollingFileAppender;
+using Level = log4net.Core.Level;
 using System.Diagnostics;
 using Baseline.Localization;
 
@@ -181,6 +182,7 @@ namespace Baseline
                                 // Setting File alone has no effect; ActivateOptions must follow so
                                 // that log4net closes the old file and opens the new one.
                                 fileAppender.File = logfile;
+                                fileAppender.Threshold = Level.All;
                                 fileAppender.ActivateOptions();
                                 // Only the first appender with a matching name is changed.
                                 break;
@@ -227,8 +229,8 @@ namespace Baseline
         }
 
         /// <summary>
-        /// After Close, the appender does not write again until an Activate call runs
-        /// ActivateOptions on it.
+        /// Writes the footer and closes the appender's file, but leaves the appender open: it writes
+        /// nothing until the next Activate call gives it a file again.
         /// </summary>
         private void CloseAppender(string appenderName)
         {
@@ -245,7 +247,10 @@ namespace Baseline
                         {
                             if (fileAppender.Name == appenderName)
                             {
-                                fileAppender.Close();
+                                // Close() would close the appender for good; a null writer closes only its file,
+                                // and the threshold keeps it from reopening it for a later line.
+                                fileAppender.Threshold = Level.Off;
+                                fileAppender.Writer = null;
                                 break;
                             }
                         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Baseline.Jobs.Tests
@@ -246,6 +247,11 @@ namespace Baseline.Jobs.Tests
             var check = new FunctionCheckVariant();
             check.Execute(input);
             Assert.True(check.ScriptProducedErrors);
+
+            // Each run in this session writes its own lines into the function log, the second as well.
+            var functionLog = File.ReadAllText(Path.Combine(VariantDataHelper.LogPath(variant), "FunctionCheckVariant.log"));
+            Assert.Equal(2, Regex.Matches(functionLog, "Function activated at").Count);
+            Assert.Contains("Function finished with errors at", functionLog);
         }
     
         /// <summary>
@@ -309,8 +315,11 @@ namespace Baseline.Jobs.Tests
             MeasureList(variant, "..\\gone");
             ConfigureAssimilationBatch(variant);
 
+            RunBatch(area, "v1");
             var batch = RunBatch(area, "v1");
 
+            // The batch after an earlier batch writes its own closing line into the batch log too.
+            Assert.Equal(2, Regex.Matches(File.ReadAllText(Path.Combine(VariantDataHelper.LogPath(variant), "FunctionBatch.log")), "1 validation error").Count);
             var message = batch.GetValidationErrorResultForLogfile();
             Assert.Contains(Path.Combine(VariantDataHelper.LogPath(variant), "FunctionBatch.log").Replace('/', '\\'), message.Replace('/', '\\'));
             Assert.True(File.Exists(Path.Combine(VariantDataHelper.LogPath(variant), "FunctionBatch.log")));
