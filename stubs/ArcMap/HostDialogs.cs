@@ -1,5 +1,5 @@
 // Stand-in for ArcGIS Desktop's own dialogs (catalog browser, coordinate-system picker, geoprocessing tool
-// dialog), which the ArcObjects stand-in asks the host for. The product's toolboxes are not on this machine, so
+// dialog), which the ArcObjects stand-in asks the host for. The product's toolboxes are blank placeholders, so
 // the tool dialog shows the tool, its toolbox and the parameters it was given.
 using System;
 using System.Collections.Generic;

@@ -22,9 +22,6 @@ namespace Baseline.Jobs.Tests
         {
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
-            // The product's toolbox is not in this repository: a placeholder where the code looks for it.
-            Directory.CreateDirectory(GeoProcessor.ScriptsDir);
-            File.WriteAllText(Path.Combine(GeoProcessor.ScriptsDir, GeoProcessor.BaselineToolsToolbox), "");
         }
 
         public static ArcMapApplication Application { get { return _host.Application; } }

@@ -1,6 +1,6 @@
 // Stand-in for ArcObjects ESRI.ArcGIS.Geoprocessing's tool command helper, which opens a toolbox tool in its tool
-// dialog. The product's own toolboxes are not on this machine: the host shows the tool's name, its toolbox and the
-// parameters it was given.
+// dialog. The product's own toolboxes are blank placeholders here: the host shows the tool's name, its toolbox and
+// the parameters it was given.
 using System;
 using System.Collections.Generic;
 using ESRI.ArcGIS.Framework;
