@@ -26,7 +26,7 @@ namespace Baseline.AddIn
     /// </summary>
     public static BaselineModule Current => _this ??= (BaselineModule)FrameworkApplication.FindModule("Baseline_AddIn_Module");
 
-    private static BaselineModule _this = new BaselineModule();
+    private static BaselineModule _this = null;
     private event EventHandler CopiedFiles;
 
     private const int BasicLicenseLevel = 100;
@@ -61,7 +61,15 @@ namespace Baseline.AddIn
 
     private void InstallFiles()
     {
-      UserDataHelper.InstallUserData();
+      try
+      {
+        UserDataHelper.InstallUserData();
+      }
+      catch (Exception ex)
+      {
+        LogLogic.Instance.Info($"Installing user data failed: {ex}");
+        return;
+      }
       // Not raised if InstallUserData throws, so the copied state and event subscriptions are
       // never set up.
       CopiedFiles?.Invoke(this, new EventArgs());
