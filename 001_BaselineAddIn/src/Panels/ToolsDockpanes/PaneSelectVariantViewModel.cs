@@ -215,7 +215,7 @@ namespace Baseline.AddIn.Panels.ToolsDockpanes
                         // The command is polled every 100 ms for up to 10 s, about 100 checks. A
                         // timeout is logged and the loop moves on to the next layer.
                         cancelToken.CancelAfter(10 * 1000);
-                        await Task.Run(async () =>
+                        await System.Windows.Application.Current.Dispatcher.InvokeAsync(async () =>
                         {
                             while (!command.CanExecute(null))
                             {
@@ -230,7 +230,7 @@ namespace Baseline.AddIn.Panels.ToolsDockpanes
 
                             command.Execute(null);
                             log.Info($"Updated elevation range for {layer.Name}");
-                        });
+                        }).Task.Unwrap();
                     }
                 }
                 catch (OperationCanceledException)
