@@ -262,7 +262,7 @@ namespace Baseline
             }
             catch (Exception ex)
             {
-                _instance.Log.Error(EnumLogType.TypeINF, string.Format(string.Format("Error during initialization of Baseline. Check the template folder in the user's appdata and the template FGDB's: {0}", ex), new object[0]));
+                _instance.Log.Error(EnumLogType.TypeINF, string.Format("Error during initialization of Baseline. Check the template folder in the user's appdata and the template FGDB's: {0}", ex));
             }
         }
 
