@@ -1954,9 +1954,11 @@ namespace Baseline
             BaselineSystem baseline = BaselineSystem.GetInstance();
 
             // 1st field
+            string separator = string.Empty;
             if (format == Format.General)
             {
-                swAttributes.Write(string.Format("{0},", id));
+                swAttributes.Write(string.Format("{0}", id));
+                separator = ",";
             }
 
             // remaining fields except shape fields (=geometry)
@@ -1986,15 +1988,9 @@ namespace Baseline
                             fieldstr = string.Format("{0}", feature.get_Value(i));
                             break;
                     }
-                    // field delimiter, except the last field output
-                    if (i == feature.Fields.FieldCount - 1)
-                    {
-                        swAttributes.Write(fieldstr);
-                    }
-                    else
-                    {
-                        swAttributes.Write(string.Format("{0},", fieldstr));
-                    }
+                    // field delimiter, before every field output except the first
+                    swAttributes.Write(string.Format("{0}{1}", separator, fieldstr));
+                    separator = ",";
                 }
             }
             // line delimiter
