@@ -1154,6 +1154,12 @@ namespace Baseline
                         i++;
                         // END lines only separate records in point files, so they are skipped.
                         if (string.Compare(line, "END", false) == 0) continue;
+                        // Attribute fields are cleared so a point without an attribute line does
+                        // not keep the values of the previous point.
+                        foreach (int attrFieldIndex in fieldIndexes)
+                        {
+                            featureBufferInsert.set_Value(attrFieldIndex, DBNull.Value);
+                        }
                         //Process each new line for reoccurance of Id in each 3rd line
                         string idLine = null;
                         string xLine = null;

@@ -733,9 +733,8 @@ namespace Baseline
                 DataRow row = foundRow[0];
 
                 int attributeIdx = 0;
-                // Column 0 (the id) is skipped. The array is sized by the column count, so its
-                // last element stays null.
-                for (int i = 1; i < row.Table.Columns.Count; i++)
+                // Column 0 (the id) is kept, like the in-memory lines, so every element is filled.
+                for (int i = 0; i < row.Table.Columns.Count; i++)
                 {
                     attributes[attributeIdx] = Convert.ToString(row[i]);
                     attributeIdx++;
@@ -1096,6 +1095,13 @@ namespace Baseline
                         // Double.Parse.
                         if (String.Compare(line, "END", false) != 0)
                         {
+                            // Attribute fields are cleared so a point without an attribute line
+                            // does not keep the values of the previous point.
+                            foreach (int attrFieldIndex in fieldIndexes)
+                            {
+                                featureBufferInsert.set_Value(attrFieldIndex, DBNull.Value);
+                            }
+
                             string strId = null;
                             string strX = null;
                             string strY = null;
@@ -2039,9 +2045,9 @@ namespace Baseline
                         case esriFieldType.esriFieldTypeGeometry: continue;
                         case esriFieldType.esriFieldTypeSingle:
                         case esriFieldType.esriFieldTypeDouble:
-                            // "N2" uses group separators, so 1234.5 becomes "1,234.50". That
-                            // embeds a comma inside an unquoted value, and the comma-splitting
-                            // readers will then see extra columns.
+                            // "N2" groups digits with EnCultureInfo's group separator, which is
+                            // empty, so 1234.5 becomes "1234.50" and the comma-splitting readers
+                            // see a single column.
                             str = Convert.ToDouble(feature.get_Value(j)).ToString("N2", Baseline.EnCultureInfo);
                             break;
                         case esriFieldType.esriFieldTypeString:
@@ -2116,9 +2122,8 @@ namespace Baseline
                                 }
                                 else
                                 {
-                                    // "N6" adds group separators, so 1234567.5 becomes
-                                    // "1,234,567.500000". This has the same comma issue as "N2"
-                                    // for the readers.
+                                    // "N6" groups digits with the same empty separator, so
+                                    // 1234567.5 becomes "1234567.500000" and stays one column.
                                     fstr = Convert.ToDouble(pl).ToString("N6", Baseline.EnCultureInfo);
                                 }
                                 break;

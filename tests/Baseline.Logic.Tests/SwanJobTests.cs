@@ -1,3 +1,6 @@
+using ArcGIS.Core.Data;
+using ArcGIS.Core.Data.DDL;
+using ArcGIS.Core.Geometry;
 using Baseline;
 using Baseline.Logic;
 using Baseline.Logic.Data;
@@ -116,5 +119,27 @@ public class SwanJobTests
         Assert.Contains("Gridsize (m, n): 3, 2", ConversionLogic.GetSwanInputInformation(new SwanData(swn)));
         Assert.Equal("No valid SWAN file selected", ConversionLogic.GetSwanInputInformation(null!));
         Assert.StartsWith("Invalid definition for curvilinear grid", ConversionLogic.GetSwanInputInformation(new SwanData(bad)));
+    }
+
+    [Fact]
+    public void RoosterPoints_APointWithoutAnAttributeLineKeepsNoneOfThePreviousPointsValues()
+    {
+        var gdbPath = TestData.NewPath("rooster.gdb");
+        Directory.CreateDirectory(Path.GetDirectoryName(gdbPath)!);
+        using var gdb = SchemaBuilder.CreateGeodatabase(new FileGeodatabaseConnectionPath(new Uri(gdbPath)));
+        var sr = SpatialReferenceBuilder.CreateSpatialReference(28992);
+        var builder = new SchemaBuilder(gdb);
+        var fields = new List<FieldDescription> { FieldDescription.CreateObjectIDField(), new("ID", FieldType.Integer), new("DEPTH", FieldType.Double) };
+        builder.Create(new FeatureClassDescription("points", fields, new ShapeDescription(GeometryType.Point, sr)));
+        Assert.True(builder.Build());
+        var gen = Path.Combine(Path.GetDirectoryName(gdbPath)!, "roos-bp_p.gen");
+        File.WriteAllText(gen, "1, 10, 10\n2, 20, 20\nEND\n");
+
+        using var points = gdb.OpenDataset<FeatureClass>("points");
+        EsriGenerate.GenerateRoosPoint(TestData.Log, gen, points, new Dictionary<int, string[]> { [1] = new[] { "1", "2.5" } }, new List<string> { "ID", "DEPTH" }, null);
+
+        var data = FileStore.Read(FileStore.FindInWorkspace(FileStore.Normalize(gdbPath), "points")!);
+        var depth = data.Fields.FindIndex(f => f.Name == "DEPTH");
+        Assert.Equal(new[] { "2.5", null }, data.Rows.Select(r => r[depth]));
     }
 }

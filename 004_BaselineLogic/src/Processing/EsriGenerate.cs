@@ -939,6 +939,13 @@ namespace Baseline.Logic.Processing
 
                             if (string.Compare(strRead, "END", false) != 0)
                             {
+                                // Attribute fields are cleared so a point without an attribute
+                                // line does not keep the values of the previous point.
+                                foreach (int attrFieldIndex in fieldIndexes)
+                                {
+                                    featureBufferInsert[attrFieldIndex] = null;
+                                }
+
                                 string strID = null;
                                 string strX = null;
                                 string strY = null;
