@@ -879,7 +879,13 @@ namespace Baseline
         {
             if (fromFeatureClassName.Length < 9 || string.CompareOrdinal(fromFeatureClassName.Substring(0, 9), "IN_MEMORY") != 0)
             {
-                fromFeatureClassName = workspace.PathName + "\\" + fromFeatureClassName;
+                bool isInGdb = false;
+                string from_folder_path = System.IO.Path.GetDirectoryName(fromFeatureClassName);
+                if (from_folder_path != null && (!from_folder_path.Equals(String.Empty) && System.IO.Directory.Exists(from_folder_path) && from_folder_path.ToLower().EndsWith(".gdb")))
+                    isInGdb = true;
+
+                if (!isInGdb)
+                    fromFeatureClassName = workspace.PathName + "\\" + fromFeatureClassName;
             }
 
             // The target must already exist: a null outputDataset causes a NullReferenceException
