@@ -231,7 +231,10 @@ namespace Baseline
                         if (_listNames.Contains(DataProtocol.Bas2FmInputParametersListName, StringComparer.OrdinalIgnoreCase))
                         {
                             List<string> param2;
-                            VariantDataHelper.ReadBas2FmInputParametersFile(_variant, out param2);
+                            if (!VariantDataHelper.ReadBas2FmInputParametersFile(_variant, out param2))
+                            {
+                                throw new BaselineException(String.Format(Localization.Baseline_Core.ErrorReadBatchParametersFile, "Conversion Bas2Fm input"));
+                            }
                             var fullPathGdb = Path.GetDirectoryName(param2[0]) + @"\" + Path.GetFileNameWithoutExtension(param2[0]) + ".gdb";
                             if (string.Compare(param[2], fullPathGdb, StringComparison.OrdinalIgnoreCase) != 0)
                             {
@@ -280,8 +283,8 @@ namespace Baseline
                 }
                 else if (string.Compare(listName, DataProtocol.Bas2FmInputParametersListName, StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    // A Bas2Fm input parameters file that cannot be read adds no function and no
-                    // error, unlike the other steps.
+                    // A Bas2Fm input parameters file that cannot be read stops the whole
+                    // validation, like the other steps.
                     List<string> param;
                     if (VariantDataHelper.ReadBas2FmInputParametersFile(_variant, out param))
                     {
@@ -292,6 +295,10 @@ namespace Baseline
                         var logMessage = (basicValid) ? string.Empty : "Errors found during validation";
                         _nofValidationErrors += (basicValid) ? 0 : 1;
                         conversionBas2Fm.WriteFinishedToLog(logMessage);
+                    }
+                    else
+                    {
+                        throw new BaselineException(String.Format(Localization.Baseline_Core.ErrorReadBatchParametersFile, "Conversion Bas2Fm input"));
                     }
                 }
                 else
