@@ -66,6 +66,16 @@ namespace Baseline
                     var sourceFolder = new DirectoryInfo(sourceDirPath);
                     var destinationDirPath = Path.Combine(sourceFolder.Parent.FullName, destinationDirName);
 
+                    // a feature named like the source variant would write into the source folder itself
+                    if (string.Equals(destinationDirName, sourceFolder.Name, StringComparison.OrdinalIgnoreCase))
+                    {
+                        Baseline.Log.Warn(EnumLogType.Detail, "  MULTIPLE CLIP, " + featureName + " skipped: output folder name equals the source variant folder name");
+                        var skippedDs = (IDataset) clippingFcOneFeat;
+                        if (skippedDs.CanDelete())
+                            skippedDs.Delete();
+                        continue;
+                    }
+
                     // delete previous created folder
                     if (Directory.Exists(destinationDirPath))
                         Directory.Delete(destinationDirPath, true);

@@ -78,6 +78,21 @@ namespace Baseline.Jobs.Tests
         }
 
         [Fact]
+        public void ClipSkipsAPolygonNamedLikeTheSourceVariantAndKeepsTheSource()
+        {
+            var system = Stand.Start();
+            system.Settings.Projection = "28992";
+            var area = Stand.NewArea();
+            var variant = LandVariant(area, "v1");
+
+            var input = ClipDialog(() => new FunctionClipUI().Execute(), variant, Data.PolygonClass(28992, West + "|v1", East + "|east"), "ignored");
+            RefusedAtTheTerrain(() => new FunctionClip().Execute(input));
+
+            Assert.Equal(2, Data.Rows(variant, "locations/bridge_routes.fc").Length);
+            Assert.Contains("LINESTRING (200 0, 300 0)", Assert.Single(Data.Rows(Path.Combine(area, "east"), "locations/bridge_routes.fc")));
+        }
+
+        [Fact]
         public void ClipRefusesAPolygonInAnotherProjectionThanTheVariants()
         {
             var system = Stand.Start();
