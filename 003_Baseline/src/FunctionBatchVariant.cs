@@ -78,7 +78,7 @@ namespace Baseline
             _functionsToProcess = new List<BatchFunction>();
 
             string logPath = Baseline.Log.ActivateBatchLogger(VariantDataHelper.LogPath(_variant));
-            Baseline.Log.Info(EnumLogType.Subsection, "Batch logging now continues at this path: " + logPath);
+            Baseline.Log.Info(EnumLogType.SubSection, "Batch logging now continues at this path: " + logPath);
             Baseline.Log.Info(EnumLogType.NoDateTime, string.Format("Function activated at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
         }
 
@@ -156,7 +156,7 @@ namespace Baseline
 
         public int Validate()
         {
-            Baseline.Log.Info(EnumLogType.Subsection, string.Format("Validation started for " + _variant));
+            Baseline.Log.Info(EnumLogType.SubSection, string.Format("Validation started for " + _variant));
             Baseline.Log.Info(EnumLogType.NoDateTime, "Validation started");
 
             // Reset so that a repeated call does not add to the earlier count; the function list
@@ -309,7 +309,7 @@ namespace Baseline
             }
 
             Baseline.Log.Info(EnumLogType.NoDateTime, "Validation finished");
-            Baseline.Log.Info(EnumLogType.Subsection, string.Format("Finished validation of " + _variant));
+            Baseline.Log.Info(EnumLogType.SubSection, string.Format("Finished validation of " + _variant));
             // One progress step per queued function; Execute also reports one extra tick before
             // the loop.
             ProgressSteps = _functionsToProcess.Count;

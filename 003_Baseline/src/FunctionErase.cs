@@ -53,7 +53,7 @@ namespace Baseline
 
             string functionNaam = MethodBase.GetCurrentMethod().DeclaringType?.Name;
             string functionLoggerName = Baseline.Log.ActivateFunctionLogger(functionNaam, VariantDataHelper.LogPath(newVariantDirectory.FullName));
-            Baseline.Log.Info(EnumLogType.Subsection, "Function logging now continues at this path: " + functionLoggerName);
+            Baseline.Log.Info(EnumLogType.SubSection, "Function logging now continues at this path: " + functionLoggerName);
             Baseline.Log.Info(EnumLogType.SubSection, $"Function activated at {DateTime.Now:dd-MM-yyyy HH:mm:ss}");
 
             // Same route as clip/extract; only the spatial operation differs.
@@ -61,7 +61,7 @@ namespace Baseline
 
             Baseline.Log.Info(EnumLogType.SubSection, $"Function successfully finished at {DateTime.Now:dd-MM-yyyy HH:mm:ss}");
 
-            Baseline.Log.Info(EnumLogType.Subsection, $"Function Erase successfully finished. Elapsed: {(DateTime.Now - beforeTime).TotalMinutes:#0.#} min");
+            Baseline.Log.Info(EnumLogType.SubSection, $"Function Erase successfully finished. Elapsed: {(DateTime.Now - beforeTime).TotalMinutes:#0.#} min");
             Baseline.Log.FinishFunctionLogger();
         }
     }
