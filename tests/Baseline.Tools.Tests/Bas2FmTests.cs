@@ -58,10 +58,15 @@ namespace Baseline.Tools.Tests
             var system = Stand.Start();
             var variant = Stand.NewVariant();
             system.Settings.ActiveVariantPath = variant;
+            var grid = Path.Combine(variant, "models", "grid_net.nc");
+            var netgeom = Path.Combine(variant, "models", "netgeom.nc");
+            File.WriteAllText(grid, "");
+            File.WriteAllText(netgeom, "");
+            Assert.False(new FunctionBas2FmInput(new List<string> { grid + ".missing", netgeom, Path.Combine(variant, "models") }).BatchValidate());
             var steps = new List<KeyValuePair<BatchFunction, string>>
             {
                 new KeyValuePair<BatchFunction, string>(new FunctionInitialWaterLevel(new List<string> { variant }), "initialwaterlevel \"" + variant + "\""),
-                new KeyValuePair<BatchFunction, string>(new FunctionBas2FmInput(new List<string> { "grid_net.nc", "netgeom.nc", variant + "\\models\\grid.gdb" }), "bas2fm2 \"grid_net.nc\" \"netgeom.nc\""),
+                new KeyValuePair<BatchFunction, string>(new FunctionBas2FmInput(new List<string> { grid, netgeom, Path.Combine(variant, "models") }), "bas2fm2 \"" + grid + "\" \"" + netgeom + "\""),
                 new KeyValuePair<BatchFunction, string>(new FunctionBas2Fm(new List<string> { variant, "out", "true" }), "bas2fm \"" + variant + "\" \"out\" \"true\""),
             };
             foreach (var step in steps)

@@ -38,10 +38,9 @@ namespace Baseline.Functions
 
         public override void Validate()
         {
-            // The file and directory checks in ValidateInt are discarded, so validation always
-            // succeeds even when inputs are missing.
-            ValidateInt();
-            ValidationResult = true;
+            // The file and directory checks in ValidateInt decide the result, so validation
+            // fails when inputs are missing.
+            ValidationResult = ValidateInt();
         }
 
         /// <summary>
