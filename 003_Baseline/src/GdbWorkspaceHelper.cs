@@ -484,12 +484,12 @@ namespace Baseline
             {
                 return false;
             }
-            // Only the value -1 returns true here: every where clause, even an empty one, then
-            // counts as too long. When the property is not supported the method returns false
-            // above, so no limit is applied at all.
+            // The value -1 means the workspace has no limit, so no where clause is too long. When
+            // the property is not supported the method returns false above, so no limit is
+            // applied at all.
             if (maximumLength == -1)
             {
-                return true;
+                return false;
             }
             // Example: with a maximum of 4000, a clause of 4001 characters exceeds it and one of
             // exactly 4000 does not.
@@ -561,10 +561,14 @@ namespace Baseline
         public static void SetGdbProjection(string geodatabasePath, int srID)
         {
             BaselineSystem system = BaselineSystem.GetInstance();
-            // SpatialReferenceObject returns null for an srID it cannot create. That null would
-            // then be passed to AlterSpatialReference.
+            // SpatialReferenceObject returns null for an srID it cannot create. That case is
+            // reported as an error before any dataset is altered.
             var spatialReference =
                 SpatialReferenceObject(srID) as ISpatialReference;
+            if (spatialReference == null)
+            {
+                throw new BaselineException("Spatial reference cannot be created for id: " + srID);
+            }
             // OpenGdb returns null when the path is not a geodatabase. CompareWorkspaceProjection
             // would then fail on the null workspace.
             IWorkspace userTemplateVariantWorkspace = OpenGdb(geodatabasePath);

@@ -1780,7 +1780,7 @@ namespace Baseline
 
         /// <summary>
         /// A workspace that does not report the property gives false, so any where clause is
-        /// accepted. A reported value of -1 gives true for every clause.
+        /// accepted. A reported value of -1 means no limit and gives false too.
         /// </summary>
         public static bool ExceedsMaxWhereclauseLength(IWorkspace workspace, string whereClause)
         {
@@ -1793,7 +1793,7 @@ namespace Baseline
             else
                 return false;
             if (maxLength == -1)
-                return true;
+                return false;
             return whereClause.Length > maxLength;
         }
 
