@@ -255,7 +255,8 @@ namespace Baseline
                 DirectoryInfo childDirectory = new DirectoryInfo(Path.Combine(parentDirectory.FullName, child.Value));
                 if (childDirectory.Exists)
                 {
-                    DataStructureExists(child.Children, childDirectory);
+                    if (!DataStructureExists(child.Children, childDirectory))
+                        return false;
                 }
                 else
                     return false;
@@ -965,15 +966,16 @@ namespace Baseline
             while (fDatasetName != null)
             {
                 IEnumDataset enumDs = fws.OpenFeatureDataset(fDatasetName.Name).Subsets;
-                IFeatureClass featureClass = (IFeatureClass)enumDs.Next();
-                while (featureClass != null)
+                IDataset subset = enumDs.Next();
+                while (subset != null)
                 {
+                    IFeatureClass featureClass = subset as IFeatureClass;
                     // A null filter counts every row.
-                    if (featureClass.FeatureCount(null) == 0)
+                    if (featureClass != null && featureClass.FeatureCount(null) == 0)
                     {
                         listFcToRemove.Add(featureClass);
                     }
-                    featureClass = (IFeatureClass)enumDs.Next();
+                    subset = enumDs.Next();
                 }
                 fDatasetName = enumDatasetName.Next();
             }

@@ -243,9 +243,11 @@ namespace Baseline
                 var childDirectory = new DirectoryInfo(Path.Combine(parentDirectory.FullName, directoryNode.Value));
                 if (childDirectory.Exists)
                 {
-                    // The result of the nested check is not used, so only the top-level folders
-                    // decide the outcome; a missing nested folder still gives true.
-                    DataStructureExists(directoryNode.Children, childDirectory);
+                    // A missing nested folder gives false as well.
+                    if (!DataStructureExists(directoryNode.Children, childDirectory))
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
