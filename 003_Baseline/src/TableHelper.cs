@@ -21,11 +21,11 @@ namespace Baseline
             tableSort.Table = table;
             tableSort.Fields = sortFields;
 
-            // Each comma-separated field gets the same direction, so "A, B" passes " B" with its
-            // leading space as a field name.
+            // Each comma-separated field gets the same direction; surrounding spaces are trimmed
+            // from each field name.
             foreach (string field in sortFields.Split(','))
             {
-                tableSort.set_Ascending(field, allAscending);
+                tableSort.set_Ascending(field.Trim(), allAscending);
             }
 
             // A null where clause is not equal to string.Empty and still sets a filter.
@@ -173,8 +173,12 @@ namespace Baseline
         {
             bool exist = false;
 
-            // OpenTable returns null for a missing table, so Search then throws.
+            // OpenTable returns null for a missing table, which has no rows to select.
             var table = OpenTable(workspace, tableName);
+            if (table == null)
+            {
+                return false;
+            }
             IQueryFilter queryFilter = new QueryFilterClass();
             queryFilter.WhereClause = queryString;
             // A recycling cursor is enough because only the first row is tested; it is released at
