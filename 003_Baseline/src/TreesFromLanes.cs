@@ -41,15 +41,15 @@ namespace Baseline
                 while (feature != null)
                 {
                     IPolyline polyline = feature.Shape as IPolyline;
-                    double diameter = (double)feature.get_Value(lanes.FindField("DIAMETER"));
-                    double height = (double)feature.get_Value(lanes.FindField("HOOGTE"));
-                    double distance = (double)feature.get_Value(lanes.FindField("AFSTAND"));
-                    string name = (string)feature.get_Value(lanes.FindField("KENMERK"));
+                    double diameter = (feature.get_Value(lanes.FindField("DIAMETER")) as double?) ?? 0;
+                    double height = (feature.get_Value(lanes.FindField("HOOGTE")) as double?) ?? 0;
+                    double distance = (feature.get_Value(lanes.FindField("AFSTAND")) as double?) ?? 0;
+                    string name = feature.get_Value(lanes.FindField("KENMERK")) as string;
 
 
-                    // Lanes with a zero or negative diameter, height or spacing produce no trees;
-                    // a zero spacing could not step along the line at all.
-                    if (diameter > 0 && height > 0 && distance > 0)
+                    // Lanes with an empty label or an empty, zero or negative diameter, height or
+                    // spacing produce no trees; a zero spacing could not step along the line at all.
+                    if (diameter > 0 && height > 0 && distance > 0 && name != null)
                     {
                         foreach (IPoint point in GeometryHelper.QueryPoints(polyline, distance))
                         {
