@@ -1006,7 +1006,8 @@ namespace Baseline
                     var line = reader.ReadLine();
                     if (!string.IsNullOrEmpty(line) && !line.StartsWith("#"))
                     {
-                        parameters[counter] = line;
+                        // Lines beyond the array size go into the last slot, so the last value wins.
+                        parameters[Math.Min(counter, parameters.Length - 1)] = line;
                         counter++;
                     }
                 }
