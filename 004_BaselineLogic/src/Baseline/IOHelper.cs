@@ -164,7 +164,7 @@ namespace Baseline
             // keeps "C:\data2" from counting as inside "C:\data".
             if (dir.Parent.FullName.Equals(destinationFolder.Parent.FullName, StringComparison.OrdinalIgnoreCase) &&
                 dir.Name.Equals(destinationFolder.Name, StringComparison.OrdinalIgnoreCase)
-            || destinationFolder.FullName.Contains(dir.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+            || destinationFolder.FullName.IndexOf(dir.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 log.Error("Could not copy file, source " + dir.FullName + " is a parent folder of the destination folder " + destinationFolder.FullName);
                 return false;
