@@ -33,7 +33,7 @@ public class BaselineDirectory
         // GdbPath is derived from path before the database is opened, so GetGdb depends on it.
         GdbPath = GeodatabaseHelper.GetPathToBaselineDatabase(path);
 
-        var baselineGeodatabase = GetGdb();
+        using var baselineGeodatabase = GetGdb();
         Surface = baselineGeodatabase is null ? SurfaceType.Unknown : baselineGeodatabase.GetSurface();
 
         if (Surface == SurfaceType.Unknown)
