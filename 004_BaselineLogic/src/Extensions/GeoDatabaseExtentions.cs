@@ -125,7 +125,7 @@ public static class GeoDatabaseExtentions
 
             foreach (var definition in definitions)
             {
-                var f = GeoTools.DefineProjection(log, Path.Join(geodatabase.GetPath().AbsolutePath, definition.GetName()), spatialReference);
+                var f = GeoTools.DefineProjection(log, Path.Join(geodatabase.GetPath().LocalPath, definition.GetName()), spatialReference);
                 if (f.IsFailed)
                 {
                     success = false;
@@ -135,7 +135,7 @@ public static class GeoDatabaseExtentions
             var definitions2 = geodatabase.GetDefinitions<FeatureClassDefinition>();
             foreach (var definition in definitions2)
             {
-                var definitionFeature = geodatabase.OpenDataset<FeatureClass>(definition.GetName());
+                using var definitionFeature = geodatabase.OpenDataset<FeatureClass>(definition.GetName());
 
                 // Feature classes inside a feature dataset take its projection from the dataset
                 // assigned above, so they are skipped.
@@ -144,7 +144,7 @@ public static class GeoDatabaseExtentions
                     continue;
                 }
 
-                var f = GeoTools.DefineProjection(log, definitionFeature.GetPath().AbsolutePath, spatialReference);
+                var f = GeoTools.DefineProjection(log, definitionFeature.GetPath().LocalPath, spatialReference);
 
                 if (f.IsFailed)
                 {
