@@ -10,7 +10,7 @@ public static class FeatureClassHelper
 {
 	public static FeatureClassDefinition GetDefinitionFromPath(string path)
 	{
-		if (path == null || path == string.Empty || !File.Exists(path))
+		if (path == null || path == string.Empty)
 		{
 			return null;
 		}
@@ -55,7 +55,7 @@ public static class FeatureClassHelper
 	}
 
 	/// <summary>
-	/// Unlike GetDefinitionFromPath, there is no File.Exists check here, so geodatabase and memory
+	/// As in GetDefinitionFromPath, there is no File.Exists check here, so geodatabase and memory
 	/// paths can reach DatasetHelper.
 	/// </summary>
 	public static FeatureClass OpenFromPath(string path)
