@@ -12,8 +12,8 @@ public static class MapHelper
 	public static bool VariantInContent(string variantPath)
 	{
 		var variantLayerName = GetVariantLayerName(variantPath);
-		// MapView.Active is not null-checked here, so with no active view this throws.
-		var map = MapView.Active.Map;
+		// With no active view there is no map, so the variant is reported as not in content.
+		var map = MapView.Active?.Map;
 		if (map == null)
 		{
 			return false;
@@ -24,14 +24,14 @@ public static class MapHelper
 	{
 		// The layer's data source path is compared to datasetPath with exact, case-sensitive
 		// equality.
-		var mapLayers = MapView.Active.Map?.Layers?.Where(item => item.GetPath().AbsolutePath == datasetPath);
+		var mapLayers = MapView.Active?.Map?.Layers?.Where(item => item.GetPath().AbsolutePath == datasetPath);
 
 		if (mapLayers != null && mapLayers.Count() >= 1)
 		{
 			return mapLayers.First().GetLayerPath();
 		}
 
-		var mapTableLayers = MapView.Active.Map?.StandaloneTables?.Where(item => item.GetPath().AbsolutePath == datasetPath);
+		var mapTableLayers = MapView.Active?.Map?.StandaloneTables?.Where(item => item.GetPath().AbsolutePath == datasetPath);
 
 		if (mapTableLayers != null && mapTableLayers.Count() >= 1)
 		{
