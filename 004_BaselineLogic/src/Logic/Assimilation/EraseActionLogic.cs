@@ -269,7 +269,14 @@ public static class EraseActionLogic
 
                 log.Info("Erase action finished, now starting multipart to singlepart");
                 di.LogMemory();
-                GeoTools.MultipartToSinglepart(log, eraseTempFc, multpartToSingepartTempFc);
+                var singlepartResult = GeoTools.MultipartToSinglepart(log, eraseTempFc, multpartToSingepartTempFc);
+                if (singlepartResult.IsFailed)
+                {
+                    log.Error("Multipart to singlepart failed, stopping erase operation");
+                    GeoTools.Delete(log, eraseTempFc);
+                    di.Stop();
+                    return;
+                }
                 // The original rows are deleted before the append. If the append fails, the class
                 // stays empty, and the temporary classes are still deleted.
                 GeoTools.DeleteRows(log, variantfc.GetPath().AbsolutePath);
@@ -440,13 +447,19 @@ public static class EraseActionLogic
 
         var before = DateTime.Now;
         double memBefore = SystemLogic.GetMemoryProcessMb();
+        bool typeDrivenEraseFailed = false;
 
         // The null/0 polygons erase the merged result. When there are none, the merge itself is
         // passed on, so later steps work on a single path.
         if (eraseFCTypeNullsExists)
         {
             log.Debug($"  Start of TYPE-DRIVEN erase (with erase tool) for FC {erasePolFc0}");
-            GeoTools.Erase(log, outFCLayerMerge, erasePolPath0, outFCLayerErase);
+            var eraseResult = GeoTools.Erase(log, outFCLayerMerge, erasePolPath0, outFCLayerErase);
+            if (eraseResult.IsFailed)
+            {
+                log.Error($"Erase of {outFCLayerMerge} failed, rows of {measureObject.VariantFeatureClassName} are kept");
+                typeDrivenEraseFailed = true;
+            }
 
             double memAfter = SystemLogic.GetMemoryProcessMb();
             log.Debug($"  End of erase (with erase tool). Elapsed: {(DateTime.Now - before).TotalMinutes:#0.#} min. DMem: {memAfter - memBefore:#0} MB, Mem: {memAfter:#0} MB");
@@ -487,7 +500,10 @@ public static class EraseActionLogic
 
         // All rows are deleted and then appended again from the result, so the class keeps its
         // schema and its place in the dataset.
-        GeoTools.DeleteRows(log, variantfc.GetPath().AbsolutePath);
+        if (!typeDrivenEraseFailed)
+        {
+            GeoTools.DeleteRows(log, variantfc.GetPath().AbsolutePath);
+        }
 
         double memAfter1 = SystemLogic.GetMemoryProcessMb();
         log.Debug($"  End of deleting rows. Elapsed: {(DateTime.Now - before).TotalMinutes:#0.#} min. DMem: {memAfter1 - memBefore:#0} MB, Mem: {memAfter1:#0} MB");
@@ -497,7 +513,10 @@ public static class EraseActionLogic
         before = DateTime.Now;
         memBefore = SystemLogic.GetMemoryProcessMb();
         
-        GeoTools.Append(log, outFCLayerMultipart, outFCLayer, "NO_TEST");
+        if (!typeDrivenEraseFailed && GeoTools.Append(log, outFCLayerMultipart, outFCLayer, "NO_TEST").IsFailed)
+        {
+            log.Error($"Append of {outFCLayerMultipart} failed");
+        }
 
         double memAfter2 = SystemLogic.GetMemoryProcessMb();
         log.Debug($"  End of NEW Copy singleparts, {c} rows copied to variant. Elapsed: {(DateTime.Now - before).TotalMinutes:#0.#} min. DMem: {memAfter2 - memBefore:#0} MB, Mem: {memAfter2:#0} MB");
