@@ -130,8 +130,6 @@ namespace Baseline.Logic.Logic.Assimilation
             if (variant.Surface == SurfaceType.Sea)
             {
                 // The raster paths are gathered from the original measures before merging.
-                // MergeMeasures removes the first measure from the list it is given, so gathering
-                // them afterwards would miss that measure.
                 seaRasters = GetAndCheckSeaRasters(log, variant.MeasureList);
                 if (seaRasters is null)
                 {
@@ -144,8 +142,8 @@ namespace Baseline.Logic.Logic.Assimilation
             if (variant.MeasureList.Count > 1)
             {
                 log.Message("Found multiple measures, merging the measures in to one", MessageType.Info);
-                // variant.MeasureList is passed in directly and loses its first entry during the
-                // merge.
+                // MergeMeasures works on its own copy of variant.MeasureList, so the list keeps
+                // all of its entries.
                 finalMeasure = await MergeMeasures(log, "merged_measure", variant.MeasureList, variant.Path);
                 isMerged = true;
             }
@@ -315,7 +313,7 @@ namespace Baseline.Logic.Logic.Assimilation
                 return true;
             }
 
-            string? variantGdbPath = variantGdb.GetPath().AbsolutePath;
+            string? variantGdbPath = variantGdb.GetPath().LocalPath;
 
             if (landToSea)
             {
@@ -408,8 +406,9 @@ namespace Baseline.Logic.Logic.Assimilation
                 return null;
             }
             log.Info($"Merging the following measures in to the first measure {tempMeasure.Path}: {string.Join(", ", measures.Select(item => item.Name))}");
-            // Removes the first measure from the caller's list, since its contents are already in
-            // the copy.
+            // Removes the first measure from a copy of the caller's list, since its contents are
+            // already in the copy.
+            measures = new List<Measure>(measures);
             measures.RemoveAt(0);
             // The counter starts at 1 and measures.Count excludes the first measure. With 3
             // measures, the progress shows 1/2 and then 2/2.
@@ -417,6 +416,9 @@ namespace Baseline.Logic.Logic.Assimilation
             foreach (Measure measure in measures)
             {
                 log.Message($"Merging measure {measure.Name} in to {measure.Variant.Name} ({currentIndex}/{measures.Count})", MessageType.Info);
+                var originalVariant = measure.Variant;
+                var originalTemporary = measure.OperateOnTemporaryVariant;
+                var originalTerrain = measure.TerrainPresent;
                 measure.OperateOnTemporaryVariant = true;
                 measure.TerrainPresent = false;
                 measure.Variant = tempMeasure;
@@ -424,7 +426,11 @@ namespace Baseline.Logic.Logic.Assimilation
                 // up listing every feature class that was touched.
                 AddToMergedList(tempMeasure.AppendList, measure.AppendList);
                 AddToMergedList(tempMeasure.EraseList, measure.EraseList);
-                if (!await Assimulate(log, measure))
+                bool assimilated = await Assimulate(log, measure);
+                measure.Variant = originalVariant;
+                measure.OperateOnTemporaryVariant = originalTemporary;
+                measure.TerrainPresent = originalTerrain;
+                if (!assimilated)
                 {
                     log.WarnFormat("Failed to merge measures, assimilation of {0} failed", measure.Path);
                     // The temporary folder stays on disk on this path, and the debug timer is not
@@ -487,9 +493,13 @@ namespace Baseline.Logic.Logic.Assimilation
                     }
                     else
                     {   
-                        // The result of the erase is not checked, so a failed erase does not stop
-                        // the appends.
-                        await EraseActionLogic.PrepareAndErase(log, measure, eraseObject);
+                        // A failed erase stops the process before any append runs.
+                        if (!await EraseActionLogic.PrepareAndErase(log, measure, eraseObject))
+                        {
+                            log.Error($"Failed to erase featureclass {eraseObject.MeasureFeatureClassName} ({measure.Path}), stopping process");
+                            debug.Stop();
+                            return false;
+                        }
                     }
                     iE += 1; // iE voor backupinformatie in console en log
                 }

@@ -24,29 +24,30 @@ public static class EraseActionLogic
     /// <summary>
     /// Stops early with a log entry when either geodatabase is missing, the erase class is absent,
     /// the temporary-variant append fails, or the variant class is missing or has no rows.
+    /// Returns false when the erase failed.
     /// </summary>
-    public static async Task PrepareAndErase(ILog log, Measure measure, MeasureAction measureObject)
+    public static async Task<bool> PrepareAndErase(ILog log, Measure measure, MeasureAction measureObject)
     {
         using (Geodatabase? measureGdb = measure.GetGdb())
         {
             if (measureGdb == null)
             {
                 log.Error($"Measure does not contain a geodatabase, failed to erase {measureObject.MeasureFeatureClassName}");
-                return;
+                return false;
             }
             using (Geodatabase? variantGdb = measure.Variant.GetGdb())
             {
                 if (variantGdb == null)
                 {
                     log.Error($"Measure's variant does not contain a geodatabase, failed to erase {measureObject.MeasureFeatureClassName}");
-                    return;
+                    return false;
                 }
                 var measureEraseFc = measureGdb.OpenIfContains<FeatureClass>(measureObject.MeasureFeatureClassName);
 
                 if (measureEraseFc == null)
                 {
                     log.Warn($"{measureGdb.GetPath().AbsolutePath}...{measureObject.MeasureFeatureClassName} featureclass does not exist in measure gdb, skipping erase action");
-                    return;
+                    return true;
                 }
 
                 // Per-TYPE erasing is only chosen when the erase class has a field named exactly
@@ -62,7 +63,7 @@ public static class EraseActionLogic
                     if (!result)
                     {
                         log.Warn($"Could not append {measureObject.VariantFeatureClassName} to temporary variant/measure, failed to erase");
-                        return;
+                        return false;
                     }
                 }
 
@@ -71,7 +72,7 @@ public static class EraseActionLogic
                 if (variantfc == null)
                 {
                     log.Warn($"{variantGdb.GetPath().AbsolutePath}...{measureObject.VariantFeatureClassName} featureclass does not exist in variant gdb, skipping erase action");
-                    return;
+                    return true;
                 }
 
                 // An empty variant class returns before the erase, so the orphaned-event cleanup
@@ -79,10 +80,10 @@ public static class EraseActionLogic
                 if (variantfc.GetCount() <= 0)
                 {
                     log.Info($"Featureclass is empty, nothing to delete: {measureObject.VariantFeatureClassName}");
-                    return;
+                    return true;
                 }
 
-                await Erase(log, measure, measureObject, variantGdb, variantfc, measureEraseFc, eraseContainsType);
+                return await Erase(log, measure, measureObject, variantGdb, variantfc, measureEraseFc, eraseContainsType);
             }
         }
     }
@@ -180,17 +181,18 @@ public static class EraseActionLogic
     /// Erases the variant features and, for routes, then deletes event records whose route no
     /// longer exists. The event cleanup runs whether or not the erase succeeded.
     /// </summary>
-    private static async Task Erase(ILog log, Measure measure, MeasureAction measureObject, Geodatabase activeVariantWorkspace, FeatureClass variantfc, FeatureClass measureEraseFc, bool eraseContainsType)
+    private static async Task<bool> Erase(ILog log, Measure measure, MeasureAction measureObject, Geodatabase activeVariantWorkspace, FeatureClass variantfc, FeatureClass measureEraseFc, bool eraseContainsType)
     {       
+        bool erased;
         if (eraseContainsType && measureObject.IsRoute)
         {
             //Erase per TYPE for routes
-            EraseTypeDriven(log, measure, measureObject, variantfc, measureEraseFc);
+            erased = EraseTypeDriven(log, measure, measureObject, variantfc, measureEraseFc);
         }
         else
         {
             //Erase for full polygons
-            await EraseWithoutType(log, measure, measureObject, variantfc, measureEraseFc);
+            erased = await EraseWithoutType(log, measure, measureObject, variantfc, measureEraseFc);
         }
 
         //Delete non matching events
@@ -216,13 +218,14 @@ public static class EraseActionLogic
                 log.Error($"Failed to delete non matching events of {variantEventFeatureClass}");
             }
         }
+        return erased;
     }
 
     /// <summary>
     /// Erases with the full polygons and ignores TYPE. Terrain points are deleted through the
     /// terrain, other geometries are replaced by their erased copy.
     /// </summary>
-    private static async Task EraseWithoutType(ILog log, Measure measure, MeasureAction measureObject, FeatureClass variantfc, FeatureClass measureEraseFc)
+    private static async Task<bool> EraseWithoutType(ILog log, Measure measure, MeasureAction measureObject, FeatureClass variantfc, FeatureClass measureEraseFc)
     {
         // The path is built from the baseline database path plus the feature dataset, if there is
         // one. This lets geoprocessing tools reach the class by its full catalog path.
@@ -264,7 +267,7 @@ public static class EraseActionLogic
                 if (result.IsFailed)
                 {
                     log.Error("Erase operation failed, stopping erase operation");
-                    return;
+                    return false;
                 }
 
                 log.Info("Erase action finished, now starting multipart to singlepart");
@@ -275,7 +278,7 @@ public static class EraseActionLogic
                     log.Error("Multipart to singlepart failed, stopping erase operation");
                     GeoTools.Delete(log, eraseTempFc);
                     di.Stop();
-                    return;
+                    return false;
                 }
                 // The original rows are deleted before the append. If the append fails, the class
                 // stays empty, and the temporary classes are still deleted.
@@ -314,12 +317,13 @@ public static class EraseActionLogic
                 {
                     log.Error($"Failed to erase {outFCLayer}, erase operation failed");
                     di.Stop();
-                    return;
+                    return false;
                 }
             }
 
             di.Stop();
         }
+        return true;
     }
 
     /// <summary>
@@ -327,7 +331,7 @@ public static class EraseActionLogic
     /// polygon of TYPE n only erases variant features of TYPE n. The partial results are merged,
     /// the source rows are replaced by the merge, and the temporary classes are removed.
     /// </summary>
-    private static void EraseTypeDriven(ILog log, Measure measure, MeasureAction measureObject, FeatureClass variantfc, FeatureClass measureEraseFc)
+    private static bool EraseTypeDriven(ILog log, Measure measure, MeasureAction measureObject, FeatureClass variantfc, FeatureClass measureEraseFc)
     {
         var pathToVariantFeatureClassInGdb = variantfc.GetFeatureDataset() != null 
             ? GeodatabaseHelper.GetPathToBaselineDatabase(measure.Variant.Path) + "\\" + variantfc.GetFeatureDataset().GetName() 
@@ -584,6 +588,7 @@ public static class EraseActionLogic
         log.Debug($"  End of deleting temporary FCs");
 
         log.Info($"  End of TYPE-DRIVEN erase (with erase tool) on {outFCLayer}");
+        return !typeDrivenEraseFailed;
     }
 
     /// <summary>
