@@ -501,7 +501,7 @@ namespace Baseline.Logic.Logic
                 _log.Info($"Template rooster geodatabase copied to {RoosterGeodatabaseFileFullName}");
             }
 
-            var roosterWorkspace = GeodatabaseHelper.OpenDatabase(RoosterGeodatabaseFileFullName);
+            using var roosterWorkspace = GeodatabaseHelper.OpenDatabase(RoosterGeodatabaseFileFullName);
 
             // create featureclasses
             var generateFields = new List<string>{IdFieldName,
@@ -516,14 +516,14 @@ namespace Baseline.Logic.Logic
                 records = EsriGenerate.ReadRoosAttributesInMemory(_log, RoosAttributeFileFullName);
                 _log.Info($"Rooster attributes file {RoosAttributeFileFullName} read into memory ({records.Count} lines)");
 
-                FeatureClass roosPointsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosBpPointsFeatclsName);
+                using FeatureClass roosPointsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosBpPointsFeatclsName);
                 string roosPointsFileFullName = Path.Combine(_workingPath, RoosBpPointsFileName);
                 _log.Info("Generating rooster featureclass for file roos-bp_p.gen...");
                 EsriGenerate.GenerateRoosPoint(_log, roosPointsFileFullName, roosPointsAll, records,
                     generateFields, clippingGeometry); 
                 _log.Info($"Featureclass {RoosBpPointsFeatclsName} with attributes generated for file {RoosBpPointsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
 
-                FeatureClass roosPolygonsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosBpPolygonsFeatclsName);
+                using FeatureClass roosPolygonsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosBpPolygonsFeatclsName);
                 string roosPolygonsFileFullName = Path.Combine(_workingPath, RoosBpPolygonsFileName);
                 _log.Info("Generating rooster featureclass for file roos-bp_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosPolygonsFileFullName, roosPolygonsAll,
@@ -531,7 +531,7 @@ namespace Baseline.Logic.Logic
                 _log.Info($"Featureclass {RoosBpPolygonsFeatclsName} with attributes generated for file {RoosBpPolygonsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
             }
 
-            FeatureClass roosMnAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosMnPolylinesFeatclsName);
+            using FeatureClass roosMnAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosMnPolylinesFeatclsName);
             string roosMFileFullName = Path.Combine(_workingPath, RoosMPolylinesFileName);
             string roosNFileFullName = Path.Combine(_workingPath, RoosNPolylinesFileName);
             _log.Info("Generating rooster featureclass for file roos-m_l.gen...");
@@ -545,28 +545,28 @@ namespace Baseline.Logic.Logic
 
             if (!onlyRoosmnl)
             {
-                FeatureClass roosUAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosUPolygonsFeatclsName);
+                using FeatureClass roosUAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosUPolygonsFeatclsName);
                 string roosUFileFullName = Path.Combine(_workingPath, RoosUPolygonsFileName);
                 _log.Info("Generating rooster featureclass for file roos-u_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosUFileFullName, roosUAll, clippingGeometry,
                     records, generateFields);
                 _log.Info($"Featureclass {RoosUPolygonsFeatclsName} with attributes generated for file {RoosUPolygonsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
 
-                FeatureClass roosVAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosVPolygonsFeatclsName);
+                using FeatureClass roosVAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosVPolygonsFeatclsName);
                 string roosVFileFullName = Path.Combine(_workingPath, RoosVPolygonsFileName);
                 _log.Info("Generating rooster featureclass for file roos-v_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosVFileFullName, roosVAll, clippingGeometry,
                     records, generateFields);
                 _log.Info($"Featureclass {RoosVPolygonsFeatclsName} with attributes generated for file {RoosVPolygonsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
 
-                FeatureClass roosWsPointsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosWsPointsFeatclsName);
+                using FeatureClass roosWsPointsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosWsPointsFeatclsName);
                 string roosWsPointsFileFullName = Path.Combine(_workingPath, RoosWsPointsFileName);
                 _log.Info("Generating rooster featureclass for file roos-ws_p.gen...");
                 EsriGenerate.GenerateRoosPoint(_log, roosWsPointsFileFullName, roosWsPointsAll, records,
                     generateFields, clippingGeometry);
                 _log.Info($"Featureclass {RoosWsPointsFeatclsName} with attributes generated for file {RoosWsPointsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
 
-                FeatureClass roosWsPolygonsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosWsPolygonsFeatclsName);
+                using FeatureClass roosWsPolygonsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosWsPolygonsFeatclsName);
                 string roosWsPolygonsFileFullName = Path.Combine(_workingPath, RoosWsPolygonsFileName);
                 _log.Info("Generating rooster featureclass for file roos-ws_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosWsPolygonsFileFullName, roosWsPolygonsAll,
@@ -586,7 +586,8 @@ namespace Baseline.Logic.Logic
             _log.Info($"GENERATE: Using {ModelType.Swan} input geodatabase stored at {invoerWorkspace.GetPath().AbsolutePath}");
 
             // generate waqua files
-            _waquaOverlatenLijnenAttributes.Insert(0, WaquaJoinFieldName);
+            if (!_waquaOverlatenLijnenAttributes.Contains(WaquaJoinFieldName))
+                _waquaOverlatenLijnenAttributes.Insert(0, WaquaJoinFieldName);
             // _codeTable is only created by the seven-argument constructor. With the other
             // constructors it is null here, and the loop throws.
             foreach (CodeEntry codeEntry in _codeTable)
@@ -885,11 +886,11 @@ namespace Baseline.Logic.Logic
                 _log.Debug($"(a point from: {Path.GetFileName(roosPointsInterpolatedPath)} won't be copied if a point from: {Path.GetFileName(roosPointsInterpolatedLand)} exists at the same coordinates)");
                 // Points from the sea interpolation are appended to the land result, except where
                 // a land point already sits at the same coordinates, so land heights win. If the
-                // append fails, this is only logged, and the sea class is still deleted and
-                // replaced by the land class.
+                // append fails, this is logged and null is returned.
                 if (!await CursorProcessor.AppendSeperateFeaturesAsync(_log, roosPointsInterpolatedPath, roosPointsInterpolatedLand))
                 {
                     _log.Error("Failed to append " + roosPointsInterpolatedPath + " to " + roosPointsInterpolatedLand);
+                    return null;
                 }
                 else
                 {
@@ -1020,11 +1021,12 @@ namespace Baseline.Logic.Logic
                 _log.Debug("About to INTELLIGENT copy points from: " + Path.GetFileName(roosPointsInterpolatedPath) +
                            " to: " + Path.GetFileName(roosPointsInterpolatedLand));
                 _log.Debug($"(a point from: {Path.GetFileName(roosPointsInterpolatedPath)} won't be copied if a point from: {Path.GetFileName(roosPointsInterpolatedLand)} exists at the same coordinates)");
-                // Same merge as in the non-zonal path. Land points take precedence, and the sea
-                // result is deleted even when the append fails.
+                // Same merge as in the non-zonal path. Land points take precedence, and a failed
+                // append returns null.
                 if (!await CursorProcessor.AppendSeperateFeaturesAsync(_log, roosPointsInterpolatedPath, roosPointsInterpolatedLand))
                 {
                     _log.Error("Failed to append " + roosPointsInterpolatedPath + " to " + roosPointsInterpolatedLand);
+                    return null;
                 }
                 else
                 {
