@@ -122,17 +122,14 @@ namespace Baseline.Logic.Logic
         {
             log.Info("Creating empty " + surfaceType + " " + variantType + " template at " + outputPath);
             var dataStructurePath = CreateStructure(log, outputPath, variantType);
-            // If the template copy fails, the structure is kept and only an error is logged; the
-            // geodatabase is opened only after a successful copy.
+            // If the template copy fails, the structure is kept, an error is logged and an empty
+            // geodatabase is created; after a successful copy the copied geodatabase is opened.
             var geoTools = GeoTools.Copy(log, LocalSettings.Instance.GetTemplateDatasetPath(variantType, surfaceType), GeodatabaseHelper.GetPathToBaselineDatabase(outputPath));
             if (geoTools.IsFailed)
             {
                 log.Error("Failed to copy templates, using empty geodatabase");
             }
-            else
-            {
-                GeodatabaseHelper.CreateAndOrOpenDatabase(GeodatabaseHelper.GetPathToBaselineDatabase(outputPath));
-            }
+            GeodatabaseHelper.CreateAndOrOpenDatabase(GeodatabaseHelper.GetPathToBaselineDatabase(outputPath));
 
             // Measures get empty erase and add list files unless skipMeasureLists is set.
             if (variantType == VariantType.Measure && !skipMeasureLists)
