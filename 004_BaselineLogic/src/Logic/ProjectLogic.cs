@@ -146,13 +146,13 @@ public static class ProjectLogic
     {
         warning = string.Empty;
 
-        var inputPath = inputGeodatabase.GetPath().AbsolutePath;
+        var inputPath = inputGeodatabase.GetPath().LocalPath;
         if (GeoTools.Copy(log, inputPath, outputGeodatabasePath, false).IsFailed == false)
         {
             //Project featuredatasets
             foreach (var featureDatasetName in inputGeodatabase.GetFeatureDatasetNames())
             {
-                var datasetPath = Path.Join(inputGeodatabase.GetPath().AbsolutePath, featureDatasetName);
+                var datasetPath = Path.Join(inputGeodatabase.GetPath().LocalPath, featureDatasetName);
                 var projectedPath = Path.Join(outputGeodatabasePath, featureDatasetName);
 
                 bool success;
