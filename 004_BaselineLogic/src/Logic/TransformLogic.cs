@@ -67,7 +67,7 @@ namespace Baseline.Logic.Logic
             }
 
             // Copies the contents of the gdb to a new gdb, while renaming the spatialreferences according to project settings. 
-            if(!ProjectLogic.CopyAndProjectGeodatabase(log, gdb, landVariant.GdbPath, SpatialReferenceBuilder.CreateSpatialReference(LocalSettings.Instance.Projection), string.Empty, out _))
+            if(!ProjectLogic.CopyAndProjectGeodatabase(log, gdb, landVariant.GdbPath, SpatialReferenceBuilder.CreateSpatialReference(projection), string.Empty, out _))
             {
                 // A partial projection failure is only logged, and the land variant is still
                 // returned.
