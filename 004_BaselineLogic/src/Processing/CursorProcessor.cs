@@ -89,9 +89,9 @@ namespace Baseline.Logic.Processing
                 // The event layer locates each event row on the route with the same ID at its
                 // measure, in the form "<RouteId> POINT <Measure>". The final argument asks for
                 // the LOC_ERROR field that the filter below reads.
-                var layerResult = GeoTools.MakeRouteEventLayer(log, routeFc.GetPath().AbsolutePath,
+                var layerResult = GeoTools.MakeRouteEventLayer(log, routeFc.GetPath().LocalPath,
                                                                Protocol.DataProtocol.RouteFeatClsProps.RouteIdFieldName,
-                                                               Path.Join(eventGeodatabase.GetPath().AbsolutePath, eventTableName),
+                                                               Path.Join(eventGeodatabase.GetPath().LocalPath, eventTableName),
                                                                $"{Protocol.DataProtocol.RouteFeatClsProps.RouteIdFieldName} POINT {Protocol.DataProtocol.RouteFeatClsProps.MeasureFieldName}",
                                                                layerName,
                                                                true);
@@ -315,6 +315,7 @@ namespace Baseline.Logic.Processing
                         log.Error("Failed to append, an error occured while appending the features");
                         log.Error(ex);
                         appendedCount = -1;
+                        context.Abort(ex.Message);
                     }
                 }
             }, outputTable);
