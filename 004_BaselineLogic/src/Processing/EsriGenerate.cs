@@ -603,8 +603,8 @@ namespace Baseline.Logic.Processing
 
         /// <summary>
         /// Looks up rows by comparing column 0 with the id as text, so "12" and "12.0" are
-        /// different keys here. Values are copied starting from column 1, which leaves the id out.
-        /// The array has one slot per column, so its last element stays null.
+        /// different keys here. Values are copied starting from column 0, so the id stays in
+        /// element 0, as in ReadAttributesInMemory. The array has one slot per column.
         /// </summary>
         private static bool AttributesDataSetTryGetValue(ILog log, DataSet attributesDataSet, int id, out string[] attributes, Format format)
         {
@@ -614,7 +614,7 @@ namespace Baseline.Logic.Processing
             {
                 var rowFound = searchedRows[0];
                 int iAttribute = 0;
-                for (int iColumn = 1; iColumn < rowFound.Table.Columns.Count; iColumn++)
+                for (int iColumn = 0; iColumn < rowFound.Table.Columns.Count; iColumn++)
                 {
                     attributes[iAttribute] = Convert.ToString(rowFound[iColumn]);
                     iAttribute++;
@@ -785,6 +785,7 @@ namespace Baseline.Logic.Processing
             catch (Exception e)
             {
                 log.Error(e);
+                throw;
             }
             finally
             {
@@ -1049,6 +1050,7 @@ namespace Baseline.Logic.Processing
                 catch (Exception e)
                 {
                     log.Error(e);
+                    throw;
                 }
                 finally
                 {
@@ -1406,6 +1408,7 @@ namespace Baseline.Logic.Processing
                 catch (Exception e)
                 {
                     log.Error(e);
+                    throw;
                 }
                 finally
                 {
@@ -1716,6 +1719,7 @@ namespace Baseline.Logic.Processing
                 catch (Exception e)
                 {
                     log.Error(e);
+                    throw;
                 }
                 finally
                 {
@@ -1747,6 +1751,7 @@ namespace Baseline.Logic.Processing
                 swAttributes.Write($@"{id},");
             }
 
+            bool firstValue = true;
             for (int iCol = 0; iCol < feature.GetFields().Count; iCol++)
             {
                 var field = feature.GetFields()[iCol];
@@ -1775,14 +1780,12 @@ namespace Baseline.Logic.Processing
                         break;
                 }
 
-                if (iCol == feature.GetFields().Count - 1)
+                if (!firstValue)
                 {
-                    swAttributes.Write(strValue);
+                    swAttributes.Write(@",");
                 }
-                else
-                {
-                    swAttributes.Write(strValue + @",");
-                }
+                swAttributes.Write(strValue);
+                firstValue = false;
             }
             swAttributes.Write(swAttributes.NewLine);
         }
