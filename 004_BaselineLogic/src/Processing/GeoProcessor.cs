@@ -86,7 +86,15 @@ namespace Baseline.Logic.Processing
                 LayerFactory.Instance.CreateLayer(new Uri(inputTerrainPath), map, 0, terrainLayerName);
                 LayerFactory.Instance.CreateLayer(clipFeature.GetPath(), map, 0, clipFeatureName);
 
-                return GeoTools.DeleteTerrainPoints(log, terrainLayerName, pointsTerrainFeatureclassName, clipFeatureName);
+                try
+                {
+                    return GeoTools.DeleteTerrainPoints(log, terrainLayerName, pointsTerrainFeatureclassName, clipFeatureName);
+                }
+                finally
+                {
+                    RemoveLayerFromMap(terrainLayerName);
+                    RemoveLayerFromMap(clipFeatureName);
+                }
             }
 
             return new PythonProcessResult(null);
@@ -516,7 +524,7 @@ namespace Baseline.Logic.Processing
                     continue;
                 }
 
-                var featureClass = geodatabase.OpenDataset<FeatureClass>(dataset.GetName());
+                using var featureClass = geodatabase.OpenDataset<FeatureClass>(dataset.GetName());
                 path.Add(featureClass.GetPath().AbsolutePath);
             }
 
@@ -630,12 +638,11 @@ namespace Baseline.Logic.Processing
 
         public static void RemoveTableFromMap(string table)
         {
-            // Unlike RemoveLayerFromMap, this dereferences the active map view without null
-            // checks.
-            var find = MapView.Active.Map.StandaloneTables.FirstOrDefault(item => item?.Name == Path.GetFileName(table));
+            // Like RemoveLayerFromMap, this does nothing when no map view is active.
+            var find = MapView.Active?.Map?.StandaloneTables.FirstOrDefault(item => item?.Name == Path.GetFileName(table));
             if (find != null)
             {
-                MapView.Active.Map.RemoveStandaloneTable(find);
+                MapView.Active?.Map?.RemoveStandaloneTable(find);
             }
         }
 
@@ -715,9 +722,9 @@ namespace Baseline.Logic.Processing
                 outputEventLayer, true);
 
             var parameters = Geoprocessing.MakeValueArray(
-                workspace.GetPath() + "\\" + routeFcName, 
+                workspace.GetPath().LocalPath + "\\" + routeFcName, 
                 DataProtocol.RouteFeatClsProps.RouteIdFieldName,
-                eventworkspace.GetPath() + "\\" + eventTableName,
+                eventworkspace.GetPath().LocalPath + "\\" + eventTableName,
                 DataProtocol.RouteFeatClsProps.RouteIdFieldName + " POINT " + DataProtocol.RouteFeatClsProps.MeasureFieldName,
                 outputEventLayer,
                 null, 
