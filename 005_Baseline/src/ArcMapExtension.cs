@@ -283,7 +283,7 @@ namespace Baseline
                             if (state != _enableState)
                             {
                                 _enableState = state;
-                                _baseline.StateCompareExtension = state;
+                                BaselineSystem.GetInstance().StateCompareExtension = state;
                             }
                         break;
                     default:
