@@ -648,7 +648,7 @@ namespace Baseline
 						DialogResult dialogResult = DialogResult.Yes;
             // Choosing the terrain needs a version check and the 3D Analyst licence; either
             // failure drops the result so the method returns null.
-            if (elevationModelDestinations != null && elevationModelDestinations.ReturnValue.Equals(GeoDatabaseHelper.DataProtocol.Elevationmodels.Terrain))
+            if (elevationModelDestinations != null && elevationModelDestinations.ReturnValue.Equals(GeoDatabaseHelper.DataProtocol.Elevationmodels.BodemHoogteElevationmodelName + GeoDatabaseHelper.DataProtocol.Elevationmodels.Terrain))
             {
               if (LicenseManager.CheckArcGISVersion("9.2"))
               {
