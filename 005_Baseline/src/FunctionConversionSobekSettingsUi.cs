@@ -62,32 +62,32 @@ namespace Baseline
 
             // Parsing only allows a decimal point, with no sign or thousands separator, so "-1" or
             // "1,5" throws a BaselineException.
-            double tmpDouble = ParseToDoubleCultureInvariant(Options[0].ToString());
+            double tmpDouble = ParseToDoubleCultureInvariant(Convert.ToString(Options[0], CultureInfo.InvariantCulture));
             var option1Control = optionsForm.AddNumberControl(Baseline_UI.LblSobekOption1, tmpDouble);
             option1Control.MinValue = 0;
             option1Control.MaxValue = 100;
 
-            tmpDouble = ParseToDoubleCultureInvariant(Options[1].ToString());
+            tmpDouble = ParseToDoubleCultureInvariant(Convert.ToString(Options[1], CultureInfo.InvariantCulture));
             var option2Control = optionsForm.AddNumberControl(Baseline_UI.LblSobekOption2, tmpDouble);
             option2Control.MinValue = 0;
             option2Control.MaxValue = 2;
 
-            tmpDouble = ParseToDoubleCultureInvariant(Options[2].ToString());
+            tmpDouble = ParseToDoubleCultureInvariant(Convert.ToString(Options[2], CultureInfo.InvariantCulture));
             var option3Control = optionsForm.AddNumberControl(Baseline_UI.LblSobekOption3, tmpDouble);
             option3Control.MinValue = 0;
             option3Control.MaxValue = 20;
 
-            tmpDouble = ParseToDoubleCultureInvariant(Options[3].ToString());
+            tmpDouble = ParseToDoubleCultureInvariant(Convert.ToString(Options[3], CultureInfo.InvariantCulture));
             var option4Control = optionsForm.AddNumberControl(Baseline_UI.LblSobekOption4, tmpDouble);
             option4Control.MinValue = 0;
             option4Control.MaxValue = 10;
 
-            tmpDouble = ParseToDoubleCultureInvariant(Options[4].ToString());
+            tmpDouble = ParseToDoubleCultureInvariant(Convert.ToString(Options[4], CultureInfo.InvariantCulture));
             var option5Control = optionsForm.AddNumberControl(Baseline_UI.LblSobekOption5, tmpDouble);
             option5Control.MinValue = 0;
             option5Control.MaxValue = 1;
 
-            tmpDouble = ParseToDoubleCultureInvariant(Options[5].ToString());
+            tmpDouble = ParseToDoubleCultureInvariant(Convert.ToString(Options[5], CultureInfo.InvariantCulture));
             var option6Control = optionsForm.AddNumberControl(Baseline_UI.LblSobekOption6, tmpDouble);
             // No maximum is set for this option, only a lower bound of 1.
             option6Control.MinValue = 1;
