@@ -71,11 +71,12 @@ namespace Baseline
             SpatialReferenceDialog spatialReferenceDialog = null;
             spatialReferenceDialog = new SpatialReferenceDialogClass();
             // The clicked button's handle is passed as the parent window of the modal dialog.
-            spatialReference =
+            ISpatialReference chosen =
             spatialReferenceDialog.DoModalCreate(false, false, false, (source as Control).Handle.ToInt32());
 
-            if (spatialReference != null)
+            if (chosen != null)
             {
+                spatialReference = chosen;
                 textBox.Text = spatialReference.Name;
             }
         }
