@@ -168,9 +168,11 @@ namespace Baseline
         public void Refresh()
         {
             // RefreshSection works on the application's own configuration, not on this mapped
-            // file, so the values below are read again from the Configuration object already
-            // loaded and changes made on disk in the meantime are not picked up.
+            // file, so the mapped file is opened again to pick up changes made on disk in the
+            // meantime.
             ConfigurationManager.RefreshSection("appSettings");
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = configFullFileName };
+            config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
             
             selectAllTests = GetBoolValue(BaselineCompareConfigKey.SelectAllTests.ToString());
             testDefinitionFile = GetStringValue(BaselineCompareConfigKey.TestDefinitionFile, InitTestDefinitionFile);
