@@ -211,7 +211,7 @@ namespace Baseline
         /// <param name="destinationPath">The full filepath to the destination.</param>
         public static void CopyFile(string sourcePath, string destinationPath)
         {
-            CopyFile(sourcePath, destinationPath, false);
+            new FileInfo(sourcePath).CopyTo(destinationPath, false);
         }
 
         /// <summary>
@@ -297,7 +297,8 @@ namespace Baseline
 
                     if (curChar == 10)
                     {
-                        foundPosition = fs.Position + 1;
+                        if (fs.Position + 1 < fs.Length)
+                            foundPosition = fs.Position + 1;
                         count++;
                     }
                 }

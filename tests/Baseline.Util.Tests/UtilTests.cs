@@ -182,6 +182,8 @@ namespace Baseline.Util.Tests
             string file = Path.Combine(_dir, "log.txt");
             File.WriteAllText(file, "first\r\nsecond\r\nlast line\r\n");
             Assert.Equal("last line", IOHelper.LastLine(file));
+            File.WriteAllText(file, "only line\n");
+            Assert.Equal("only line", IOHelper.LastLine(file));
         }
     }
 

@@ -267,7 +267,8 @@ namespace Baseline
                     fileStream.Position--;
                     if (c == '\n') // read toward first \n
                     {
-                        offsetFromBeginning = fileStream.Position + 1;
+                        if (fileStream.Position + 1 < fileStream.Length)
+                            offsetFromBeginning = fileStream.Position + 1;
                         countOfReturns++;
                     }
                 }
