@@ -153,12 +153,12 @@ public static class GeoDatabaseExtentions
             }
 
             // This is logged even when some assignments failed.
-            LogLogic.Instance.Info($"Coordinate system: {wkid} assigned to datasets in: {geodatabase.GetPath().AbsolutePath}");
+            LogLogic.Instance.Info($"Coordinate system: {wkid} assigned to datasets in: {geodatabase.GetPath().LocalPath}");
 
         }
         else
         {
-            LogLogic.Instance.Info($"Spatial reference of {geodatabase.GetPath().AbsolutePath} is already {wkid}, nothing to project");
+            LogLogic.Instance.Info($"Spatial reference of {geodatabase.GetPath().LocalPath} is already {wkid}, nothing to project");
         }
 
         return success;

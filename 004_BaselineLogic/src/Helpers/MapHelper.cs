@@ -24,14 +24,14 @@ public static class MapHelper
 	{
 		// The layer's data source path is compared to datasetPath with exact, case-sensitive
 		// equality.
-		var mapLayers = MapView.Active?.Map?.Layers?.Where(item => item.GetPath().AbsolutePath == datasetPath);
+		var mapLayers = MapView.Active?.Map?.Layers?.Where(item => item.GetPath().LocalPath == datasetPath);
 
 		if (mapLayers != null && mapLayers.Count() >= 1)
 		{
 			return mapLayers.First().GetLayerPath();
 		}
 
-		var mapTableLayers = MapView.Active?.Map?.StandaloneTables?.Where(item => item.GetPath().AbsolutePath == datasetPath);
+		var mapTableLayers = MapView.Active?.Map?.StandaloneTables?.Where(item => item.GetPath().LocalPath == datasetPath);
 
 		if (mapTableLayers != null && mapTableLayers.Count() >= 1)
 		{
@@ -183,7 +183,7 @@ public static class MapHelper
 
 	public static bool AssignDataSourcesToLayers(ILog log, Geodatabase workspace, Data.Variant variant, string layerFileName)
 	{
-		var layer = AssignDataSourcesToLayers(log, workspace.GetPath().AbsolutePath, variant.Path, layerFileName);
+		var layer = AssignDataSourcesToLayers(log, workspace.GetPath().LocalPath, variant.Path, layerFileName);
 
 		if (layer == null)
 		{

@@ -521,14 +521,14 @@ namespace Baseline.Logic.Logic
                 _log.Info("Generating rooster featureclass for file roos-bp_p.gen...");
                 EsriGenerate.GenerateRoosPoint(_log, roosPointsFileFullName, roosPointsAll, records,
                     generateFields, clippingGeometry); 
-                _log.Info($"Featureclass {RoosBpPointsFeatclsName} with attributes generated for file {RoosBpPointsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+                _log.Info($"Featureclass {RoosBpPointsFeatclsName} with attributes generated for file {RoosBpPointsFileName} in {roosterWorkspace.GetPath().LocalPath}");
 
                 using FeatureClass roosPolygonsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosBpPolygonsFeatclsName);
                 string roosPolygonsFileFullName = Path.Combine(_workingPath, RoosBpPolygonsFileName);
                 _log.Info("Generating rooster featureclass for file roos-bp_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosPolygonsFileFullName, roosPolygonsAll,
                     clippingGeometry, records, generateFields);
-                _log.Info($"Featureclass {RoosBpPolygonsFeatclsName} with attributes generated for file {RoosBpPolygonsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+                _log.Info($"Featureclass {RoosBpPolygonsFeatclsName} with attributes generated for file {RoosBpPolygonsFileName} in {roosterWorkspace.GetPath().LocalPath}");
             }
 
             using FeatureClass roosMnAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosMnPolylinesFeatclsName);
@@ -536,12 +536,12 @@ namespace Baseline.Logic.Logic
             string roosNFileFullName = Path.Combine(_workingPath, RoosNPolylinesFileName);
             _log.Info("Generating rooster featureclass for file roos-m_l.gen...");
             EsriGenerate.GenerateRoosPolyline(_log, roosMFileFullName, roosMnAll, "M", clippingGeometry);
-            _log.Info($"Featureclass {RoosMnPolylinesFeatclsName} generated for file {RoosMPolylinesFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+            _log.Info($"Featureclass {RoosMnPolylinesFeatclsName} generated for file {RoosMPolylinesFileName} in {roosterWorkspace.GetPath().LocalPath}");
             _log.Info("Generating rooster featureclass for file roos-n_l.gen...");
             // The M and N lines end up in the same feature class. The final argument tells them
             // apart.
             EsriGenerate.GenerateRoosPolyline(_log, roosNFileFullName, roosMnAll, "N", clippingGeometry);
-            _log.Info($"Featureclass {RoosMnPolylinesFeatclsName} generated for file {RoosNPolylinesFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+            _log.Info($"Featureclass {RoosMnPolylinesFeatclsName} generated for file {RoosNPolylinesFileName} in {roosterWorkspace.GetPath().LocalPath}");
 
             if (!onlyRoosmnl)
             {
@@ -550,28 +550,28 @@ namespace Baseline.Logic.Logic
                 _log.Info("Generating rooster featureclass for file roos-u_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosUFileFullName, roosUAll, clippingGeometry,
                     records, generateFields);
-                _log.Info($"Featureclass {RoosUPolygonsFeatclsName} with attributes generated for file {RoosUPolygonsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+                _log.Info($"Featureclass {RoosUPolygonsFeatclsName} with attributes generated for file {RoosUPolygonsFileName} in {roosterWorkspace.GetPath().LocalPath}");
 
                 using FeatureClass roosVAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosVPolygonsFeatclsName);
                 string roosVFileFullName = Path.Combine(_workingPath, RoosVPolygonsFileName);
                 _log.Info("Generating rooster featureclass for file roos-v_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosVFileFullName, roosVAll, clippingGeometry,
                     records, generateFields);
-                _log.Info($"Featureclass {RoosVPolygonsFeatclsName} with attributes generated for file {RoosVPolygonsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+                _log.Info($"Featureclass {RoosVPolygonsFeatclsName} with attributes generated for file {RoosVPolygonsFileName} in {roosterWorkspace.GetPath().LocalPath}");
 
                 using FeatureClass roosWsPointsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosWsPointsFeatclsName);
                 string roosWsPointsFileFullName = Path.Combine(_workingPath, RoosWsPointsFileName);
                 _log.Info("Generating rooster featureclass for file roos-ws_p.gen...");
                 EsriGenerate.GenerateRoosPoint(_log, roosWsPointsFileFullName, roosWsPointsAll, records,
                     generateFields, clippingGeometry);
-                _log.Info($"Featureclass {RoosWsPointsFeatclsName} with attributes generated for file {RoosWsPointsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+                _log.Info($"Featureclass {RoosWsPointsFeatclsName} with attributes generated for file {RoosWsPointsFileName} in {roosterWorkspace.GetPath().LocalPath}");
 
                 using FeatureClass roosWsPolygonsAll = roosterWorkspace.OpenDataset<FeatureClass>(RoosWsPolygonsFeatclsName);
                 string roosWsPolygonsFileFullName = Path.Combine(_workingPath, RoosWsPolygonsFileName);
                 _log.Info("Generating rooster featureclass for file roos-ws_v.gen...");
                 EsriGenerate.GenerateRoosPolygon(_log, roosWsPolygonsFileFullName, roosWsPolygonsAll,
                     clippingGeometry, records, generateFields);
-                _log.Info($"Featureclass {RoosWsPolygonsFeatclsName} with attributes generated for file {RoosWsPolygonsFileName} in {roosterWorkspace.GetPath().AbsolutePath}");
+                _log.Info($"Featureclass {RoosWsPolygonsFeatclsName} with attributes generated for file {RoosWsPolygonsFileName} in {roosterWorkspace.GetPath().LocalPath}");
             }
         }
 
@@ -583,7 +583,7 @@ namespace Baseline.Logic.Logic
         public Geodatabase GenerateInputFeatureClasses(string newNameBaswaqOutput, bool seaVariant, Geometry clippingGeometry)
         {
             Geodatabase invoerWorkspace = CreateAndOrOpenInvoerGdb(seaVariant);
-            _log.Info($"GENERATE: Using {ModelType.Swan} input geodatabase stored at {invoerWorkspace.GetPath().AbsolutePath}");
+            _log.Info($"GENERATE: Using {ModelType.Swan} input geodatabase stored at {invoerWorkspace.GetPath().LocalPath}");
 
             // generate waqua files
             if (!_waquaOverlatenLijnenAttributes.Contains(WaquaJoinFieldName))
@@ -778,7 +778,7 @@ namespace Baseline.Logic.Logic
                 "to field " + copyFieldName + " for feature class " + roosFeatureclassFullName);
 
             string frictions = DataProtocol.RoughnessPolygons.DatasetName;
-            string frictionsFullName = baselineWorkspace.GetPath().AbsolutePath + @"\" + frictions;
+            string frictionsFullName = baselineWorkspace.GetPath().LocalPath + @"\" + frictions;
             string outputFeatureClassFullName = RoosterGeodatabaseFileFullName + @"\" + roosPolygonsFeatureClassName + "_intersection";
             // The roughness polygons come first in the input list, then the grid polygons.
             GeoTools.Intersect(_log, new List<string> { frictionsFullName, roosFeatureclassFullName }, outputFeatureClassFullName);
@@ -859,7 +859,7 @@ namespace Baseline.Logic.Logic
                 _log.Error("Failed to find invoer workspace");
                 return null;
             }
-            string roosPointsInterpolatedPath = invoerWorkspace.GetPath().AbsolutePath + @"\" + WaquaBodemhoogtePuntenFeatclsName;
+            string roosPointsInterpolatedPath = invoerWorkspace.GetPath().LocalPath + @"\" + WaquaBodemhoogtePuntenFeatclsName;
             _log.Debug("About to interpolate shape on: " + roosPointsFileFullName + " with: " + Path.GetFileName(rasterInputFileFullName));
             GeoProcessor.SurfaceInterpolateShape(_log, RoosterGeodatabaseFileFullName,
                 roosPointsFileFullName, rasterInputFileFullName, roosPointsInterpolatedPath, 
@@ -870,11 +870,11 @@ namespace Baseline.Logic.Logic
 
             if (seaVariant && GeodatabaseHelper.VariantContains<RasterDatasetDefinition>(_variant, "elevation_raster_land"))
             {
-                string roosPointsInterpolatedLand = invoerWorkspace.GetPath().AbsolutePath + @"\" + WaquaBodemhoogtePuntenFeatclsName + "_land";
+                string roosPointsInterpolatedLand = invoerWorkspace.GetPath().LocalPath + @"\" + WaquaBodemhoogtePuntenFeatclsName + "_land";
                 string rasterInputFileFullName2 = baselineGdbFullPath + @"\" + "elevation_raster_land";
                 _log.Debug("About to perform EXTRA interpolate shape on: " + roosPointsFileFullName +
                     " with: " + rasterInputFileFullName2);
-                GeoProcessor.SurfaceInterpolateShape(_log, invoerWorkspace.GetPath().AbsolutePath,
+                GeoProcessor.SurfaceInterpolateShape(_log, invoerWorkspace.GetPath().LocalPath,
                     roosPointsFileFullName, rasterInputFileFullName2, roosPointsInterpolatedLand,
                     clippingGeometry);
                 _log.Info("Carried out EXTRA interpolate shape for feature class: " + Path.GetFileName(roosPointsFileFullName) +
@@ -974,7 +974,7 @@ namespace Baseline.Logic.Logic
                 _log.Error("Failed to create invoer geodatabase, using default workspace to store invoer datasets");
                 return null;
             }
-            invoerWorkspaceFullName = invoerWorkspace.GetPath().AbsolutePath;
+            invoerWorkspaceFullName = invoerWorkspace.GetPath().LocalPath;
             string roosPointsInterpolatedPath = Path.Join(invoerWorkspaceFullName, WaquaBodemhoogtePuntenFeatclsName);
 
             string zonalOutputFile = Path.Join(baselineGdbFullPath, "elevation_raster_zonal");
@@ -1057,11 +1057,11 @@ namespace Baseline.Logic.Logic
         {
             // Z is written to a field named Z first and then renamed to the bodemhoogte field. If
             // AddZInformation fails, the field is neither renamed nor clamped.
-            if (!GeoTools.AddZInformation(_log, featureClass.GetPath().AbsolutePath, "Z").IsFailed)
+            if (!GeoTools.AddZInformation(_log, featureClass.GetPath().LocalPath, "Z").IsFailed)
             {
-                GeoTools.RenameField(_log, featureClass.GetPath().AbsolutePath, "Z",
+                GeoTools.RenameField(_log, featureClass.GetPath().LocalPath, "Z",
                     WaquaBodemhoogteFieldName);
-                GeoTools.CalculateField(_log, featureClass.GetPath().AbsolutePath,
+                GeoTools.CalculateField(_log, featureClass.GetPath().LocalPath,
                     WaquaBodemhoogteFieldName, "setMin(!bodemhoogte!)", "PYTHON", 
                     "def setMin(value):\r\n    if value < -9999:\r\n        return -9999\r\n    else:\r\n        return value");
             }

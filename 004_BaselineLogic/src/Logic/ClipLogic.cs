@@ -77,7 +77,7 @@ namespace Baseline.Logic.Logic
                 }
                 // With a single feature, the clip feature class itself is used, so no temporary
                 // copy or NAME attribute is needed. The output goes to outputDirectory/outputName.
-                var clippedVariant = await Clip(log, variant, clipFeatureclass.GetPath().AbsolutePath, Path.Join(outputDirectory, outputName));
+                var clippedVariant = await Clip(log, variant, clipFeatureclass.GetPath().LocalPath, Path.Join(outputDirectory, outputName));
                 if (clippedVariant == null)
                 {
                     debug.Stop();
@@ -93,7 +93,7 @@ namespace Baseline.Logic.Logic
                 // Temporary per-name clip features go into the clip feature class's own
                 // geodatabase, or the variant's geodatabase when that cannot be opened. The handle
                 // is disposed when the method returns.
-                using var tempGdb = GeodatabaseHelper.OpenDatabase(clipFeatureclass.GetPath().AbsolutePath) ?? variant.GetGdb();
+                using var tempGdb = GeodatabaseHelper.OpenDatabase(clipFeatureclass.GetPath().LocalPath) ?? variant.GetGdb();
 
                 // A missing geodatabase does not return here. The loop below logs a failure for
                 // every name and skips it, so the result is an empty list, not null.
@@ -122,7 +122,7 @@ namespace Baseline.Logic.Logic
 
                     // The temporary feature class name is built from the polygon name, so that
                     // name has to be a valid geodatabase name.
-                    var tempClipFeaturePath = Path.Join(tempGdb.GetPath().AbsolutePath, "temp_clip_feature_" + name);
+                    var tempClipFeaturePath = Path.Join(tempGdb.GetPath().LocalPath, "temp_clip_feature_" + name);
                     log.Message("Multiple clip polygons, clipping polygon " + name, ArcGIS.Desktop.Internal.Framework.Controls.MessageType.Info);
                     // If the split fails, only this name is skipped and the loop goes on. A failed
                     // clip, by contrast, ends the loop.
@@ -230,7 +230,7 @@ namespace Baseline.Logic.Logic
                         log.Info("Clipping raster " + def.GetName() + "...");
                         var outputRasterPath = System.IO.Path.Join(GeodatabaseHelper.GetPathToBaselineDatabase(outputVariantPath), def.GetName());
                         var raster = variantGdb.OpenDataset<RasterDataset>(def.GetName());
-                        GeoProcessor.ClipRasterWithFeature(log, raster.GetPath().AbsolutePath, clipFeatureclassPath, outputRasterPath);
+                        GeoProcessor.ClipRasterWithFeature(log, raster.GetPath().LocalPath, clipFeatureclassPath, outputRasterPath);
                     }
                 }
                 else if (variant.Surface == SurfaceType.Land)
@@ -299,14 +299,14 @@ namespace Baseline.Logic.Logic
                 if (featureClass.GetName().Equals(DataProtocol.MeasureBoundary.DatasetName, StringComparison.InvariantCultureIgnoreCase))
                 {
                     log.Info("Repairing & generalizing: " + featureClass.GetName());
-                    GeoTools.RepairGeometry(log, featureClass.GetPath().AbsolutePath);
-                    GeoTools.Generalize(log, featureClass.GetPath().AbsolutePath, 1);
+                    GeoTools.RepairGeometry(log, featureClass.GetPath().LocalPath);
+                    GeoTools.Generalize(log, featureClass.GetPath().LocalPath, 1);
                 }
 
                 // Intermediate results go to the in-memory workspace. Their names come from the
                 // feature class name, so each dataset gets its own temporaries.
                 string outputClipFeatureClassPath = Path.Join("memory", featureClass.GetName() + "_temp");
-                var clipSuccess = GeoTools.Clip(log, featureClass.GetPath().AbsolutePath, clipFeatureClassPath, outputClipFeatureClassPath, null, true);
+                var clipSuccess = GeoTools.Clip(log, featureClass.GetPath().LocalPath, clipFeatureClassPath, outputClipFeatureClassPath, null, true);
 
                 if (!clipSuccess.IsFailed)
                 {
@@ -355,7 +355,7 @@ namespace Baseline.Logic.Logic
                 }
                 else
                 {
-                    log.Error("Failed to clip " + featureClass.GetPath().AbsolutePath);
+                    log.Error("Failed to clip " + featureClass.GetPath().LocalPath);
                     return false;
                 }
             }
@@ -383,7 +383,7 @@ namespace Baseline.Logic.Logic
                 {
                     // The table goes into the root of the output baseline geodatabase, not into a
                     // feature dataset.
-                    if (!GeoProcessor.ClipEventTable(log, eventTable.GetPath().AbsolutePath, clippedFeatureClassPath, Path.Join(GeodatabaseHelper.GetPathToBaselineDatabase(outputGeodatabase), eventTableName)))
+                    if (!GeoProcessor.ClipEventTable(log, eventTable.GetPath().LocalPath, clippedFeatureClassPath, Path.Join(GeodatabaseHelper.GetPathToBaselineDatabase(outputGeodatabase), eventTableName)))
                     {
                         log.Error("Failed to clip " + eventTableName);
                         return false;

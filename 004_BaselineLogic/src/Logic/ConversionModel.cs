@@ -102,7 +102,7 @@ namespace Baseline.Logic.Logic
             {
                 // Clip operations later receive this whole feature class by path, but the export
                 // calls receive only its first geometry.
-                _clippingFcPath = data.ClipFeatureClass.GetPath().AbsolutePath;
+                _clippingFcPath = data.ClipFeatureClass.GetPath().LocalPath;
                 _clippingGeometry = data.ClipFeatureClass.GetFirstGeometry();
             }
             _valid3DAnalystLicense = true;
@@ -333,7 +333,7 @@ namespace Baseline.Logic.Logic
                     // All sections are dissolved into one memory feature and marked ACTIEF = 1
                     // before export.
                     var newFeatureClassName = Path.Join(@"memory", "secties_dissolved");
-                    var success = GeoTools.Dissolve(log, featureClass.GetPath().AbsolutePath, newFeatureClassName, null, null, true);
+                    var success = GeoTools.Dissolve(log, featureClass.GetPath().LocalPath, newFeatureClassName, null, null, true);
 
                     if (!success.IsFailed)
                     {

@@ -72,7 +72,7 @@ namespace Baseline.Logic.Logic
             }
             else
             {
-                _clippingFcPath = clipFeatureClass.GetPath().AbsolutePath;
+                _clippingFcPath = clipFeatureClass.GetPath().LocalPath;
                 // Only the first geometry of the clip feature class is used for clipping.
                 _clippingGeometry = clipFeatureClass.GetFirstGeometry();
             }

@@ -79,7 +79,7 @@ public static class MergeLogic
             // goes to temporary folders.
             var path = Path.Join(outputPath, outputName);
 
-            clippedSeaVariantPath = await ClipLogic.Clip(log, seaVariant, clipFeatureclass.GetPath().AbsolutePath, path);
+            clippedSeaVariantPath = await ClipLogic.Clip(log, seaVariant, clipFeatureclass.GetPath().LocalPath, path);
 
             if (clippedSeaVariantPath == null)
             {
@@ -89,7 +89,7 @@ public static class MergeLogic
             
             log.Message("Clipping land variant", MessageType.Info);
             var tempPath = Path.Join(outputPath, "baseline_temp_data", "temp_" + outputName + "_land_clip");
-            clippedLandVariantPath = await ClipLogic.Clip(log, landVariant, clipFeatureclass.GetPath().AbsolutePath, tempPath);
+            clippedLandVariantPath = await ClipLogic.Clip(log, landVariant, clipFeatureclass.GetPath().LocalPath, tempPath);
 
             if (clippedLandVariantPath == null)
             {
@@ -104,7 +104,7 @@ public static class MergeLogic
 
             var outputPathLand = Path.Join(outputPath, outputName);
 
-            clippedLandVariantPath = await ClipLogic.Clip(log, landVariant, clipFeatureclass.GetPath().AbsolutePath, outputPathLand);
+            clippedLandVariantPath = await ClipLogic.Clip(log, landVariant, clipFeatureclass.GetPath().LocalPath, outputPathLand);
 
             if (clippedLandVariantPath == null)
             {
@@ -116,7 +116,7 @@ public static class MergeLogic
 
             var pathSea = Path.Join(outputPath, "baseline_temp_data", "temp_" + outputName + "_sea_clip");
 
-            clippedSeaVariantPath = await ClipLogic.Clip(log, seaVariant, clipFeatureclass.GetPath().AbsolutePath, pathSea);
+            clippedSeaVariantPath = await ClipLogic.Clip(log, seaVariant, clipFeatureclass.GetPath().LocalPath, pathSea);
 
             if (clippedSeaVariantPath == null)
             {

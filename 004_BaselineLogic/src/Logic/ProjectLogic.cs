@@ -191,7 +191,7 @@ public static class ProjectLogic
             {
                 using var rasterDataset = inputGeodatabase.OpenDataset<RasterDataset>(rasterDatasetDefinition.GetName());
 
-                GeoTools.ProjectRaster(log, rasterDataset.GetPath().AbsolutePath, Path.Join(outputGeodatabasePath, rasterDatasetDefinition.GetName()), spatialReference, transformMethod, null);
+                GeoTools.ProjectRaster(log, rasterDataset.GetPath().LocalPath, Path.Join(outputGeodatabasePath, rasterDatasetDefinition.GetName()), spatialReference, transformMethod, null);
             }
         }
         else

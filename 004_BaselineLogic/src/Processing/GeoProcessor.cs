@@ -42,7 +42,7 @@ namespace Baseline.Logic.Processing
                 log.Info($"Input table has less then {10000} features ({appendCount}), using geoprocessing tool");
 
                 // NO_TEST appends without checking that the schemas match.
-                success = !GeoTools.Append(log, inputTable.GetPath().AbsolutePath, outputTable.GetPath().AbsolutePath, "NO_TEST", null).IsFailed;
+                success = !GeoTools.Append(log, inputTable.GetPath().LocalPath, outputTable.GetPath().LocalPath, "NO_TEST", null).IsFailed;
             }
             else
             {
@@ -175,7 +175,7 @@ namespace Baseline.Logic.Processing
                 return false;
             }
 
-            var terrainPath = Path.Join(geodatabase.GetPath().AbsolutePath, DataProtocol.InitialWaterLevel.FeatureDatasetName, DataProtocol.InitialWaterLevel.DatasetName);
+            var terrainPath = Path.Join(geodatabase.GetPath().LocalPath, DataProtocol.InitialWaterLevel.FeatureDatasetName, DataProtocol.InitialWaterLevel.DatasetName);
             // Pyramid levels are removed before the terrain is deleted; their individual results
             // are ignored.
             foreach (var level in ProcessingTerms.TerrainPyramidLevels)
@@ -189,7 +189,7 @@ namespace Baseline.Logic.Processing
             {
                 foreach (var inputLayer in DataProtocol.InitialWaterLevelInput)
                 {
-                    var inputPath = Path.Join(geodatabase.GetPath().AbsolutePath, inputLayer.FeatureDatasetName, inputLayer.DatasetName);
+                    var inputPath = Path.Join(geodatabase.GetPath().LocalPath, inputLayer.FeatureDatasetName, inputLayer.DatasetName);
                     GeoTools.Delete(log, inputPath);
                 }
 
@@ -346,7 +346,7 @@ namespace Baseline.Logic.Processing
             {
                 try
                 {
-                    var path = Path.Join(geodatabase.GetPath().AbsolutePath, definition.GetName());
+                    var path = Path.Join(geodatabase.GetPath().LocalPath, definition.GetName());
                     // A failure for one feature dataset is logged and the remaining datasets are
                     // still processed.
                     GeoTools.DefineProjection(log, path, spatialReference);
@@ -398,7 +398,7 @@ namespace Baseline.Logic.Processing
         {
             // Single quotes in the name are doubled so the value stays one SQL string literal; for
             // example O'Brien becomes 'O''Brien'.
-            var result = GeoTools.Select(log, featureClass.GetPath().AbsolutePath, outputPath, $"\"{fieldName}\" = '{name?.Replace("'", "''")}'");
+            var result = GeoTools.Select(log, featureClass.GetPath().LocalPath, outputPath, $"\"{fieldName}\" = '{name?.Replace("'", "''")}'");
 
             return !result.IsFailed;
         }
@@ -409,13 +409,13 @@ namespace Baseline.Logic.Processing
             // An existing feature class of the same name in the output is never overwritten.
             if (outputDatabase.Contains<FeatureClassDefinition>(inputFeatureclassName))
             {
-                LogLogic.Instance.Error($"Failed to copy {inputFeatureclassName} to {outputDatabase.GetPath().AbsolutePath}, featureclass already exists in output database");
+                LogLogic.Instance.Error($"Failed to copy {inputFeatureclassName} to {outputDatabase.GetPath().LocalPath}, featureclass already exists in output database");
                 return false;
             }
 
             if (inputFeatureclass == null)
             {
-                LogLogic.Instance.Error($"Failed to copy {inputFeatureclassName} to {outputDatabase.GetPath().AbsolutePath}, featureclass does not exists");
+                LogLogic.Instance.Error($"Failed to copy {inputFeatureclassName} to {outputDatabase.GetPath().LocalPath}, featureclass does not exists");
                 return false;
             }
 
@@ -438,10 +438,10 @@ namespace Baseline.Logic.Processing
             {
                 // A feature class outside a feature dataset is copied to the root of the output
                 // geodatabase.
-                return !GeoTools.Copy(log, inputFeatureclass.GetPath().AbsolutePath, Path.Join(outputDatabase.GetPath().AbsolutePath, inputFeatureclass.GetName()), false).IsFailed;
+                return !GeoTools.Copy(log, inputFeatureclass.GetPath().LocalPath, Path.Join(outputDatabase.GetPath().LocalPath, inputFeatureclass.GetName()), false).IsFailed;
             }
 
-            return !GeoTools.Copy(log, inputFeatureclass.GetPath().AbsolutePath, Path.Join(outputDatabase.GetPath().AbsolutePath, datasetName, inputFeatureclass.GetName()), false).IsFailed;
+            return !GeoTools.Copy(log, inputFeatureclass.GetPath().LocalPath, Path.Join(outputDatabase.GetPath().LocalPath, datasetName, inputFeatureclass.GetName()), false).IsFailed;
         }
 
         public static bool AppendWithUpdate(ILog log, string inputDatasetPath, string targetDatasetPath)
@@ -507,7 +507,7 @@ namespace Baseline.Logic.Processing
                 return;
             }
 
-            var terrainPath = Path.Join(geodatabase.GetPath().AbsolutePath, terrainDatasetName, terrainName);
+            var terrainPath = Path.Join(geodatabase.GetPath().LocalPath, terrainDatasetName, terrainName);
             var featureDatasetDefinition = geodatabase.GetDefinition<FeatureDatasetDefinition>(terrainDatasetName);
 
             // Every other feature class in the terrain's feature dataset is collected for deletion
@@ -525,7 +525,7 @@ namespace Baseline.Logic.Processing
                 }
 
                 using var featureClass = geodatabase.OpenDataset<FeatureClass>(dataset.GetName());
-                path.Add(featureClass.GetPath().AbsolutePath);
+                path.Add(featureClass.GetPath().LocalPath);
             }
 
             // The terrain is first in the list so it goes before the feature classes it
@@ -668,18 +668,18 @@ namespace Baseline.Logic.Processing
             {
                 if (outputWorkspace.Contains<FeatureDatasetDefinition>(datasetName))
                 {
-                    return !GeoTools.CreateFeatureClass(log, Path.Join(outputWorkspace.GetPath().AbsolutePath, datasetName), featureClassName,
-                        memoryFeatureclass.GetPath().AbsolutePath, geometryType).IsFailed;
+                    return !GeoTools.CreateFeatureClass(log, Path.Join(outputWorkspace.GetPath().LocalPath, datasetName), featureClassName,
+                        memoryFeatureclass.GetPath().LocalPath, geometryType).IsFailed;
                 }
 
                 // The new feature dataset takes the spatial reference of the template's own
                 // dataset.
                 outputWorkspace.CreateFeatureDataset(datasetName, memoryFeatureclass.GetFeatureDataset().GetDefinition().GetSpatialReference());
 
-                return !GeoTools.CreateFeatureClass(log, Path.Join(outputWorkspace.GetPath().AbsolutePath, datasetName), featureClassName, memoryFeatureclass.GetPath().AbsolutePath, geometryType).IsFailed;
+                return !GeoTools.CreateFeatureClass(log, Path.Join(outputWorkspace.GetPath().LocalPath, datasetName), featureClassName, memoryFeatureclass.GetPath().LocalPath, geometryType).IsFailed;
             }
 
-            return !GeoTools.CreateFeatureClass(log, outputWorkspace.GetPath().AbsolutePath, featureClassName, memoryFeatureclass.GetPath().AbsolutePath, geometryType).IsFailed;
+            return !GeoTools.CreateFeatureClass(log, outputWorkspace.GetPath().LocalPath, featureClassName, memoryFeatureclass.GetPath().LocalPath, geometryType).IsFailed;
         }
 
         public static PythonProcessResult SurfaceInterpolateShape(ILog log, string workspacePath, string inputFeatureclassFullname, string surfaceFullPath, string outputFeatureclassFullname, Geometry? clippingGeometry = null)
@@ -717,8 +717,8 @@ namespace Baseline.Logic.Processing
 
         public static FeatureClass MakeRouteEventLayer(ILog log, Geodatabase workspace, string routeFcName, Geodatabase eventworkspace, string eventTableName, string outputEventLayer)
         {
-            var routeEventLayer = GeoTools.MakeRouteEventLayer(log, Path.Join(workspace.GetPath().AbsolutePath, routeFcName), DataProtocol.RouteFeatClsProps.RouteIdFieldName,
-                Path.Join(workspace.GetPath().AbsolutePath, eventTableName), DataProtocol.RouteFeatClsProps.RouteIdFieldName + " POINT " + DataProtocol.RouteFeatClsProps.MeasureFieldName,
+            var routeEventLayer = GeoTools.MakeRouteEventLayer(log, Path.Join(workspace.GetPath().LocalPath, routeFcName), DataProtocol.RouteFeatClsProps.RouteIdFieldName,
+                Path.Join(workspace.GetPath().LocalPath, eventTableName), DataProtocol.RouteFeatClsProps.RouteIdFieldName + " POINT " + DataProtocol.RouteFeatClsProps.MeasureFieldName,
                 outputEventLayer, true);
 
             var parameters = Geoprocessing.MakeValueArray(

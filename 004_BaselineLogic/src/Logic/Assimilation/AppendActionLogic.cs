@@ -49,8 +49,8 @@ namespace Baseline.Logic.Logic.Assimilation
                         return;
                     }
 
-                    var srcPath = System.IO.Path.Join(measureGdb.GetPath().AbsolutePath, measureObject.VariantFeatureClassName);
-                    var outPath = System.IO.Path.Join(variantGdb.GetPath().AbsolutePath, measureObject.VariantFeatureClassName);
+                    var srcPath = System.IO.Path.Join(measureGdb.GetPath().LocalPath, measureObject.VariantFeatureClassName);
+                    var outPath = System.IO.Path.Join(variantGdb.GetPath().LocalPath, measureObject.VariantFeatureClassName);
 
                     // Repair geometry of the route before appending
                     log.Debug($@"Call repair geometry before processing: {measureObject.VariantFeatureClassName}");
@@ -82,7 +82,7 @@ namespace Baseline.Logic.Logic.Assimilation
             {
                 if (measureGdb == null || variantGdb == null)
                 {
-                    log.Error($"Failed to append {measureObject.MeasureFeatureClassName}, workspaces are not found (Measure: {measureGdb?.GetPath().AbsolutePath}, Variant:{variantGdb?.GetPath().AbsolutePath}");
+                    log.Error($"Failed to append {measureObject.MeasureFeatureClassName}, workspaces are not found (Measure: {measureGdb?.GetPath().LocalPath}, Variant:{variantGdb?.GetPath().LocalPath}");
                     return false;
                 }
 
@@ -105,7 +105,7 @@ namespace Baseline.Logic.Logic.Assimilation
 
                     // Copy featureclass to measure variant
                     var templateFCPath = LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Measure, measure.Surface, featureDatasetName, measureObject.MeasureFeatureClassName);
-                    var variantNewFCPath = System.IO.Path.Join(variantGdb.GetPath().AbsolutePath, featureDatasetName, measureObject.MeasureFeatureClassName);
+                    var variantNewFCPath = System.IO.Path.Join(variantGdb.GetPath().LocalPath, featureDatasetName, measureObject.MeasureFeatureClassName);
                     GeoTools.Copy(log, templateFCPath, variantNewFCPath);
 
                     // Reload
@@ -117,7 +117,7 @@ namespace Baseline.Logic.Logic.Assimilation
                         // Copy featureclass to measure variant
                         var events = measureObject.MeasureFeatureClassName.Replace("_routes", "_events");
                         templateFCPath = LocalSettings.Instance.GetTemplateDatasetPath(VariantType.Measure, measure.Surface, events, "");
-                        variantNewFCPath = variantGdb.GetPath().AbsolutePath + @"\" + events;
+                        variantNewFCPath = variantGdb.GetPath().LocalPath + @"\" + events;
                         GeoTools.Copy(log, templateFCPath, variantNewFCPath);
                     }
                 }
@@ -140,8 +140,8 @@ namespace Baseline.Logic.Logic.Assimilation
                 // Get the outputdataset, this is the name of the output variant feature dataset
                 // No featuredatset for standalone featurs
                 var variantFeaturedatasetPath = variantFeatureclass.GetFeatureDataset() != null ?
-                    variantGdb.GetPath().AbsolutePath + @"\" + variantFeatureclass.GetFeatureDataset().GetName() :
-                    variantGdb.GetPath().AbsolutePath.ToString() ?? "";
+                    variantGdb.GetPath().LocalPath + @"\" + variantFeatureclass.GetFeatureDataset().GetName() :
+                    variantGdb.GetPath().LocalPath.ToString() ?? "";
                 var variantFeatureclassPath = variantFeaturedatasetPath + "/" + measureObject.MeasureFeatureClassName;
 
                 return await AppendFeature(log, measureFeatureclass.GetDefinition().GetShapeType(), variantGdb, measureObject, measureGdb, variantFeaturedatasetPath, variantFeatureclassPath);
@@ -158,7 +158,7 @@ namespace Baseline.Logic.Logic.Assimilation
             string variantFeaturedatasetPath, string variantFeatureclass)
         {
             log.Debug("Start of append");
-            var pathMeasureFeatureClass = measureWorkspace.GetPath().AbsolutePath + @"\" + measureObject.VariantFeatureClassName;
+            var pathMeasureFeatureClass = measureWorkspace.GetPath().LocalPath + @"\" + measureObject.VariantFeatureClassName;
 
             // Routes involves altering of the number and another featuere called events
             if (measureObject.IsRoute)
@@ -202,8 +202,8 @@ namespace Baseline.Logic.Logic.Assimilation
                 // Get the path of the events table from the meas
                 // Rename _route to _events to get the correct event route
                 var pathEventTableMeasure = measureObject.MeasureFeatureClassName.Replace("_routes", "_events");
-                string pathMeasureEventTable = measureWorkspace.GetPath().AbsolutePath + @"\" + pathEventTableMeasure;
-                string pathVariantEventTable = activeVariantWorkspace.GetPath().AbsolutePath + @"\" + pathEventTableMeasure;
+                string pathMeasureEventTable = measureWorkspace.GetPath().LocalPath + @"\" + pathEventTableMeasure;
+                string pathVariantEventTable = activeVariantWorkspace.GetPath().LocalPath + @"\" + pathEventTableMeasure;
 
                 // backup (copy) the input to prevent loss of data,-T:YES
                 GeoTools.Copy(log, pathMeasureEventTable, pathMeasureEventTable + "_copy");

@@ -46,7 +46,7 @@ public static class EraseActionLogic
 
                 if (measureEraseFc == null)
                 {
-                    log.Warn($"{measureGdb.GetPath().AbsolutePath}...{measureObject.MeasureFeatureClassName} featureclass does not exist in measure gdb, skipping erase action");
+                    log.Warn($"{measureGdb.GetPath().LocalPath}...{measureObject.MeasureFeatureClassName} featureclass does not exist in measure gdb, skipping erase action");
                     return true;
                 }
 
@@ -71,7 +71,7 @@ public static class EraseActionLogic
 
                 if (variantfc == null)
                 {
-                    log.Warn($"{variantGdb.GetPath().AbsolutePath}...{measureObject.VariantFeatureClassName} featureclass does not exist in variant gdb, skipping erase action");
+                    log.Warn($"{variantGdb.GetPath().LocalPath}...{measureObject.VariantFeatureClassName} featureclass does not exist in variant gdb, skipping erase action");
                     return true;
                 }
 
@@ -152,13 +152,13 @@ public static class EraseActionLogic
                     // values from the measure are not dropped by the append.
                     if (possibleEraseFeatureClass.GetField("TYPE") == null && eraseContainsType)
                     {
-                        GeoTools.AddField(log, possibleEraseFeatureClass.GetPath().AbsolutePath, "TYPE", ArcGIS.Core.Data.FieldType.BigInteger);
+                        GeoTools.AddField(log, possibleEraseFeatureClass.GetPath().LocalPath, "TYPE", ArcGIS.Core.Data.FieldType.BigInteger);
                         log.Info($"TYPE field added to {measureObject.MeasureFeatureClassName} on temporary variant");
                     }
                 }
 
-                var inputFeaturePath = Path.Join(selectedMeasureWorkspace.GetPath().AbsolutePath, "erase_polygons", measureObject.MeasureFeatureClassName);
-                var outputPath = Path.Join(activeVariantWorkspace.GetPath().AbsolutePath, "erase_polygons", measureObject.MeasureFeatureClassName);
+                var inputFeaturePath = Path.Join(selectedMeasureWorkspace.GetPath().LocalPath, "erase_polygons", measureObject.MeasureFeatureClassName);
+                var outputPath = Path.Join(activeVariantWorkspace.GetPath().LocalPath, "erase_polygons", measureObject.MeasureFeatureClassName);
 
                 log.Debug($"  Start of Append_NEW erasepolygons for FC {measureObject.MeasureFeatureClassName}");
 
@@ -245,7 +245,7 @@ public static class EraseActionLogic
             var before = DateTime.Now;
             var memBefore = SystemLogic.GetMemoryProcessMb();
 
-            GeoTools.DeleteTerrainPoints(log, pathMeasureFeatureClassInGdb, measureObject.VariantFeatureClassName, measureEraseFc.GetPath().AbsolutePath);
+            GeoTools.DeleteTerrainPoints(log, pathMeasureFeatureClassInGdb, measureObject.VariantFeatureClassName, measureEraseFc.GetPath().LocalPath);
 
             var memAfter = SystemLogic.GetMemoryProcessMb();
             log.Debug($"  End of DeleteTerrainPoints. Elapsed: {(DateTime.Now - before).TotalMinutes:#0.#} min. DMem: {memAfter - memBefore:#0} MB, Mem: {memAfter:#0} MB");
@@ -256,14 +256,14 @@ public static class EraseActionLogic
 
             if (variantfc.GetDefinition().GetShapeType() != ArcGIS.Core.Geometry.GeometryType.Point)
             {
-                log.Info("Erasing " + variantfc.GetPath().AbsolutePath + " using a the standard erase function");
+                log.Info("Erasing " + variantfc.GetPath().LocalPath + " using a the standard erase function");
 
                 var eraseTempFc = Path.Join("memory", "temp_" + measureObject.VariantFeatureClassName + "_erased");
                 var multpartToSingepartTempFc = Path.Join("memory", "temp_" + measureObject.VariantFeatureClassName + "_single");
 
                 // The erased result goes to the in-memory workspace first. The source rows are
                 // only removed after the erase has succeeded.
-                var result = GeoTools.Erase(log, variantfc.GetPath().AbsolutePath, measureEraseFc.GetPath().AbsolutePath, eraseTempFc);
+                var result = GeoTools.Erase(log, variantfc.GetPath().LocalPath, measureEraseFc.GetPath().LocalPath, eraseTempFc);
                 if (result.IsFailed)
                 {
                     log.Error("Erase operation failed, stopping erase operation");
@@ -282,7 +282,7 @@ public static class EraseActionLogic
                 }
                 // The original rows are deleted before the append. If the append fails, the class
                 // stays empty, and the temporary classes are still deleted.
-                GeoTools.DeleteRows(log, variantfc.GetPath().AbsolutePath);
+                GeoTools.DeleteRows(log, variantfc.GetPath().LocalPath);
 
                 log.Debug($"Start of appending singleparts to {measureObject.VariantFeatureClassName}, origin: {Path.GetFileName(multpartToSingepartTempFc)}");
                 var append = GeoTools.Append(log, multpartToSingepartTempFc, outFCLayer, "NO_TEST");
@@ -302,7 +302,7 @@ public static class EraseActionLogic
                 string eraseTempFc = outFCLayer + "_" + measureObject.VariantFeatureClassName + "_erase";
                 log.Info("Erasing " + outFCLayer + " (point data)");
 
-                var result = GeoTools.Erase(log, outFCLayer, measureEraseFc.GetPath().AbsolutePath, eraseTempFc);
+                var result = GeoTools.Erase(log, outFCLayer, measureEraseFc.GetPath().LocalPath, eraseTempFc);
                 if (result.IsSuccess)
                 {
                     var copyResult = GeoTools.CopyFeatures(log, eraseTempFc, outFCLayer);
@@ -506,7 +506,7 @@ public static class EraseActionLogic
         // schema and its place in the dataset.
         if (!typeDrivenEraseFailed)
         {
-            GeoTools.DeleteRows(log, variantfc.GetPath().AbsolutePath);
+            GeoTools.DeleteRows(log, variantfc.GetPath().LocalPath);
         }
 
         double memAfter1 = SystemLogic.GetMemoryProcessMb();
