@@ -149,13 +149,13 @@ namespace Baseline
                 if (functionBatchVariant.NofValidationErrors == 0)
                 {
                     Baseline.Log.Info(EnumLogType.Validation,
-                                      string.Format(string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
+                                      string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
                 }
                 else
                 {
                     Baseline.Log.Error(EnumLogType.Validation,
-                                       string.Format(string.Format("Function finished at {0:dd-MM-yyyy HH:mm:ss}; {1} validation error(s) occurred",
-                                                                   DateTime.Now, functionBatchVariant.NofValidationErrors)));
+                                       string.Format("Function finished at {0:dd-MM-yyyy HH:mm:ss}; {1} validation error(s) occurred",
+                                                                   DateTime.Now, functionBatchVariant.NofValidationErrors));
                 }
             }
             Baseline.Log.FinishBatchLogger();

@@ -46,7 +46,7 @@ namespace Baseline
                 string.Format("Function logging now continues at this path: " + logFile));
 
             Baseline.Log.Info(EnumLogType.CheckScript,
-                string.Format(string.Format("Function activated at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
+                string.Format("Function activated at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
 
             VariantType variantType = VariantDataHelper.DetermineVariantType(variantOrMeasurePath);
 
@@ -110,7 +110,7 @@ namespace Baseline
             else
             {
                 Baseline.Log.Info(EnumLogType.CheckScript,
-                    string.Format(string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
+                    string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
             }
             Baseline.Log.FinishFunctionLogger();
 

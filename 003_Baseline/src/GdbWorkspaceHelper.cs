@@ -580,7 +580,7 @@ namespace Baseline
                                       spatialReference);
                 SetDatasetsProjection(userTemplateVariantWorkspace.get_Datasets(esriDatasetType.esriDTFeatureClass),
                                       spatialReference);
-                system.Log.Info(EnumLogType.FileOnly, string.Format(string.Format("coordinate system: {0} assigned to datasets in FGDB: {1}", srID, geodatabasePath)));
+                system.Log.Info(EnumLogType.FileOnly, string.Format("coordinate system: {0} assigned to datasets in FGDB: {1}", srID, geodatabasePath));
             }
 
             // The workspace is released in this method because it opened it. This line is skipped

@@ -222,7 +222,7 @@ namespace Baseline
                 baselineSystem.Log.Error(EnumLogType.ErrorAndLogfile, baselineException.Message);
 
                 // Timestamp is day first with a 24-hour clock.
-                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format(string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}",System.DateTime.Now)));
+                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}",System.DateTime.Now));
                 baselineSystem.Log.FinishFunctionLogger();
                 baselineSystem.Log.FinishBatchLogger();
                 baselineSystem.Log.Error(EnumLogType.File, baselineException.Message);
@@ -235,7 +235,7 @@ namespace Baseline
                 baselineSystem.Log.Error(EnumLogType.ErrorAndLogfile, exception.Message);
                 baselineSystem.Log.Error(EnumLogType.ErrorAndLogfile, exception.StackTrace);
 
-                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format(string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now)));
+                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now));
                 baselineSystem.Log.FinishFunctionLogger();
                 baselineSystem.Log.FinishBatchLogger();
                 baselineSystem.Log.Error(EnumLogType.File, exception.Message);

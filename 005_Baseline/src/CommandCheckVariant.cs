@@ -175,7 +175,7 @@ namespace Baseline
 				// and the basic log receive the entry.
 				BaselineMessageBox.ShowError(bex.Message);
 				baseline.Log.Error(EnumLogType.Error, bex.Message);
-				baseline.Log.Info(EnumLogType.Error, String.Format(String.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
+				baseline.Log.Info(EnumLogType.Error, String.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
 				baseline.Log.FinishFunctionLogger();
 
 				baseline.Log.Error(EnumLogType.Basic, bex.Message);
@@ -188,7 +188,7 @@ namespace Baseline
 				BaselineMessageBox.ShowError(ex.Message);
 				baseline.Log.Error(EnumLogType.Error, ex.Message);
 				baseline.Log.Error(EnumLogType.Error, ex.StackTrace);
-				baseline.Log.Info(EnumLogType.Error, String.Format(String.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now)));
+				baseline.Log.Info(EnumLogType.Error, String.Format("Function incorrectly finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
 				baseline.Log.FinishFunctionLogger();
 
 				baseline.Log.Error(EnumLogType.Basic, ex.Message);

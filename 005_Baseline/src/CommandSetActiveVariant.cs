@@ -181,7 +181,7 @@ namespace Baseline
 
                 baselineSystem.Log.Error(EnumLogType.ErrorAndLogfile, baselineException.Message);
 
-                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format(string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now)));
+                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now));
                 baselineSystem.Log.FinishFunctionLogger();
                 baselineSystem.Log.Error(EnumLogType.File, baselineException.Message);
                 baselineSystem.Log.Info(EnumLogType.File, "Command SetActiveVariant incorrectly finished");            
@@ -193,7 +193,7 @@ namespace Baseline
                 baselineSystem.Log.Error(EnumLogType.ErrorAndLogfile, exception.Message);
                 baselineSystem.Log.Error(EnumLogType.ErrorAndLogfile, exception.StackTrace);
 
-                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format(string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now)));
+                baselineSystem.Log.Info(EnumLogType.ErrorAndLogfile, string.Format("Function finished incorrectly at {0:dd-MM-yyyy HH:mm:ss}", System.DateTime.Now));
                 baselineSystem.Log.FinishFunctionLogger();
                 baselineSystem.Log.Error(EnumLogType.File, exception.Message);
                 baselineSystem.Log.Error(EnumLogType.File, exception.StackTrace);

@@ -203,8 +203,8 @@ namespace Baseline
                 baselineSystem.Log.Error(EnumLogType.Normal, e.StackTrace);
                 // The date format gives for example "Tool ShowCoordinates incorrectly finished at
                 // 05-03-2024 14:07:09".
-                baselineSystem.Log.Info(EnumLogType.Normal, string.Format(string.Format("Tool {0} incorrectly finished at {1:dd-MM-yyyy HH:mm:ss}",
-                                                                                        "ShowCoordinates", DateTime.Now)));
+                baselineSystem.Log.Info(EnumLogType.Normal, string.Format("Tool {0} incorrectly finished at {1:dd-MM-yyyy HH:mm:ss}",
+                                                                                        "ShowCoordinates", DateTime.Now));
             }
         }
 
@@ -286,7 +286,7 @@ namespace Baseline
                         IFeatureBuffer featureBuffer = _verticesScratchLayer.FeatureClass.CreateFeatureBuffer();
                         // "#0.00" keeps at least one integer digit and two decimals, e.g. Z 0.5
                         // gives "0.50" and 12.346 gives "12.35".
-                        featureBuffer.set_Value(_verticesScratchLayer.FeatureClass.FindField("label"), string.Format(string.Format("{0:#0.00}", vertexPoint.Z)));
+                        featureBuffer.set_Value(_verticesScratchLayer.FeatureClass.FindField("label"), string.Format("{0:#0.00}", vertexPoint.Z));
                         featureBuffer.Shape = vertexPoint;
 
                         //Insert the new record
