@@ -217,7 +217,7 @@ namespace Baseline
             log4net.GlobalContext.Properties["ArcGISVersion"] = LicenseManager.ArcGisVersion();
 
             // Configure and watch the logger object and its config file
-            log4net.Config.XmlConfigurator.ConfigureAndWatch(new FileInfo(string.Format(Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName + @"\Baseline.UI.dll.config", new object[0])));
+            log4net.Config.XmlConfigurator.ConfigureAndWatch(new FileInfo(Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName + @"\Baseline.UI.dll.config"));
 
             _instance.Log.Info(EnumLogType.TypeINF, "Baseline instance initializing");
 
@@ -306,7 +306,7 @@ namespace Baseline
 
             string varDir = Path.GetFileName(dir);
 
-            Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(string.Format(sourcePath + @"\" + varDir + @"\" + nameSourceGdbZip, new object[0]));
+            Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(sourcePath + @"\" + varDir + @"\" + nameSourceGdbZip);
             // Existing files are overwritten without prompting, so a partial earlier extraction is
             // replaced.
             zip.ExtractExistingFile = Ionic.Zip.ExtractExistingFileAction.OverwriteSilently;
@@ -355,7 +355,7 @@ namespace Baseline
                 // and the parent folder is not created first.
                 string targetDirName = Directory.GetParent(settings.UserInputModuleGdbPath).FullName;
                 string varDir = Path.GetFileName(targetDirName);
-                Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(string.Format(sourcePath + @"\scriptTemplate.gdb.zip", new object[0]));
+                Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(sourcePath + @"\scriptTemplate.gdb.zip");
                 zip.ExtractExistingFile = Ionic.Zip.ExtractExistingFileAction.OverwriteSilently;
                 zip.ExtractAll(targetDirName);
 
@@ -374,11 +374,11 @@ namespace Baseline
 
                 string varDir = Path.GetFileName(dirvar);
 
-                Ionic.Zip.ZipFile invoerZip = new Ionic.Zip.ZipFile(string.Format(sourcePath + @"\" + varDir + @"\invoer.gdb.zip", new object[0]));
+                Ionic.Zip.ZipFile invoerZip = new Ionic.Zip.ZipFile(sourcePath + @"\" + varDir + @"\invoer.gdb.zip");
                 invoerZip.ExtractExistingFile = Ionic.Zip.ExtractExistingFileAction.OverwriteSilently;
                 invoerZip.ExtractAll(dirvar);
                 _instance.Log.Info(EnumLogType.TypeINF, "   Template invoer GDB copied and extracted");
-                Ionic.Zip.ZipFile roosterZip = new Ionic.Zip.ZipFile(string.Format(sourcePath + @"\" + varDir + @"\rooster.gdb.zip", new object[0]));
+                Ionic.Zip.ZipFile roosterZip = new Ionic.Zip.ZipFile(sourcePath + @"\" + varDir + @"\rooster.gdb.zip");
                 roosterZip.ExtractExistingFile = Ionic.Zip.ExtractExistingFileAction.OverwriteSilently;
                 roosterZip.ExtractAll(dirvar);
                 _instance.Log.Info(EnumLogType.TypeINF, "   Template rooster GDB copied and extracted");
@@ -400,11 +400,11 @@ namespace Baseline
 
                 string varDir = Path.GetFileName(dirvar);
 
-                Ionic.Zip.ZipFile invoerZip = new Ionic.Zip.ZipFile(string.Format(sourcePath + @"\" + varDir + @"\invoer.gdb.zip", new object[0]));
+                Ionic.Zip.ZipFile invoerZip = new Ionic.Zip.ZipFile(sourcePath + @"\" + varDir + @"\invoer.gdb.zip");
                 invoerZip.ExtractExistingFile = Ionic.Zip.ExtractExistingFileAction.OverwriteSilently;
                 invoerZip.ExtractAll(dirvar);
                 _instance.Log.Info(EnumLogType.TypeINF, "   Template invoer sea GDB copied and extracted to: " + settings.UserTemplateBaswaqRgfSeaGdbPath);
-                Ionic.Zip.ZipFile roosterZip = new Ionic.Zip.ZipFile(string.Format(sourcePath + @"\" + varDir + @"\rooster.gdb.zip", new object[0]));
+                Ionic.Zip.ZipFile roosterZip = new Ionic.Zip.ZipFile(sourcePath + @"\" + varDir + @"\rooster.gdb.zip");
                 roosterZip.ExtractExistingFile = Ionic.Zip.ExtractExistingFileAction.OverwriteSilently;
                 roosterZip.ExtractAll(dirvar);
                 _instance.Log.Info(EnumLogType.TypeINF, "   Template rooster sea  GDB copied and extracted to : " + settings.UserTemplateBaswaqWaquaSeaGdbPath);
