@@ -108,7 +108,7 @@ namespace Baseline
                     // Logging moves to each variant's own log folder before that variant runs, so
                     // its messages land there.
                     string logfile = Baseline.Log.ActivateBatchLogger(VariantDataHelper.LogPath(functionBatchVariant.Variant));
-                    BaselineSystem.GetInstance().Log.Info(EnumLogType.User, string.Format("Batch logging now continues at this path: " + logfile));
+                    BaselineSystem.GetInstance().Log.Info(EnumLogType.User, "Batch logging now continues at this path: " + logfile);
 
                     functionBatchVariant.MaxCountUpdate?.Invoke(functionBatchVariant.ProgressSteps);
 

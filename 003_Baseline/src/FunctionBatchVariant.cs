@@ -156,7 +156,7 @@ namespace Baseline
 
         public int Validate()
         {
-            Baseline.Log.Info(EnumLogType.SubSection, string.Format("Validation started for " + _variant));
+            Baseline.Log.Info(EnumLogType.SubSection, "Validation started for " + _variant);
             Baseline.Log.Info(EnumLogType.NoDateTime, "Validation started");
 
             // Reset so that a repeated call does not add to the earlier count; the function list
@@ -309,7 +309,7 @@ namespace Baseline
             }
 
             Baseline.Log.Info(EnumLogType.NoDateTime, "Validation finished");
-            Baseline.Log.Info(EnumLogType.SubSection, string.Format("Finished validation of " + _variant));
+            Baseline.Log.Info(EnumLogType.SubSection, "Finished validation of " + _variant);
             // One progress step per queued function; Execute also reports one extra tick before
             // the loop.
             ProgressSteps = _functionsToProcess.Count;

@@ -43,7 +43,7 @@ namespace Baseline
             // following lines are written there.
             string logFile = Baseline.Log.ActivateFunctionLogger(MethodBase.GetCurrentMethod().DeclaringType?.Name, VariantDataHelper.LogPath(variantOrMeasurePath));
             Baseline.Log.Info(EnumLogType.User,
-                string.Format("Function logging now continues at this path: " + logFile));
+                "Function logging now continues at this path: " + logFile);
 
             Baseline.Log.Info(EnumLogType.CheckScript,
                 string.Format("Function activated at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));

@@ -159,7 +159,7 @@ namespace Baseline
         ProgressUpdate?.Invoke(Progress++);
 
       string functionLoggerName = Baseline.Log.ActivateFunctionLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name, VariantDataHelper.LogPath(_activeVariant));
-        Baseline.Log.Info(EnumLogType.SubSection, string.Format("Function logging now continues at this path: " + functionLoggerName));
+        Baseline.Log.Info(EnumLogType.SubSection, "Function logging now continues at this path: " + functionLoggerName);
         Baseline.Log.Info(EnumLogType.SubSection, string.Format("Function activated at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
 
         if (_clippingFcPath != string.Empty) Baseline.Log.Info(EnumLogType.SubSection, "Clipping featureclass will be used in the process: " + _clippingFcPath);
@@ -215,7 +215,7 @@ namespace Baseline
         }
       baswaqInput.DeleteGeneratedFiles();
 
-        Baseline.Log.Info(EnumLogType.SubSection, string.Format("Baswaq generated files deleted in " + _outputDir));
+        Baseline.Log.Info(EnumLogType.SubSection, "Baswaq generated files deleted in " + _outputDir);
         Baseline.Log.Info(EnumLogType.SubSection, string.Format("Function successfully finished at {0:dd-MM-yyyy HH:mm:ss}", DateTime.Now));
         Baseline.Log.FinishFunctionLogger();
       }

@@ -256,7 +256,7 @@ namespace Baseline
                 geoProcessor.AddAttributeIndex(
                     Path.Combine(workspace.PathName, dsName.Name),
                     fieldNameToIndex,
-                    string.Format("idx_" + fieldNameToIndex));
+                    "idx_" + fieldNameToIndex);
 
                 // True only means the geoprocessing call returned. The tool's own result is not
                 // read here.
