@@ -144,12 +144,24 @@ namespace Baseline
         #region constructors
 
         /// <summary>
-        /// RouteFeatClsProps is assigned last, yet the DatasetProperties constructor reads
-        /// DataProtocol.RouteFeatClsProps while working out a default sort field. Moving
-        /// assignments around here changes which route field names those earlier datasets receive.
+        /// RouteFeatClsProps is assigned first, because the DatasetProperties constructor reads
+        /// DataProtocol.RouteFeatClsProps while working out a default sort field.
         /// </summary>
         static DataProtocol()
         {
+            // Route settings shared by all route and event datasets. Ids are not unique per route,
+            // events are points, and measures have no unit.
+            RouteFeatClsProps = new RouteProperties
+                {
+                    AddErrorField = true,
+                    ErrorFieldName = "LOC_ERROR",
+                    AsPointFeature = true,
+                    RouteIdFieldName = "NUMBER",
+                    IdIsUnique = false,
+                    MeasureFieldName = "MEASURE",
+                    MeasureUnit = esriUnits.esriUnknownUnits
+                };
+
             Directories = new DirectoryNamesType();
             Files = new FileNamesType();
             Elevationmodel = new ElevationmodelsType();
@@ -204,19 +216,6 @@ namespace Baseline
 
             BridgeRoutes = new DatasetProperties(LocationsFeatureDataset, "bridge_routes");
             BridgeEvents = new DatasetProperties(string.Empty, "bridge_events");
-
-            // Route settings shared by all route and event datasets. Ids are not unique per route,
-            // events are points, and measures have no unit.
-            RouteFeatClsProps = new RouteProperties
-                {
-                    AddErrorField = true,
-                    ErrorFieldName = "LOC_ERROR",
-                    AsPointFeature = true,
-                    RouteIdFieldName = "NUMBER",
-                    IdIsUnique = false,
-                    MeasureFieldName = "MEASURE",
-                    MeasureUnit = esriUnits.esriUnknownUnits
-                };
         }
 
         #endregion

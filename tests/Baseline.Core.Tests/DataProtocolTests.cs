@@ -32,6 +32,8 @@ namespace Baseline.Core.Tests
             Assert.Equal("NUMBER", DataProtocol.RouteFeatClsProps.RouteIdFieldName);
             Assert.Equal("elevated_line_events", DataProtocol.WeirsEvents.DatasetName);
             Assert.Equal("elevated_line_routes", DataProtocol.WeirsRoutes.DatasetName);
+            Assert.Equal("NUMBER;MEASURE", DataProtocol.WeirsEvents.SortField);
+            Assert.Equal("NUMBER", DataProtocol.WeirsRoutes.SortField);
         }
     }
 }
