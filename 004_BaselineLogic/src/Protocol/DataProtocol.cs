@@ -152,9 +152,10 @@ namespace Baseline.Logic.Protocol
 
         /// <summary>
         /// Shared route settings. Their route ID and measure field names also supply the default
-        /// sort fields of DatasetProperties.
+        /// sort fields of DatasetProperties, so they are made on each read rather than by an
+        /// initializer that the datasets above would run ahead of.
         /// </summary>
-        public static RouteProperties RouteFeatClsProps { get; } =
+        public static RouteProperties RouteFeatClsProps =>
             new RouteProperties {
                 AddErrorField = true,
                 ErrorFieldName = "LOC_ERROR",
@@ -168,8 +169,7 @@ namespace Baseline.Logic.Protocol
 
         /// <summary>
         /// Lookup is case-insensitive. An unknown name gives empty properties sorted by OBJECTID
-        /// rather than an exception. The keys "bridge_lines" and "bridge_points" differ from the
-        /// dataset names of BridgeRoutes and BridgeEvents.
+        /// rather than an exception.
         /// </summary>
         public static DatasetProperties GetDatasetPropertiesByDatasetName(string name)
         {
@@ -182,8 +182,8 @@ namespace Baseline.Logic.Protocol
                 case "terrain_edge_3d_lines": return Breaklines;
                 case "terrain_jump_3d_routes": return TerrainJumpsRoutes;
                 case "waterbody_bedlevel_points": return WaterbodyPoints;
-                case "bridge_lines": return BridgeRoutes;
-                case "bridge_points": return BridgeEvents;
+                case "bridge_routes": return BridgeRoutes;
+                case "bridge_events": return BridgeEvents;
                 case "cross_section_lines": return CrossSections;
                 case "output_location_points": return OutputLocationsPoints;
                 case "source_sink_points": return LateralsPoints;
