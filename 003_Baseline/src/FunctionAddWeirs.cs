@@ -111,7 +111,7 @@ namespace Baseline
         public override void Execute()
         {
             // Nothing was chosen, so the existing overlaten datasets are left untouched.
-            if (paramDict == null || paramDict.Count == 0) return;
+            if (routes.Count == 0) return;
 
             if (ProgressUpdate != null)
                 ProgressUpdate(Progress++);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Baseline.Jobs.Tests;
 using Xunit;
 
@@ -61,6 +62,27 @@ namespace Baseline.Legacy.Tests
                 placed.Add(p.X + " " + p.Y + " " + f.get_Value(f.Fields.FindField("LOC_ERROR")));
             }
             Assert.Equal(new[] { "5 0 NO ERROR", "5 5 NO ERROR", "22 0 NO ERROR", "22 9 NO ERROR" }, placed);
+        }
+
+        [Fact]
+        public void WeirsWithNoKindChosenMakeNoOverflowDatasets()
+        {
+            var system = Stand.Start();
+            var variant = Variant();
+            system.Settings.ActiveVariant = variant;
+
+            // the user unticks every kind the dialog offers
+            var input = (Dictionary<string, bool>)Dialog.Run(() => new FunctionAddWeirsUI().Execute(false),
+                rows => { foreach (var box in Dialog.All<CheckBox>(rows[1])) box.Checked = false; });
+            Assert.Equal(3, input.Count);
+            Assert.DoesNotContain(true, input.Values);
+
+            var function = new FunctionAddWeirs(input);
+            function.Validate();
+            function.Execute();
+
+            Assert.Null(Data.Rows(variant, "hoogte/overlaten_routes.fc"));
+            Assert.Null(Data.Rows(variant, "overlaten_events.tab"));
         }
 
         [Fact]
