@@ -262,6 +262,12 @@ namespace Baseline
                 // Oids of candidate routes that were unsplitted, these are the oids that can be deleted because the will get new Oids after the dissolve 
                 List<string> dissolveRouteOidsNotUnsplitted, candidateRouteOidsNotUnsplitted, candidateRouteOidsUnsplitted;
                 DetermineRouteOidsNotUnsplitted(unsplit, candidateRoutesMonotonicityList, out dissolveRouteOidsNotUnsplitted, out candidateRouteOidsNotUnsplitted, out candidateRouteOidsUnsplitted);
+                // No parts touch, so nothing merged: the routes and their events stay as they are.
+                if (candidateRouteOidsUnsplitted.Count == 0)
+                {
+                    FeatureClassHelper.DeleteField(featureClass, featureClass.FindField("CLONEDOID"));
+                    continue;
+                }
 
                 IFeatureClass treatedSelection;
                 MonotonicityList actuallyUnsplittedCandidateRoutesMonotonicityList;
@@ -1171,7 +1177,7 @@ namespace Baseline
 	            List<ElevationEvent> events = route.Events.FindAll(e => e.X == currentEvent.X);
 	            if (events.Count != 0)
 	            {
-	                ElevationEvent eEvent = events.Find(e => e.Y == currentEvent.Y);
+	                ElevationEvent eEvent = events.Find(e => e.Y == currentEvent.Y && e != currentEvent);
 	                if (eEvent != null)
 	                {
 	                    // The extra -999 literal equals DummyValue while that constant stays
