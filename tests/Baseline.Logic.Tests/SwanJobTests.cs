@@ -3,6 +3,7 @@ using ArcGIS.Core.Data.DDL;
 using ArcGIS.Core.Geometry;
 using Baseline;
 using Baseline.Logic;
+using Baseline.Logic.Constants;
 using Baseline.Logic.Data;
 using Baseline.Logic.Enums;
 using Baseline.Logic.Logic;
@@ -56,6 +57,25 @@ public class SwanJobTests
         Assert.Contains("Spatial Analyst extension license is not available", logs);
         Assert.Empty(TestData.Shapes(Path.Combine(geometry, "invoer.gdb"), "bodemhoogte_punten"));
         Assert.True(result);
+    }
+
+    [Fact]
+    public async Task Convert_WithObstaclesOfAVariantWithoutElevatedLinesSkipsTheirLinesAndPoints()
+    {
+        var (variant, swn) = SwanVariant();
+        TestData.AddRows(variant.GdbPath, "branch_1d_lines", "LINESTRING(950 2050,1350 2050)");
+        // routes2lines2 (a tool of the product's toolbox, only recorded here) makes no lines and points of no routes
+        var elevation = Path.Combine(variant.GdbPath, "elevation");
+        const string Head = "{\"Kind\":\"FeatureClass\",\"HasZ\":false,\"Wkid\":28992,\"Rows\":[],\"Indexes\":[],\"NextObjectId\":1,\"Fields\":[{\"Name\":\"OBJECTID\",\"Type\":\"OID\"},{\"Name\":\"Shape\",\"Type\":\"Geometry\"},{\"Name\":\"NUMBER\",\"Type\":\"Integer\"}";
+        File.WriteAllText(Path.Combine(elevation, "elevated_line_lines.json"), Head + ",{\"Name\":\"TYPE\",\"Type\":\"Integer\"}],\"ShapeType\":\"Polyline\"}");
+        File.WriteAllText(Path.Combine(elevation, "elevated_line_points.json"), Head
+            + string.Concat(new[] { "MEASURE" }.Concat(ConversionTerms.OverlatenEventsAttributes).Select(a => ",{\"Name\":\"" + a + "\",\"Type\":\"Double\"}")) + "],\"ShapeType\":\"Point\"}");
+        var log = LogLogic.CreateInVariant(variant.Path, "FunctionConversionModel");
+
+        Assert.True(await ConversionLogic.Convert(log, variant, new SwanData(swn), "grid1", swn, true, true, true, false, null, false, true));
+
+        Assert.Contains("in_overlaat_p has 0 records. Invalid for baswaq. Skipping this step", TestData.Logs(variant.Path));
+        Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(swn)!, "geometry", "grid1_groyne.fxw")));
     }
 
     [Fact]

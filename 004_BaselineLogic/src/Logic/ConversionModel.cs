@@ -502,8 +502,9 @@ namespace Baseline.Logic.Logic
                    log.Info($"5a. Generating in_overlaat_l files from {overlatenRoutesFeatureClassName}");
                     using var overlatenLinesGen = workspace.OpenDataset<FeatureClass>(overlatenRoutesFeatureClassName);
                     var recordCount = EsriGenerate.UnGeneratePolyline(log, overlatenLinesGen, null, _geometryPath, "in_overlaat", true, ConversionTerms.OverlatenRoutesAttributes, out unGenFileFullName, out ascFileFullName, _clippingGeometry);
-                    // An empty line export only warns. An empty point export below stops the
-                    // conversion.
+                    var lineCount = recordCount;
+                    // An empty line export only warns, and so does the empty point export that
+                    // follows it. An empty point export after exported lines stops the conversion.
                     if (recordCount == 0)
                     {
                         log.Warn($"in_overlaat_l has 0 records. Invalid for baswaq. Skipping this step");
@@ -533,16 +534,23 @@ namespace Baseline.Logic.Logic
                     log.Info($"5b. Generating in_overlaat_p files from {overlatenEventsFeatureClassName}");
                     recordCount = EsriGenerate.UnGeneratePoint(log, overlatenEventsSortedCursor, item, null, _geometryPath, "in_overlaat", true,
                         ConversionTerms.OverlatenEventsAttributes, out unGenFileFullName, out ascFileFullName, _clippingGeometry);
-                    if (recordCount == 0)
+                    if (recordCount == 0 && lineCount == 0)
+                    {
+                        log.Warn($"in_overlaat_p has 0 records. Invalid for baswaq. Skipping this step");
+                    }
+                    else if (recordCount == 0)
                     {
                         log.Error($"in_overlaat_p has 0 records. Invalid for baswaq!");
                         // The cursor is disposed before throwing, so the dataset is not left open.
                         overlatenEventsSortedCursor.Dispose();
                         throw new BaselineException($"in_overlaat_p has 0 records. Invalid for baswaq!");
                     }
-                    log.Debug($"5b. Exported to in_overlaat_p from {overlatenEventsFeatureClassName} ({recordCount} records)");
-                    baswaq.CodeTable.AddOverlatenEvents(unGenFileFullName, ascFileFullName);
-                    LogGenAndAscFiles(unGenFileFullName, overlatenEventsFeatureClassName, ascFileFullName);
+                    else
+                    {
+                        log.Debug($"5b. Exported to in_overlaat_p from {overlatenEventsFeatureClassName} ({recordCount} records)");
+                        baswaq.CodeTable.AddOverlatenEvents(unGenFileFullName, ascFileFullName);
+                        LogGenAndAscFiles(unGenFileFullName, overlatenEventsFeatureClassName, ascFileFullName);
+                    }
 
                     itemExported = true;
                     overlatenEventsSortedCursor.Dispose();
