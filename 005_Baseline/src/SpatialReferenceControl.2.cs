@@ -84,11 +84,12 @@ namespace Baseline
         {
             SpatialReferenceDialog spatialReferenceDialog = null;
             spatialReferenceDialog = new SpatialReferenceDialogClass();
-            // The dialog is owned by the clicked button. A cancelled dialog returns null, which
-            // also clears any earlier choice, but the text box keeps the old name.
-            spatialReference = spatialReferenceDialog.DoModalCreate(false, false, false, (source as Control).Handle.ToInt32());
-            if (spatialReference != null)
+            // The dialog is owned by the clicked button. A cancelled dialog returns null, and the
+            // earlier choice and its name stay.
+            ISpatialReference chosen = spatialReferenceDialog.DoModalCreate(false, false, false, (source as Control).Handle.ToInt32());
+            if (chosen != null)
             {
+                spatialReference = chosen;
                 textBox.Text = spatialReference.Name;
             }
         }
