@@ -1841,6 +1841,8 @@ namespace Baseline
         public static void SetGDBProjection(string geodatabasePath, int srID)
         {
             ISpatialReference spatialReference = SpatialReferenceObject(srID) as ISpatialReference;
+            if (spatialReference == null)
+                throw new BaselineException("Spatial reference cannot be created for id: " + srID);
             IWorkspace geoDataBase = OpenGDB(geodatabasePath);
             SetDatasetsProjection(geoDataBase.get_Datasets(esriDatasetType.esriDTFeatureDataset), spatialReference);
             SetDatasetsProjection(geoDataBase.get_Datasets(esriDatasetType.esriDTFeatureClass), spatialReference);   
