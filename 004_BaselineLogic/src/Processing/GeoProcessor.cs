@@ -694,7 +694,7 @@ namespace Baseline.Logic.Processing
 
             var environment = Geoprocessing.MakeEnvironmentArray(
                 workspace: workspacePath,
-                extent: clippingGeometry == null ? null : $"{clippingGeometry.Extent.XMin} {clippingGeometry.Extent.YMin} {clippingGeometry.Extent.XMax} {clippingGeometry.Extent.YMax}",
+                extent: clippingGeometry == null ? null : FormattableString.Invariant($"{clippingGeometry.Extent.XMin} {clippingGeometry.Extent.YMin} {clippingGeometry.Extent.XMax} {clippingGeometry.Extent.YMax}"),
                 overwriteoutput: true
             );
             return GeoTools.RunProcessingTool(log, "sa.InterpolateShape", false, environment, Geoprocessing.MakeValueArray(surfaceFullPath, inputFeatureclassFullname, outputFeatureclassFullname, null, null, formula));
