@@ -1664,6 +1664,8 @@ namespace Baseline
 
             List<esriFieldType> fieldTypes = new List<esriFieldType>();
             List<int> fieldIndexes = new List<int>();
+            GenericParserAdapter attributesGenericParserAdapter = null;
+            DataSet attributesDataSet = null;
             StreamReader attributeStreamReader = null;
 
             // Field indexes and types are resolved before reading, so an unknown field name fails
@@ -1698,12 +1700,13 @@ namespace Baseline
                     }
                     catch (Exception e)
                     {
-                        // When the in-memory read runs out of memory, only a warning is logged and
-                        // no parser fallback is set up here. Polygons are then inserted without
-                        // attributes.
+                        // When the in-memory read runs out of memory, the read moves over to the
+                        // GenericParser data set, which is slower.
                         if (e is OutOfMemoryException)
                         {
                             baseline.Log.Warn(EnumLogType.Geoprocessing, string.Format("Not enough memory to process attributes file {0} This will take more time to process.", attributesFileFullname));
+                            attributesGenericParserAdapter = ReadAttributesInParserAdapter(format, attributesFileFullname, out attributesDataSet);
+                            baseline.Log.Info(EnumLogType.Geoprocessing, "Attributes parsed successfully");
                         }
                         else
                         {
@@ -1783,6 +1786,13 @@ namespace Baseline
                                             ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
                                         }
                                     }
+                                    else if (attributesGenericParserAdapter != null)
+                                    {
+                                        if (AttributesDataSetTryGetValue(attributesDataSet, Convert.ToInt32(idLine1), out attributes, format))
+                                        {
+                                            ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
+                                        }
+                                    }
                                 }
                                 insertCursor.InsertFeature(featureBufferInsert);
                                 n++;
@@ -1853,6 +1863,13 @@ namespace Baseline
                                             else if (attributesDict != null)
                                             {
                                                 if (attributesDict.TryGetValue(Convert.ToInt32(idLine1), out attributes))
+                                                {
+                                                    ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
+                                                }
+                                            }
+                                            else if (attributesGenericParserAdapter != null)
+                                            {
+                                                if (AttributesDataSetTryGetValue(attributesDataSet, Convert.ToInt32(idLine1), out attributes, format))
                                                 {
                                                     ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
                                                 }
@@ -1943,6 +1960,8 @@ namespace Baseline
             {
                 if (attributeStreamReader != null)
                     attributeStreamReader.Close();
+                if (attributesGenericParserAdapter != null)
+                    attributesGenericParserAdapter.Dispose();
             }
         }
 

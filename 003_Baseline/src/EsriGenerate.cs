@@ -1666,6 +1666,8 @@ namespace Baseline
             List<esriFieldType> fieldTypes = new List<esriFieldType>();
             List<int> fieldIndexes = new List<int>();
 
+            GenericParserAdapter parser = null;
+            DataSet attributesDataSet = null;
             StreamReader readerAttr = null;
 
             if ((!String.IsNullOrEmpty(attributesFileFullname) && (fieldNames != null)) || (attributesDict != null && fieldNames != null))
@@ -1703,13 +1705,14 @@ namespace Baseline
                         }
                         catch (Exception ex)
                         {
-                            // On OutOfMemoryException this method only logs. Unlike the point and
-                            // polyline readers it builds no parser fallback, so attributesDict
-                            // stays null and features are stored without attributes.
+                            // On OutOfMemoryException the attributes are read into a DataTable, as
+                            // the point and polyline readers do.
                             if (ex is OutOfMemoryException)
                             {
                                 Baseline.Log.Warn(EnumLogType.BaseLine, "Not enough memory to process attributes file " +
                                 attributesFileFullname + " This will take more time to process.");
+                                parser = ReadAttributesInParserAdapter(format, attributesFileFullname, out attributesDataSet);
+                                Baseline.Log.Info(EnumLogType.BaseLine, "Attributes parsed successfully");
                             }
                             else
                             {
@@ -1793,12 +1796,14 @@ namespace Baseline
                                         }
                                         else
                                         {
-                                            // Polygons are looked up only through the sorted
-                                            // reader or the dictionary; there is no DataSet lookup
-                                            // here.
                                             if (attributesDict != null)
                                             {
                                                 if (attributesDict.TryGetValue(Convert.ToInt32(cur_id), out attributes))
+                                                    ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
+                                            }
+                                            else if (parser != null)
+                                            {
+                                                if (AttributesDataSetTryGetValue(attributesDataSet, Convert.ToInt32(cur_id), out attributes, format))
                                                     ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
                                             }
                                         }
@@ -1886,6 +1891,11 @@ namespace Baseline
                                             if (attributesDict != null)
                                             {
                                                 if (attributesDict.TryGetValue(Convert.ToInt32(cur_id), out attributes))
+                                                    ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
+                                            }
+                                            else if (parser != null)
+                                            {
+                                                if (AttributesDataSetTryGetValue(attributesDataSet, Convert.ToInt32(cur_id), out attributes, format))
                                                     ProcessAttributes(featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
                                             }
                                         }
@@ -2008,6 +2018,12 @@ namespace Baseline
                 if (readerAttr != null)
                 {
                     readerAttr.Close();
+                }
+
+                // GenericParserAdapter
+                if (parser != null)
+                {
+                    parser.Dispose();
                 }
             }
 

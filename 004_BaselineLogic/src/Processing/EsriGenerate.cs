@@ -1437,6 +1437,8 @@ namespace Baseline.Logic.Processing
             List<FieldType> fieldTypes = new List<FieldType>();
             List<int> fieldIndexes = new List<int>();
 
+            GenericParserAdapter parser = null;
+            DataSet attributesDataset = null;
             StreamReader attributesStreamReader = null;
 
             if ((!string.IsNullOrEmpty(attributesFileFullname) && (fieldNames != null)) || ((attributesDict != null) && (fieldNames != null)))
@@ -1469,12 +1471,13 @@ namespace Baseline.Logic.Processing
                         }
                         catch (Exception e)
                         {
-                            // In this method an OutOfMemoryException only logs a warning. With no
-                            // dictionary and no stream, features are then inserted without
-                            // attributes.
+                            // On an OutOfMemoryException the attributes are read into a DataSet, as
+                            // the point and polyline readers do.
                             if (e is OutOfMemoryException)
                             {
                                 log.Warn(@"Not enough memory to process attributes file " + attributesFileFullname + @" This will take more time to process.");
+                                parser = ReadAttributesInParserAdapter(log, format, attributesFileFullname, out attributesDataset);
+                                log.Info(@"Attributes parsed successfully");
                             }
                             else
                             {
@@ -1560,6 +1563,13 @@ namespace Baseline.Logic.Processing
                                                     ProcessAttributes(log, featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
                                                 }
                                             }
+                                            else if (attributesDataset != null)
+                                            {
+                                                if (AttributesDataSetTryGetValue(log, attributesDataset, Convert.ToInt32(strIDLast), out attributes, format))
+                                                {
+                                                    ProcessAttributes(log, featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
+                                                }
+                                            }
                                         }
                                     }
 
@@ -1636,6 +1646,13 @@ namespace Baseline.Logic.Processing
                                                 if (attributesDict != null)
                                                 {
                                                     if (attributesDict.TryGetValue(Convert.ToInt32(strIDLast), out attributes))
+                                                    {
+                                                        ProcessAttributes(log, featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
+                                                    }
+                                                }
+                                                else if (attributesDataset != null)
+                                                {
+                                                    if (AttributesDataSetTryGetValue(log, attributesDataset, Convert.ToInt32(strIDLast), out attributes, format))
                                                     {
                                                         ProcessAttributes(log, featureBufferInsert, attributes, format, fieldNames, fieldTypes, fieldIndexes);
                                                     }
@@ -1731,6 +1748,8 @@ namespace Baseline.Logic.Processing
             {
                 if (attributesStreamReader != null)
                     attributesStreamReader.Close();
+                if (parser != null)
+                    parser.Dispose();
             }
         }
 
