@@ -11,6 +11,7 @@ namespace Baseline.Legacy.Tests
     [Collection("Jobs")]
     public class LinesPointsTests
     {
+        private const string RouteHead = "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\nOBJECTID:OID\tShape:Geometry\tNUMMER:Integer\n";
         private const string Heights = "KRUINHOOGTE:Double\tLINKERHOOGTE:Double\tRECHTERHOOGTE:Double\tKRUINBREEDTE:Double\tTALUDHELLINGLINKS:Double\tTALUDHELLINGRECHTS:Double\tRUWHEIDSCODE:Integer\tKENMERK:String";
 
         [Fact]
@@ -20,8 +21,8 @@ namespace Baseline.Legacy.Tests
             var variant = ConversionWaquaTests.OlderVariant("v1");
             system.Settings.ActiveVariant = variant;
             var gdb = Path.Combine(variant, "baseline.gdb");
-            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
-                + "OBJECTID:OID\tShape:Geometry\tNUMMER:Integer\n1\tLINESTRING M (0 0 0, 10 0 10)\t7\n2\tLINESTRING M (0 5 0, 10 5 10)\t3\n");
+            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), RouteHead
+                + "1\tLINESTRING M (0 0 0, 10 0 10)\t7\n2\tLINESTRING M (0 5 0, 10 5 10)\t3\n");
             File.WriteAllText(Path.Combine(gdb, "kades_events.tab"), "#TABLE\nOBJECTID:OID\tNUMMER:Integer\tMEASURE:Double\tKRUINHOOGTE:Double\n"
                 + "1\t7\t5\t3.5\n2\t3\t4\t3.6\n3\t3\t25\t3.7\n");
 
@@ -42,15 +43,15 @@ namespace Baseline.Legacy.Tests
             system.Settings.ActiveVariant = variant;
             var gdb = Path.Combine(variant, "baseline.gdb");
             // routes 1 and 2 share NUMMER 5 but lie apart, so nothing merges
-            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
-                + "OBJECTID:OID\tShape:Geometry\tNUMMER:Integer\n1\tLINESTRING M (100 0 0, 110 0 10)\t5\n2\tLINESTRING M (200 0 20, 210 0 30)\t5\n");
+            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), RouteHead
+                + "1\tLINESTRING M (100 0 0, 110 0 10)\t5\n2\tLINESTRING M (200 0 20, 210 0 30)\t5\n");
             File.WriteAllText(Path.Combine(gdb, "kades_events.tab"), "#TABLE\nOBJECTID:OID\tNUMMER:Integer\tMEASURE:Double\t" + Heights + "\n"
                 + "1\t5\t0\t3\t1\t1\t2\t3\t3\t0\tk\n2\t5\t10\t4\t1\t1\t2\t3\t3\t0\tk\n3\t5\t20\t5\t1\t1\t2\t3\t3\t0\tk\n4\t5\t30\t6\t1\t1\t2\t3\t3\t0\tk\n");
 
             new FunctionConversionLinesPoints(new Dictionary<string, bool> { { "conversion", true }, { "renumber", false }, { "kade", true } }).Execute();
 
             Assert.Equal(2, Data.Rows(variant, "hoogte/kades_routes.fc").Length);
-            Assert.Equal(new[] { "0|3", "10|4", "20|5", "30|6" }, Data.Rows(variant, "kades_events.tab").Select(r => r.Split('\t')).Select(r => r[2] + "|" + r[3]).OrderBy(r => r.Length).ThenBy(r => r));
+            Assert.Equal(new[] { "0|3", "10|4", "20|5", "30|6" }, Data.Rows(variant, "kades_events.tab").Select(r => r.Split('\t')).OrderBy(r => double.Parse(r[2])).Select(r => r[2] + "|" + r[3]));
         }
 
         [Fact]
@@ -61,8 +62,8 @@ namespace Baseline.Legacy.Tests
             system.Settings.ActiveVariant = variant;
             var gdb = Path.Combine(variant, "baseline.gdb");
             // route 1's vertex at (10 0) has no event; route 2 starts there with an event of crest 9
-            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
-                + "OBJECTID:OID\tShape:Geometry\tNUMMER:Integer\n1\tLINESTRING M (0 0 0, 10 0 10, 20 0 20)\t1\n2\tLINESTRING M (10 0 0, 10 10 10)\t2\n");
+            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), RouteHead
+                + "1\tLINESTRING M (0 0 0, 10 0 10, 20 0 20)\t1\n2\tLINESTRING M (10 0 0, 10 10 10)\t2\n");
             File.WriteAllText(Path.Combine(gdb, "kades_events.tab"), "#TABLE\nOBJECTID:OID\tNUMMER:Integer\tMEASURE:Double\t" + Heights + "\n"
                 + "1\t1\t0\t3\t1\t1\t2\t3\t3\t0\tk\n2\t1\t20\t5\t1\t1\t2\t3\t3\t0\tk\n3\t2\t0\t9\t1\t1\t2\t3\t3\t0\tk\n4\t2\t10\t9\t1\t1\t2\t3\t3\t0\tk\n");
 
@@ -80,8 +81,8 @@ namespace Baseline.Legacy.Tests
             var gdb = Path.Combine(variant, "baseline.gdb");
             // route 1 has two parts, routes 2 and 3 share NUMMER 5 and touch at (110 0) (3 drawn the other way), route 4 carries a -999 height;
             // event 5 lies beyond its route, event 8 between vertices, event 9 on event 2's measure
-            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), "#FEATURECLASS\tgeometry=Polyline\tsrid=28992\thasZ=0\tshape=Shape\n"
-                + "OBJECTID:OID\tShape:Geometry\tNUMMER:Integer\n1\tMULTILINESTRING M ((0 0 0, 10 0 10), (20 0 20, 30 0 30))\t1\n"
+            File.WriteAllText(Path.Combine(gdb, "hoogte", "kades_routes.fc"), RouteHead
+                + "1\tMULTILINESTRING M ((0 0 0, 10 0 10), (20 0 20, 30 0 30))\t1\n"
                 + "2\tLINESTRING M (100 0 0, 110 0 10)\t5\n3\tLINESTRING M (120 0 20, 110 0 30)\t5\n4\tLINESTRING M (0 50 0, 5 50 5, 10 50 10)\t9\n");
             File.WriteAllText(Path.Combine(gdb, "kades_events.tab"), "#TABLE\nOBJECTID:OID\tNUMMER:Integer\tMEASURE:Double\t" + Heights + "\n"
                 + "1\t1\t0\t3\t1\t1\t2\t3\t3\t0\tk\n2\t1\t10\t4\t1\t1\t2\t3\t3\t0\tk\n3\t5\t0\t5\t1\t1\t2\t3\t3\t0\tk\n4\t5\t20\t6\t1\t2\t2\t3\t4\t0\tk\n"
